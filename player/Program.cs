@@ -1,0 +1,90 @@
+// The start: plays the Unity player's part. Loads a scene's view file, runs frames and reads commands.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Player {
+	public static int Main (string[] args) {
+		string scene = args.FirstOrDefault (a => !a.StartsWith ("--")) ?? "Title";
+		int s = Array.IndexOf (args, "--script");
+		TextReader input = s >= 0 && s + 1 < args.Length ? new StreamReader (args[s + 1]) : Console.In;
+		Start (scene);
+		string line;
+		while ((line = input.ReadLine ()) != null) {
+			if (line.Trim ().Length == 0 || line.TrimStart ().StartsWith ("#")) continue;
+			Console.WriteLine ("> " + line.Trim ());
+			if (!Execute (line)) break;
+		}
+		return 0;
+	}
+
+	/// <summary>Loads the first scene as the Unity player does and runs it until it settles.</summary>
+	public static void Start (string scene) {
+		SceneManager.LoadNow (scene);
+		EngineLoop.RunUntilIdle ();
+	}
+
+	/// <summary>Runs one command; false on quit.</summary>
+	public static bool Execute (string line) {
+		string[] p = line.Trim ().Split (' ', 2);
+		string rest = p.Length > 1 ? p[1].Trim () : "";
+		switch (p[0]) {
+		case "quit": return false;
+		case "wait": EngineLoop.Run (float.Parse (rest, System.Globalization.CultureInfo.InvariantCulture)); break;
+		case "load": SceneManager.LoadScene (rest); break;
+		case "tree": Console.Write (Tree (rest)); return true;
+		case "tap": {
+				GameObject go = Find (rest);
+				if (go != null && !UICamera.Tap (go)) Console.WriteLine ("tap " + rest + ": not touchable now");
+				break;
+			}
+		case "drag": {
+				string[] a = rest.Split (' ');
+				GameObject go = Find (a[0]);
+				var inv = System.Globalization.CultureInfo.InvariantCulture;
+				if (go != null && !UICamera.Drag (go, new Vector2 (float.Parse (a[1], inv), float.Parse (a[2], inv)))) Console.WriteLine ("drag " + a[0] + ": not touchable now");
+				break;
+			}
+		case "type": {
+				string[] a = rest.Split (' ', 2);
+				UIInput field = Find (a[0])?.GetComponent<UIInput> ();
+				if (field == null) { Console.WriteLine ("type: no input at " + a[0]); break; }
+				field.value = a.Length > 1 ? a[1] : "";
+				field.Submit ();
+				break;
+			}
+		default: Console.WriteLine ("unknown command " + p[0] + " (tap, drag, type, wait, load, tree, quit)"); return true;
+		}
+		EngineLoop.RunUntilIdle ();
+		return true;
+	}
+
+	public static GameObject Find (string path) {
+		GameObject go = GameObject.Find (path);
+		if (go == null) Console.WriteLine ("no active object at " + path);
+		return go;
+	}
+
+	/// <summary>The live active hierarchy with each label's text, sprite name and clip label: the screen.</summary>
+	public static string Tree (string path = "") {
+		var sb = new StringBuilder ();
+		if (path.Length > 0) { GameObject go = Find (path); if (go != null) Tree (go.transform, 0, sb); }
+		else foreach (GameObject root in EngineLoop.RootObjects ()) if (root.activeSelf) Tree (root.transform, 0, sb);
+		return sb.ToString ();
+	}
+
+	static void Tree (Transform t, int depth, StringBuilder sb) {
+		sb.Append (' ', depth * 2).Append (t.name);
+		UILabel label = t.GetComponent<UILabel> ();
+		if (label != null) sb.Append (" \"").Append (label.text).Append ('"');
+		UISprite sprite = t.GetComponent<UISprite> ();
+		if (sprite != null) sb.Append (" [").Append (sprite.spriteName).Append (']');
+		pumpkin.display.MovieClipBehaviour clip = t.GetComponent<pumpkin.display.MovieClipBehaviour> ();
+		if (clip != null && clip.movieClip != null) sb.Append (" <").Append (clip.movieClip.currentLabel).Append ('>');
+		sb.AppendLine ();
+		foreach (Transform c in t) if (c.gameObject.activeSelf) Tree (c, depth + 1, sb);
+	}
+}

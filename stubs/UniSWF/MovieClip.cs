@@ -1,0 +1,110 @@
+// Stand-in for UniSWF's MovieClip / WWWMovieClip: the timeline comes from the swf's symbol table, one frame per engine frame.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using pumpkin.events;
+using pumpkin.swf;
+using pumpkin.text;
+
+namespace pumpkin.display {
+	public class MovieClip : DisplayObjectContainer {
+		static readonly List<MovieClip> playing = new List<MovieClip>();
+		static List<Action> later = new List<Action>();
+
+		static MovieClip() { EngineLoop.AddFrameHook(TickAll); }
+
+		internal static void Later(Action a) { later.Add(a); }
+
+		internal static void TickAll() {
+			var now = later;
+			later = new List<Action>();
+			foreach (var a in now) a();
+			foreach (var mc in playing.ToArray()) {
+				if (mc.frame < mc.def.frames) mc.frame++;
+				if (mc.frame >= mc.def.frames) mc.stop();
+			}
+		}
+
+		public static BuiltinResourceLoader rootResourceLoader { get { return MovieClipPlayer.rootResourceLoader; } }
+
+		public readonly SwfURI swfUri = new SwfURI();
+		public readonly Graphics graphics = new Graphics();
+		Symbol def;
+		string symbol;
+		int frame = 1;
+
+		public MovieClip(string uri) : this(uri.Substring(0, Math.Max(0, uri.LastIndexOf(':'))), uri.Substring(uri.LastIndexOf(':') + 1)) { }
+
+		public MovieClip(string swf, string symbolName) {
+			Load(swf, symbolName, null);
+			play();
+		}
+
+		internal void Load(string swf, string symbolName, string text) {
+			swfUri.swf = swf;
+			symbol = symbolName;
+			def = MovieClipPlayer.GetSymbol(swf, symbolName, text);
+			setFrame(frame);
+		}
+
+		internal override void Fill() {
+			foreach (var c in def.children) addChild(c.Value == "TextField" ? new TextField() : new MovieClip(swfUri.swf, c.Value)).name = c.Key;
+		}
+
+		public string getSymbolName() { return symbol; }
+		public int totalFrames { get { return def.frames; } }
+		public int currentFrame { get { return frame; } }
+		public bool isPlaying { get { return playing.Contains(this); } }
+
+		public string currentLabel {
+			get {
+				string label = null;
+				foreach (var l in def.labels) if (l.Value <= frame) label = l.Key;
+				return label;
+			}
+		}
+
+		public void play() { if (!isPlaying) playing.Add(this); }
+		public void stop() { playing.Remove(this); }
+		public void setFrame(int f) { frame = Math.Clamp(f, 1, def.frames); }
+		public void gotoAndPlay(object to) { Goto(to); play(); }
+		public void gotoAndStop(object to) { Goto(to); stop(); }
+
+		// A frame number or a label; an unknown label leaves the playhead where it is.
+		void Goto(object to) {
+			int f = to is int i ? i : def.labels.Find(l => l.Key.Equals(to)).Value;
+			if (f > 0) setFrame(f);
+		}
+	}
+
+	// Parsed entry of a symbol table: { "frames": n, "labels": { name: frame }, "children": { name: symbol } }.
+	internal class Symbol {
+		internal static readonly Symbol Empty = new Symbol();
+		public int frames = 1;
+		public List<KeyValuePair<string, int>> labels = new List<KeyValuePair<string, int>>();
+		public Dictionary<string, string> children = new Dictionary<string, string>();
+	}
+
+	public class Graphics {
+		public Texture texture;
+		public void drawRectUV(Texture texture, Rect uv, Rect rect) { this.texture = texture; }
+	}
+
+	public class WWWMovieClip : MovieClip {
+		// The table <url>.json is fetched at once; COMPLETE or ERROR reaches the listeners at the next frame hook.
+		public WWWMovieClip(string url, string symbolName, bool autoPlay) : base(null, symbolName) {
+			var www = new WWW(url + ".json");
+			string error = www.error, text = error == null ? www.text : null;
+			Later(() => {
+				if (error != null) {
+					dispatchEvent(new ErrorEvent(ErrorEvent.ERROR));
+					return;
+				}
+				Load(url, symbolName, text);
+				dispatchEvent(new CEvent(CEvent.COMPLETE));
+			});
+		}
+
+		public void unload() { MovieClipPlayer.unloadSwf(swfUri.swf); }
+	}
+}
