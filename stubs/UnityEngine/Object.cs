@@ -211,7 +211,6 @@ namespace UnityEngine {
 			_parent?.children.Remove (this);
 			_parent = p;
 			p?.children.Add (this);
-			if (p != null && !p.gameObject.template && gameObject.template) ViewLoader.Activate (gameObject);
 			EngineLoop.Refresh (gameObject);
 		}
 		public void DetachChildren () { foreach (Transform t in children.ToArray ()) t.parent = null; }

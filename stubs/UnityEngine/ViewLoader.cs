@@ -130,7 +130,7 @@ namespace UnityEngine {
 		/// <summary>Turns a copied template tree into live scene objects and runs their Awake/OnEnable.</summary>
 		internal static void Activate (GameObject go) {
 			var all = go.GetComponentsInChildren<Transform> (true);
-			foreach (Transform t in all) { t.gameObject.template = false; EngineLoop.Register (t.gameObject); }
+			foreach (Transform t in all) if (t.gameObject.template) { t.gameObject.template = false; EngineLoop.Register (t.gameObject); }
 			EngineLoop.Refresh (go);
 		}
 
