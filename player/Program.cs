@@ -82,7 +82,7 @@ public static class Player {
 		if (label != null) sb.Append (" \"").Append (label.text).Append ('"');
 		UISprite sprite = t.GetComponent<UISprite> ();
 		if (sprite != null) sb.Append (" [").Append (sprite.spriteName).Append (']');
-		pumpkin.display.MovieClipBehaviour clip = t.GetComponent<pumpkin.display.MovieClipBehaviour> ();
+		MovieClipBehaviour clip = t.GetComponent<MovieClipBehaviour> ();
 		if (clip != null && clip.movieClip != null) sb.Append (" <").Append (clip.movieClip.currentLabel).Append ('>');
 		sb.AppendLine ();
 		foreach (Transform c in t) if (c.gameObject.activeSelf) Tree (c, depth + 1, sb);

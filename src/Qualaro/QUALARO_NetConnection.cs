@@ -17,7 +17,7 @@ namespace Qualaro
 			/// timeout, stall and lost connectivity, then reports FINISHED once with the outcome in
 			/// isSuccess, isFailure, isTimeout or isNotReachable.
 			/// </summary>
-			public class QUALARO_NetConnection
+			public partial class QUALARO_NetConnection
 			{
 				public enum RequestType
 				{

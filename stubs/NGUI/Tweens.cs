@@ -1,4 +1,5 @@
 // Stand-in for NGUI's tweens (UITweener, TweenAlpha, TweenPosition, TweenScale): enabled-driven, advanced each frame, play once.
+using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -22,6 +23,8 @@ public abstract class UITweener : MonoBehaviour {
 	}
 
 	public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01 (value); } }
+
+	static UITweener () { EngineLoop.AddBusyCheck (() => FindObjectsOfType<UITweener> ().Any (t => t.enabled)); }
 
 	protected virtual void Start () { Update (); }
 

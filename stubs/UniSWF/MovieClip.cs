@@ -11,7 +11,7 @@ namespace pumpkin.display {
 		static readonly List<MovieClip> playing = new List<MovieClip>();
 		static List<Action> later = new List<Action>();
 
-		static MovieClip() { EngineLoop.AddFrameHook(TickAll); }
+		static MovieClip() { EngineLoop.AddFrameHook(TickAll); EngineLoop.AddBusyCheck(() => playing.Count > 0); }
 
 		internal static void Later(Action a) { later.Add(a); }
 

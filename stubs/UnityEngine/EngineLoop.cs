@@ -41,16 +41,20 @@ namespace UnityEngine {
 			PlayerPrefs.Reload ();
 		}
 
+		static readonly List<Func<bool>> busyChecks = new List<Func<bool>> ();
 		public static void AddFrameHook (Action hook) { hooks.Add (hook); }
+		/// <summary>Something else that keeps the game busy (a running tween, a playing clip).</summary>
+		public static void AddBusyCheck (Func<bool> check) { busyChecks.Add (check); }
 		public static void UnitySendMessage (string objectName, string method, string arg) { lock (messages) messages.Enqueue ((objectName, method, arg)); }
 
 		public static bool Busy {
-			get { return routines.Count > 0 || invokes.Count > 0 || destroys.Count > 0 || messages.Count > 0 || pendingScene != null; }
+			get { return routines.Count > 0 || invokes.Count > 0 || destroys.Count > 0 || messages.Count > 0 || pendingScene != null || busyChecks.Any (c => c ()); }
 		}
 		public static void Run (float seconds) { for (float t = 0; t < seconds - 1e-4f; t += FrameTime) Frame (); }
+		/// <summary>Runs frames until two frames in a row leave nothing pending (work queued in one frame may start in the next).</summary>
 		public static bool RunUntilIdle (float maxSeconds = 5f) {
-			Frame ();
-			for (float t = FrameTime; Busy && t < maxSeconds; t += FrameTime) Frame ();
+			int idle = 0;
+			for (float t = 0; idle < 2 && t < maxSeconds; t += FrameTime) { Frame (); idle = Busy ? 0 : idle + 1; }
 			return !Busy;
 		}
 

@@ -118,10 +118,10 @@ namespace Qualaro.Unity.Native.Module
 			int permission = (int)param["permission"];
 			int grant = 0;
 			if (param.isSuccess) {
-				// Grant defaults to 0 on error or when "grant" is absent.
-				grant = param.Keys.Contains("grant") ? (int)param["grant"] : 0;
+				// Grant defaults to -1 (denied) on error or when "grant" is absent.
+				grant = param.Keys.Contains("grant") ? (int)param["grant"] : -1;
 			} else {
-				grant = 0;
+				grant = -1;
 			}
 			if (_requestPermissionCallback != null) {
 				_requestPermissionCallback(permission, grant);

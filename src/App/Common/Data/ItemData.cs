@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using LitJson;
+
+namespace App.Common.Data
+{
+	/// <summary>The player's items and currencies (1001 paid jewels, 1002 free jewels, 1004 cherries, 1005 coins) and the item masters.</summary>
+	public class ItemData
+	{
+		private const string CONTINUE_KEY = "__Item_Continue_Info__";
+
+		private List<ItemInfo> _infos = new List<ItemInfo>();
+		private List<ItemMaster> _masters = new List<ItemMaster>();
+
+		/// <summary>Kept across restarts until set to null.</summary>
+		public ItemContinueInfo continueItemInfoData {
+			get { return AppData.Load<ItemContinueInfo>(CONTINUE_KEY); }
+			set { AppData.Save(CONTINUE_KEY, value); }
+		}
+
+		/// <summary>Updates the rows given and keeps the others.</summary>
+		public void SetInfosFromJson(JsonData data)
+		{
+			for (int i = 0; i < data.Count; i++)
+			{
+				int itemId = AppData.Int(data[i], "item_id");
+				ItemInfo info = GetInfoById(itemId);
+				if (info == null)
+				{
+					info = new ItemInfo();
+					_infos.Add(info);
+				}
+				info.SetData(data[i]);
+			}
+		}
+
+		public ItemInfo GetInfoById(int itemId)
+		{
+			return _infos.Find(info => info.itemId == itemId);
+		}
+
+		public void SetMastersFromJson(JsonData data)
+		{
+			_masters.Clear();
+			for (int i = 0; i < data.Count; i++)
+			{
+				ItemMaster master = new ItemMaster();
+				master.SetData(data[i]);
+				_masters.Add(master);
+			}
+		}
+
+		public ItemMaster GetMasterById(int itemId)
+		{
+			return _masters.Find(master => master.itemId == itemId);
+		}
+	}
+}

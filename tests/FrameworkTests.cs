@@ -1,0 +1,78 @@
+// The Qualaro framework: actions, fonts, dialogs and the touch lock, driven frame by frame.
+using System.Collections.Generic;
+using pumpkin.src;
+using Qualaro.Unity.Display.Window;
+using Qualaro.Unity.Utils;
+using UnityEngine;
+using Xunit;
+
+public class FrameworkTests : GameTest {
+	[Fact]
+	public void ActionMovesFadesAndScalesOverFramesAndCallsBackOnce () {
+		var go = new GameObject ("Widget");
+		UIWidget widget = go.AddComponent<UIWidget> ();
+		var calls = new List<string> ();
+		QUALARO_Action.MoveTo (go, new QUALARO_ActionParameter { duration = 0.5f, to = new Vector3 (100f, 0f, 0f), callback = t => calls.Add ("move") });
+		QUALARO_Action.FadeTo (go, 0.5f, 0f, 1f, 0f, t => calls.Add ("fade"));
+		QUALARO_Action.ScaleTo (go, 0.5f, Vector3.one, new Vector3 (2f, 2f, 2f), 0f, t => calls.Add ("scale"));
+		EngineLoop.Run (0.25f);
+		Assert.InRange (go.transform.localPosition.x, 1f, 99f);
+		Assert.InRange (widget.alpha, 0.01f, 0.99f);
+		Assert.Empty (calls);
+		EngineLoop.Run (1f);
+		Assert.Equal (100f, go.transform.localPosition.x, 3);
+		Assert.Equal (0f, widget.alpha, 3);
+		Assert.Equal (2f, go.transform.localScale.x, 3);
+		Assert.Equal (new[] { "move", "fade", "scale" }, calls);
+	}
+
+	[Fact]
+	public void BMFontReaderReadsTheFontXmlIntoTheFontTable () {
+		var def = new BMFontDefinition {
+			fontName = "Digits", size = 24, textures = new Texture[] { new Texture2D (64, 64) },
+			fontAsset = new TextAsset ("<font><pages><page id=\"0\" file=\"digits.png\"/></pages><chars>"
+				+ "<char id=\"48\" x=\"0\" y=\"0\" width=\"10\" height=\"20\" xoffset=\"1\" yoffset=\"4\" xadvance=\"12\" page=\"0\"/>"
+				+ "<char id=\"49\" x=\"10\" y=\"0\" width=\"8\" height=\"18\" xoffset=\"0\" yoffset=\"6\" xadvance=\"9\" page=\"0\"/></chars></font>")
+		};
+		var font = new BMFontReader ().readFontAsset (def);
+		Assert.Equal ("Digits", font.name);
+		Assert.Equal (2, font.characters.Count);
+		Assert.Equal (9f, font.characters['1'].charWidth);
+		Assert.Equal (4f, font.cursorMinY);
+		Assert.Equal (24f, font.cursorMaxY);
+	}
+
+	[Theory]
+	[InlineData ("BtnSelect", true)]
+	[InlineData ("BtnCancel", false)]
+	public void GenericDialogReportsOpenedThenClosedWithTheTappedButton (string button, bool ok) {
+		var events = new List<string> ();
+		QUALARO_Dialog dialog = QUALARO_Dialog.ShowWithDefault ("DialogS_OKC", "確認", "やりなおしますか？", (type, window) => events.Add (type));
+		Do ("wait 1");
+		Assert.Equal (new[] { "opened" }, events);
+		Assert.Contains ("LblTitle \"確認\"", Screen ("WindowParent"));
+		Do ("tap WindowParent/DialogS_OKC(Clone)/ContentRoot/" + button);
+		Do ("wait 1");
+		Assert.Equal (new[] { "opened", "closed" }, events);
+		Assert.Equal (ok, dialog.isLastTapOk);
+		Assert.True (dialog == null);
+	}
+
+	[Fact]
+	public void ALockedTouchReachesNoButton () {
+		var events = new List<string> ();
+		QUALARO_Dialog.ShowWithDefault ("DialogS_OK", "エラー", "", (type, window) => events.Add (type));
+		Do ("wait 1");
+		QUALARO_TouchInterceptor.Lock ();
+		QUALARO_TouchInterceptor.Lock ();
+		QUALARO_TouchInterceptor.Unlock ();
+		Do ("tap WindowParent/DialogS_OK(Clone)/ContentRoot/BtnSelect");
+		Do ("wait 1");
+		Assert.Contains ("not touchable now", Output);
+		Assert.Equal (new[] { "opened" }, events);
+		QUALARO_TouchInterceptor.Unlock ();
+		Do ("tap WindowParent/DialogS_OK(Clone)/ContentRoot/BtnSelect");
+		Do ("wait 1");
+		Assert.Equal (new[] { "opened", "closed" }, events);
+	}
+}
