@@ -1,6 +1,8 @@
 // The Qualaro framework: actions, fonts, dialogs and the touch lock, driven frame by frame.
 using System.Collections.Generic;
+using App.Common.Display.Controls;
 using pumpkin.src;
+using Qualaro.Unity.Base;
 using Qualaro.Unity.Display.Window;
 using Qualaro.Unity.Utils;
 using UnityEngine;
@@ -74,5 +76,44 @@ public class FrameworkTests : GameTest {
 		Do ("tap WindowParent/DialogS_OK(Clone)/ContentRoot/BtnSelect");
 		Do ("wait 1");
 		Assert.Equal (new[] { "opened", "closed" }, events);
+	}
+
+	[Fact]
+	public void MovieClipWrapperPlaysALabelAndReportsItsEnd () {
+		var ends = new List<string> ();
+		var wrapper = new QUALARO_MovieClipWrapper ();
+		wrapper.InitWithResources ("Swfs/Common/uniCommonButton.swf", "Btn_ok");
+		wrapper.animationDelegate = (w, label) => ends.Add (label);
+		QualaroUnity.updateManager.AddUpdater (wrapper);
+		wrapper.GotoAndPlay ("Out", "Idling");
+		Assert.Equal ("Out", wrapper.selfObject.currentLabel);
+		Do ("wait 1");
+		Assert.Equal (new[] { "Idling" }, ends);
+		Assert.Equal ("Idling", wrapper.selfObject.currentLabel);
+	}
+
+	[Fact]
+	public void UniSwfButtonPlaysOverAndOutAndItsTapReachesTheDialogUnlessLocked () {
+		var events = new List<string> ();
+		QUALARO_Dialog dialog = QUALARO_Dialog.ShowWithDefault ("DialogS_OKC", "", "", (type, window) => events.Add (type));
+		Do ("wait 1");
+		const string path = "WindowParent/DialogS_OKC(Clone)/ContentRoot/BtnCancel";
+		GameObject go = GameObject.Find (path);
+		var button = go.GetComponent<UniSwfButton> ();
+		var trigger = go.GetComponent<UIEventTrigger> ();
+		var labels = new List<string> ();
+		EventDelegate.Add (trigger.onPress, () => labels.Add (button.movieClip.currentLabel));
+		EventDelegate.Add (trigger.onRelease, () => labels.Add (button.movieClip.currentLabel));
+		Assert.Contains ("BtnCancel <Idling>", Screen ("WindowParent"));
+		QUALARO_TouchInterceptor.Lock ();
+		Do ("tap " + path);
+		Assert.Empty (labels);
+		Assert.Equal (new[] { "opened" }, events);
+		QUALARO_TouchInterceptor.Unlock ();
+		Do ("tap " + path);
+		Assert.Equal (new[] { "Over", "Out" }, labels);
+		Do ("wait 1");
+		Assert.Equal (new[] { "opened", "closed" }, events);
+		Assert.False (dialog.isLastTapOk);
 	}
 }

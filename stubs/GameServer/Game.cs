@@ -188,6 +188,7 @@ public partial class Game
 	}
 
 	// ---- lives: 5 at most, one back every 30 minutes counted from life_update_time; an infinity time lasts 60 minutes
+	// (life_infinity_time keeps the last one's start, the epoch when none: the client counts lives only through it)
 
 	static JsonObject Life(JsonObject u)
 	{
@@ -199,8 +200,6 @@ public partial class Game
 			SetLife(l, Math.Min(MAX_LIFE, life + steps));
 			l["life_update_time"] = Time(from.AddSeconds(steps * LIFE_SECONDS));
 		}
-		if (S(l, "life_infinity_time") is string infinity && Date(infinity).AddMinutes(60) <= DateTime.Now)
-			l["life_infinity_time"] = null;
 		return l;
 	}
 
@@ -213,7 +212,7 @@ public partial class Game
 	static void UseLife(JsonObject u)
 	{
 		var l = Life(u);
-		if (S(l, "life_infinity_time") != null)
+		if (Date(S(l, "life_infinity_time")).AddMinutes(60) > DateTime.Now)
 			return;
 		int life = I(l, "life");
 		if (life < 1)

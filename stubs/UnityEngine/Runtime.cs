@@ -54,7 +54,7 @@ namespace UnityEngine {
 		public static bool runInBackground { get; set; }
 		public static void OpenURL (string url) { Debug.Log ("OpenURL " + url); }
 		public static void CaptureScreenshot (string filename) {
-			string path = Path.IsPathRooted (filename) ? filename : Path.Combine (persistentDataPath, filename);
+			string path = persistentDataPath + "/" + filename.TrimStart ('/');
 			File.WriteAllBytes (path, Texture2D.BlankPng);
 			Debug.Log ("CaptureScreenshot " + path);
 		}

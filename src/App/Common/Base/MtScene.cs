@@ -1,4 +1,5 @@
 using Qualaro.Unity.Base;
+using App.HeaderFooter.Main;
 
 namespace App.Common.Base {
 	/// <summary>Base of the game's scenes.</summary>
@@ -7,5 +8,10 @@ namespace App.Common.Base {
 
 		/// <summary>False while a result screen holds the scene.</summary>
 		public bool IsEnter { get; set; } = true;
+
+		/// <summary>The scene's header and footer, null when it has none.</summary>
+		public HeaderFooterMainView GetHeaderFooter {
+			get { return FindObjectOfType<HeaderFooterMainView>(); }
+		}
 	}
 }

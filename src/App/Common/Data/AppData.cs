@@ -22,6 +22,8 @@ namespace App.Common.Data
 		public static ScenarioData scenarioData { get; private set; }
 		public static ShopData shopData { get; private set; }
 		public static PuzzleData puzzleData { get; private set; }
+		public static MapData mapData { get; private set; }
+		public static PuzzleLocalData puzzleLocalData { get; private set; }
 
 		static AppData()
 		{
@@ -39,6 +41,8 @@ namespace App.Common.Data
 			scenarioData = new ScenarioData();
 			shopData = new ShopData();
 			puzzleData = new PuzzleData();
+			mapData = new MapData();
+			puzzleLocalData = new PuzzleLocalData();
 		}
 
 		/// <summary>The master tables of the initialize reply.</summary>

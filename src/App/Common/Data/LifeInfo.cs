@@ -4,7 +4,7 @@ namespace App.Common.Data
 {
 	/// <summary>
 	/// Lives (server user_life_info): life was exact at lifeUpdateTime, one comes back every 30 minutes
-	/// up to 5; lifeInfinityTime ("yyyy-MM-dd HH:mm:ss", null when none) starts 60 minutes of infinite lives.
+	/// up to 5; lifeInfinityTime ("yyyy-MM-dd HH:mm:ss", the epoch when none) starts 60 minutes of infinite lives.
 	/// </summary>
 	public class LifeInfo
 	{

@@ -8,6 +8,7 @@ namespace App.Common.Data
 	{
 		private List<FixedPhraseMaster> _fixedPhraseMasters = new List<FixedPhraseMaster>();
 		private List<RewardRecieveItem> _rewardItems = new List<RewardRecieveItem>();
+		private ReviewMaster _reviewMaster;
 
 		public void SetFixedPhraseMastersFromJson(JsonData data)
 		{
@@ -40,6 +41,18 @@ namespace App.Common.Data
 		public List<RewardRecieveItem> GetRewardRecieveItems()
 		{
 			return _rewardItems;
+		}
+
+		/// <summary>The review reward, the first row of review_mst.</summary>
+		public void SetReviewMaterFromJson(JsonData data)
+		{
+			_reviewMaster = new ReviewMaster();
+			_reviewMaster.SetData(data[0]);
+		}
+
+		public ReviewMaster GetReveiwMaster()
+		{
+			return _reviewMaster;
 		}
 	}
 }

@@ -3,7 +3,7 @@ using LitJson;
 namespace App.Common.Data
 {
 	/// <summary>The player's own profile.</summary>
-	public class UserData
+	public partial class UserData
 	{
 		private UserInfo _myInfo;
 

@@ -242,6 +242,7 @@ public partial class API {
 			Directory.CreateDirectory(dir);
 			File.WriteAllBytes(dir + URL.SQLITE_FILE_NAME, target.www.bytes);
 			AppSettings.severVersion = _serverVersion = _serverVersionForUpdate;
+			QUALARO_Singleton<AppData>.instance.severVersion = true;
 			_serverVersionForUpdate = -1;
 			callback(0);
 		}).Request();
@@ -266,6 +267,9 @@ public partial class API {
 		AppData.lifeData.SetMyLifeInfoFromJson(jsonData["user_life_info"][0]);
 		AppData.characterData.InsertInfos(jsonData["character_info"]);
 		AppData.scenarioData.SetInfosFromJson(jsonData["scenario_info"]);
+		AppData.mapData.SetSeasonInfosFromJson(jsonData["season_info"]);
+		AppData.mapData.SetEpisodeInfosFromJson(jsonData["episode_info"]);
+		AppData.mapData.SetStageInfosFromJson(jsonData["stage_info"]);
 	}
 
 	#endregion

@@ -384,7 +384,8 @@ namespace App.Friend.Main
             {
                 API.ExecFriendCommand((result, target) =>
                 {
-                    // The refuse result dialog is shown without checking the result.
+                    // The refuse result dialog is shown only when the refusal succeeded.
+                    if (result == API.Result.SUCCESS)
                     ShowWithDefault(PREFAB_NOBUTTON,
                         "拒否完了",
                         "フレンド申請を拒否しました。",

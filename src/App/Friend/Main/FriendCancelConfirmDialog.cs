@@ -4,6 +4,7 @@ using Qualaro.Unity.Display.Window;
 using Qualaro.Unity.Utils;
 using App.Friend.List;
 using App.Common.Dialog;
+using App.Common.Global;
 using App.Common.Display.Controls;
 using DG.Tweening;
 using UnityEngine;

@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace App.Common.Data {
+	/// <summary>
+	/// The stage being played: its ids and master values (type, limit, star scores), the boosters chosen, the layout
+	/// read from Resources "Puzzle/Stage/S_E_T" (first line the colour count, then one row of cells per line:
+	/// '0' a random colour, '1'..'6' a colour, '.' a hole) and what the play has reached.
+	/// </summary>
+	public class PuzzleLocalData {
+		public int seasonId, episodeId, stageId;
+		public int puzzleType = 1;
+		public int limit, score1, score2, score3;
+		public bool isTutorial;
+		public int[] useItemIds;
+		public int[] useRewardItemIds { get; set; }
+		public uint updateTutorialNum { get; set; }
+		public int score, highScore, achievement;
+		public bool firstClearFlag;
+		public int coinRate = 100;
+		public int[] specialPieceAppear = new int[2];
+		private Dictionary<int, int> _simultaneous = new Dictionary<int, int>();
+		private Dictionary<int, int> _progress = new Dictionary<int, int>();
+		private string[] _layout;
+
+		public bool isPuzzleTypeTurn { get { return puzzleType == 1; } }
+		public bool isPuzzleTypeTime { get { return puzzleType == 2; } }
+
+		public string[] layout {
+			get {
+				if (_layout == null) {
+					TextAsset text = Resources.Load<TextAsset>(string.Format("Puzzle/Stage/{0}_{1}_{2}", seasonId, episodeId, stageId));
+					_layout = text.text.Trim().Replace("\r", "").Split('\n');
+				}
+				return _layout;
+			}
+		}
+		public int colorCount { get { return int.Parse(layout[0]); } }
+		public int rowCount { get { return layout.Length - 1; } }
+		public int columnCount { get { return layout[1].Length; } }
+
+		public void SetCoinRate(int rate) {
+			coinRate = rate;
+		}
+
+		public void ResetSpecialPieceAppear(int kind) {
+			specialPieceAppear[kind] = 0;
+		}
+
+		public void AddSimultaneousCount(PuzzleBlockData.PieceType pieceType, int type) {
+			_Add(_simultaneous, (int)pieceType * 100 + type, 1);
+		}
+
+		public void SubSimultaneousCount(PuzzleBlockData.PieceType pieceType, int type) {
+			_Add(_simultaneous, (int)pieceType * 100 + type, -1);
+		}
+
+		/// <summary>Counts a piece of the kind taken off the board.</summary>
+		public void UpdateProgressValue(int pieceType, int type) {
+			_Add(_progress, pieceType * 100 + type, 1);
+		}
+
+		private static void _Add(Dictionary<int, int> counts, int key, int n) {
+			int v;
+			counts.TryGetValue(key, out v);
+			counts[key] = v + n;
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+using App.Common.Data;
+using App.Friend.Main;
+
+namespace App.Friend.List {
+	/// <summary>A row of the approval list: the requester's nickname; a tap opens the approve/refuse confirm.</summary>
+	public class FriendApprovalItem : MonoBehaviour {
+		[SerializeField] private UILabel _lblName;
+		private int _userId;
+
+		/// <summary>type 1: a request waiting for approval; index counts the rows from 1.</summary>
+		public void SetFriendUserId(int type, int userId, int index) {
+			_userId = userId;
+			_lblName.text = AppData.userData.GetFriendInfoFromId(userId).nickname;
+		}
+
+		private void OnClick() {
+			GetComponentInParent<FriendApprovalDialog>().OnTapFriendApprovalItem(gameObject, _userId);
+		}
+	}
+}

@@ -1,0 +1,78 @@
+// MapData over the master and user SQLite files that the game downloads from the server stand-in's CDN.
+using System.IO;
+using App.Common.Data;
+using App.Common.Global;
+using LitJson;
+using Qualaro.Unity.Native;
+using Qualaro.Unity.Net;
+using Qualaro.Unity.Utils;
+using UnityEngine;
+using Xunit;
+
+public class MapDataTests : GameTest {
+	public MapDataTests () {
+		QUALARO_NativeLink.Init ();
+		StartServer ();
+		API.InitData ();
+		// as TitleScene.GetSqliteFile: GET <cdn>/assets/<file>, saved under dataPath/assets
+		string dir = QUALARO_AssetManager.dataPath + "assets/";
+		Directory.CreateDirectory (dir);
+		foreach (string file in new[] { URL.SQLITE_FILE_NAME, URL.SQLITE_USER_FILE_NAME })
+			QUALARO_NetConnection.Create (QUALARO_NetConnection.RequestType.GET, URL.CDN_ORIGIN + "assets/" + file, null, (type, target) => {
+				if (type == QUALARO_NetConnection.EventType.FINISHED && target.isSuccess)
+					File.WriteAllBytes (dir + Path.GetFileName (target.www.url), target.www.bytes);
+			}).Request ();
+		EngineLoop.RunUntilIdle ();
+	}
+
+	[Fact]
+	public void MasterQueriesGiveTheSeededRows () {
+		MapData map = AppData.mapData;
+		Assert.Equal (new[] { 1, 2, 3 }, map.GetStageMastersFromEpisode (1, 1).ConvertAll (s => s.stageId));
+		Assert.Equal ("はじまりの街", map.GetEpisodeMasterById (1, 1).title);
+		StageRewardMaster reward = map.GetEpisodeStageRewardMastersFromId (1, 1, 2);
+		Assert.Equal (new[] { 204, 205, 206, 1005, 50 }, new[] { reward.startItem1, reward.startItem2, reward.startItem3, reward.resultItem, reward.resultItemNum });
+		Assert.Equal (3, map.GetEpisodeStageRemutationFromIdAndNum (1, 1, 2, 0).itemGroupId);
+		Assert.Equal (3, map.GetEpisodeStageMasterByEpisodeFlg (1, 1).stageId);
+		Assert.Null (map.GetStageMasterById (1, 1, 9));
+		Assert.Null (map.GetStageMastersFromEpisode (1, 9));
+		Assert.Empty (map.GetEpisodeRemunerationMasterFromId (1, 9));
+
+		// TitleScene's login step
+		SqliteDatabase db = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+		db.SetSqliteDatabase (URL.SQLITE_FILE_NAME);
+		AppData.itemData.SetGroupMastersFromSql (db.ExecuteQuery ("select * from item_group_mst"));
+		Assert.Equal (201, AppData.itemData.GetGroupMasterByIdAndNum (2, 2).kindId);
+	}
+
+	[Fact]
+	public void EndPuzzleChangesTheStageRows () {
+		API.CreateAccount (null, "0101", "マップ", "");
+		EngineLoop.RunUntilIdle ();
+		API.ExecLogin (null);
+		EngineLoop.RunUntilIdle ();
+		Assert.Null (AppData.mapData.GetStageInfoById (1, 1, 2));
+		Assert.Equal (1, AppData.mapData.GetSeasonInfosByType (1)[0].seasonId);
+
+		API.Result result = API.Result.ERROR;
+		API.EndPuzzle ((r, t) => result = r, 1, 1, 1, 1, 11, 3500, 1f);
+		EngineLoop.RunUntilIdle ();
+		Assert.Equal (API.Result.SUCCESS, result);
+		StageInfo played = AppData.mapData.GetStageInfoById (1, 1, 1), next = AppData.mapData.GetStageInfoById (1, 1, 2);
+		Assert.Equal (new[] { 1, 11 }, new[] { played.clear, played.achievement });
+		Assert.Equal (new[] { 1, 0 }, new[] { next.open, next.clear });
+		Assert.Equal (2, AppData.mapData.GetStageInfos ().Count);
+		Assert.Equal (2, AppData.mapData.GetEpisodeInfoById (1, 1).achievement);
+	}
+
+	[Fact]
+	public void StarsAreCountedFromTheAchievements () {
+		AppData.mapData.SetStageInfosFromJson (JsonMapper.ToObject (@"[
+			{""season_id"":""1"",""episode_id"":""1"",""stage_id"":""1"",""open"":""1"",""clear"":""1"",""achievement"":""1""},
+			{""season_id"":""1"",""episode_id"":""1"",""stage_id"":""2"",""open"":""1"",""clear"":""1"",""achievement"":""11""},
+			{""season_id"":""1"",""episode_id"":""1"",""stage_id"":""3"",""open"":""1"",""clear"":""1"",""achievement"":""111""},
+			{""season_id"":""1"",""episode_id"":""2"",""stage_id"":""1"",""open"":""1"",""clear"":""1"",""achievement"":""111""}]"));
+		Assert.Equal (6, AppData.mapData.GetTotalStarCountForEpisode (1, 1));
+		Assert.Equal (0, AppData.mapData.GetTotalStarCountForEpisode (1, 3));
+	}
+}
