@@ -11,7 +11,7 @@ public static class Player {
 		string scene = args.FirstOrDefault (a => !a.StartsWith ("--")) ?? "Title";
 		int s = Array.IndexOf (args, "--script");
 		TextReader input = s >= 0 && s + 1 < args.Length ? new StreamReader (args[s + 1]) : Console.In;
-		Start (scene);
+		Start (scene, false);
 		string line;
 		while ((line = input.ReadLine ()) != null) {
 			if (line.Trim ().Length == 0 || line.TrimStart ().StartsWith ("#")) continue;
@@ -21,10 +21,10 @@ public static class Player {
 		return 0;
 	}
 
-	/// <summary>Loads the first scene as the Unity player does and runs it until it settles.</summary>
-	public static void Start (string scene) {
+	/// <summary>Loads the first scene as the Unity player does; runs its first frame, or until it settles.</summary>
+	public static void Start (string scene, bool settle = true) {
 		SceneManager.LoadNow (scene);
-		EngineLoop.RunUntilIdle ();
+		if (settle) EngineLoop.RunUntilIdle (); else EngineLoop.Frame ();
 	}
 
 	/// <summary>Runs one command; false on quit.</summary>

@@ -18,6 +18,7 @@ namespace App.Common.Data
 		public static ItemData itemData { get; private set; }
 		public static LifeData lifeData { get; private set; }
 		public static CharacterData characterData { get; private set; }
+		public static SkillData skillData { get; private set; }
 		public static OtherData otherData { get; private set; }
 		public static ScenarioData scenarioData { get; private set; }
 		public static ShopData shopData { get; private set; }
@@ -37,6 +38,7 @@ namespace App.Common.Data
 			itemData = new ItemData();
 			lifeData = new LifeData();
 			characterData = new CharacterData();
+			skillData = new SkillData();
 			otherData = new OtherData();
 			scenarioData = new ScenarioData();
 			shopData = new ShopData();
@@ -50,7 +52,10 @@ namespace App.Common.Data
 		{
 			itemData.SetMastersFromJson(data["item_mst"]);
 			shopData.SetMastersFromJson(data["shop_mst"]);
+			characterData.SetMastersFromJson(data);
+			skillData.SetMastersFromJson(data["skill_mst"]);
 			otherData.SetFixedPhraseMastersFromJson(data["fixed_phrase_mst"]);
+			otherData.SetAdvertmentMastersFromJson(data["advertment_mst"]);
 		}
 
 		public static bool Has(JsonData data, string key)

@@ -4,7 +4,7 @@ using LitJson;
 namespace App.Common.Data
 {
 	/// <summary>The player's items and currencies (1001 paid jewels, 1002 free jewels, 1004 cherries, 1005 coins) and the item masters.</summary>
-	public class ItemData
+	public partial class ItemData
 	{
 		private const string CONTINUE_KEY = "__Item_Continue_Info__";
 

@@ -9,6 +9,7 @@ namespace App.Common.Data
 		private List<FixedPhraseMaster> _fixedPhraseMasters = new List<FixedPhraseMaster>();
 		private List<RewardRecieveItem> _rewardItems = new List<RewardRecieveItem>();
 		private ReviewMaster _reviewMaster;
+		private List<AdvertmentMaster> _advertmentMasters = new List<AdvertmentMaster>();
 
 		public void SetFixedPhraseMastersFromJson(JsonData data)
 		{
@@ -19,6 +20,22 @@ namespace App.Common.Data
 				master.SetData(data[i]);
 				_fixedPhraseMasters.Add(master);
 			}
+		}
+
+		public void SetAdvertmentMastersFromJson(JsonData data)
+		{
+			_advertmentMasters.Clear();
+			for (int i = 0; i < data.Count; i++)
+			{
+				AdvertmentMaster master = new AdvertmentMaster();
+				master.SetData(data[i]);
+				_advertmentMasters.Add(master);
+			}
+		}
+
+		public AdvertmentMaster GetAdvertmentMaster(int advertmentId)
+		{
+			return _advertmentMasters.Find(master => master.advertmentId == advertmentId);
 		}
 
 		public FixedPhraseMaster GetFixedPhraseMaster(FixedPhraseMaster.Type type, int num)

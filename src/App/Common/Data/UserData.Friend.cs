@@ -21,6 +21,7 @@ namespace App.Common.Data
 				_friendInfos.Add(info);
 			}
 			SetFriendUserInfosFromJson(data["friend_user_info"]);
+			SetFriendCharacterInfosFromJson(data["friend_character_info"]);
 		}
 
 		public void SetFriendUserInfosFromJson(JsonData data)

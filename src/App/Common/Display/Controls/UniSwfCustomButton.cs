@@ -72,8 +72,8 @@ namespace App.Common.Display.Controls {
 			if (AppTouch.instance.touchDisabledFlg)	return;
 			if(GetAlpha() < 1) return;
 			if (!_isDisabled) {
-				// After the first release sets the shared flag, later releases clear onClick for
-				// 0.1 s and then put it back, which drops any click that arrives in that time.
+				// A release within 0.1 s of the one that set the shared flag clears onClick for
+				// 0.1 s and then puts it back, which drops any click that arrives in that time.
 				if(UniSwfButton.buttonFlag)
 				{
 					// clickEvents is null only when no restore is pending, so overlapping releases
@@ -91,6 +91,7 @@ namespace App.Common.Display.Controls {
 				else
 				{
 					UniSwfButton.buttonFlag = true;
+					QUALARO_Action.CallWaitForSeconds(0.1f, ()=>{ UniSwfButton.buttonFlag = false; });
 					GotoAndPlay ("Out");
 				}
 
