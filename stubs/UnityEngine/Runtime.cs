@@ -100,18 +100,13 @@ namespace UnityEngine {
 			if (cache.TryGetValue (key, out Object hit) && hit != null) return hit;
 			Object o = null;
 			string f = Path.Combine (Root, path);
-			if (typeof (TextAsset).IsAssignableFrom (type)) {
-				foreach (string e in textExt) if (File.Exists (f + e)) { o = new TextAsset (File.ReadAllBytes (f + e)); break; }
-			}
-			else if (type.IsAssignableFrom (typeof (GameObject)) && File.Exists (f + ".json")) o = ViewLoader.Build (File.ReadAllText (f + ".json"));
-			else if (type.IsAssignableFrom (typeof (Texture2D)) && File.Exists (f + ".png")) { var t = new Texture2D (2, 2); t.LoadImage (File.ReadAllBytes (f + ".png")); o = t; }
-			else if (type.IsAssignableFrom (typeof (AudioClip))) {
-				foreach (string e in new[] { ".wav", ".mp3" }) if (File.Exists (f + e)) { o = AudioClip.FromFile (f + e); break; }
-			}
-			else if (type.IsAssignableFrom (typeof (TextAsset))) {
-				foreach (string e in textExt) if (File.Exists (f + e)) { o = new TextAsset (File.ReadAllBytes (f + e)); break; }
-			}
-			else if (type == typeof (Shader) || type == typeof (Material)) o = (Object)Activator.CreateInstance (type);
+			if (type.IsAssignableFrom (typeof (GameObject)) && File.Exists (f + ".json")) o = ViewLoader.Build (File.ReadAllText (f + ".json"));
+			if (o == null && type.IsAssignableFrom (typeof (Texture2D)) && File.Exists (f + ".png")) { var t = new Texture2D (2, 2); t.LoadImage (File.ReadAllBytes (f + ".png")); o = t; }
+			if (o == null && type.IsAssignableFrom (typeof (AudioClip)))
+				foreach (string e in new[] { ".wav", ".mp3" }) if (o == null && File.Exists (f + e)) o = AudioClip.FromFile (f + e);
+			if (o == null && (type.IsAssignableFrom (typeof (TextAsset)) || typeof (TextAsset).IsAssignableFrom (type)))
+				foreach (string e in textExt) if (o == null && File.Exists (f + e)) o = new TextAsset (File.ReadAllBytes (f + e));
+			if (o == null && (type == typeof (Shader) || type == typeof (Material))) o = (Object)Activator.CreateInstance (type);
 			if (o == null) return null;
 			o.name = Path.GetFileName (path);
 			return cache[key] = o;

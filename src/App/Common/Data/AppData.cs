@@ -10,7 +10,7 @@ namespace App.Common.Data
 	/// severVersion: true when the server's master data version changed, so the SQLite files are
 	/// downloaded again.
 	/// </summary>
-	public class AppData
+	public partial class AppData
 	{
 		public bool severVersion;
 

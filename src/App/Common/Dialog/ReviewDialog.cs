@@ -12,7 +12,7 @@ using Qualaro.Unity.Sound;
 using Qualaro.Unity.Base;
 using Qualaro.Unity.Utils;
 using Qualaro.Unity.Net;
-using App.Common.Global.API;
+using static App.Common.Global.API;
 using App.Common.Data;
 
 namespace App.Common.Dialog

@@ -17,14 +17,12 @@ namespace App.Common.Dialog
 
         }
 
-        /// <summary>
-        /// No delegate is assigned, so the callback argument is never used.
-        /// </summary>
         public static GameObject Open( QUALARO_Window.WindowDelegate callback = null)
         {
             //ポップアップを生成する
             GameObject go = QUALARO_Resourcse.InstantiateObject("Prefabs/Common/UpdateMainte3", QUALARO_Window.windowParent);
             UpdateDialog updateDialog = go.GetComponent<UpdateDialog>();
+            updateDialog.windowDelegate = callback;
             
             updateDialog.ShowDefault();
 

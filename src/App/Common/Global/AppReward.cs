@@ -396,7 +396,7 @@ namespace App.Common.Global
 			}
 			
 			// With no master data, no ad plays; the error dialog is shown only when a callback was
-			// given.
+			// given, else the view just closes.
 			if( master == null )
 			{
 				if( callback != null ){
@@ -406,6 +406,7 @@ namespace App.Common.Global
 						cmView.Close();
 					});
 				}
+				else cmView.CloseDialog(cmView.Close);
 				yield break;
 			}
 			

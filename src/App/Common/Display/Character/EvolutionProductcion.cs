@@ -291,8 +291,8 @@ namespace App.Common.Display.Character
 			}
 
 			// Holds the new form at y 40 and fully transparent while the label is CHANGE, and
-			// schedules the move only once.
-			if (_telop.movieClip.currentLabel == CHANGE)
+			// schedules the move only once. The new form is made by the coroutine, after Update.
+			if (_telop.movieClip.currentLabel == CHANGE && _charaAnimationObjAfter != null)
 			{
 				_charaAnimationObjAfter.gameObject.transform.localPosition = new Vector2(0.0f, 40.0f);
 				_charaAnimationObjAfter.gameObject.GetComponent<Renderer>().material.color = new Color(1, 1, 1, 0.0f);

@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Qualaro.Unity.Display.Window;
+using Qualaro.Unity.Utils;
+using App.Common.Data;
+using App.Common.Global;
+
+namespace App.Map.Main {
+	/// <summary>
+	/// The stage dialog of the map: the stage, its limit and star scores and the boosters in stock (101..105), which
+	/// a tap chooses. BtnStart starts the stage on the server (a life and the chosen boosters are used) and opens the
+	/// Puzzle scene with it; BtnClose closes. With _showOnStart it opens by itself on its stage.
+	/// </summary>
+	public class MapSelectedStageDialog : QUALARO_Dialog {
+		private static readonly int[] BOOSTERS = { 101, 102, 103, 104, 105 };
+		[SerializeField] private int _seasonId = 1;
+		[SerializeField] private int _episodeId = 1;
+		[SerializeField] private int _stageId = 1;
+		[SerializeField] private bool _showOnStart;
+		[SerializeField] private UILabel _lblStage;
+		[SerializeField] private UILabel _lblLimit;
+		[SerializeField] private UILabel _lblScore;
+		private List<int> _selected = new List<int>();
+
+		/// <summary>The retry of a failed stage is the one an ad pays for.</summary>
+		public bool isRewardRetry { get; set; }
+
+		private void Start() {
+			if (_showOnStart) {
+				CreatePuzzle(_seasonId, _episodeId, _stageId, null, false);
+				ShowDefault();
+			}
+		}
+
+		public static MapSelectedStageDialog Create(Transform parent, int seasonId, int episodeId, int stageId, WindowDelegate callback, bool useAnimation) {
+			MapSelectedStageDialog dialog = QUALARO_Resourcse.InstantiateObject("Prefabs/Map/MapSelectedStageDialog", parent != null ? parent : windowParent).GetComponent<MapSelectedStageDialog>();
+			dialog.gameObject.SetActive(false);
+			dialog.CreatePuzzle(seasonId, episodeId, stageId, callback, useAnimation);
+			return dialog;
+		}
+
+		public void CreatePuzzle(int seasonId, int episodeId, int stageId, WindowDelegate callback, bool useAnimation) {
+			_seasonId = seasonId;
+			_episodeId = episodeId;
+			_stageId = stageId;
+			windowDelegate = callback;
+			PuzzleLocalData data = CreateLocalData(seasonId, episodeId, stageId);
+			_lblStage.text = "ステージ " + stageId;
+			_lblLimit.text = data.isPuzzleTypeTime ? data.limit + "秒" : data.limit + "手";
+			_lblScore.text = data.score1 + " / " + data.score2 + " / " + data.score3;
+			_selected.Clear();
+			_UpdateBoosters();
+		}
+
+		public override void OnTap(GameObject target) {
+			base.OnTap(target);
+			if (target.name.Equals("BtnStart")) {
+				StartPuzzle(_seasonId, _episodeId, _stageId, _selected.ToArray(), null);
+			}
+			else if (target.name.StartsWith("Booster")) {
+				int id = int.Parse(target.name.Substring(7));
+				ItemInfo info = AppData.itemData.GetInfoById(id);
+				if (!_selected.Remove(id) && info != null && info.num > 0) {
+					_selected.Add(id);
+				}
+				_UpdateBoosters();
+			}
+		}
+
+		private void _UpdateBoosters() {
+			foreach (int id in BOOSTERS) {
+				Transform booster = _contentRoot.transform.Find("Booster" + id);
+				ItemInfo info = AppData.itemData.GetInfoById(id);
+				booster.Find("LblNum").GetComponent<UILabel>().text = (info == null ? 0 : info.num).ToString();
+				booster.Find("Check").gameObject.SetActive(_selected.Contains(id));
+			}
+		}
+
+		/// <summary>startPuzzle on the server, then the Puzzle scene with the stage; onError when the server refuses.</summary>
+		public static void StartPuzzle(int seasonId, int episodeId, int stageId, int[] itemIds, Action onError) {
+			API.StartPuzzle((result, connection) => {
+				if (result != API.Result.SUCCESS) {
+					if (onError != null) {
+						onError();
+					}
+					return;
+				}
+				PuzzleLocalData data = CreateLocalData(seasonId, episodeId, stageId);
+				data.useItemIds = itemIds;
+				AppData.SetPuzzleLocalData(data);
+				QualaroUnity.sceneManager.Replace("Puzzle", false);
+			}, seasonId, episodeId, stageId, _Uses(itemIds, 101), _Uses(itemIds, 102), _Uses(itemIds, 103), _Uses(itemIds, 104), _Uses(itemIds, 105));
+		}
+
+		/// <summary>The stage's master values (type, limit, star scores) for a play.</summary>
+		public static PuzzleLocalData CreateLocalData(int seasonId, int episodeId, int stageId) {
+			StageMaster master = AppData.mapData.GetStageMasterById(seasonId, episodeId, stageId);
+			return new PuzzleLocalData { seasonId = seasonId, episodeId = episodeId, stageId = stageId, puzzleType = master.puzzleType,
+				limit = master.limitValue, score1 = master.score1, score2 = master.score2, score3 = master.score3 };
+		}
+
+		private static int _Uses(int[] itemIds, int id) {
+			return Array.IndexOf(itemIds, id) >= 0 ? 1 : 0;
+		}
+	}
+}

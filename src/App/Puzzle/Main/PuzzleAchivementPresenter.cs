@@ -1,0 +1,155 @@
+using UnityEngine;
+using Qualaro.Unity.Event;
+using App.Common.Data;
+
+namespace App.Puzzle.Main {
+	/// <summary>
+	/// The limit and the goal: a turn stage spends a turn per kept swap, a time stage counts its seconds down while
+	/// playing. When the limit is used up the stage ends (CheckEnd); it is complete when the score reached the first
+	/// star. Also shows the score, the limit, the gauges, the item buttons and the cover; gauge and item taps come as events.
+	/// </summary>
+	public class PuzzleAchivementPresenter : PuzzlePresenter, QUALARO_IEventReciever {
+		private PuzzleContainerUI _ui;
+		private float _limit;
+
+		public bool isEnd { get; set; }
+		public bool isComplete { get { return _puzzleData.score >= _puzzleData.score1; } }
+		public int limit { get { return Mathf.CeilToInt(_limit); } }
+
+		public override void RegisterManagerAndRecieveEvents(PuzzleManager manager) {
+			base.RegisterManagerAndRecieveEvents(manager);
+			QUALARO_EventManager.GetDefault().Register("use_item", this);
+			QUALARO_EventManager.GetDefault().Register("tap_character", this);
+		}
+
+		public void OnEvent(QUALARO_Event e) {
+			// A presenter of a puzzle scene that has gone stays registered; its manager is then destroyed.
+			if (_manager == null) {
+				return;
+			}
+			PuzzleEvent pe = e as PuzzleEvent;
+			if (e.key.Equals("use_item")) {
+				_manager.UseItemWrappper(pe.text, pe.value);
+			}
+			else {
+				_ExecuteSkill(pe.text);
+			}
+		}
+
+		public override void OnViewSetted() {
+			_ui = _view as PuzzleContainerUI;
+		}
+
+		public override bool Setup() {
+			_puzzleData = _manager.puzzleData;
+			_limit = _puzzleData.limit;
+			if (_ui.scoreGage != null) {
+				float max = _puzzleData.score3;
+				_ui.scoreGage.Init(new float[] { _puzzleData.score1 / max, _puzzleData.score2 / max, 1f }, _puzzleData.score1, _puzzleData.score2, _puzzleData.score3);
+			}
+			UpdateScore();
+			_UpdateLimit();
+			return true;
+		}
+
+		public override void OnUpdate(float delta) {
+			if (!_puzzleData.isPuzzleTypeTime || _limit <= 0f || !_manager.isRunning || !_manager.isModePlaying || _manager.pause) {
+				return;
+			}
+			_limit = Mathf.Max(0f, _limit - delta);
+			_UpdateLimit();
+			if (_limit <= 0f && !_manager.fieldPresenter.isActing) {
+				CheckEnd();
+			}
+		}
+
+		public void AddLimitValue(int value, bool useAnimation, bool b2, bool b3) {
+			_limit = Mathf.Max(0f, _limit + value);
+			if (_limit > 0f) {
+				isEnd = false;
+			}
+			_UpdateLimit();
+		}
+
+		/// <summary>With the limit used up the stars reached are kept (1, 11, 111) and the stage ends.</summary>
+		public void CheckEnd() {
+			if (isEnd || _limit > 0f) {
+				return;
+			}
+			isEnd = true;
+			int score = _puzzleData.score;
+			_puzzleData.achievement = score >= _puzzleData.score3 ? 111 : score >= _puzzleData.score2 ? 11 : score >= _puzzleData.score1 ? 1 : 0;
+			_OnPuzzleLimit();
+		}
+
+		public bool CheckUseItem() {
+			return _limit <= 0f;
+		}
+
+		public bool CanRunLastBonus() {
+			return _limit > 0f;
+		}
+
+		public void UpdateScore() {
+			_ui.lblScore.text = _puzzleData.score.ToString();
+			if (_ui.scoreGage != null) {
+				_ui.scoreGage.SetScoreGame(_puzzleData.score);
+			}
+		}
+
+		/// <summary>The gauges' points (main, sub).</summary>
+		public void UpdateSkillDisplay() {
+			for (int i = 0; i < _ui.lblSkills.Count; i++) {
+				_ui.lblSkills[i].text = _manager.skillManager.GetValue(i).ToString();
+			}
+		}
+
+		public void UpdateItemButtons() {
+			foreach (var button in _ui.itemButtons) {
+				button.UpdateItemValueText();
+			}
+		}
+
+		public void SetShuffleBtnEnabled(bool enabled, bool hide) {
+			_ui.btnShuffle.SetActive(enabled && !hide);
+		}
+
+		public void HideCover() {
+			_ui.menuCover.SetDisplay(false);
+		}
+
+		public void SetCoverDisplayForItem() {
+			_ShowCover("アイテムを使う場所を選んでください", true);
+		}
+
+		public void SetCoverDisplayForSkill(object effectMaster, int count) {
+			_ShowCover("あと" + count + "個選んでください", false);
+		}
+
+		private void _ShowCover(string text, bool closeButton) {
+			_ui.menuCover.SetText(text);
+			_ui.menuCover.SetBtnDisplay(closeButton);
+			_ui.menuCover.SetDisplay(true);
+		}
+
+		private void _UpdateLimit() {
+			_ui.lblLimit.text = limit.ToString();
+		}
+
+		protected virtual void _OnPuzzleLimit() {
+			_manager.OnPuzzleLimit();
+		}
+
+		/// <summary>A full gauge tapped ("MainSkillGage" is the main character's) starts that character's skill.</summary>
+		protected virtual void _ExecuteSkill(string objectName) {
+			int target = objectName.Equals("MainSkillGage") ? 0 : 1;
+			if (_manager.PrepareExecuteSkill(target)) {
+				_manager.StartSkillEffect(target, target == 0 ? _manager.mainCharacterId : _manager.subCharacterId, 0, target);
+			}
+		}
+
+		/// <summary>Hook for a character's detail on a tap on its picture; the tutorial presenter keeps it shut.</summary>
+		protected virtual void _ShowDetailDialog(string objectName) {
+		}
+	}
+}

@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Qualaro.Unity.Base;
+using Qualaro.Unity.Display;
+using Qualaro.Unity.Event;
+using App.Puzzle.Main.UIParts;
+using App.Puzzle.Views;
+
+namespace App.Puzzle.Main {
+	/// <summary>A part of the puzzle screen that a presenter drives.</summary>
+	public class PuzzleContainer : QUALARO_View {
+	}
+
+	/// <summary>The board's objects: the pieces' parent, the clip layers of the traps and the effects.</summary>
+	public class PuzzleContainerField : PuzzleContainer {
+		public Transform pieceParent;
+		public MovieClipBehaviour trapParent;
+		public MovieClipBehaviour effectParent;
+	}
+
+	/// <summary>The puzzle's UI: score, limit, gauges, item buttons, the cover, the telops. Menu and shuffle taps post their events.</summary>
+	public class PuzzleContainerUI : PuzzleContainer {
+		public UILabel lblScore;
+		public UILabel lblLimit;
+		public PuzzleScoreGage scoreGage;
+		public PuzzleMenuCover menuCover;
+		public GameObject btnShuffle;
+		public PuzzleComboTelop comboTelop;
+		public QUALARO_MovieClipBehaviour clearTelop;
+		public List<PuzzleItemButton> itemButtons = new List<PuzzleItemButton>();
+		public List<UILabel> lblSkills = new List<UILabel>();
+		public List<GameObject> skillTaps = new List<GameObject>();
+		public List<QUALARO_MovieClipBehaviour> characters = new List<QUALARO_MovieClipBehaviour>();
+
+		public override void OnTap(GameObject target) {
+			if (target.name.Equals("BtnMenu")) {
+				QUALARO_EventManager.GetDefault().Post(new QUALARO_Event { key = "show_menu" });
+			}
+			else if (target.name.Equals("BtnShuffle")) {
+				QUALARO_EventManager.GetDefault().Post(new QUALARO_Event { key = "reward_shuffle" });
+			}
+		}
+	}
+}
