@@ -94,7 +94,8 @@ public class CharacterTests : GameTest {
 		Assert.DoesNotContain ("rare01", Screen ("Opened"));
 	}
 
-#if DETAIL_TMP
+// CharacterDetail compiles once MapSelectedStageDialog has OpenDetailDilog(int); then drop this #if and its Compile Remove line.
+#if CHARACTER_DETAIL
 	[Fact]
 	public void DetailCardShowsNameSkillAndGaugeAndATapOpensTheDetail () {
 		CharacterList list = new GameObject ("CharacterList").AddComponent<CharacterList> ();

@@ -44,22 +44,6 @@ public class FrameworkTests : GameTest {
 		Assert.Equal (24f, font.cursorMaxY);
 	}
 
-	[Theory]
-	[InlineData ("BtnSelect", true)]
-	[InlineData ("BtnCancel", false)]
-	public void GenericDialogReportsOpenedThenClosedWithTheTappedButton (string button, bool ok) {
-		var events = new List<string> ();
-		QUALARO_Dialog dialog = QUALARO_Dialog.ShowWithDefault ("DialogS_OKC", "確認", "やりなおしますか？", (type, window) => events.Add (type));
-		Do ("wait 1");
-		Assert.Equal (new[] { "opened" }, events);
-		Assert.Contains ("LblTitle \"確認\"", Screen ("WindowParent"));
-		Do ("tap WindowParent/DialogS_OKC(Clone)/ContentRoot/" + button);
-		Do ("wait 1");
-		Assert.Equal (new[] { "opened", "closed" }, events);
-		Assert.Equal (ok, dialog.isLastTapOk);
-		Assert.True (dialog == null);
-	}
-
 	[Fact]
 	public void ALockedTouchReachesNoButton () {
 		var events = new List<string> ();

@@ -30,7 +30,12 @@ public abstract class GameTest : IDisposable {
 		Environment.SetEnvironmentVariable ("GAME_SERVER_URL", url);
 		return url;
 	}
-	protected void StopServer () { server?.StopAsync ().GetAwaiter ().GetResult (); server = null; }
+	protected void StopServer () {
+		if (server == null) return;
+		server.StopAsync ().GetAwaiter ().GetResult ();
+		server.DisposeAsync ().AsTask ().GetAwaiter ().GetResult ();
+		server = null;
+	}
 
 	/// <summary>Everything the game printed so far.</summary>
 	protected string Output { get { return output.ToString (); } }

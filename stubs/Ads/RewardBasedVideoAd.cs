@@ -28,6 +28,7 @@ namespace GoogleMobileAds.Api {
 		public event EventHandler<Reward> OnAdRewarded;
 		public event EventHandler<EventArgs> OnAdClosed;
 		string _unitId;
+		RewardBasedVideoAd () { EngineLoop.AddResetHook (() => _unitId = null); }
 
 		public bool IsLoaded () { return _unitId != null; }
 

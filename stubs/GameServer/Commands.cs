@@ -38,7 +38,7 @@ public partial class Game
 		["present/getPresent"] = (true, GetPresent),
 		["character/useItemsExp"] = (true, UseItemsExp),
 		["character/useItemsEvolution"] = (true, UseItemsEvolution),
-		["gacha/getGachaData"] = (true, q => { q.reply["gacha_mst"] = GachaMasters(q.user); Put(q, "gacha_discount_info"); }),
+		["gacha/getGachaData"] = (true, q => { q.reply["gacha_mst"] = GachaMasters(q.user); Put(q, "gacha_discount_info", "item_info"); }),
 		["gacha/execGacha"] = (true, ExecGacha),
 		["friend/getFriendList"] = (true, q => FriendList(q, q.I("kind"))),
 		["friend/searchFriend"] = (true, SearchFriend),
@@ -452,7 +452,8 @@ public partial class Game
 		var pool = Pool(q.user, gacha);
 		if (pool.Count == 0)
 			throw new Fail();
-		Pay(q.user, type == 99 ? 1001 : I(gacha, "item_id"), I(gacha, "use" + type));
+		int item = I(gacha, "item_id");
+		Pay(q.user, type == 99 ? 1001 : item == 1001 ? 1002 : item, I(gacha, "use" + type));
 		var result = new JsonArray();
 		for (int n = 0; n < (type == 10 ? 10 : 1) && pool.Count > 0; n++) {
 			int roll = _random.Next(pool.Sum(c => I(c, "weight")));

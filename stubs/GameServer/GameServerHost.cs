@@ -19,7 +19,7 @@ public static class GameServerHost
 		string cdn = Path.Combine(dataDir, "cdn") + Path.DirectorySeparatorChar;
 		var types = new FileExtensionContentTypeProvider();
 
-		var builder = WebApplication.CreateSlimBuilder();
+		var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { Args = new[] { "--hostBuilder:reloadConfigOnChange=false" } });
 		builder.Logging.ClearProviders();
 		builder.WebHost.UseUrls(url);
 		var app = builder.Build();

@@ -37,12 +37,16 @@ namespace UnityEngine {
 			objects.Clear (); routines.Clear (); invokes.Clear (); destroys.Clear (); messages.Clear ();
 			awoken.Clear (); enabledSet.Clear (); started.Clear (); Exceptions.Clear ();
 			pendingScene = null;
+			foreach (Action a in resetHooks.ToArray ()) a ();
 			Time.Reset ();
 			PlayerPrefs.Reload ();
 		}
 
 		static readonly List<Func<bool>> busyChecks = new List<Func<bool>> ();
+		static readonly List<Action> resetHooks = new List<Action> ();
 		public static void AddFrameHook (Action hook) { hooks.Add (hook); }
+		/// <summary>Outside code's own state that a restart of the player drops (tests restart the engine).</summary>
+		public static void AddResetHook (Action hook) { resetHooks.Add (hook); }
 		/// <summary>Something else that keeps the game busy (a running tween, a playing clip).</summary>
 		public static void AddBusyCheck (Func<bool> check) { busyChecks.Add (check); }
 		public static void UnitySendMessage (string objectName, string method, string arg) { lock (messages) messages.Enqueue ((objectName, method, arg)); }
@@ -192,7 +196,7 @@ namespace UnityEngine {
 		// ---- coroutines
 		internal static Coroutine StartRoutine (MonoBehaviour owner, IEnumerator e) {
 			if (e == null) return null;
-			var r = new Routine { owner = owner, handle = new Coroutine (), frame = Time.frameCount, method = e.GetType ().Name.Split ('>')[0].TrimStart ('<') };
+			var r = new Routine { owner = owner, handle = new Coroutine (), frame = -1, method = e.GetType ().Name.Split ('>')[0].TrimStart ('<') };
 			r.handle.routine = r;
 			r.stack.Push (e);
 			if (!owner.gameObject.activeInHierarchy) { Debug.LogError ("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!"); r.done = true; return r.handle; }

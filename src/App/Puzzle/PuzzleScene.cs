@@ -4,6 +4,9 @@ using App.Common.Data;
 using App.Common.Global;
 using App.Map.Main;
 using App.Puzzle.Main;
+using App.PuzzleResult.Main;
+using Qualaro.Unity.Display.Window;
+using Qualaro.Unity.Utils;
 
 namespace App.Puzzle {
 	/// <summary>
@@ -44,7 +47,26 @@ namespace App.Puzzle {
 			}
 			else {
 				Debug.Log("puzzle " + type);
+				if (type.Equals("ended_success") || type.Equals("ended_faild")) {
+					_EndPuzzle(type.Equals("ended_success"));
+				}
 			}
+		}
+
+		/// <summary>Reports the play to the server (endPuzzle), then opens the result over the board.</summary>
+		private void _EndPuzzle(bool clear) {
+			PuzzleLocalData data = AppData.puzzleLocalData;
+			data.puzzleClearFlg = clear;
+			API.EndPuzzle((result, connection) => {
+				if (result != API.Result.SUCCESS) {
+					return;
+				}
+				data.stars = AppData.itemData.GetStarItemData();
+				PuzzleResultMainDialog dialog = QUALARO_Resourcse.InstantiateObject("Prefabs/Puzzle/PuzzleResultMainDialog", QUALARO_Window.windowParent).GetComponent<PuzzleResultMainDialog>();
+				dialog.Init();
+				dialog.Show();
+				dialog.StartAnimation();
+			}, data.seasonId, data.episodeId, data.stageId, clear ? 1 : 0, data.achievement, data.score, data.coinRate, data.updateTutorialNum);
 		}
 
 		/// <summary>Plays the stage again: startPuzzle uses a life, then the scene loads anew (back to the map when refused).</summary>

@@ -89,11 +89,11 @@ INSERT INTO skill_mst VALUES
  (1, 'ヨコ一列', 'ヨコ一列を消す', 20, 7), (2, 'タテ一列', 'タテ一列を消す', 20, 7), (3, 'まわり', 'まわりのピースを消す', 25, 9),
  (4, 'ななめ', 'ななめに消す', 25, 7), (5, 'ランダム', 'ランダムに消す', 30, 10), (6, 'いろ', '同じ色を消す', 30, 12);
 
--- kind 1 normal (coins), 2 premium (jewels; use99 = the daily draw, paid jewels only), 3 ticket (cherries), 4 tutorial
+-- kind 1 normal (coins), 2 premium (jewels 1001, free ones spent first; use99 = the daily draw, paid jewels only), 3 ticket (cherries), 4 tutorial
 CREATE TABLE gacha_mst (gacha_id INTEGER, kind INTEGER, item_id INTEGER, use1 INTEGER, use10 INTEGER, use99 INTEGER, name TEXT);
 INSERT INTO gacha_mst VALUES
  (1, 1, 1005, 100, 900, 0, 'ノーマルガチャ'),
- (2, 2, 1002, 5, 45, 1, 'プレミアムガチャ'),
+ (2, 2, 1001, 5, 45, 1, 'プレミアムガチャ'),
  (3, 3, 1004, 1, 10, 0, 'チェリーガチャ'),
  (4, 4, 1002, 0, 0, 0, 'チュートリアルガチャ');
 

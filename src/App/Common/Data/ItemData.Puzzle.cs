@@ -25,6 +25,12 @@ namespace App.Common.Data
 			info.num = num;
 		}
 
+		/// <summary>The puzzle items' counts held now, where the counts kept on the device start.</summary>
+		public ItemContinueInfo CurrentContinueInfo()
+		{
+			return new ItemContinueInfo { item201Num = _Num(201), item202Num = _Num(202), item203Num = _Num(203), item204Num = _Num(204), item205Num = _Num(205), item206Num = _Num(206) };
+		}
+
 		private int _Num(int itemId)
 		{
 			ItemInfo info = GetInfoById(itemId);

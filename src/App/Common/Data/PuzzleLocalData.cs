@@ -17,7 +17,12 @@ namespace App.Common.Data {
 		public uint updateTutorialNum { get; set; }
 		public int score, highScore, achievement;
 		public bool firstClearFlag;
-		public int coinRate = 100;
+		/// <summary>The coins a star gives are multiplied by this (1.5 with the coin-up booster's 150 percent).</summary>
+		public float coinRate = 1f;
+		/// <summary>Set at the end of a play: cleared or not, what the server gave per star, the reward groups shown.</summary>
+		public bool puzzleClearFlg;
+		public List<StarGetItem> stars;
+		public int clearItemGroupId, firstClearItemGroupId;
 		public int[] specialPieceAppear = new int[2];
 		private Dictionary<int, int> _simultaneous = new Dictionary<int, int>();
 		private Dictionary<int, int> _progress = new Dictionary<int, int>();
@@ -25,6 +30,8 @@ namespace App.Common.Data {
 
 		public bool isPuzzleTypeTurn { get { return puzzleType == 1; } }
 		public bool isPuzzleTypeTime { get { return puzzleType == 2; } }
+		/// <summary>The stars this play earned (1, 11 or 111), 0 when it failed.</summary>
+		public int achievementAft { get { return puzzleClearFlg ? achievement : 0; } }
 
 		public string[] layout {
 			get {
@@ -36,11 +43,12 @@ namespace App.Common.Data {
 			}
 		}
 		public int colorCount { get { return int.Parse(layout[0]); } }
-		public int rowCount { get { return layout.Length - 1; } }
+		/// <summary>The rows of cells; the lines after them place traps: "row column TRAP_TYPE value".</summary>
+		public int rowCount { get { int n = 1; while (n < layout.Length && layout[n].IndexOf(' ') < 0) n++; return n - 1; } }
 		public int columnCount { get { return layout[1].Length; } }
 
 		public void SetCoinRate(int rate) {
-			coinRate = rate;
+			coinRate = rate / 100f;
 		}
 
 		public void ResetSpecialPieceAppear(int kind) {

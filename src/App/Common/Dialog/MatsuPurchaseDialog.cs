@@ -9,6 +9,11 @@ namespace App.Common.Dialog {
 			return ShowWithDefault("DialogS_OKC", "ジュエル不足", "ジュエルが足りません。\nジュエルを購入しますか？", callback);
 		}
 
+		/// <summary>The question before a draw; paidOnly: the daily draw, which takes paid jewels only.</summary>
+		public static QUALARO_Dialog ShowConfirmGacha(WindowDelegate callback, bool paidOnly) {
+			return ShowWithDefault("DialogS_OKC", "ジュエル不足", (paidOnly ? "有償" : "") + "ジュエルが足りません。\nジュエルを購入しますか？", callback);
+		}
+
 		public static QUALARO_Dialog Show(WindowDelegate callback, float delay = 0f) {
 			MatsuPurchaseDialog dialog = QUALARO_Resourcse.InstantiateObject("Prefabs/Dialog/MatsuPurchaseDialog", windowParent).GetComponent<MatsuPurchaseDialog>();
 			string body = string.Empty;

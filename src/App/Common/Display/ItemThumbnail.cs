@@ -7,6 +7,8 @@ namespace App.Common.Display
 	{
 		[SerializeField] private UISprite _sprite;
 
+		public int width { get { return _sprite.width; } }
+
 		public void Init(int itemId)
 		{
 			_sprite.spriteName = "item_" + itemId;

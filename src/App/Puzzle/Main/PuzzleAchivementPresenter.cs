@@ -6,7 +6,8 @@ namespace App.Puzzle.Main {
 	/// <summary>
 	/// The limit and the goal: a turn stage spends a turn per kept swap, a time stage counts its seconds down while
 	/// playing. When the limit is used up the stage ends (CheckEnd); it is complete when the score reached the first
-	/// star. Also shows the score, the limit, the gauges, the item buttons and the cover; gauge and item taps come as events.
+	/// star. Also shows the score, the limit, the gauges, the item buttons (named "Item" + item id) and the cover; gauge
+	/// and item taps come as events.
 	/// </summary>
 	public class PuzzleAchivementPresenter : PuzzlePresenter, QUALARO_IEventReciever {
 		private PuzzleContainerUI _ui;
@@ -47,6 +48,18 @@ namespace App.Puzzle.Main {
 				float max = _puzzleData.score3;
 				_ui.scoreGage.Init(new float[] { _puzzleData.score1 / max, _puzzleData.score2 / max, 1f }, _puzzleData.score1, _puzzleData.score2, _puzzleData.score3);
 			}
+			for (int i = 0; i < _ui.skillGages.Count; i++) {
+				SkillMaster master = _manager.skillManager.GetMaster(i);
+				_ui.skillGages[i].gameObject.SetActive(master != null);
+				if (master != null) {
+					_ui.skillGages[i].Init(master.skillId);
+				}
+			}
+			UpdateSkillDisplay();
+			foreach (var button in _ui.itemButtons) {
+				button.Init(AppData.itemData.GetMasterById(int.Parse(button.name.Substring(4))));
+			}
+			UpdateItemButtons();
 			UpdateScore();
 			_UpdateLimit();
 			return true;
@@ -97,10 +110,12 @@ namespace App.Puzzle.Main {
 			}
 		}
 
-		/// <summary>The gauges' points (main, sub).</summary>
+		/// <summary>The gauges (main, sub) of the characters there are.</summary>
 		public void UpdateSkillDisplay() {
-			for (int i = 0; i < _ui.lblSkills.Count; i++) {
-				_ui.lblSkills[i].text = _manager.skillManager.GetValue(i).ToString();
+			for (int i = 0; i < _ui.skillGages.Count; i++) {
+				if (_ui.skillGages[i].gameObject.activeSelf) {
+					_ui.skillGages[i].SetSkillValue(_manager.skillManager.GetValue(i));
+				}
 			}
 		}
 
@@ -122,8 +137,8 @@ namespace App.Puzzle.Main {
 			_ShowCover("アイテムを使う場所を選んでください", true);
 		}
 
-		public void SetCoverDisplayForSkill(object effectMaster, int count) {
-			_ShowCover("あと" + count + "個選んでください", false);
+		public void SetCoverDisplayForSkill(SkillMaster effectMaster, int count) {
+			_ShowCover(effectMaster.name + "\nあと" + count + "個選んでください", false);
 		}
 
 		private void _ShowCover(string text, bool closeButton) {

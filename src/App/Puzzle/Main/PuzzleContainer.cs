@@ -18,7 +18,7 @@ namespace App.Puzzle.Main {
 		public MovieClipBehaviour effectParent;
 	}
 
-	/// <summary>The puzzle's UI: score, limit, gauges, item buttons, the cover, the telops. Menu and shuffle taps post their events.</summary>
+	/// <summary>The puzzle's UI: score, limit, gauges, item buttons, the cover, the telops. Menu and shuffle taps post their events; the cover's close ends an item selection.</summary>
 	public class PuzzleContainerUI : PuzzleContainer {
 		public UILabel lblScore;
 		public UILabel lblLimit;
@@ -28,7 +28,7 @@ namespace App.Puzzle.Main {
 		public PuzzleComboTelop comboTelop;
 		public QUALARO_MovieClipBehaviour clearTelop;
 		public List<PuzzleItemButton> itemButtons = new List<PuzzleItemButton>();
-		public List<UILabel> lblSkills = new List<UILabel>();
+		public List<PuzzleSkillGage> skillGages = new List<PuzzleSkillGage>();
 		public List<GameObject> skillTaps = new List<GameObject>();
 		public List<QUALARO_MovieClipBehaviour> characters = new List<QUALARO_MovieClipBehaviour>();
 
@@ -38,6 +38,9 @@ namespace App.Puzzle.Main {
 			}
 			else if (target.name.Equals("BtnShuffle")) {
 				QUALARO_EventManager.GetDefault().Post(new QUALARO_Event { key = "reward_shuffle" });
+			}
+			else if (target.name.Equals("BtnClose")) {
+				PuzzleManager.instance.FinishUseItem();
 			}
 		}
 	}

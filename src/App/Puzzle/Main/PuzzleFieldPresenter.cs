@@ -15,7 +15,7 @@ namespace App.Puzzle.Main {
 	/// RAINBOW, crossing: SUN); they break in waves (PuzzleBreakActionData), a special piece running its effect as it
 	/// breaks. The columns then drop and refill through ColumnInfo, new lines break again with the combo raised, and
 	/// when the board rests the turn ends: combo telop, shuffle when no move is left, the limit checked. A hint shows
-	/// a move after a while without one.
+	/// a move after a while without one. Traps come from the layout's trap lines; a trap that goes lets the column fall.
 	/// </summary>
 	public class PuzzleFieldPresenter : PuzzlePresenter {
 		private const float HINT_WAIT = 5f;
@@ -29,6 +29,7 @@ namespace App.Puzzle.Main {
 		private List<PuzzleBreakActionData> _actions = new List<PuzzleBreakActionData>();
 		private List<PuzzlePiece> _hintPieces = new List<PuzzlePiece>();
 		private PuzzlePiece _swapA, _swapB;
+		private PuzzleSquare _itemSquare;
 		private Action _onSettled;
 		private int _rows, _cols, _colors, _effects, _chainId;
 		private long _actionId;
@@ -86,10 +87,27 @@ namespace App.Puzzle.Main {
 					_Place(_pieces[n++], s, cell == '0' ? _SafeType(s) : cell - '0');
 				}
 			}
+			for (int i = _rows + 1; i < layout.Length; i++) {
+				string[] t = layout[i].Split(' ');
+				_trapManager.SetTrap((PuzzleTrapType)Enum.Parse(typeof(PuzzleTrapType), t[2]), _squares[int.Parse(t[0]) * _cols + int.Parse(t[1])], int.Parse(t[3]));
+			}
+			mainCharaKind = _Kind(_manager.mainCharacterId);
+			subCharaKind = _Kind(_manager.subCharacterId);
 			if (_FindMovePieces() == null) {
 				_ApplyShuffle(_ShuffledTypes());
 			}
 			return true;
+		}
+
+		/// <summary>A character's colour (its master's range): its gauge fills from broken pieces of it.</summary>
+		private static int _Kind(int characterId) {
+			CharacterMaster master = AppData.characterData.GetMasterById(characterId);
+			return master == null ? -1 : master.range;
+		}
+
+		/// <summary>A trap has gone: what stood on it may fall and the board settles again.</summary>
+		public void OnTrapBroken() {
+			_needsFall = _settling = _actingFlag = true;
 		}
 
 		// ---- board access
@@ -435,18 +453,24 @@ namespace App.Puzzle.Main {
 			else {
 				return;
 			}
-			PuzzleBreakActionData action = _actions.Find(a => a.id == piece.actionId) ?? _NewAction(PuzzleDefine.BreakType.EFFECT);
 			piece.isRunEffectBreaking = true;
+			_BreakArea(area, piece, piece.row, piece.column);
+			_PlayEffect(effect, piece.position, piece);
+		}
+
+		/// <summary>An effect hits the squares, later the farther they are: their pieces break, empty squares' traps are hit.</summary>
+		private void _BreakArea(List<PuzzleSquare> area, PuzzlePiece piece, int row, int column) {
+			_settling = _actingFlag = true;
+			PuzzleBreakActionData action = (piece == null ? null : _actions.Find(a => a.id == piece.actionId)) ?? _NewAction(PuzzleDefine.BreakType.EFFECT);
 			foreach (PuzzleSquare s in area) {
 				PuzzlePiece q = s == null ? null : GetPieceByPosition(s.row, s.column);
 				if (q != null && q != piece) {
-					_AddBreak(action, q, PuzzleDefine.BreakType.EFFECT, 0.05f * (Mathf.Abs(s.row - piece.row) + Mathf.Abs(s.column - piece.column)));
+					_AddBreak(action, q, PuzzleDefine.BreakType.EFFECT, 0.05f * (Mathf.Abs(s.row - row) + Mathf.Abs(s.column - column)));
 				}
 				else if (q == null && s != null) {
 					s.BreakTrap(PuzzleDefine.BreakType.EFFECT);
 				}
 			}
-			_PlayEffect(effect, piece.position, piece);
 		}
 
 		public void ShowBreakMultiStage(Vector2 position, PuzzleSquare square, int index) {
@@ -744,9 +768,36 @@ namespace App.Puzzle.Main {
 
 		// ---- items and skills
 
-		/// <summary>The boosters chosen for the stage: 101 an EMISSION, 102 a SUN, 103 a RAINBOW on a random plain piece.</summary>
+		/// <summary>In item selection a tap on a square the item accepts uses the item there.</summary>
+		public bool SelectForItem(PuzzleSquare square) {
+			if (square == null || !_manager.isModeItemSelect || !_manager.useItem || !_manager.checkPieceByItem(_manager.selectedItemId, square)) {
+				return false;
+			}
+			_itemSquare = square;
+			_manager.UseItem(true);
+			return true;
+		}
+
+		/// <summary>
+		/// The item used: the boosters chosen for the stage put 101 an EMISSION, 102 a SUN, 103 a RAINBOW on a random plain
+		/// piece; on the selected square 201 breaks the 3x3 around it, 202 its row, 203 its column, 204 the square; 205 shuffles.
+		/// </summary>
 		public void ExecuteItemEffect() {
 			int id = _manager.selectedItemId;
+			if (id >= 201 && id <= 204) {
+				var area = new List<PuzzleSquare>();
+				for (int k = 0; k < _squares.Length; k++) {
+					int r = k / _cols, c = k % _cols, dr = Math.Abs(r - _itemSquare.row), dc = Math.Abs(c - _itemSquare.column);
+					if (id == 201 ? dr <= 1 && dc <= 1 : id == 202 ? dr == 0 : id == 203 ? dc == 0 : dr + dc == 0) {
+						area.Add(_squares[k]);
+					}
+				}
+				_BreakArea(area, null, _itemSquare.row, _itemSquare.column);
+				return;
+			}
+			if (id == 205) {
+				StartShuffle(false, 0f);
+			}
 			List<PuzzlePiece> plain = _PlainPieces();
 			if (id < 101 || id > 103 || plain.Count == 0) {
 				return;

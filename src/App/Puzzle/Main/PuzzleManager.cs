@@ -2177,7 +2177,7 @@ namespace App.Puzzle.Main
 			// failed-stage retry.
 			int num2 = infoById.num - 1;
 			AppData.itemData.UpdateInfoById(_selectedItemId, num2);
-			ItemContinueInfo item = AppData.itemData.continueItemInfoData;
+			ItemContinueInfo item = AppData.itemData.continueItemInfoData ?? AppData.itemData.CurrentContinueInfo();
 			if (_selectedItemId == 201)
 			{
 				item.item201Num = num2;
@@ -2554,6 +2554,8 @@ namespace App.Puzzle.Main
 			pause = true;
 			if (itemId == 301)
 			{
+				// A purchase that ends without a continue offers it again through UseItemForContinue.
+				_isEnd = false;
 				// With a matsuTotal of 2 or more, 301 is bought at once without a confirm dialog,
 				// and held local item counts are synced first. shops must hold at least one entry
 				// here.

@@ -11,6 +11,11 @@ namespace App.Puzzle.Main {
 			return true;
 		}
 
+		/// <summary>In item selection the release uses the item on the piece's square.</summary>
+		public override bool OnRelease() {
+			return _piece.presenter.SelectForItem(_piece.mySquare) || base.OnRelease();
+		}
+
 		/// <summary>A rainbow piece loses its colour: it matches nothing and clears a colour when swapped.</summary>
 		public override void SetSpecialType(PuzzlePieceSpecialType type, int subtype = -1, bool useAnimation = true, int skillType = -1) {
 			base.SetSpecialType(type, subtype, useAnimation, skillType);

@@ -51,7 +51,10 @@ namespace App.Puzzle.Main {
 		}
 	}
 
-	/// <summary>The tap target of a trap; fixed squares refuse drags, so only taps (skill and item selection) reach it.</summary>
+	/// <summary>The tap target of a trap on an empty square: in item selection its release uses the item there.</summary>
 	public class PuzzlePieceHandlerTrap : PuzzlePieceHandlerBase {
+		public override bool OnRelease() {
+			return _piece.presenter.SelectForItem(_piece.mySquare);
+		}
 	}
 }

@@ -1,16 +1,18 @@
 using System.Collections.Generic;
 using UnityEngine;
+using App.Common.Data;
 
 namespace App.Puzzle.Main {
 	/// <summary>
 	/// The two characters' skills (target 0 main, 1 sub): a gauge each, filled by AddSkillValue; a full gauge can run.
-	/// A running skill (executingAction) takes the pieces selected on its target squares and breaks them.
+	/// A gauge's size and what it breaks come from the character's skill (SkillMaster gage, effect1): the player selects
+	/// effect1 plain pieces (executingAction) and they break.
 	/// </summary>
 	public class PuzzleSkillManager {
 		private PuzzleManager _manager;
 		private int[] _characterIds = new int[2];
 		private int[] _values = new int[2];
-		private int[] _gages = new int[2];
+		private SkillMaster[] _masters = new SkillMaster[2];
 		private List<PuzzlePiece> _selected = new List<PuzzlePiece>();
 
 		public PuzzleSkillActionData executingAction { get; private set; }
@@ -21,6 +23,15 @@ namespace App.Puzzle.Main {
 			_manager = manager;
 			_characterIds[0] = mainCharacterId;
 			_characterIds[1] = subCharacterId;
+			for (int i = 0; i < 2; i++) {
+				CharacterEvolutionMaster evo = AppData.characterData.GetInfoById(_characterIds[i]).evoMaster;
+				_masters[i] = evo == null ? null : evo.skillMaster;
+			}
+		}
+
+		/// <summary>The character's skill; null without a character.</summary>
+		public SkillMaster GetMaster(int target) {
+			return _masters[target];
 		}
 
 		public int GetValue(int target) {
@@ -38,11 +49,18 @@ namespace App.Puzzle.Main {
 
 		/// <summary>A gauge can run when it is full; with start the run is prepared.</summary>
 		public bool CanExecute(int target, bool start) {
-			if (_gages[target] <= 0 || _values[target] < _gages[target]) {
+			SkillMaster master = _masters[target];
+			if (master == null || _values[target] < master.gage) {
 				return false;
 			}
 			if (start) {
-				executingAction = new PuzzleSkillActionData { target = target };
+				executingAction = new PuzzleSkillActionData { target = target, effectMaster = master };
+				foreach (PuzzlePiece p in _manager.fieldPresenter.pieces) {
+					if (p.gameObject.activeSelf && p.isPieceNormal && p.mySquare != null && !p.isFiexed) {
+						executingAction.targetSquares.Add(p.mySquare);
+					}
+				}
+				executingAction.needsSlectCount = Mathf.Min(master.effect1, executingAction.targetSquares.Count);
 			}
 			return true;
 		}
@@ -52,6 +70,7 @@ namespace App.Puzzle.Main {
 			foreach (PuzzlePiece piece in _selected) {
 				_manager.fieldPresenter.BreakPieceByChangePiece(piece);
 			}
+			_manager.fieldPresenter.CheckSkill(executingAction.target, true);
 			return true;
 		}
 

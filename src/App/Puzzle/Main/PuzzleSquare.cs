@@ -47,13 +47,14 @@ namespace App.Puzzle.Main {
 			}
 		}
 
-		/// <summary>The trap's last animation ended: the trap manager frees the square, then the trap goes.</summary>
+		/// <summary>The trap's last animation ended: the trap manager frees the square, then the trap goes and the board may fall.</summary>
 		public void OnRecieveBrokenTrap() {
 			PuzzleTrapHandlerBase trap = _trap;
 			fieldPresenter.trapManager.DidBreak(this);
 			statusTrap = PuzzleTrapType.NONE;
 			_trap = null;
 			trap.Reset();
+			fieldPresenter.OnTrapBroken();
 		}
 
 		public PuzzleTrapMCWrapper SetPuzzleTrapType(PuzzleTrapType type, int value) {

@@ -93,6 +93,7 @@ namespace App.Puzzle.Main
 			}
 
 			if (type.Equals (PuzzleTrapType.EROSION)) {
+				_erosionOriginalSquare = _erosionOriginalSquare ?? square;
 				_erosionSquares.Add (square);
 			}
 		}

@@ -162,7 +162,7 @@ namespace App.PuzzleResult.Main
 
 			// ★数によってご褒美アイテムを確定
 			EpisodeStageRemuneration remu = AppData.mapData.GetEpisodeStageRemutationFromIdAndNum
-                (localData.seasonId, localData.episodeId, localData.stageId, localData.stars.Count);
+                (localData.seasonId, localData.episodeId, localData.stageId, localData.stars != null ? localData.stars.Count : 0);
 			// Clear reward group follows the star count; 1 is used when no entry matches.
 			localData.clearItemGroupId = (remu == null) ? 1 : remu.itemGroupId;
 			// ★0でのアイテムグループIDをセット

@@ -151,7 +151,7 @@ namespace App.Work.APITest
 		{
 			// The result is checked but nothing follows on success, so the created account is not
 			// stored by this screen.
-			if (result == API.Result.Success)
+			if (result == API.Result.SUCCESS)
 			{
 
 			}

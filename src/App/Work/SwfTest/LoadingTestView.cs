@@ -66,9 +66,9 @@ namespace App.Work.SwfTest
 			LoadingView.SetProgressBarVisible( true );
 
 			int count = 0;
-			// The counter is pre-incremented, so the values shown are 1 through 11, one past the
-			// total of 10 set above; at 0.6 s a step this takes about 6.6 s.
-			while( count <= 10 )
+			// The counter is pre-incremented, so the values shown are 1 through 10 of the total
+			// of 10 set above; at 0.6 s a step this takes about 6 s.
+			while( count < 10 )
 			{
 				LoadingView.SetDownloadCount( ++ count );
 				yield return new WaitForSeconds(0.6f);

@@ -1,0 +1,148 @@
+// The Gacha scene: tabs with their balances, confirmed draws, shortages, the daily draw and the detail page, against the server stand-in.
+using System;
+using System.IO;
+using App.Common.Data;
+using App.Common.Global;
+using Qualaro.Unity.Native;
+using Qualaro.Unity.Utils;
+using UnityEngine;
+using Xunit;
+
+public class GachaTests : GameTest {
+	const string MAIN = "GachaMainView/", EXEC = "WindowParent/GachaExecDialog(Clone)/ContentRoot/", RESULT = "WindowParent/DialogM_OK(Clone)/ContentRoot/";
+	const string NORMAL = MAIN + "Normal/Pages/Grid/page_1/", PREMIUM = MAIN + "Premium/Pages/";
+	API.Result last;
+
+	public GachaTests () {
+		QUALARO_NativeLink.Init ();
+		StartServer ();
+		// the user SQLite file the Title scene downloads (login writes the map data into it)
+		Directory.CreateDirectory (Path.Combine (dataDir, "assets"));
+		File.WriteAllBytes (Path.Combine (dataDir, "assets", URL.SQLITE_USER_FILE_NAME), new WWW (URL.CDN_ORIGIN + "assets/" + URL.SQLITE_USER_FILE_NAME).bytes);
+		QUALARO_Singleton<AppData>.instance.severVersion = false;
+		API.InitData ();
+		Call (cb => API.GetInitializeDate (cb));
+		Call (cb => API.CreateAccount (cb, "0101", "ミナ", ""));
+		Call (cb => API.ExecLogin (cb));
+	}
+
+	void Call (Action<API.ResponseCallback> call) { call ((r, nc) => last = r); EngineLoop.RunUntilIdle (); }
+	void Tap (string path) { Do ("tap " + path); Do ("wait 1"); Assert.Empty (EngineLoop.Exceptions); }
+	// the stage tutorials done, so 10-draws, the daily draw and the detail page react
+	void EndTutorial () { Call (cb => API.ChangeUserData (cb, 1, AppData.userData.GetMyInfo (), -1, -1, 7)); }
+	int Coins () { Call (cb => API.GetMainData (cb)); return AppData.itemData.coin; }
+	string Exec (string button) {
+		Tap (button);
+		string dialog = Screen (EXEC);
+		Tap (EXEC + "BtnSelect");
+		return dialog;
+	}
+
+	[Fact]
+	public void TheThreeTabsShowTheirPagesWithTheBalance () {
+		Load ("Gacha");
+		Assert.Contains ("LblCost \"所持数：1000枚\"", Screen (NORMAL));
+		Assert.Contains ("Icon [item_1005]", Screen (NORMAL));
+		Assert.Contains ("Badge [icon_new]", Screen (MAIN + "Ticket"));
+		Assert.DoesNotContain ("page_3", Screen ());
+		Tap (MAIN + "TabTicket");
+		Assert.Contains ("LblCost \"所持数：10個\"", Screen (MAIN + "Ticket/Pages/Grid/page_3"));
+		Assert.DoesNotContain ("page_1", Screen ());
+		Tap (MAIN + "TabPremium");
+		Assert.Contains ("LblCost \"所持数：有償0個 無償10個\"", Screen (PREMIUM + "Grid/page_2"));
+		Assert.Contains ("BtnPlay1dayGacha", Screen (PREMIUM + "Daily"));
+		Assert.DoesNotContain ("page_3", Screen ());
+		Tap (MAIN + "TabNormal");
+		Assert.Contains ("所持数：1000枚", Screen (NORMAL));
+	}
+
+	[Fact]
+	public void OneAndTenDrawsConfirmTakeTheCostAndAddTheDrawnCharacters () {
+		EndTutorial ();
+		Load ("Gacha");
+		string dialog = Exec (NORMAL + "BtnPlay1");
+		Assert.Contains ("LblTitle \"ノーマルガチャ\"", dialog);
+		Assert.Contains ("LblCost \"100\"", dialog);
+		Assert.Contains ("ガチャを1回ひきますか？", dialog);
+		Assert.Contains ("LblTitle \"ガチャ結果\"", Screen (RESULT));
+		Assert.Single (AppData.gachaData.results);
+		Assert.Contains ("所持数：900枚", Screen (NORMAL));
+		Tap (RESULT + "BtnSelect");
+
+		dialog = Exec (NORMAL + "BtnPlay10");
+		Assert.Contains ("LblCost \"900\"", dialog);
+		Assert.Contains ("ガチャを10回ひきますか？", dialog);
+		Assert.Equal (10, AppData.gachaData.results.Count);
+		Assert.Equal (10, Screen (RESULT + "LblBody").Trim ().Split ('\n').Length);
+		Assert.Contains ("所持数：0枚", Screen (NORMAL));
+		Assert.Equal (0, Coins ());
+		Assert.All (AppData.gachaData.results, r => Assert.Equal (r.Key, AppData.characterData.GetInfoById (r.Key).characterId));
+	}
+
+	[Fact]
+	public void TooFewCoinsShowsTheShortageDialogAndTakesNothing () {
+		EndTutorial ();
+		Load ("Gacha");
+		Exec (NORMAL + "BtnPlay10");
+		Tap (RESULT + "BtnSelect");
+		Tap (NORMAL + "BtnPlay10");
+		Assert.DoesNotContain ("GachaExecDialog", Screen ());
+		Assert.Contains ("LblTitle \"コインが足りないよ！\"", Screen ("WindowParent/DialogS_OK(Clone)"));
+		Tap ("WindowParent/DialogS_OK(Clone)/ContentRoot/BtnSelect");
+		Assert.Equal (100, Coins ());
+		Assert.Contains ("所持数：100枚", Screen (NORMAL));
+	}
+
+	[Fact]
+	public void ThePremiumShortageOffersTheShopWhichStaysUnpaid () {
+		EndTutorial ();
+		Load ("Gacha");
+		Tap (MAIN + "TabPremium");
+		Tap (PREMIUM + "Daily/BtnPlay1dayGacha");
+		Assert.Contains ("有償ジュエルが足りません。", Screen ("WindowParent/DialogS_OKC(Clone)"));
+		Tap ("WindowParent/DialogS_OKC(Clone)/ContentRoot/BtnSelect");
+		Assert.Contains ("ジュエル10個 120円", Screen ("WindowParent/MatsuPurchaseDialog(Clone)"));
+		Tap ("WindowParent/MatsuPurchaseDialog(Clone)/ContentRoot/BtnCancel");
+		Tap (PREMIUM + "Grid/page_2/BtnPlay10");
+		Assert.Contains ("LblBody \"ジュエルが足りません。", Screen ("WindowParent/DialogS_OKC(Clone)"));
+		Tap ("WindowParent/DialogS_OKC(Clone)/ContentRoot/BtnSelect");
+		Assert.Contains ("MatsuPurchaseDialog", Screen ());
+		Coins ();
+		Assert.Equal (0, AppData.itemData.matsu);
+		Assert.Equal (10, AppData.itemData.matsuFree);
+	}
+
+	[Fact]
+	public void TheDailyDrawIsDisabledAfterUseOnTheSameDay () {
+		EndTutorial ();
+		Call (cb => API.PurchaseMatsu (cb, 1, "{\"productId\":\"jewel_010\",\"purchaseState\":\"0\",\"purchaseToken\":\"gacha-test\"}"));
+		Assert.Equal (API.Result.SUCCESS, last);
+		Load ("Gacha");
+		Tap (MAIN + "TabPremium");
+		Assert.Contains ("BtnPlay1dayGacha <Idling>", Screen (PREMIUM + "Daily"));
+		string dialog = Exec (PREMIUM + "Daily/BtnPlay1dayGacha");
+		Assert.Contains ("LblCost \"(有償)1\"", dialog);
+		Assert.Contains ("LblTitle \"ガチャ結果\"", Screen (RESULT));
+		Assert.Contains ("所持数：有償9個 無償10個", Screen (PREMIUM + "Grid/page_2"));
+		Assert.Contains ("BtnPlay1dayGacha <Disabled>", Screen (PREMIUM + "Daily"));
+		Tap (RESULT + "BtnSelect");
+		Tap (PREMIUM + "Daily/BtnPlay1dayGacha");
+		Assert.DoesNotContain ("GachaExecDialog", Screen ());
+
+		Load ("Gacha");
+		Tap (MAIN + "TabPremium");
+		Assert.Contains ("BtnPlay1dayGacha <Disabled>", Screen (PREMIUM + "Daily"));
+	}
+
+	[Fact]
+	public void DetailOpensTheDetailPageUrl () {
+		EndTutorial ();
+		Load ("Gacha");
+		Tap (NORMAL + "BtnDetail");
+		string url = string.Format (URL.GACHA_DETAIL_HTML, "0001");
+		Assert.Contains ("web view: " + url, Output);
+		WWW page = new WWW (url);
+		Assert.Null (page.error);
+		Assert.Contains ("<html", page.text);
+	}
+}

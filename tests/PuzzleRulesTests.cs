@@ -1,0 +1,337 @@
+// The puzzle's traps, skills, items, menu, continue and fail through PuzzleManager as PuzzleScene joins it. Stage 1-1-2
+// (src/Resources/Puzzle/Stage/1_1_2.txt) places every trap kind beside a designed move: A drags (6,2) down (lines on the
+// covers and through a cage), B drags (5,6) down (a line beside the fence, the concrete and the item box), C drags (5,5)
+// left (a line beside the erosion). The other jobs play stage 1-1-1 of PuzzleTests.
+using System;
+using System.IO;
+using System.Linq;
+using App.Common.Data;
+using App.Common.Global;
+using App.Map.Main;
+using App.Puzzle.Main;
+using Qualaro.Unity.Native;
+using Qualaro.Unity.Net;
+using Qualaro.Unity.Utils;
+using UnityEngine;
+using Xunit;
+
+public class PuzzleRulesTests : GameTest {
+	public PuzzleRulesTests () {
+		QUALARO_NativeLink.Init ();
+		StartServer ();
+		API.InitData ();
+		string dir = QUALARO_AssetManager.dataPath + "assets/";
+		Directory.CreateDirectory (dir);
+		foreach (string file in new[] { URL.SQLITE_FILE_NAME, URL.SQLITE_USER_FILE_NAME })
+			QUALARO_NetConnection.Create (QUALARO_NetConnection.RequestType.GET, URL.CDN_ORIGIN + "assets/" + file, null, (type, target) => {
+				if (type == QUALARO_NetConnection.EventType.FINISHED && target.isSuccess)
+					File.WriteAllBytes (dir + Path.GetFileName (target.www.url), target.www.bytes);
+			}).Request ();
+		EngineLoop.RunUntilIdle ();
+		Call (cb => API.GetInitializeDate (cb));
+		Call (cb => API.CreateAccount (cb, "0101", "パズル", ""));
+		Call (cb => API.ExecLogin (cb));
+		UnityEngine.Random.InitState (7);
+	}
+
+	static void Call (Action<API.ResponseCallback> call) {
+		API.Result result = API.Result.ERROR;
+		call ((r, c) => result = r);
+		EngineLoop.RunUntilIdle ();
+		Assert.Equal (API.Result.SUCCESS, result);
+	}
+
+	static PuzzleManager Manager { get { return PuzzleManager.instance; } }
+	static PuzzlePiece At (int row, int col) { return Manager.fieldPresenter.GetPieceByPosition (row, col); }
+	static PuzzleSquare Sq (int row, int col) { return Manager.fieldPresenter.GetSquareByPosition (row, col, false); }
+	static string TrapLabel (int row, int col) { return Sq (row, col).trapWrapper.selfObject.currentLabel; }
+	static bool Breaking (PuzzlePiece p) { return p != null && (p.isBreak || p.isAction || p.isActionEnd || !p.gameObject.activeSelf); }
+	static string Label (string path) { return GameObject.Find (path).GetComponent<UILabel> ().text; }
+	static string Gage () { return GameObject.Find ("UI/MainSkillGage/Num").GetComponent<Qualaro.Unity.Display.QUALARO_TextureLabel> ().text; }
+	static int Num (int itemId) { return AppData.itemData.GetInfoById (itemId).num; }
+
+	void StartStage (int stage, int limit = 20, int score1 = 1000000) {
+		PuzzleLocalData data = MapSelectedStageDialog.CreateLocalData (1, 1, stage);
+		data.limit = limit;
+		data.score1 = score1;
+		AppData.SetPuzzleLocalData (data);
+		Load ("Puzzle");
+		Do ("wait 4");
+		Assert.Equal (PuzzleManager.Mode.PLAYING, Manager.mode);
+	}
+
+	static void Drag (int row, int col, int dx, int dy) {
+		Assert.True (UICamera.Drag (At (row, col).gameObject, new Vector2 (dx, dy)));
+	}
+
+	/// <summary>Drags the first piece whose swap with its right or lower neighbour makes a line.</summary>
+	static void DragAMove () {
+		Func<int, int, int> type = (r, c) => At (r, c) != null && At (r, c).isPieceNormal ? At (r, c).type : -1;
+		Func<int[,], int, int, bool> line = (g, r, c) => {
+			int t = g[r, c], h = 1, v = 1;
+			for (int k = c - 1; k >= 0 && g[r, k] == t; k--) h++;
+			for (int k = c + 1; k < 8 && g[r, k] == t; k++) h++;
+			for (int k = r - 1; k >= 0 && g[k, c] == t; k--) v++;
+			for (int k = r + 1; k < 8 && g[k, c] == t; k++) v++;
+			return t > 0 && (h >= 3 || v >= 3);
+		};
+		for (int i = 0; i < 128; i++) {
+			int r = i / 16, c = i / 2 % 8, r2 = r + i % 2, c2 = c + 1 - i % 2;
+			if (r2 > 7 || c2 > 7) continue;
+			var g = new int[8, 8];
+			for (int k = 0; k < 64; k++) g[k / 8, k % 8] = type (k / 8, k % 8);
+			(g[r, c], g[r2, c2]) = (g[r2, c2], g[r, c]);
+			if (g[r, c] > 0 && g[r2, c2] > 0 && (line (g, r, c) || line (g, r2, c2))) {
+				Drag (r, c, (c2 - c) * 60, (r - r2) * 60);
+				return;
+			}
+		}
+		Assert.Fail ("no move");
+	}
+
+	/// <summary>A tap as soon as touch is back (taps lock it for a moment).</summary>
+	static void Tap (GameObject go) { Assert.True (Until (() => UICamera.Tap (go))); }
+	static void Tap (string path) { Tap (GameObject.Find (path)); }
+
+	static bool Until (Func<bool> condition, float seconds = 6f) {
+		for (float t = 0; t < seconds; t += EngineLoop.FrameTime) {
+			EngineLoop.Frame ();
+			if (condition ()) return true;
+		}
+		return false;
+	}
+
+	static void Settle () {
+		Assert.True (Until (() => !Manager.fieldPresenter.isActing && !Manager.pause, 30f));
+	}
+
+	/// <summary>Drags a piece that the trap on its square holds: nothing moves.</summary>
+	static void AssertFixed (int row, int col) {
+		PuzzlePiece piece = At (row, col), above = At (row - 1, col);
+		Drag (row, col, 0, 60);
+		Settle ();
+		Assert.Same (piece, At (row, col));
+		Assert.Same (above, At (row - 1, col));
+	}
+
+	[Fact]
+	public void CoversAndCagesAreHitByLinesNotByNeighbours () {
+		StartStage (2);
+		Assert.Equal ("Level_2", TrapLabel (7, 0));
+		Assert.Equal ("Idling", TrapLabel (6, 3));
+		AssertFixed (7, 3);
+		PuzzlePiece caged = At (6, 3);
+		bool coverHit = false, cageFirst = false;
+		Drag (6, 2, 0, -60);
+		Assert.True (Until (() => {
+			coverHit |= Sq (7, 0).trapWrapper != null && TrapLabel (7, 0) == "Level_2_Break";
+			cageFirst |= Sq (6, 3).trapWrapper != null && TrapLabel (6, 3) == "Break" && !Breaking (caged);
+			return coverHit && cageFirst && Sq (7, 1).isTrapNone && Sq (6, 3).isTrapNone && Breaking (caged);
+		}));
+		Assert.True (Sq (7, 0).isTrapCover);
+		Assert.True (Sq (5, 2).isTrapCover);
+		Assert.True (Sq (7, 3).isTrapWrapped);
+		Settle ();
+		Assert.Equal ("Level_1", TrapLabel (7, 0));
+		Assert.Equal ("Level_1", TrapLabel (5, 2));
+		Assert.Equal ("19", Label ("UI/LblLimit"));
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void FencesConcreteAndItemBoxesBlockAndBreakByNeighboursAndEffects () {
+		StartStage (2);
+		Assert.Null (At (7, 7));
+		Assert.Null (At (5, 7));
+		AssertFixed (7, 6);
+		PuzzlePiece boxed = At (7, 6), held = At (6, 7);
+		bool fenceHit = false;
+		Drag (5, 6, 0, -60);
+		Assert.True (Until (() => {
+			fenceHit |= TrapLabel (7, 7) == "Level_2_Break";
+			return fenceHit && Sq (7, 6).isTrapNone && Breaking (held);
+		}));
+		Settle ();
+		Assert.Same (boxed, At (7, 6));
+		Assert.False (boxed.isFiexed);
+		Assert.Equal ("Level_1", TrapLabel (5, 7));
+		Assert.Null (At (7, 7));
+		Assert.Null (At (6, 7));
+
+		// The bomb's effect on the 3x3 around (5,6) breaks the concrete; the hammer on the fence's tap target breaks the fence.
+		Tap ("UI/Item201");
+		Assert.Equal (PuzzleManager.Mode.ITEM_SELECT, Manager.mode);
+		Tap (At (5, 6).gameObject);
+		Assert.True (Until (() => Sq (5, 7).isTrapNone));
+		Settle ();
+		Assert.Equal (0, Num (201));
+		Assert.Null (At (7, 7));
+		Tap ("UI/Item204");
+		Tap (Manager.transform.Find ("MultiStage").gameObject);
+		Assert.True (Until (() => Sq (7, 7).isTrapNone));
+		Settle ();
+		Assert.NotNull (At (7, 7));
+		Assert.NotNull (At (5, 7));
+		Assert.Equal (0, Num (204));
+		Assert.Equal (PuzzleManager.Mode.PLAYING, Manager.mode);
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void ErosionSpreadsOneSquareATurnUnlessOneWasBroken () {
+		StartStage (2);
+		Func<int> erosions = () => Manager.fieldPresenter.squares.Count (s => s.isTrapErosion);
+		Assert.Equal (1, erosions ());
+		AssertFixed (7, 4);
+		PuzzlePiece eroded = At (7, 4);
+		Drag (5, 5, -60, 0);
+		Assert.True (Until (() => Sq (7, 4).isTrapNone && Breaking (eroded)));
+		Settle ();
+		Assert.Equal (0, erosions ());
+		Drag (6, 2, 0, -60);
+		Settle ();
+		Assert.Equal (1, erosions ());
+		Assert.True (Sq (6, 4).isTrapErosion || Sq (7, 5).isTrapErosion);
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void AFullSkillGaugeTappedRunsTheSkillOnTheSelectedPieces () {
+		Call (cb => API.SelectInitCharacter (cb, 11001, 21001));
+		StartStage (1);
+		Assert.Equal ("20", Gage ());
+		Drag (7, 3, -60, 0);
+		Settle ();
+		int value = Manager.skillManager.GetValue (0);
+		Assert.True (value >= 3);
+		Assert.Equal ((20 - value).ToString (), Gage ());
+
+		Manager.AddSkillValue (20 - value, 0);
+		Settle ();
+		Assert.Equal ("0", Gage ());
+		Assert.True (GameObject.Find ("UI/MainSkillGage/Tap").activeSelf);
+		Tap ("UI/MainSkillGage");
+		Assert.True (Until (() => Manager.isModeSkillSelect));
+		Assert.Equal ("ヨコ一列\nあと7個選んでください", Label ("UI/MenuCover/LblDescription"));
+		var chosen = Enumerable.Range (0, 7).Select (c => At (0, c)).ToList ();
+		foreach (PuzzlePiece p in chosen.Take (6)) Tap (p.gameObject);
+		Assert.EndsWith ("あと1個選んでください", Label ("UI/MenuCover/LblDescription"));
+		Tap (chosen[6].gameObject);
+		Assert.True (Until (() => chosen.All (Breaking)));
+		Assert.Equal (PuzzleManager.Mode.PLAYING, Manager.mode);
+		Settle ();
+		value = Manager.skillManager.GetValue (0);
+		Assert.True (value < 20);
+		Assert.Equal ((20 - value).ToString (), Gage ());
+		Assert.Equal ("19", Label ("UI/LblLimit"));
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void ABreakItemUsedOnAPieceBreaksItAndLowersTheCount () {
+		StartStage (1);
+		Assert.Equal ("1", Label ("UI/Item204/LblValue"));
+		Tap ("UI/Item204");
+		Assert.Equal (PuzzleManager.Mode.ITEM_SELECT, Manager.mode);
+		Assert.Contains ("アイテムを使う場所を選んでください", Label ("UI/MenuCover/LblDescription"));
+		PuzzlePiece target = At (3, 3);
+		Tap (target.gameObject);
+		Assert.True (Until (() => Breaking (target)));
+		Settle ();
+		Assert.Equal (PuzzleManager.Mode.PLAYING, Manager.mode);
+		Assert.Equal ("0", Label ("UI/Item204/LblValue"));
+		Assert.Equal (0, Num (204));
+		Assert.Equal (0, AppData.itemData.continueItemInfoData.item204Num);
+		Assert.Equal (1, AppData.itemData.continueItemInfoData.item201Num);
+		Assert.Equal ("20", Label ("UI/LblLimit"));
+
+		// None left: the shop offers one.
+		Tap ("UI/Item204");
+		Assert.True (Until (() => GameObject.Find ("WindowParent/ItemPurchaseDialog(Clone)") != null));
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void TheMenuPausesAndResumesRetryRestartsTheStageAndBackToTheMapLoadsMap () {
+		StartStage (1);
+		Tap ("UI/BtnMenu");
+		Assert.True (Until (() => GameObject.Find ("WindowParent/PuzzleMenuDialog(Clone)") != null));
+		Assert.True (Manager.pause);
+		PuzzlePiece piece = At (7, 3);
+		Drag (7, 3, -60, 0);
+		Do ("wait 1");
+		Assert.Same (piece, At (7, 3));
+		Tap ("WindowParent/PuzzleMenuDialog(Clone)/ContentRoot/BtnResume");
+		Assert.True (Until (() => GameObject.Find ("WindowParent/PuzzleMenuDialog(Clone)") == null));
+		Assert.False (Manager.pause);
+		GameObject.Find ("PuzzleManager").SendMessage ("OnApplicationPause", true);
+		Assert.True (GameObject.Find ("PauseObj").activeSelf);
+		GameObject.Find ("PuzzleManager").SendMessage ("OnApplicationPause", false);
+
+		int life = AppData.lifeData.GetMyInfo ().life;
+		PuzzleManager first = Manager;
+		Tap ("UI/BtnMenu");
+		Tap ("WindowParent/PuzzleMenuDialog(Clone)/ContentRoot/BtnRetry");
+		Assert.True (Until (() => GameObject.Find ("WindowParent/DialogS_OKC(Clone)") != null));
+		Assert.Contains ("ライフを１つ消費して", Screen ("WindowParent"));
+		Tap ("WindowParent/DialogS_OKC(Clone)/ContentRoot/BtnSelect");
+		Assert.True (Until (() => Manager != null && Manager != first && Manager.isRunning, 10f));
+		Assert.Equal (life - 1, AppData.lifeData.GetMyInfo ().life);
+		Assert.Equal ("20", Label ("UI/LblLimit"));
+
+		Tap ("UI/BtnMenu");
+		Tap ("WindowParent/PuzzleMenuDialog(Clone)/ContentRoot/BtnToMap");
+		Assert.True (Until (() => GameObject.Find ("WindowParent/DialogS_OKC(Clone)") != null));
+		Assert.Contains ("ギブアップして", Screen ("WindowParent"));
+		Tap ("WindowParent/DialogS_OKC(Clone)/ContentRoot/BtnSelect");
+		Assert.True (Until (() => GameObject.Find ("MapScene") != null && Manager == null, 10f));
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void OutOfTurnsWithAContinueItemPlaysOnWithMoreTurns () {
+		Call (cb => API.PurchaseItem (cb, 1, 1, 1));
+		Assert.Equal (1, Num (301));
+		StartStage (1, 1);
+		Drag (7, 3, -60, 0);
+		Assert.True (Until (() => GameObject.Find ("WindowParent/ItemUseDialog(Clone)") != null, 30f));
+		Assert.Contains ("所持数 1", Screen ("WindowParent"));
+		Tap ("WindowParent/ItemUseDialog(Clone)/ContentRoot/BtnSelect");
+		Assert.True (Until (() => Label ("UI/LblLimit") == "5" && !Manager.pause, 10f));
+		Assert.Equal (PuzzleManager.Mode.PLAYING, Manager.mode);
+		Assert.Equal (0, Num (301));
+		DragAMove ();
+		Settle ();
+		Assert.Equal ("4", Label ("UI/LblLimit"));
+		Assert.DoesNotContain ("ended_", Output);
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void OutOfTurnsWithoutAContinueItemFailsAndTheRetryStartsTheStageAgain () {
+		for (int i = 0; i < 3; i++) Call (cb => API.PurchaseItem (cb, 1, 2, 1));
+		Assert.True (AppData.itemData.matsuTotal < 2);
+		StartStage (1, 1);
+		int life = AppData.lifeData.GetMyInfo ().life;
+		PuzzleManager first = Manager;
+		Drag (7, 3, -60, 0);
+		Assert.True (Until (() => GameObject.Find ("WindowParent/ItemUseDialog(Clone)") != null, 30f));
+		Assert.Contains ("所持数 0", Screen ("WindowParent"));
+		Tap ("WindowParent/ItemUseDialog(Clone)/ContentRoot/BtnSelect");
+		Assert.True (Until (() => GameObject.Find ("WindowParent/DialogS_OKC(Clone)") != null));
+		Assert.Contains ("ジュエルが足りません", Screen ("WindowParent"));
+		Tap ("WindowParent/DialogS_OKC(Clone)/ContentRoot/BtnCancel");
+		Assert.True (Until (() => GameObject.Find ("WindowParent/ItemUseDialog(Clone)") != null));
+		Tap ("WindowParent/ItemUseDialog(Clone)/ContentRoot/BtnCancel");
+		Assert.True (Until (() => GameObject.Find ("WindowParent/PuzzleFailedDialog(Clone)") != null));
+		Tap ("WindowParent/PuzzleFailedDialog(Clone)/ContentRoot/BtnSelect");
+		Assert.True (Until (() => GameObject.Find ("WindowParent/MapSelectedStageDialog/ContentRoot/BtnStart") != null));
+		Assert.Equal ("ステージ 1", Label ("WindowParent/MapSelectedStageDialog/ContentRoot/LblStage"));
+		Tap ("WindowParent/MapSelectedStageDialog/ContentRoot/BtnStart");
+		Assert.True (Until (() => Manager != null && Manager != first && Manager.isRunning, 10f));
+		Assert.Equal (life - 1, AppData.lifeData.GetMyInfo ().life);
+		Assert.Equal ("20", Label ("UI/LblLimit"));
+		Assert.DoesNotContain ("ended_faild", Output);
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+}

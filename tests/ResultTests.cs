@@ -1,0 +1,188 @@
+// The puzzle result as PuzzleScene opens it: stage 1-1-1 played to a clear with two stars (the layout's line of three
+// scores 150), reported with endPuzzle, then PuzzleResultMainDialog over the board.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using App.Common.Data;
+using App.Common.Global;
+using App.Map.Main;
+using App.Puzzle.Main;
+using LitJson;
+using Qualaro.Unity.Base;
+using Qualaro.Unity.Display;
+using Qualaro.Unity.Native;
+using Qualaro.Unity.Utils;
+using UnityEngine;
+using Xunit;
+
+public class ResultTests : GameTest {
+	const string DIALOG = "WindowParent/PuzzleResultMainDialog(Clone)/";
+
+	public ResultTests () {
+		QUALARO_NativeLink.Init ();
+		StartServer ();
+		API.InitData ();
+		string dir = QUALARO_AssetManager.dataPath + "assets/";
+		Directory.CreateDirectory (dir);
+		foreach (string file in new[] { URL.SQLITE_FILE_NAME, URL.SQLITE_USER_FILE_NAME })
+			File.WriteAllBytes (dir + file, new WWW (URL.CDN_ORIGIN + "assets/" + file).bytes);
+		API.GetInitializeDate (null);
+		EngineLoop.RunUntilIdle ();
+		API.CreateAccount (null, "0101", "リザルト", "");
+		EngineLoop.RunUntilIdle ();
+		API.ExecLogin (null);
+		EngineLoop.RunUntilIdle ();
+		// main character rare 1 (10% bonus), sub character rare 3 (30%)
+		API.SelectInitCharacter (null, 11001, 21002);
+		EngineLoop.RunUntilIdle ();
+		UnityEngine.Random.InitState (7);
+	}
+
+	static GameObject Find (string path) { return GameObject.Find (DIALOG + path); }
+	static string Label (string path) { return Find (path).GetComponent<UILabel> ().text; }
+	static int Score () { return int.Parse (Find ("LblScore").GetComponent<QUALARO_TextureLabel> ().text, NumberStyles.AllowThousands, CultureInfo.InvariantCulture); }
+	static bool Tappable (string path) { return Find (path).GetComponent<Collider2D> ().enabled; }
+
+	static bool Until (Func<bool> condition, float seconds = 20f) {
+		for (float t = 0; t < seconds; t += EngineLoop.FrameTime) {
+			EngineLoop.Frame ();
+			if (condition ()) return true;
+		}
+		return false;
+	}
+
+	int score;
+
+	/// <summary>Plays 1-1-1 with one turn to a clear at two stars until the result is up; gives the score with the character bonus.</summary>
+	int Clear () {
+		PuzzleLocalData data = MapSelectedStageDialog.CreateLocalData (1, 1, 1);
+		data.limit = 1;
+		data.score1 = 100;
+		data.score2 = 120;
+		data.score3 = 1000000;
+		AppData.SetPuzzleLocalData (data);
+		Load ("Puzzle");
+		Do ("wait 4");
+		Assert.True (UICamera.Drag (PuzzleManager.instance.fieldPresenter.GetPieceByPosition (7, 3).gameObject, new Vector2 (-60, 0)));
+		Assert.True (Until (() => Find ("") != null, 30f));
+		Assert.Contains ("puzzle ended_success", Output);
+		score = data.score;
+		Assert.Equal (11, data.achievement);
+		return score + (int)(score * 0.1f + score * 0.3f);
+	}
+
+	/// <summary>The clips' labels seen each frame from the start of the count until the buttons take taps.</summary>
+	HashSet<string> PlayToTheButtons () {
+		Assert.True (Until (() => Score () > score));
+		var seen = new HashSet<string> ();
+		Assert.True (Until (() => {
+			foreach (string clip in new[] { "Star1", "Star2", "Star3", "NewRecord" })
+				seen.Add (clip + ":" + Find (clip).GetComponent<QUALARO_MovieClipBehaviour> ().movieClip.currentLabel);
+			return Tappable ("BtnSelect") && Tappable ("BtnCancel");
+		}));
+		return seen;
+	}
+
+	[Fact]
+	public void AClearCountsTheScoreUpWithTheBonusLightsTheStarsAndShowsTheRecordAndRewards () {
+		int total = Clear ();
+		Assert.Equal ("21_matsu_01", Find ("MainChara").GetComponent<UISprite> ().spriteName);
+		Assert.Equal ("21_matsu_02", Find ("SubChara").GetComponent<UISprite> ().spriteName);
+		Assert.False (Tappable ("BtnSelect"));
+		string bonus = null;
+		Assert.True (Until (() => (bonus = GameObject.Find ("WindowParent/PuzzleResultBonusView(Clone)/LblBonus")?.GetComponent<QUALARO_TextureLabel> ().text) != null));
+		Until (() => false, 0.5f);
+		Assert.Equal (score, Score ());
+		HashSet<string> seen = PlayToTheButtons ();
+		Assert.Equal ((total - score).ToString ("#,0"), bonus);
+		Assert.Equal (total, Score ());
+		Assert.Contains ("Star1:Show", seen);
+		Assert.Contains ("Star2:Show", seen);
+		Assert.DoesNotContain ("Star3:Show", seen);
+		Assert.Contains ("NewRecord:Display", seen);
+		Assert.Equal (1, AppData.puzzleLocalData.highScore);
+
+		// two stars of 30 coins at rate 1.0; the first clear gives 200 coins and a bomb; the header shows the coins before the stars'
+		Assert.Equal (new[] { "クリア報酬", "", "60枚", "item_1005" }, Row ("Item0"));
+		Assert.Equal (new[] { "初クリア報酬!", "", "200枚", "item_1005" }, Row ("Item1"));
+		Assert.Equal (new[] { "初クリア報酬!", "", "1個", "item_201" }, Row ("Item2"));
+		Assert.Equal (1260, AppData.itemData.coin);
+		Assert.Equal ("1200", GameObject.Find ("Camera/HeaderFooterMainView(Clone)/Header/LblCoin").GetComponent<UILabel> ().text);
+		// the first clear always offers the reward video (ratio 100)
+		Assert.True (Tappable ("Balloon/BtnMovie"));
+		Assert.Equal ("動画を見て\nコイン 50個もらおう！", Label ("Balloon/CmBalloon/LblMessage"));
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	string[] Row (string item) {
+		return new[] { Label (item + "/LblClearBonus"), Label (item + "/LblClearBonusS"), Label (item + "/LblItemCnt"), Find (item + "/Icon").GetComponent<UISprite> ().spriteName };
+	}
+
+	[Fact]
+	public void ATapOnTheCountSkipsIt () {
+		int total = Clear ();
+		Assert.True (Until (() => Score () > score));
+		Assert.True (Score () < total);
+		Assert.True (UICamera.Tap (Find ("TouchEventObj")));
+		// the count's next step takes the skip, the one after ends the count (30 steps without it)
+		EngineLoop.Frame ();
+		EngineLoop.Frame ();
+		Assert.Equal (total, Score ());
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void BtnSelectOpensTheStageDialogAndReplaysTheStage () {
+		Clear ();
+		PlayToTheButtons ();
+		Assert.True (UICamera.Tap (Find ("BtnSelect")));
+		Do ("wait 2");
+		Assert.Null (Find (""));
+		GameObject stage = GameObject.Find ("WindowParent/MapSelectedStageDialog(Clone)");
+		Assert.True (stage.activeInHierarchy);
+		Assert.Equal ("ステージ 1", stage.transform.Find ("ContentRoot/LblStage").GetComponent<UILabel> ().text);
+		Assert.True (UICamera.Tap (stage.transform.Find ("ContentRoot/BtnStart").gameObject));
+		Assert.True (Until (() => PuzzleManager.instance != null && PuzzleManager.instance.mode == PuzzleManager.Mode.PLAYING));
+		Assert.Null (Find (""));
+		Assert.Equal (0, AppData.puzzleLocalData.score);
+		Assert.Equal (4, AppData.lifeData.GetMyInfo ().life);
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void BtnCancelLoadsTheMap () {
+		Clear ();
+		PlayToTheButtons ();
+		Assert.True (UICamera.Tap (Find ("BtnCancel")));
+		Do ("wait 1");
+		Assert.NotNull (GameObject.Find ("MapScene"));
+		Assert.Null (GameObject.Find ("PuzzleScene"));
+		Assert.Equal ("ステージ 1", GameObject.Find ("WindowParent/MapSelectedStageDialog/ContentRoot/LblStage").GetComponent<UILabel> ().text);
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void TheSavedProgressShowsTheStageCleared () {
+		Clear ();
+		StageInfo info = AppData.mapData.GetStageInfoById (1, 1, 1);
+		Assert.Equal (new[] { 1, 1, 11 }, new[] { info.open, info.clear, info.achievement });
+		info = AppData.mapData.GetStageInfoById (1, 1, 2);
+		Assert.Equal (new[] { 1, 0, 0 }, new[] { info.open, info.clear, info.achievement });
+
+		WWWForm form = new WWWForm ();
+		form.AddField ("user_id", AppSettings.userId.ToString ());
+		form.AddField ("category", "main");
+		form.AddField ("command", "getMainData");
+		JsonData reply = JsonMapper.ToObject (new WWW (URL.API_URL, form).text);
+		JsonData stage = Rows (reply["stage_info"]).First (r => (string)r["stage_id"] == "1");
+		Assert.Equal (new[] { "1", "11", score.ToString () }, new[] { (string)stage["clear"], (string)stage["achievement"], (string)stage["high_score"] });
+		Assert.Contains (Rows (reply["stage_info"]), r => (string)r["stage_id"] == "2" && (string)r["open"] == "1");
+		Assert.Equal ("2", (string)reply["episode_info"][0]["achievement"]);
+		Assert.Contains (Rows (reply["item_info"]), r => (string)r["item_id"] == "1005" && (string)r["num"] == "1260");
+		Assert.Contains (Rows (reply["item_info"]), r => (string)r["item_id"] == "201" && (string)r["num"] == "2");
+	}
+
+	static IEnumerable<JsonData> Rows (JsonData list) { for (int i = 0; i < list.Count; i++) yield return list[i]; }
+}
