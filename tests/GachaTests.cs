@@ -40,7 +40,14 @@ public class GachaTests : GameTest {
 
 	[Fact]
 	public void TheThreeTabsShowTheirPagesWithTheBalance () {
-		Load ("Gacha");
+		// as the player does: a new player registers in the Title scene, then "load Gacha"
+		AppSettings.userId = -1;
+		Load ("Title");
+		Do ("wait 6");
+		Do ("tap TitleMainView/Panel/BtnStart");
+		Do ("type WindowParent/RegNewDialog/ContentRoot/InputNickname ミナト");
+		Do ("tap WindowParent/RegNewDialog/ContentRoot/BtnOK");
+		Do ("load Gacha");
 		Assert.Contains ("LblCost \"所持数：1000枚\"", Screen (NORMAL));
 		Assert.Contains ("Icon [item_1005]", Screen (NORMAL));
 		Assert.Contains ("Badge [icon_new]", Screen (MAIN + "Ticket"));

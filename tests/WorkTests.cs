@@ -158,7 +158,7 @@ public class WorkTests : GameTest {
 		int coins = 0;
 		// GetLoginBonusData and GetPresentList keep nothing: the callers read their answers
 		var checks = new List<(string button, Action check)> {
-			("ExecLogin", () => coins = num (1005)),
+			("ExecLogin", () => { Assert.Equal ("テスト", AppData.userData.GetMyInfo ().nickname); coins = num (1005); }),
 			("ChangeUserData", () => Assert.Equal ("i", AppData.userData.GetMyInfo ().nickname)),
 			("GetLoginBonusData", null),
 			("ExecLoginBonus", () => Assert.Equal (coins += 100, num (1005))),
@@ -185,8 +185,10 @@ public class WorkTests : GameTest {
 		foreach (string button in new[] { "PurchaseMatsu", "SearchFriend", "ExecFriendCommand", "UseItemsEvolution", "HealLife", "CreateAccount", "SelectInitCharacter" }) {
 			Do ("tap MainTestView/" + button);
 			Assert.Contains ("再送信しますか？", Screen ("WindowParent/DialogErrorRetry(Clone)"));
+			ErrorDialog dialog = GameObject.Find ("WindowParent/DialogErrorRetry(Clone)").GetComponent<ErrorDialog> ();
 			Do ("tap WindowParent/DialogErrorRetry(Clone)/ContentRoot/BtnCancel");
-			Assert.Null (GameObject.Find ("WindowParent/DialogErrorRetry(Clone)"));
+			Assert.False (dialog.isLastTapOk);
+			Assert.True (dialog == null);
 		}
 		Assert.Empty (EngineLoop.Exceptions);
 	}

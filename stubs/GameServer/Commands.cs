@@ -64,7 +64,8 @@ public partial class Game
 		info["friend_code"] = "U" + id.ToString("D7");
 		var user = _users[id] = NewUser(new JsonObject { ["user_info"] = info });
 		user["account"]["birthday"] = q.S("birthday") ?? "";
-		q.reply["user_info"] = info.DeepClone();
+		q.user = user;
+		MainData(q);
 		q.reply["user_seq"] = S(user["account"], "take_over_num");
 	}
 

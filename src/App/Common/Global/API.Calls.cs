@@ -331,7 +331,7 @@ public partial class API {
 		};
 
 		_Send("account", "createAccount", parameters, callback, delegate(JsonData jsonData) {
-			AppData.userData.SetMyUserInfoFromJson(jsonData["user_info"]);
+			_SetMainData(jsonData);
 			AppSettings.userId = AppData.userData.GetMyInfo().userId;
 			AppSettings.takeOverNum = AppData.Int(jsonData, "user_seq");
 		}, () => CreateAccount(callback, birthday, nickname, introduction));

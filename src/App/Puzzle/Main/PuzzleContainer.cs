@@ -39,7 +39,7 @@ namespace App.Puzzle.Main {
 			else if (target.name.Equals("BtnShuffle")) {
 				QUALARO_EventManager.GetDefault().Post(new QUALARO_Event { key = "reward_shuffle" });
 			}
-			else if (target.name.Equals("BtnClose")) {
+			else if (target.name.Equals("BtnClose") && PuzzleManager.instance.isModeItemSelect) {
 				PuzzleManager.instance.FinishUseItem();
 			}
 		}
