@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using App.Common.Data;
 using App.Common.Global;
-using Qualaro.Unity.Native;
 using Qualaro.Unity.Net;
 using Qualaro.Unity.Utils;
 using UnityEngine;
@@ -15,18 +14,10 @@ using NC = Qualaro.Unity.Net.QUALARO_NetConnection;
 public class ApiTests : GameTest {
 	readonly List<API.Result> results = new List<API.Result> ();
 
-	public ApiTests () {
-		QUALARO_NativeLink.Init ();
-		StartServer ();
-		// the user SQLite file, downloaded by the Title scene before login
-		Directory.CreateDirectory (Path.Combine (dataDir, "assets"));
-		File.WriteAllBytes (Path.Combine (dataDir, "assets", URL.SQLITE_USER_FILE_NAME), new WWW (URL.CDN_ORIGIN + "assets/" + URL.SQLITE_USER_FILE_NAME).bytes);
-		QUALARO_Singleton<AppData>.instance.severVersion = false;
-		API.InitData ();
-	}
+	// the user SQLite file only: the master one is the download under test
+	public ApiTests () { StartGame (false); }
 
-	void Call (Action<API.ResponseCallback> call) { call ((r, nc) => results.Add (r)); EngineLoop.RunUntilIdle (); }
-	void AsUser (int id, int seq) { AppSettings.userId = id; AppSettings.takeOverNum = seq; }
+	new void Call (Action<API.ResponseCallback> call) { call ((r, nc) => results.Add (r)); EngineLoop.RunUntilIdle (); }
 
 	[Fact]
 	public void NewAccountLogsInAndHoldsTheUserItemsAndLivesTheServerSent () {
@@ -176,17 +167,11 @@ public class ApiTests : GameTest {
 	[InlineData ("\"app_version\":\"1.0.0\"", "\"app_version\":\"2.0.0\"", "UpdateMainte3")]
 	public void ServerSettingsStopTheCallWithTheirDialog (string setting, string changed, string shown) {
 		StopServer ();
-		string dir = Directory.CreateDirectory (Path.Combine (dataDir, "server")).FullName, data = Path.Combine (AppContext.BaseDirectory, "data");
-		foreach (string f in new[] { "master.sql", "user.sql", "seed.json" })
-			File.WriteAllText (Path.Combine (dir, f), File.ReadAllText (Path.Combine (data, f)).Replace (setting, changed));
-		var server = GameServerHost.Start ("http://127.0.0.1:0", dir);
-		try {
-			Environment.SetEnvironmentVariable ("GAME_SERVER_URL", server.Urls.First () + "/");
-			AsUser (1, 0);
-			Call (cb => API.GetMainData (cb));
-			Assert.Contains (shown, Screen ());
-			Assert.DoesNotContain ("DialogErrorRetry", Screen ());
-			Assert.Empty (results);
-		} finally { server.StopAsync ().GetAwaiter ().GetResult (); }
+		StartServer (setting, changed);
+		AsUser (1, 0);
+		Call (cb => API.GetMainData (cb));
+		Assert.Contains (shown, Screen ());
+		Assert.DoesNotContain ("DialogErrorRetry", Screen ());
+		Assert.Empty (results);
 	}
 }

@@ -94,8 +94,6 @@ public class CharacterTests : GameTest {
 		Assert.DoesNotContain ("rare01", Screen ("Opened"));
 	}
 
-// CharacterDetail compiles once MapSelectedStageDialog has OpenDetailDilog(int); then drop this #if and its Compile Remove line.
-#if CHARACTER_DETAIL
 	[Fact]
 	public void DetailCardShowsNameSkillAndGaugeAndATapOpensTheDetail () {
 		CharacterList list = new GameObject ("CharacterList").AddComponent<CharacterList> ();
@@ -110,9 +108,20 @@ public class CharacterTests : GameTest {
 		Assert.Contains ("タテ一列を消す", Screen ("WindowParent"));
 		Assert.DoesNotContain ("LoadingSpinner", Screen ());
 		Assert.True (CharacterShownInDetailHistory.IsAlreadyShownInDetail (21001));
+
+		// the stage dialog's cards: the player's main and sub character, a tap opens the detail
+		Load ("Map");
+		string stage = Screen ("WindowParent/MapSelectedStageDialog/ContentRoot").Replace ("\r", "");
+		Assert.Contains ("CharaMain\n    Thumbnail [11001-1]", stage);
+		Assert.Contains ("CharaSub\n    Thumbnail [21001-1]", stage);
+		Assert.Contains ("Frame [40_flame_sub]", stage);
+		Assert.DoesNotContain ("SprName", stage);
+		Do ("tap WindowParent/MapSelectedStageDialog/ContentRoot/CharaMain");
+		Assert.Contains ("LblTitle \"レッド\"", Screen ("WindowParent"));
+		Assert.DoesNotContain ("LoadingSpinner", Screen ());
+		Assert.Empty (EngineLoop.Exceptions);
 	}
 
-#endif
 	[Fact]
 	public void EvolutionShowsTheOldFormTelopNewFormAndPanelAndIsDoneAfterOk () {
 		Download ();

@@ -1,31 +1,21 @@
 // The Friend scene: approval list, approve / refuse, the friend detail's heart and the cancel confirm, against the server stand-in.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text.RegularExpressions;
 using App.Common.Data;
 using App.Common.Global;
-using Qualaro.Unity.Native;
 using Qualaro.Unity.Utils;
 using UnityEngine;
 using Xunit;
 
 public class FriendTests : GameTest {
 	const string LIST = "WindowParent/FriendApprovalDialog(Clone)/", CONFIRM = LIST + "ConfirmDialog/ContentRoot/";
-	readonly List<API.Result> results = new List<API.Result> ();
 
 	public FriendTests () {
-		QUALARO_NativeLink.Init ();
-		StartServer ();
-		Directory.CreateDirectory (Path.Combine (dataDir, "assets"));
-		File.WriteAllBytes (Path.Combine (dataDir, "assets", URL.SQLITE_USER_FILE_NAME), new WWW (URL.CDN_ORIGIN + "assets/" + URL.SQLITE_USER_FILE_NAME).bytes);
-		QUALARO_Singleton<AppData>.instance.severVersion = false;
-		API.InitData ();
-		Call (cb => API.CreateAccount (cb, "0101", "ミナ", ""));
-		Call (cb => API.ExecLogin (cb));
+		StartGame (false);
+		LogIn ("ミナ", false);
 	}
 
-	void Call (Action<API.ResponseCallback> call) { call ((r, nc) => results.Add (r)); EngineLoop.RunUntilIdle (); }
 	void Tap (string path) { Do ("tap " + path); Do ("wait 1"); }
 	int Rows () { return Regex.Matches (Screen (LIST + "ContentRoot/ScrollView/Grid"), "FriendApprovalItem\\d\\d").Count; }
 	List<int> ServerRows (int kind) {

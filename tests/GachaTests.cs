@@ -1,9 +1,7 @@
 // The Gacha scene: tabs with their balances, confirmed draws, shortages, the daily draw and the detail page, against the server stand-in.
-using System;
 using System.IO;
 using App.Common.Data;
 using App.Common.Global;
-using Qualaro.Unity.Native;
 using Qualaro.Unity.Utils;
 using UnityEngine;
 using Xunit;
@@ -11,22 +9,13 @@ using Xunit;
 public class GachaTests : GameTest {
 	const string MAIN = "GachaMainView/", EXEC = "WindowParent/GachaExecDialog(Clone)/ContentRoot/", RESULT = "WindowParent/DialogM_OK(Clone)/ContentRoot/";
 	const string NORMAL = MAIN + "Normal/Pages/Grid/page_1/", PREMIUM = MAIN + "Premium/Pages/";
-	API.Result last;
 
 	public GachaTests () {
-		QUALARO_NativeLink.Init ();
-		StartServer ();
 		// the user SQLite file the Title scene downloads (login writes the map data into it)
-		Directory.CreateDirectory (Path.Combine (dataDir, "assets"));
-		File.WriteAllBytes (Path.Combine (dataDir, "assets", URL.SQLITE_USER_FILE_NAME), new WWW (URL.CDN_ORIGIN + "assets/" + URL.SQLITE_USER_FILE_NAME).bytes);
-		QUALARO_Singleton<AppData>.instance.severVersion = false;
-		API.InitData ();
-		Call (cb => API.GetInitializeDate (cb));
-		Call (cb => API.CreateAccount (cb, "0101", "ミナ", ""));
-		Call (cb => API.ExecLogin (cb));
+		StartGame (false);
+		LogIn ("ミナ");
 	}
 
-	void Call (Action<API.ResponseCallback> call) { call ((r, nc) => last = r); EngineLoop.RunUntilIdle (); }
 	void Tap (string path) { Do ("tap " + path); Do ("wait 1"); Assert.Empty (EngineLoop.Exceptions); }
 	// the stage tutorials done, so 10-draws, the daily draw and the detail page react
 	void EndTutorial () { Call (cb => API.ChangeUserData (cb, 1, AppData.userData.GetMyInfo (), -1, -1, 7)); }
@@ -123,7 +112,6 @@ public class GachaTests : GameTest {
 	public void TheDailyDrawIsDisabledAfterUseOnTheSameDay () {
 		EndTutorial ();
 		Call (cb => API.PurchaseMatsu (cb, 1, "{\"productId\":\"jewel_010\",\"purchaseState\":\"0\",\"purchaseToken\":\"gacha-test\"}"));
-		Assert.Equal (API.Result.SUCCESS, last);
 		Load ("Gacha");
 		Tap (MAIN + "TabPremium");
 		Assert.Contains ("BtnPlay1dayGacha <Idling>", Screen (PREMIUM + "Daily"));

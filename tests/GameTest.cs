@@ -2,7 +2,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using App.Common.Data;
+using App.Common.Global;
 using Microsoft.AspNetCore.Builder;
+using Qualaro.Unity.Native;
 using Qualaro.Unity.Utils;
 using UnityEngine;
 using Xunit;
@@ -23,9 +26,15 @@ public abstract class GameTest : IDisposable {
 		QUALARO_TouchInterceptor.UnlockAll ();
 	}
 
-	/// <summary>Starts a fresh game server stand-in on a free port and points the game at it.</summary>
-	protected string StartServer () {
-		server = GameServerHost.Start ("http://127.0.0.1:0");
+	/// <summary>Starts a fresh game server stand-in on a free port and points the game at it; with from, its data files have from replaced by to.</summary>
+	protected string StartServer (string from = null, string to = null) {
+		string dir = null;
+		if (from != null) {
+			dir = Directory.CreateDirectory (Path.Combine (dataDir, "server")).FullName;
+			foreach (string f in new[] { "master.sql", "user.sql", "seed.json" })
+				File.WriteAllText (Path.Combine (dir, f), File.ReadAllText (Path.Combine (AppContext.BaseDirectory, "data", f)).Replace (from, to));
+		}
+		server = GameServerHost.Start ("http://127.0.0.1:0", dir);
 		string url = server.Urls.First () + "/";
 		Environment.SetEnvironmentVariable ("GAME_SERVER_URL", url);
 		return url;
@@ -35,6 +44,50 @@ public abstract class GameTest : IDisposable {
 		server.StopAsync ().GetAwaiter ().GetResult ();
 		server.DisposeAsync ().AsTask ().GetAwaiter ().GetResult ();
 		server = null;
+	}
+
+	/// <summary>The SQLite files the Title scene downloads (the master one unless not), saved under dataPath/assets.</summary>
+	protected static void DownloadSqlite (bool master = true) {
+		string dir = QUALARO_AssetManager.dataPath + "assets/";
+		Directory.CreateDirectory (dir);
+		foreach (string file in master ? new[] { URL.SQLITE_FILE_NAME, URL.SQLITE_USER_FILE_NAME } : new[] { URL.SQLITE_USER_FILE_NAME })
+			File.WriteAllBytes (dir + file, new WWW (URL.CDN_ORIGIN + "assets/" + file).bytes);
+	}
+
+	/// <summary>The game before login: the native link, the server (unless one runs), the SQLite files, empty data.</summary>
+	protected void StartGame (bool master = true) {
+		QUALARO_NativeLink.Init ();
+		if (server == null) StartServer ();
+		DownloadSqlite (master);
+		QUALARO_Singleton<AppData>.instance.severVersion = false;
+		API.InitData ();
+	}
+
+	protected static void AsUser (int id, int seq = 0) { AppSettings.userId = id; AppSettings.takeOverNum = seq; }
+
+	/// <summary>Logs in as a new account of that nickname, or as user 1 (null); masters: GetInitializeDate first, as the Title scene does.</summary>
+	protected static void LogIn (string nickname, bool masters = true) {
+		if (nickname == null) AsUser (1);
+		if (masters) Call (cb => API.GetInitializeDate (cb));
+		if (nickname != null) Call (cb => API.CreateAccount (cb, "0101", nickname, ""));
+		Call (cb => API.ExecLogin (cb));
+	}
+
+	/// <summary>Sends the call and runs until idle; it must succeed.</summary>
+	protected static void Call (Action<API.ResponseCallback> call) {
+		API.Result? result = null;
+		call ((r, nc) => result = r);
+		EngineLoop.RunUntilIdle ();
+		Assert.Equal (API.Result.SUCCESS, result);
+	}
+
+	/// <summary>Runs frames until the condition holds (true) or the time is up (false).</summary>
+	protected static bool Until (Func<bool> condition, float seconds = 6f) {
+		for (float t = 0; t < seconds; t += EngineLoop.FrameTime) {
+			EngineLoop.Frame ();
+			if (condition ()) return true;
+		}
+		return false;
 	}
 
 	/// <summary>Everything the game printed so far.</summary>

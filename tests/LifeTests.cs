@@ -5,26 +5,14 @@ using App.Common.Data;
 using App.Common.Global;
 using Qualaro.Unity.Native;
 using Qualaro.Unity.Native.Module;
-using Qualaro.Unity.Utils;
 using Qualaro.Utils;
 using UnityEngine;
 using Xunit;
 
 public class LifeTests : GameTest {
 	public LifeTests () {
-		QUALARO_NativeLink.Init ();
-		StartServer ();
-		QUALARO_Singleton<AppData>.instance.severVersion = false;
-		API.InitData ();
-		AppSettings.userId = 1;
-		AppSettings.takeOverNum = 0;
-	}
-
-	void Call (Action<API.ResponseCallback> call) {
-		API.Result? result = null;
-		call ((r, nc) => result = r);
-		EngineLoop.RunUntilIdle ();
-		Assert.Equal (API.Result.SUCCESS, result);
+		StartGame ();
+		AsUser (1);
 	}
 
 	void StartPuzzles (int count) {

@@ -1,29 +1,14 @@
 // MapData over the master and user SQLite files that the game downloads from the server stand-in's CDN.
-using System.IO;
 using App.Common.Data;
 using App.Common.Global;
 using LitJson;
-using Qualaro.Unity.Native;
 using Qualaro.Unity.Net;
 using Qualaro.Unity.Utils;
 using UnityEngine;
 using Xunit;
 
 public class MapDataTests : GameTest {
-	public MapDataTests () {
-		QUALARO_NativeLink.Init ();
-		StartServer ();
-		API.InitData ();
-		// as TitleScene.GetSqliteFile: GET <cdn>/assets/<file>, saved under dataPath/assets
-		string dir = QUALARO_AssetManager.dataPath + "assets/";
-		Directory.CreateDirectory (dir);
-		foreach (string file in new[] { URL.SQLITE_FILE_NAME, URL.SQLITE_USER_FILE_NAME })
-			QUALARO_NetConnection.Create (QUALARO_NetConnection.RequestType.GET, URL.CDN_ORIGIN + "assets/" + file, null, (type, target) => {
-				if (type == QUALARO_NetConnection.EventType.FINISHED && target.isSuccess)
-					File.WriteAllBytes (dir + Path.GetFileName (target.www.url), target.www.bytes);
-			}).Request ();
-		EngineLoop.RunUntilIdle ();
-	}
+	public MapDataTests () { StartGame (); }
 
 	[Fact]
 	public void MasterQueriesGiveTheSeededRows () {
@@ -47,10 +32,7 @@ public class MapDataTests : GameTest {
 
 	[Fact]
 	public void EndPuzzleChangesTheStageRows () {
-		API.CreateAccount (null, "0101", "マップ", "");
-		EngineLoop.RunUntilIdle ();
-		API.ExecLogin (null);
-		EngineLoop.RunUntilIdle ();
+		LogIn ("マップ", false);
 		Assert.Null (AppData.mapData.GetStageInfoById (1, 1, 2));
 		Assert.Equal (1, AppData.mapData.GetSeasonInfosByType (1)[0].seasonId);
 

@@ -1,5 +1,4 @@
 // The start: the player loads a scene, answers tree and quit.
-using System;
 using System.IO;
 using Xunit;
 

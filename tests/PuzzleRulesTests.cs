@@ -3,13 +3,11 @@
 // covers and through a cage), B drags (5,6) down (a line beside the fence, the concrete and the item box), C drags (5,5)
 // left (a line beside the erosion). The other jobs play stage 1-1-1 of PuzzleTests.
 using System;
-using System.IO;
 using System.Linq;
 using App.Common.Data;
 using App.Common.Global;
 using App.Map.Main;
 using App.Puzzle.Main;
-using Qualaro.Unity.Native;
 using Qualaro.Unity.Net;
 using Qualaro.Unity.Utils;
 using UnityEngine;
@@ -17,28 +15,9 @@ using Xunit;
 
 public class PuzzleRulesTests : GameTest {
 	public PuzzleRulesTests () {
-		QUALARO_NativeLink.Init ();
-		StartServer ();
-		API.InitData ();
-		string dir = QUALARO_AssetManager.dataPath + "assets/";
-		Directory.CreateDirectory (dir);
-		foreach (string file in new[] { URL.SQLITE_FILE_NAME, URL.SQLITE_USER_FILE_NAME })
-			QUALARO_NetConnection.Create (QUALARO_NetConnection.RequestType.GET, URL.CDN_ORIGIN + "assets/" + file, null, (type, target) => {
-				if (type == QUALARO_NetConnection.EventType.FINISHED && target.isSuccess)
-					File.WriteAllBytes (dir + Path.GetFileName (target.www.url), target.www.bytes);
-			}).Request ();
-		EngineLoop.RunUntilIdle ();
-		Call (cb => API.GetInitializeDate (cb));
-		Call (cb => API.CreateAccount (cb, "0101", "パズル", ""));
-		Call (cb => API.ExecLogin (cb));
+		StartGame ();
+		LogIn ("パズル");
 		UnityEngine.Random.InitState (7);
-	}
-
-	static void Call (Action<API.ResponseCallback> call) {
-		API.Result result = API.Result.ERROR;
-		call ((r, c) => result = r);
-		EngineLoop.RunUntilIdle ();
-		Assert.Equal (API.Result.SUCCESS, result);
 	}
 
 	static PuzzleManager Manager { get { return PuzzleManager.instance; } }
@@ -92,14 +71,6 @@ public class PuzzleRulesTests : GameTest {
 	/// <summary>A tap as soon as touch is back (taps lock it for a moment).</summary>
 	static void Tap (GameObject go) { Assert.True (Until (() => UICamera.Tap (go))); }
 	static void Tap (string path) { Tap (GameObject.Find (path)); }
-
-	static bool Until (Func<bool> condition, float seconds = 6f) {
-		for (float t = 0; t < seconds; t += EngineLoop.FrameTime) {
-			EngineLoop.Frame ();
-			if (condition ()) return true;
-		}
-		return false;
-	}
 
 	static void Settle () {
 		Assert.True (Until (() => !Manager.fieldPresenter.isActing && !Manager.pause, 30f));

@@ -1,9 +1,7 @@
 // The puzzle result as PuzzleScene opens it: stage 1-1-1 played to a clear with two stars (the layout's line of three
 // scores 150), reported with endPuzzle, then PuzzleResultMainDialog over the board.
-using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using App.Common.Data;
 using App.Common.Global;
@@ -12,7 +10,6 @@ using App.Puzzle.Main;
 using LitJson;
 using Qualaro.Unity.Base;
 using Qualaro.Unity.Display;
-using Qualaro.Unity.Native;
 using Qualaro.Unity.Utils;
 using UnityEngine;
 using Xunit;
@@ -21,22 +18,10 @@ public class ResultTests : GameTest {
 	const string DIALOG = "WindowParent/PuzzleResultMainDialog(Clone)/";
 
 	public ResultTests () {
-		QUALARO_NativeLink.Init ();
-		StartServer ();
-		API.InitData ();
-		string dir = QUALARO_AssetManager.dataPath + "assets/";
-		Directory.CreateDirectory (dir);
-		foreach (string file in new[] { URL.SQLITE_FILE_NAME, URL.SQLITE_USER_FILE_NAME })
-			File.WriteAllBytes (dir + file, new WWW (URL.CDN_ORIGIN + "assets/" + file).bytes);
-		API.GetInitializeDate (null);
-		EngineLoop.RunUntilIdle ();
-		API.CreateAccount (null, "0101", "リザルト", "");
-		EngineLoop.RunUntilIdle ();
-		API.ExecLogin (null);
-		EngineLoop.RunUntilIdle ();
+		StartGame ();
+		LogIn ("リザルト");
 		// main character rare 1 (10% bonus), sub character rare 3 (30%)
-		API.SelectInitCharacter (null, 11001, 21002);
-		EngineLoop.RunUntilIdle ();
+		Call (cb => API.SelectInitCharacter (cb, 11001, 21002));
 		UnityEngine.Random.InitState (7);
 	}
 
@@ -44,14 +29,6 @@ public class ResultTests : GameTest {
 	static string Label (string path) { return Find (path).GetComponent<UILabel> ().text; }
 	static int Score () { return int.Parse (Find ("LblScore").GetComponent<QUALARO_TextureLabel> ().text, NumberStyles.AllowThousands, CultureInfo.InvariantCulture); }
 	static bool Tappable (string path) { return Find (path).GetComponent<Collider2D> ().enabled; }
-
-	static bool Until (Func<bool> condition, float seconds = 20f) {
-		for (float t = 0; t < seconds; t += EngineLoop.FrameTime) {
-			EngineLoop.Frame ();
-			if (condition ()) return true;
-		}
-		return false;
-	}
 
 	int score;
 
@@ -75,13 +52,13 @@ public class ResultTests : GameTest {
 
 	/// <summary>The clips' labels seen each frame from the start of the count until the buttons take taps.</summary>
 	HashSet<string> PlayToTheButtons () {
-		Assert.True (Until (() => Score () > score));
+		Assert.True (Until (() => Score () > score, 20f));
 		var seen = new HashSet<string> ();
 		Assert.True (Until (() => {
 			foreach (string clip in new[] { "Star1", "Star2", "Star3", "NewRecord" })
 				seen.Add (clip + ":" + Find (clip).GetComponent<QUALARO_MovieClipBehaviour> ().movieClip.currentLabel);
 			return Tappable ("BtnSelect") && Tappable ("BtnCancel");
-		}));
+		}, 20f));
 		return seen;
 	}
 
@@ -92,7 +69,7 @@ public class ResultTests : GameTest {
 		Assert.Equal ("21_matsu_02", Find ("SubChara").GetComponent<UISprite> ().spriteName);
 		Assert.False (Tappable ("BtnSelect"));
 		string bonus = null;
-		Assert.True (Until (() => (bonus = GameObject.Find ("WindowParent/PuzzleResultBonusView(Clone)/LblBonus")?.GetComponent<QUALARO_TextureLabel> ().text) != null));
+		Assert.True (Until (() => (bonus = GameObject.Find ("WindowParent/PuzzleResultBonusView(Clone)/LblBonus")?.GetComponent<QUALARO_TextureLabel> ().text) != null, 20f));
 		Until (() => false, 0.5f);
 		Assert.Equal (score, Score ());
 		HashSet<string> seen = PlayToTheButtons ();
@@ -123,7 +100,7 @@ public class ResultTests : GameTest {
 	[Fact]
 	public void ATapOnTheCountSkipsIt () {
 		int total = Clear ();
-		Assert.True (Until (() => Score () > score));
+		Assert.True (Until (() => Score () > score, 20f));
 		Assert.True (Score () < total);
 		Assert.True (UICamera.Tap (Find ("TouchEventObj")));
 		// the count's next step takes the skip, the one after ends the count (30 steps without it)
@@ -144,7 +121,7 @@ public class ResultTests : GameTest {
 		Assert.True (stage.activeInHierarchy);
 		Assert.Equal ("ステージ 1", stage.transform.Find ("ContentRoot/LblStage").GetComponent<UILabel> ().text);
 		Assert.True (UICamera.Tap (stage.transform.Find ("ContentRoot/BtnStart").gameObject));
-		Assert.True (Until (() => PuzzleManager.instance != null && PuzzleManager.instance.mode == PuzzleManager.Mode.PLAYING));
+		Assert.True (Until (() => PuzzleManager.instance != null && PuzzleManager.instance.mode == PuzzleManager.Mode.PLAYING, 20f));
 		Assert.Null (Find (""));
 		Assert.Equal (0, AppData.puzzleLocalData.score);
 		Assert.Equal (4, AppData.lifeData.GetMyInfo ().life);

@@ -1,14 +1,11 @@
 // Rewarded videos (AppReward's offers, the ads stand-in, the server's claim), the review prompt and the update wall.
-using System;
 using System.IO;
 using System.Linq;
 using App.Common.Data;
 using App.Common.Dialog;
 using App.Common.Global;
 using LitJson;
-using Microsoft.AspNetCore.Builder;
 using Qualaro.Unity.Display.Window;
-using Qualaro.Unity.Native;
 using Qualaro.Unity.Net;
 using Qualaro.Unity.Utils;
 using UnityEngine;
@@ -18,40 +15,12 @@ public class RewardTests : GameTest {
 	const string WP = "WindowParent/";
 	int? result;
 
-	void Call (Action<API.ResponseCallback> call) {
-		API.Result? r = null;
-		call ((res, nc) => r = res);
-		EngineLoop.RunUntilIdle ();
-		Assert.Equal (API.Result.SUCCESS, r);
-	}
-
 	int Count (string s) { return Output.Split (s).Length - 1; }
 
-	/// <summary>A server whose data files have from replaced by to, in place of StartServer.</summary>
-	void StartServerWith (string from, string to) {
-		string dir = Directory.CreateDirectory (Path.Combine (dataDir, "server")).FullName, data = Path.Combine (AppContext.BaseDirectory, "data");
-		foreach (string f in new[] { "master.sql", "user.sql", "seed.json" })
-			File.WriteAllText (Path.Combine (dir, f), File.ReadAllText (Path.Combine (data, f)).Replace (from, to));
-		own = GameServerHost.Start ("http://127.0.0.1:0", dir);
-		Environment.SetEnvironmentVariable ("GAME_SERVER_URL", own.Urls.First () + "/");
-	}
-	WebApplication own;
-	public override void Dispose () { own?.StopAsync ().GetAwaiter ().GetResult (); base.Dispose (); }
-
 	/// <summary>User 1 logged in, with the masters and the SQLite files the Title scene fetches.</summary>
-	void LogIn (bool start = true) {
-		QUALARO_NativeLink.Init ();
-		if (start) StartServer ();
-		string dir = QUALARO_AssetManager.dataPath + "assets/";
-		Directory.CreateDirectory (dir);
-		foreach (string file in new[] { URL.SQLITE_FILE_NAME, URL.SQLITE_USER_FILE_NAME })
-			File.WriteAllBytes (dir + file, new WWW (URL.CDN_ORIGIN + "assets/" + file).bytes);
-		QUALARO_Singleton<AppData>.instance.severVersion = false;
-		API.InitData ();
-		AppSettings.userId = 1;
-		AppSettings.takeOverNum = 0;
-		Call (cb => API.GetInitializeDate (cb));
-		Call (cb => API.ExecLogin (cb));
+	void LogInUser1 () {
+		StartGame ();
+		LogIn (null);
 		SqliteDatabase db = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
 		db.SetSqliteDatabase (URL.SQLITE_FILE_NAME);
 		AppData.itemData.SetGroupMastersFromSql (db.ExecuteQuery ("select * from item_group_mst"));
@@ -70,7 +39,7 @@ public class RewardTests : GameTest {
 
 	[Fact]
 	public void PuzzleStartOfferAcceptedPlaysTheVideoAndGivesAStartItem () {
-		LogIn ();
+		LogInUser1 ();
 		int[] before = { Items (201), Items (202), Items (203) };
 		AppReward.ShouldShowPuzzleStartReward (1, 1, 1);
 		AppReward.PlayForPuzzleStart (r => result = r);
@@ -97,7 +66,7 @@ public class RewardTests : GameTest {
 
 	[Fact]
 	public void PuzzleStartOfferDeclinedPlaysNothing () {
-		LogIn ();
+		LogInUser1 ();
 		AppReward.ShouldShowPuzzleStartReward (1, 1, 1);
 		AppReward.PlayForPuzzleStart (r => result = r);
 		EngineLoop.RunUntilIdle ();
@@ -111,8 +80,8 @@ public class RewardTests : GameTest {
 	[Fact]
 	public void VideoWithNoAdUnitShowsTheSorryDialog () {
 		// the server lists no ad unit for the puzzle start and none for the common place
-		StartServerWith ("(0, 'reward-common'), (1, 'reward-start'), ", "");
-		LogIn (false);
+		StartServer ("(0, 'reward-common'), (1, 'reward-start'), ", "");
+		LogInUser1 ();
 		AppReward.ShouldShowPuzzleStartReward (1, 1, 1);
 		AppReward.PlayForPuzzleStart (r => result = r);
 		EngineLoop.RunUntilIdle ();
@@ -146,7 +115,7 @@ public class RewardTests : GameTest {
 
 	[Fact]
 	public void ShuffleRetryResultAndLoginBonusOffersShowTheirTitlesAndItems () {
-		LogIn ();
+		LogInUser1 ();
 		Load ("Friend");
 		Call (cb => API.StartPuzzle (cb, 1, 1, 1, 0, 0, 0, 0, 0));
 		Assert.Equal (4, AppData.lifeData.GetMyInfo ().life);
@@ -211,7 +180,7 @@ public class RewardTests : GameTest {
 
 	[Fact]
 	public void ReviewStarsLeadToTheStoreAndTheThanksAndTheOtherAnswersAreKept () {
-		LogIn ();
+		LogInUser1 ();
 		OpenReview (false);
 		Assert.False (GameObject.Find (REV + "Review").GetComponent<BoxCollider2D> ().enabled);
 		Do ("tap " + REV + "Star5");
@@ -255,7 +224,7 @@ public class RewardTests : GameTest {
 
 	[Fact]
 	public void UpdateWallOpensTheStoreOnATap () {
-		StartServerWith ("\"app_version\":\"1.0.0\"", "\"app_version\":\"2.0.0\"");
+		StartServer ("\"app_version\":\"1.0.0\"", "\"app_version\":\"2.0.0\"");
 		API.InitData ();
 		AppSettings.userId = 1;
 		API.GetMainData ((r, nc) => { });

@@ -21,9 +21,7 @@ public class WorkTests : GameTest {
 	void Start (string scene, bool settle = true) {
 		StartServer ();
 		AppSettings.userId = 1;
-		Directory.CreateDirectory (Path.Combine (dataDir, "assets"));
-		foreach (string file in new[] { URL.SQLITE_FILE_NAME, URL.SQLITE_USER_FILE_NAME })
-			File.WriteAllBytes (Path.Combine (dataDir, "assets", file), new WWW (URL.CDN_ORIGIN + "assets/" + file).bytes);
+		DownloadSqlite ();
 		// a fresh app start: no scene replaced yet (an earlier test in this process may have)
 		typeof (QualaroUnity.SceneManager).GetProperty ("isFirstScene").SetValue (QualaroUnity.sceneManager, true);
 		if (settle) Load (scene); else SceneManager.LoadNow (scene);

@@ -4,6 +4,8 @@ using UnityEngine;
 using Qualaro.Unity.Display.Window;
 using Qualaro.Unity.Utils;
 using App.Common.Data;
+using App.Common.Dialog;
+using App.Common.Display.Character;
 using App.Common.Global;
 
 namespace App.Map.Main {
@@ -21,6 +23,10 @@ namespace App.Map.Main {
 		[SerializeField] private UILabel _lblStage;
 		[SerializeField] private UILabel _lblLimit;
 		[SerializeField] private UILabel _lblScore;
+		[SerializeField] private CharacterDetail _charaMain;
+		[SerializeField] private CharacterDetail _charaSub;
+		[SerializeField] private CharacterList _charaList;
+		private LoadingSpinner _spinner;
 		private List<int> _selected = new List<int>();
 
 		/// <summary>The retry of a failed stage is the one an ad pays for.</summary>
@@ -51,6 +57,27 @@ namespace App.Map.Main {
 			_lblScore.text = data.score1 + " / " + data.score2 + " / " + data.score3;
 			_selected.Clear();
 			_UpdateBoosters();
+			UserInfo me = AppData.userData.GetMyInfo();
+			_ShowCharacter(_charaMain, me.characterId, true);
+			_ShowCharacter(_charaSub, me.characterIdSub, false);
+		}
+
+		/// <summary>The player's character on its card; a player who has not chosen characters yet (id 0) gets none.</summary>
+		private void _ShowCharacter(CharacterDetail card, int id, bool main) {
+			card.gameObject.SetActive(id != 0);
+			if (id != 0) {
+				card.Init(null, this);
+				card.SetData(id, main);
+			}
+		}
+
+		/// <summary>A character card's tap: the character's detail, behind the dialog's spinner.</summary>
+		public void OpenDetailDilog(int characterId) {
+			if (_spinner == null) {
+				_spinner = LoadingSpinner.Open();
+			}
+			_spinner.ShowSpinner();
+			_charaList.OpenDetailDialog(characterId, null, _spinner);
 		}
 
 		public override void OnTap(GameObject target) {
