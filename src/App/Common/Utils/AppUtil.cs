@@ -1,5 +1,4 @@
 using App.Common.Data;
-using App.Common.Global;
 
 namespace App.Common.Utils
 {
@@ -7,14 +6,11 @@ namespace App.Common.Utils
 	{
 		private static readonly string[] GRADE_NAMES = { "", "ノーマル", "レア", "スーパーレア" };
 
-		/// <summary>The character's rarity grade (character_mst.rare in the master SQLite); 0 when unknown.</summary>
+		/// <summary>The character's rarity grade (its master's rare); 0 when unknown.</summary>
 		public static int GetCharacterGradeFromId(int characterId)
 		{
-			SqliteDatabase db = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
-			db.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
-			foreach (DataRow row in db.ExecuteQuery("select rare from character_mst where character_id = " + characterId).Rows)
-				return (int)row["rare"];
-			return 0;
+			CharacterMaster master = AppData.characterData.GetMasterById(characterId);
+			return master == null ? 0 : master.rare;
 		}
 
 		/// <summary>The character's range (its colour, character_mst.range): the id's ten-thousands, e.g. 21002 gives 2.</summary>
