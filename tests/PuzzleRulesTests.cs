@@ -13,35 +13,14 @@ using Qualaro.Unity.Utils;
 using UnityEngine;
 using Xunit;
 
-public class PuzzleRulesTests : GameTest {
-	public PuzzleRulesTests () {
-		StartGame ();
-		LogIn ("パズル");
-		UnityEngine.Random.InitState (7);
-	}
+public class PuzzleRulesTests : PuzzleTest {
+	const int NO_GOAL = 1000000;
 
-	static PuzzleManager Manager { get { return PuzzleManager.instance; } }
-	static PuzzlePiece At (int row, int col) { return Manager.fieldPresenter.GetPieceByPosition (row, col); }
 	static PuzzleSquare Sq (int row, int col) { return Manager.fieldPresenter.GetSquareByPosition (row, col, false); }
 	static string TrapLabel (int row, int col) { return Sq (row, col).trapWrapper.selfObject.currentLabel; }
 	static bool Breaking (PuzzlePiece p) { return p != null && (p.isBreak || p.isAction || p.isActionEnd || !p.gameObject.activeSelf); }
-	static string Label (string path) { return GameObject.Find (path).GetComponent<UILabel> ().text; }
 	static string Gage () { return GameObject.Find ("UI/MainSkillGage/Num").GetComponent<Qualaro.Unity.Display.QUALARO_TextureLabel> ().text; }
 	static int Num (int itemId) { return AppData.itemData.GetInfoById (itemId).num; }
-
-	void StartStage (int stage, int limit = 20, int score1 = 1000000) {
-		PuzzleLocalData data = MapSelectedStageDialog.CreateLocalData (1, 1, stage);
-		data.limit = limit;
-		data.score1 = score1;
-		AppData.SetPuzzleLocalData (data);
-		Load ("Puzzle");
-		Do ("wait 4");
-		Assert.Equal (PuzzleManager.Mode.PLAYING, Manager.mode);
-	}
-
-	static void Drag (int row, int col, int dx, int dy) {
-		Assert.True (UICamera.Drag (At (row, col).gameObject, new Vector2 (dx, dy)));
-	}
 
 	/// <summary>Drags the first piece whose swap with its right or lower neighbour makes a line.</summary>
 	static void DragAMove () {
@@ -87,7 +66,7 @@ public class PuzzleRulesTests : GameTest {
 
 	[Fact]
 	public void CoversAndCagesAreHitByLinesNotByNeighbours () {
-		StartStage (2);
+		StartStage (2, 20, NO_GOAL);
 		Assert.Equal ("Level_2", TrapLabel (7, 0));
 		Assert.Equal ("Idling", TrapLabel (6, 3));
 		AssertFixed (7, 3);
@@ -111,7 +90,7 @@ public class PuzzleRulesTests : GameTest {
 
 	[Fact]
 	public void FencesConcreteAndItemBoxesBlockAndBreakByNeighboursAndEffects () {
-		StartStage (2);
+		StartStage (2, 20, NO_GOAL);
 		Assert.Null (At (7, 7));
 		Assert.Null (At (5, 7));
 		AssertFixed (7, 6);
@@ -150,7 +129,7 @@ public class PuzzleRulesTests : GameTest {
 
 	[Fact]
 	public void ErosionSpreadsOneSquareATurnUnlessOneWasBroken () {
-		StartStage (2);
+		StartStage (2, 20, NO_GOAL);
 		Func<int> erosions = () => Manager.fieldPresenter.squares.Count (s => s.isTrapErosion);
 		Assert.Equal (1, erosions ());
 		AssertFixed (7, 4);
@@ -169,7 +148,7 @@ public class PuzzleRulesTests : GameTest {
 	[Fact]
 	public void AFullSkillGaugeTappedRunsTheSkillOnTheSelectedPieces () {
 		Call (cb => API.SelectInitCharacter (cb, 11001, 21001));
-		StartStage (1);
+		StartStage (1, 20, NO_GOAL);
 		Assert.Equal ("20", Gage ());
 		Drag (7, 3, -60, 0);
 		Settle ();
@@ -200,7 +179,7 @@ public class PuzzleRulesTests : GameTest {
 
 	[Fact]
 	public void ABreakItemUsedOnAPieceBreaksItAndLowersTheCount () {
-		StartStage (1);
+		StartStage (1, 20, NO_GOAL);
 		Assert.Equal ("1", Label ("UI/Item204/LblValue"));
 		Tap ("UI/Item204");
 		Assert.Equal (PuzzleManager.Mode.ITEM_SELECT, Manager.mode);
@@ -224,7 +203,7 @@ public class PuzzleRulesTests : GameTest {
 
 	[Fact]
 	public void TheMenuPausesAndResumesRetryRestartsTheStageAndBackToTheMapLoadsMap () {
-		StartStage (1);
+		StartStage (1, 20, NO_GOAL);
 		Tap ("UI/BtnMenu");
 		Assert.True (Until (() => GameObject.Find ("WindowParent/PuzzleMenuDialog(Clone)") != null));
 		Assert.True (Manager.pause);
@@ -263,7 +242,7 @@ public class PuzzleRulesTests : GameTest {
 	public void OutOfTurnsWithAContinueItemPlaysOnWithMoreTurns () {
 		Call (cb => API.PurchaseItem (cb, 1, 1, 1));
 		Assert.Equal (1, Num (301));
-		StartStage (1, 1);
+		StartStage (1, 1, NO_GOAL);
 		Drag (7, 3, -60, 0);
 		Assert.True (Until (() => GameObject.Find ("WindowParent/ItemUseDialog(Clone)") != null, 30f));
 		Assert.Contains ("所持数 1", Screen ("WindowParent"));
@@ -282,7 +261,7 @@ public class PuzzleRulesTests : GameTest {
 	public void OutOfTurnsWithoutAContinueItemFailsAndTheRetryStartsTheStageAgain () {
 		for (int i = 0; i < 3; i++) Call (cb => API.PurchaseItem (cb, 1, 2, 1));
 		Assert.True (AppData.itemData.matsuTotal < 2);
-		StartStage (1, 1);
+		StartStage (1, 1, NO_GOAL);
 		int life = AppData.lifeData.GetMyInfo ().life;
 		PuzzleManager first = Manager;
 		Drag (7, 3, -60, 0);
