@@ -24,6 +24,7 @@ public abstract class GameTest : IDisposable {
 		Console.SetOut (output);
 		EngineLoop.Reset ();
 		QUALARO_TouchInterceptor.UnlockAll ();
+		App.Common.Tutorial.TutorialManager.Finish ();
 	}
 
 	/// <summary>Starts a fresh game server stand-in on a free port and points the game at it; with from, its data files have from replaced by to.</summary>
@@ -71,6 +72,11 @@ public abstract class GameTest : IDisposable {
 		if (masters) Call (cb => API.GetInitializeDate (cb));
 		if (nickname != null) Call (cb => API.CreateAccount (cb, "0101", nickname, ""));
 		Call (cb => API.ExecLogin (cb));
+	}
+
+	/// <summary>The player has seen every tutorial: the server keeps it in the user's tutorial_num.</summary>
+	protected static void EndTutorials () {
+		Call (cb => API.ChangeUserData (cb, 1, AppData.userData.GetMyInfo (), -1, -1, (uint)App.Common.Tutorial.TutorialManager.Sequence.ALL));
 	}
 
 	/// <summary>Sends the call and runs until idle; it must succeed.</summary>

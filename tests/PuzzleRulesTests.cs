@@ -22,31 +22,6 @@ public class PuzzleRulesTests : PuzzleTest {
 	static string Gage () { return GameObject.Find ("UI/MainSkillGage/Num").GetComponent<Qualaro.Unity.Display.QUALARO_TextureLabel> ().text; }
 	static int Num (int itemId) { return AppData.itemData.GetInfoById (itemId).num; }
 
-	/// <summary>Drags the first piece whose swap with its right or lower neighbour makes a line.</summary>
-	static void DragAMove () {
-		Func<int, int, int> type = (r, c) => At (r, c) != null && At (r, c).isPieceNormal ? At (r, c).type : -1;
-		Func<int[,], int, int, bool> line = (g, r, c) => {
-			int t = g[r, c], h = 1, v = 1;
-			for (int k = c - 1; k >= 0 && g[r, k] == t; k--) h++;
-			for (int k = c + 1; k < 8 && g[r, k] == t; k++) h++;
-			for (int k = r - 1; k >= 0 && g[k, c] == t; k--) v++;
-			for (int k = r + 1; k < 8 && g[k, c] == t; k++) v++;
-			return t > 0 && (h >= 3 || v >= 3);
-		};
-		for (int i = 0; i < 128; i++) {
-			int r = i / 16, c = i / 2 % 8, r2 = r + i % 2, c2 = c + 1 - i % 2;
-			if (r2 > 7 || c2 > 7) continue;
-			var g = new int[8, 8];
-			for (int k = 0; k < 64; k++) g[k / 8, k % 8] = type (k / 8, k % 8);
-			(g[r, c], g[r2, c2]) = (g[r2, c2], g[r, c]);
-			if (g[r, c] > 0 && g[r2, c2] > 0 && (line (g, r, c) || line (g, r2, c2))) {
-				Drag (r, c, (c2 - c) * 60, (r - r2) * 60);
-				return;
-			}
-		}
-		Assert.Fail ("no move");
-	}
-
 	/// <summary>A tap as soon as touch is back (taps lock it for a moment).</summary>
 	static void Tap (GameObject go) { Assert.True (Until (() => UICamera.Tap (go))); }
 	static void Tap (string path) { Tap (GameObject.Find (path)); }
@@ -225,7 +200,7 @@ public class PuzzleRulesTests : PuzzleTest {
 		Assert.True (Until (() => GameObject.Find ("WindowParent/DialogS_OKC(Clone)") != null));
 		Assert.Contains ("ライフを１つ消費して", Screen ("WindowParent"));
 		Tap ("WindowParent/DialogS_OKC(Clone)/ContentRoot/BtnSelect");
-		Assert.True (Until (() => Manager != null && Manager != first && Manager.isRunning, 10f));
+		UntilANewPlayRuns (first);
 		Assert.Equal (life - 1, AppData.lifeData.GetMyInfo ().life);
 		Assert.Equal ("20", Label ("UI/LblLimit"));
 
@@ -278,7 +253,7 @@ public class PuzzleRulesTests : PuzzleTest {
 		Assert.True (Until (() => GameObject.Find ("WindowParent/MapSelectedStageDialog/ContentRoot/BtnStart") != null));
 		Assert.Equal ("ステージ 1", Label ("WindowParent/MapSelectedStageDialog/ContentRoot/LblStage"));
 		Tap ("WindowParent/MapSelectedStageDialog/ContentRoot/BtnStart");
-		Assert.True (Until (() => Manager != null && Manager != first && Manager.isRunning, 10f));
+		UntilANewPlayRuns (first);
 		Assert.Equal (life - 1, AppData.lifeData.GetMyInfo ().life);
 		Assert.Equal ("20", Label ("UI/LblLimit"));
 		Assert.DoesNotContain ("ended_faild", Output);

@@ -20,6 +20,7 @@ public class ResultTests : GameTest {
 	public ResultTests () {
 		StartGame ();
 		LogIn ("リザルト");
+		EndTutorials ();
 		// main character rare 1 (10% bonus), sub character rare 3 (30%)
 		Call (cb => API.SelectInitCharacter (cb, 11001, 21002));
 		UnityEngine.Random.InitState (7);

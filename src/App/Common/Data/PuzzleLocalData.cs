@@ -43,7 +43,7 @@ namespace App.Common.Data {
 			}
 		}
 		public int colorCount { get { return int.Parse(layout[0]); } }
-		/// <summary>The rows of cells; the lines after them place traps: "row column TRAP_TYPE value".</summary>
+		/// <summary>The rows of cells; the lines after them place traps ("row column TRAP_TYPE value") or give the colours that refill a column before random ones ("DROP column colours", the first falls first: the tutorial's fixed board).</summary>
 		public int rowCount { get { int n = 1; while (n < layout.Length && layout[n].IndexOf(' ') < 0) n++; return n - 1; } }
 		public int columnCount { get { return layout[1].Length; } }
 

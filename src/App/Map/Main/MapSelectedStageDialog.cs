@@ -7,6 +7,7 @@ using App.Common.Data;
 using App.Common.Dialog;
 using App.Common.Display.Character;
 using App.Common.Global;
+using App.Common.Tutorial;
 
 namespace App.Map.Main {
 	/// <summary>
@@ -120,11 +121,12 @@ namespace App.Map.Main {
 			}, seasonId, episodeId, stageId, _Uses(itemIds, 101), _Uses(itemIds, 102), _Uses(itemIds, 103), _Uses(itemIds, 104), _Uses(itemIds, 105));
 		}
 
-		/// <summary>The stage's master values (type, limit, star scores) for a play.</summary>
+		/// <summary>The stage's master values (type, limit, star scores) for a play; a tutorial play while the player has tutorials to see.</summary>
 		public static PuzzleLocalData CreateLocalData(int seasonId, int episodeId, int stageId) {
 			StageMaster master = AppData.mapData.GetStageMasterById(seasonId, episodeId, stageId);
 			return new PuzzleLocalData { seasonId = seasonId, episodeId = episodeId, stageId = stageId, puzzleType = master.puzzleType,
-				limit = master.limitValue, score1 = master.score1, score2 = master.score2, score3 = master.score3 };
+				limit = master.limitValue, score1 = master.score1, score2 = master.score2, score3 = master.score3,
+				isTutorial = TutorialManager.NeedsBegin(TutorialManager.Sequence.ALL) };
 		}
 
 		private static int _Uses(int[] itemIds, int id) {

@@ -6,6 +6,7 @@ using Qualaro.Unity.Utils;
 using Qualaro.Utils;
 using App.Common.Data;
 using App.Common.Global;
+using App.Common.Tutorial;
 
 namespace App.Puzzle.Main {
 	/// <summary>
@@ -26,6 +27,7 @@ namespace App.Puzzle.Main {
 		private ColumnInfo[] _columnInfos;
 		private PuzzleTrapManager _trapManager;
 		private Dictionary<string, PuzzlePiece> _keys = new Dictionary<string, PuzzlePiece>();
+		private Dictionary<int, Queue<int>> _drops = new Dictionary<int, Queue<int>>();
 		private List<PuzzleBreakActionData> _actions = new List<PuzzleBreakActionData>();
 		private List<PuzzlePiece> _hintPieces = new List<PuzzlePiece>();
 		private PuzzlePiece _swapA, _swapB;
@@ -89,6 +91,10 @@ namespace App.Puzzle.Main {
 			}
 			for (int i = _rows + 1; i < layout.Length; i++) {
 				string[] t = layout[i].Split(' ');
+				if (t[0].Equals("DROP")) {
+					_drops[int.Parse(t[1])] = new Queue<int>(Array.ConvertAll(t[2].ToCharArray(), ch => ch - '0'));
+					continue;
+				}
 				_trapManager.SetTrap((PuzzleTrapType)Enum.Parse(typeof(PuzzleTrapType), t[2]), _squares[int.Parse(t[0]) * _cols + int.Parse(t[1])], int.Parse(t[3]));
 			}
 			mainCharaKind = _Kind(_manager.mainCharacterId);
@@ -195,6 +201,7 @@ namespace App.Puzzle.Main {
 				if (!_manager.pause) {
 					_turnEnd = false;
 					_actingFlag = false;
+					TutorialManager.tutorialStepWaitFlag = false;
 					_manager.achivementPresenter.CheckEnd();
 				}
 			}
@@ -548,7 +555,7 @@ namespace App.Puzzle.Main {
 					p.column = c;
 					p.ResetSquareRef();
 					QUALARO_GOUtil.SetPosition(p.gameObject, start.x, start.y);
-					p.PrepareWithPieceType(PuzzleBlockData.PieceType.NORMAL, GetPieceTypeRandom(PuzzleBlockData.PieceType.NORMAL));
+					p.PrepareWithPieceType(PuzzleBlockData.PieceType.NORMAL, _drops.ContainsKey(c) && _drops[c].Count > 0 ? _drops[c].Dequeue() : GetPieceTypeRandom(PuzzleBlockData.PieceType.NORMAL));
 					info.Add(free[i], p.key);
 					p.SetFall(_FallPath(p, -(i + 1), free[i], c, start));
 					moved = true;
