@@ -72,6 +72,46 @@ public class LifeTests : GameTest {
 	}
 
 	[Fact]
+	public void TheHeaderCountsTheLivesDownAndTheFooterOpensGachaFriendAndMap () {
+		LogIn (null, false);
+		Load ("Friend");
+		Assert.Contains ("LblLife \"5\"\n    LblLifeTime \"00:00\"\n    LblCoin \"1000\"", Screen ("HeaderFooterMainView"));
+		StartPuzzles (1);
+		Do ("tap HeaderFooterMainView/Footer/BtnGacha");
+		Assert.NotNull (GameObject.Find ("GachaScene"));
+		string header = Screen ("HeaderFooterMainView/Header");
+		Assert.Contains ("LblLife \"4\"", header);
+		Do ("wait 3");
+		Assert.NotEqual (header, Screen ("HeaderFooterMainView/Header"));
+		Assert.Contains ("LblLifeTime \"29:5", Screen ("HeaderFooterMainView/Header"));
+		Do ("tap HeaderFooterMainView/Footer/BtnFriend");
+		Assert.NotNull (GameObject.Find ("FriendScene"));
+		Do ("tap HeaderFooterMainView/Footer/BtnMap");
+		Assert.NotNull (GameObject.Find ("MapScene"));
+	}
+
+	[Fact]
+	public void ALifeIsBackByTheServerClockAndAStartWithNoneSaysSo () {
+		// every account's last use 31 minutes ago with no life left: one has come back
+		StopServer ();
+		StartServer ("\"life\":\"5\",\"life_back\":\"5\",\"life_update_time\":\"\"",
+			"\"life\":\"0\",\"life_back\":\"0\",\"life_update_time\":\"" + DateTime.Now.AddMinutes (-31).ToString ("yyyy-MM-dd HH:mm:ss") + "\"");
+		LogIn (null);
+		Assert.Equal (1, Info.life);
+		Load ("Map");
+		Do ("tap WindowParent/MapSelectedStageDialog/ContentRoot/BtnStart");
+		Assert.NotNull (GameObject.Find ("PuzzleScene"));
+		Assert.Equal (0, Info.life);
+		Load ("Map");
+		Do ("tap WindowParent/MapSelectedStageDialog/ContentRoot/BtnStart");
+		Assert.Contains ("LblTitle \"ライフがありません\"\n    LblBody \"次のライフまで 2", Screen ("WindowParent/DialogS_OK(Clone)"));
+		Assert.DoesNotContain ("DialogErrorRetry", Screen ());
+		Do ("tap WindowParent/DialogS_OK(Clone)/ContentRoot/BtnSelect");
+		Assert.Equal ("ステージ 1", GameObject.Find ("WindowParent/MapSelectedStageDialog/ContentRoot/LblStage").GetComponent<UILabel> ().text);
+		Assert.Equal (0, Info.life);
+	}
+
+	[Fact]
 	public void SharePuzzleFillsThePhraseAndSharesTheScreenshot () {
 		QUALARO_NativeLink.AddModule<QUALARO_SocialModule> ();
 		Call (cb => API.GetInitializeDate (cb));

@@ -15,6 +15,7 @@ using Xunit;
 
 public class PuzzleRulesTests : PuzzleTest {
 	const int NO_GOAL = 1000000;
+	const int SEED = 1;
 
 	static PuzzleSquare Sq (int row, int col) { return Manager.fieldPresenter.GetSquareByPosition (row, col, false); }
 	static string TrapLabel (int row, int col) { return Sq (row, col).trapWrapper.selfObject.currentLabel; }
@@ -258,11 +259,11 @@ public class PuzzleRulesTests : PuzzleTest {
 	}
 
 	[Fact]
-	public void OutOfTurnsWithoutAContinueItemFailsAndTheRetryStartsTheStageAgain () {
+	public void OutOfTurnsWithoutAContinueItemFailsAndTheRetryAdGivesTheLifeTheStartNeeds () {
 		for (int i = 0; i < 3; i++) Call (cb => API.PurchaseItem (cb, 1, 2, 1));
 		Assert.True (AppData.itemData.matsuTotal < 2);
+		for (int i = 0; i < 5; i++) Call (cb => API.StartPuzzle (cb, 1, 1, 1, 0, 0, 0, 0, 0));
 		StartStage (1, 1, NO_GOAL);
-		int life = AppData.lifeData.GetMyInfo ().life;
 		PuzzleManager first = Manager;
 		Drag (7, 3, -60, 0);
 		Assert.True (Until (() => GameObject.Find ("WindowParent/ItemUseDialog(Clone)") != null, 30f));
@@ -277,9 +278,18 @@ public class PuzzleRulesTests : PuzzleTest {
 		Tap ("WindowParent/PuzzleFailedDialog(Clone)/ContentRoot/BtnSelect");
 		Assert.True (Until (() => GameObject.Find ("WindowParent/MapSelectedStageDialog/ContentRoot/BtnStart") != null));
 		Assert.Equal ("ステージ 1", Label ("WindowParent/MapSelectedStageDialog/ContentRoot/LblStage"));
+		// no item 1007: the retry offers the ad (a roll under the stage's retry ratio, 50)
+		UnityEngine.Random.InitState (SEED);
 		Tap ("WindowParent/MapSelectedStageDialog/ContentRoot/BtnStart");
+		Assert.True (Until (() => GameObject.Find ("WindowParent/Dialog_Reward(Clone)") != null));
+		Assert.Contains ("今だけ！チャンス！", Screen ("WindowParent/Dialog_Reward(Clone)"));
+		Tap ("WindowParent/Dialog_Reward(Clone)/ContentRoot/BtnSelect");
+		Do ("wait 15");
+		Assert.True (Until (() => GameObject.Find ("WindowParent/Dialog_RewardSuccess2(Clone)") != null));
+		Assert.Equal (1, AppData.lifeData.GetMyInfo ().life);
+		Tap ("WindowParent/Dialog_RewardSuccess2(Clone)/ContentRoot/BtnSelect");
 		Assert.True (Until (() => Manager != null && Manager != first && Manager.isRunning, 10f));
-		Assert.Equal (life - 1, AppData.lifeData.GetMyInfo ().life);
+		Assert.Equal (0, AppData.lifeData.GetMyInfo ().life);
 		Assert.Equal ("20", Label ("UI/LblLimit"));
 		Assert.DoesNotContain ("ended_faild", Output);
 		Assert.Empty (EngineLoop.Exceptions);

@@ -96,7 +96,8 @@ public partial class Game
 			_friends.Add(FriendRow(other.ToString(), id, "1"));
 		user.Remove("friends_with");
 		user.Remove("friend_requests_from");
-		user["user_life_info"][0]["life_update_time"] = Time(DateTime.Now);
+		if (S(user["user_life_info"][0], "life_update_time") == "")
+			user["user_life_info"][0]["life_update_time"] = Time(DateTime.Now);
 		foreach (var present in user["present_info"].AsArray())
 			present["create_date"] = Time(DateTime.Now);
 		return user;

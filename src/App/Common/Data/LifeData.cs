@@ -4,7 +4,8 @@ namespace App.Common.Data
 {
 	public class LifeData
 	{
-		private LifeInfo _myInfo;
+		// empty (no times) until the server's arrives, so AppLife counts nothing meanwhile
+		private LifeInfo _myInfo = new LifeInfo();
 
 		public LifeInfo GetMyInfo()
 		{
@@ -13,8 +14,6 @@ namespace App.Common.Data
 
 		public void SetMyLifeInfoFromJson(JsonData data)
 		{
-			if (_myInfo == null)
-				_myInfo = new LifeInfo();
 			_myInfo.SetData(data);
 		}
 	}

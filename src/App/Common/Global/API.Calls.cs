@@ -259,12 +259,14 @@ public partial class API {
 		QUALARO_Dialog.ShowWithDefault("DialogM_OK", "サーバーエラー", "サーバーに接続できませんでした。\n時間をおいてお試しください。", null);
 	}
 
-	/// <summary>The player's profile, items, lives, characters, scenarios and stage progress.</summary>
+	/// <summary>The player's profile, items, lives (AppLife counts them from then on), characters, scenarios and stage progress.</summary>
 	private static void _SetMainData( JsonData jsonData )
 	{
 		AppData.userData.SetMyUserInfoFromJson(jsonData["user_info"]);
 		AppData.itemData.SetInfosFromJson(jsonData["item_info"]);
 		AppData.lifeData.SetMyLifeInfoFromJson(jsonData["user_life_info"][0]);
+		if(QUALARO_SingletonMonoBehaviour<AppLife>.instance.lifeManager == null)
+			AppLife.Setup();
 		AppData.characterData.InsertInfos(jsonData["character_info"]);
 		AppData.scenarioData.SetInfosFromJson(jsonData["scenario_info"]);
 		AppData.mapData.SetSeasonInfosFromJson(jsonData["season_info"]);

@@ -6,7 +6,7 @@ namespace App.HeaderFooter.Main {
 		[SerializeField] private GameObject _headerButtons;
 		[SerializeField] private GameObject _footer;
 
-		/// <summary>Readies the header and footer over the scene: the coins the player has now.</summary>
+		/// <summary>Readies the header and footer over the scene: the coins and lives the player has now.</summary>
 		public void SetUp(MtScene scene) {
 			UpdateText();
 		}

@@ -10,5 +10,10 @@ namespace App.HeaderFooter.Main {
 		public void SetLatestIconFriend(bool flag) {
 			_latestIconFriend.SetActive(flag);
 		}
+
+		/// <summary>A footer button (BtnFriend, BtnGacha, BtnMap) opens its scene.</summary>
+		public override void OnTap(GameObject target) {
+			QualaroUnity.sceneManager.Replace(target.name.Substring(3), false);
+		}
 	}
 }

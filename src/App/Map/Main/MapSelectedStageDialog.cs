@@ -12,7 +12,7 @@ namespace App.Map.Main {
 	/// <summary>
 	/// The stage dialog of the map: the stage, its limit and star scores and the boosters in stock (101..105), which
 	/// a tap chooses. BtnStart starts the stage on the server (a life and the chosen boosters are used) and opens the
-	/// Puzzle scene with it; BtnClose closes. With _showOnStart it opens by itself on its stage.
+	/// Puzzle scene with it, first offering the retry ad when the dialog is a failed stage's retry; BtnClose closes. With _showOnStart it opens by itself on its stage.
 	/// </summary>
 	public class MapSelectedStageDialog : QUALARO_Dialog {
 		private static readonly int[] BOOSTERS = { 101, 102, 103, 104, 105 };
@@ -83,7 +83,14 @@ namespace App.Map.Main {
 		public override void OnTap(GameObject target) {
 			base.OnTap(target);
 			if (target.name.Equals("BtnStart")) {
-				StartPuzzle(_seasonId, _episodeId, _stageId, _selected.ToArray(), null);
+				int[] itemIds = _selected.ToArray();
+				// the retry ad's reward is a life; watched or not, the start follows
+				if (isRewardRetry && AppReward.ShouldShowPuzzleRetryReward(_seasonId, _episodeId, _stageId)) {
+					AppReward.PlayForPuzzleRetry(result => StartPuzzle(_seasonId, _episodeId, _stageId, itemIds, null));
+				}
+				else {
+					StartPuzzle(_seasonId, _episodeId, _stageId, itemIds, null);
+				}
 			}
 			else if (target.name.StartsWith("Booster")) {
 				int id = int.Parse(target.name.Substring(7));
@@ -104,8 +111,20 @@ namespace App.Map.Main {
 			}
 		}
 
-		/// <summary>startPuzzle on the server, then the Puzzle scene with the stage; onError when the server refuses.</summary>
+		/// <summary>
+		/// startPuzzle on the server, then the Puzzle scene with the stage; onError when the server refuses, or after
+		/// the notice that there is no life to start with.
+		/// </summary>
 		public static void StartPuzzle(int seasonId, int episodeId, int stageId, int[] itemIds, Action onError) {
+			AppLife life = QUALARO_SingletonMonoBehaviour<AppLife>.instance;
+			if (life.currentLife < 1) {
+				ShowWithDefault(PREFAB_S_OK, "ライフがありません", "次のライフまで " + life.secondToNextString, (type, window) => {
+					if (type.Equals("closed") && onError != null) {
+						onError();
+					}
+				});
+				return;
+			}
 			API.StartPuzzle((result, connection) => {
 				if (result != API.Result.SUCCESS) {
 					if (onError != null) {
