@@ -2,6 +2,8 @@
 using System.IO;
 using App.Common.Data;
 using App.Common.Global;
+using Qualaro.Unity.Native;
+using Qualaro.Unity.Native.Module;
 using Qualaro.Unity.Utils;
 using UnityEngine;
 using Xunit;
@@ -9,6 +11,7 @@ using Xunit;
 public class GachaTests : GameTest {
 	const string MAIN = "GachaMainView/", EXEC = "WindowParent/GachaExecDialog(Clone)/ContentRoot/", RESULT = "WindowParent/DialogM_OK(Clone)/ContentRoot/";
 	const string NORMAL = MAIN + "Normal/Pages/Grid/page_1/", PREMIUM = MAIN + "Premium/Pages/";
+	const string SHOP = "WindowParent/MatsuPurchaseDialog(Clone)/ContentRoot/";
 
 	public GachaTests () {
 		// the user SQLite file the Title scene downloads (login writes the map data into it)
@@ -97,20 +100,46 @@ public class GachaTests : GameTest {
 		Tap (PREMIUM + "Daily/BtnPlay1dayGacha");
 		Assert.Contains ("有償ジュエルが足りません。", Screen ("WindowParent/DialogS_OKC(Clone)"));
 		Tap ("WindowParent/DialogS_OKC(Clone)/ContentRoot/BtnSelect");
-		Assert.Contains ("ジュエル10個 120円", Screen ("WindowParent/MatsuPurchaseDialog(Clone)"));
-		Tap ("WindowParent/MatsuPurchaseDialog(Clone)/ContentRoot/BtnCancel");
+		Assert.Contains ("LblProduct \"ジュエル10個 120円\"", Screen (SHOP + "BtnProduct1"));
+		Tap (SHOP + "BtnCancel");
 		Tap (PREMIUM + "Grid/page_2/BtnPlay10");
 		Assert.Contains ("LblBody \"ジュエルが足りません。", Screen ("WindowParent/DialogS_OKC(Clone)"));
 		Tap ("WindowParent/DialogS_OKC(Clone)/ContentRoot/BtnSelect");
-		Assert.Contains ("MatsuPurchaseDialog", Screen ());
+		// the store stand-in answers unpaid: the player is told, and nothing is saved or given
+		Tap (SHOP + "BtnProduct2");
+		Assert.Contains ("購入が完了しませんでした。", Screen ("WindowParent/DialogS_OK(Clone)"));
+		Assert.Null (AppData.shopData.GetSavedReceiptInfo ());
 		Coins ();
 		Assert.Equal (0, AppData.itemData.matsu);
 		Assert.Equal (10, AppData.itemData.matsuFree);
 	}
 
 	[Fact]
+	public void APaidStorePurchaseIsSavedSentConsumedAndCreditedOnceTheServerAccepts () {
+		EndTutorial ();
+		Android.Store.Paid = true;
+		Load ("Gacha");
+		Tap (MAIN + "TabPremium");
+		Tap (PREMIUM + "Daily/BtnPlay1dayGacha");
+		Tap ("WindowParent/DialogS_OKC(Clone)/ContentRoot/BtnSelect");
+		// the server's receipt check refuses: the receipt stays saved for the next start
+		Tap (SHOP + "BtnProduct2");
+		Tap ("WindowParent/DialogErrorRetry(Clone)/ContentRoot/BtnCancel");
+		Assert.Equal (2, AppData.shopData.GetSavedReceiptInfo ().num);
+		Assert.Contains ("有償0個", Screen (SHOP + "LblBody"));
+		Game.AcceptReceipts = true;
+		Tap (SHOP + "BtnProduct2");
+		Assert.Contains ("有償60個 無償10個", Screen (SHOP + "LblBody"));
+		Assert.Null (AppData.shopData.GetSavedReceiptInfo ());
+		Assert.Equal ("", QUALARO_NativeLink.GetModule<QUALARO_StoreModule> ().GetReceipt ());
+		Coins ();
+		Assert.Equal (60, AppData.itemData.matsu);
+	}
+
+	[Fact]
 	public void TheDailyDrawIsDisabledAfterUseOnTheSameDay () {
 		EndTutorial ();
+		Game.AcceptReceipts = true;
 		Call (cb => API.PurchaseMatsu (cb, 1, "{\"productId\":\"jewel_010\",\"purchaseState\":\"0\",\"purchaseToken\":\"gacha-test\"}"));
 		Load ("Gacha");
 		Tap (MAIN + "TabPremium");

@@ -98,6 +98,7 @@ public abstract class GameTest : IDisposable {
 
 	public virtual void Dispose () {
 		EngineLoop.Reset ();
+		Game.AcceptReceipts = false;
 		StopServer ();
 		Console.SetOut (console);
 		try { Directory.Delete (dataDir, true); } catch (IOException) { }

@@ -59,6 +59,21 @@ public class TitleTests : GameTest {
 	}
 
 	[Fact]
+	public void AMadeUpSavedReceiptIsResentAtTheStartAndGivesNothing () {
+		StartServer ();
+		AsUser (1);
+		AppData.shopData.SetSavedReceiptInfo (new ReceiptInfo { num = 1, receipt = "{\"productId\":\"jewel_010\",\"purchaseState\":0,\"purchaseToken\":\"made-up\"}" });
+		Load ("Title");
+		Do ("wait 3");
+		Assert.Contains ("再送信しますか？", Screen ("WindowParent/DialogErrorRetry(Clone)"));
+		Do ("tap WindowParent/DialogErrorRetry(Clone)/ContentRoot/BtnCancel");
+		Do ("wait 3");
+		Do ("tap TitleMainView/Panel/BtnStart");
+		Assert.Equal ("Map", SceneManager.GetActiveScene ().name);
+		Assert.Equal (0, AppData.itemData.matsu);
+	}
+
+	[Fact]
 	public void HelpOpensTheHelpPageAndTakeOverMovesAnAccountHere () {
 		StartServer ();
 		// the take-over password set for account 1 on the old device

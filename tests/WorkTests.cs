@@ -204,7 +204,6 @@ public class WorkTests : GameTest {
 			Do ("tap MainTestView/" + button);
 		Assert.Equal (new[] { "SUCCESS INIT_PAYMENT_SERVICE ", "SUCCESS GET_PRODUCTS ", "ERROR PURCHASE USER_CANCELED", "ERROR CONSUME ITEM_NOT_OWNED", "ERROR RESTORE ITEM_NOT_OWNED" },
 			replies.Select (r => JsonMapper.ToObject (r)).Select (r => r["result"] + " " + r["command"] + " " + (r.Keys.Contains ("reason") ? r["reason"] : "")));
-		Assert.False (File.Exists (Path.Combine (dataDir, "billing_receipt")));
 		Assert.Empty (EngineLoop.Exceptions);
 	}
 

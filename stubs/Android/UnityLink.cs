@@ -31,7 +31,10 @@ namespace Android {
 				else Fail (reply, "UNKNOWN_PERMISSION");
 				break;
 			case "STORE/INIT_PAYMENT_SERVICE": break;
-			case "STORE/GET_PRODUCTS": reply["products"] = JsonMapper.ToObject ("[]"); break;
+			case "STORE/GET_PRODUCTS":
+				reply["products"] = JsonMapper.ToObject ("[]");
+				foreach (var (id, price) in Store.CATALOGUE) reply["products"].Add (JsonMapper.ToObject (JsonMapper.ToJson (new { product_id = id, price = "¥" + price })));
+				break;
 			case "STORE/PURCHASE":
 				if (!Store.Paid) { Fail (reply, "USER_CANCELED"); break; }
 				reply["receipt"] = Store.Receipt = JsonMapper.ToJson (new {
@@ -62,13 +65,12 @@ namespace Android {
 		}
 	}
 
-	/// <summary>The billing account: unpaid unless a test's own call sets Paid; the last purchase's receipt is kept in the data folder until consumed.</summary>
+	/// <summary>The billing account: unpaid unless a test's own call sets Paid (until the engine resets); the last purchase's receipt is kept in memory until consumed.</summary>
 	public static class Store {
+		/// <summary>The store's products (matching the game's jewel shop rows) and their prices in yen.</summary>
+		internal static readonly (string id, int price)[] CATALOGUE = { ("jewel_010", 120), ("jewel_060", 600) };
 		public static bool Paid;
-		static string FilePath => Path.Combine (Application.persistentDataPath, "billing_receipt");
-		internal static string Receipt {
-			get { return File.Exists (FilePath) ? File.ReadAllText (FilePath) : ""; }
-			set { if (value == "") File.Delete (FilePath); else File.WriteAllText (FilePath, value); }
-		}
+		internal static string Receipt = "";
+		static Store () { EngineLoop.AddResetHook (() => { Paid = false; Receipt = ""; }); }
 	}
 }

@@ -358,10 +358,15 @@ public partial class Game
 		Put(q, "item_info");
 	}
 
+	/// <summary>The store's receipt check: it can't be reached here, so every receipt is refused unless a test's own in-process call sets this.</summary>
+	public static bool AcceptReceipts;
+
 	// num: shop_kind 4 product; receipt: the store's purchase JSON (productId, purchaseState 0, a purchaseToken used once)
 	void PurchaseMatsu(Req q)
 	{
 		var shop = Shop(4, q.I("num")) ?? throw new Fail("3");
+		if (!AcceptReceipts)
+			throw new Fail();
 		var receipt = JsonNode.Parse(q.S("receipt") ?? throw new Fail());
 		string token = S(receipt, "purchaseToken");
 		if (S(receipt, "productId") != S(shop, "product_id") || S(receipt, "purchaseState") != "0" || string.IsNullOrEmpty(token) || !_receipts.Add(token))
