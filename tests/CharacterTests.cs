@@ -111,12 +111,13 @@ public class CharacterTests : GameTest {
 
 		// the stage dialog's cards: the player's main and sub character, a tap opens the detail
 		Load ("Map");
-		string stage = Screen ("WindowParent/MapSelectedStageDialog/ContentRoot").Replace ("\r", "");
+		Do ("tap MapMainView/Stages/Stage1");
+		string stage = Screen ("WindowParent/MapSelectedStageDialog(Clone)/ContentRoot").Replace ("\r", "");
 		Assert.Contains ("CharaMain\n    Thumbnail [11001-1]", stage);
 		Assert.Contains ("CharaSub\n    Thumbnail [21001-1]", stage);
 		Assert.Contains ("Frame [40_flame_sub]", stage);
 		Assert.DoesNotContain ("SprName", stage);
-		Do ("tap WindowParent/MapSelectedStageDialog/ContentRoot/CharaMain");
+		Do ("tap WindowParent/MapSelectedStageDialog(Clone)/ContentRoot/CharaMain");
 		Assert.Contains ("LblTitle \"レッド\"", Screen ("WindowParent"));
 		Assert.DoesNotContain ("LoadingSpinner", Screen ());
 		Assert.Empty (EngineLoop.Exceptions);

@@ -147,7 +147,6 @@ public class PuzzleRulesTests : PuzzleTest {
 
 	[Fact]
 	public void AFullSkillGaugeTappedRunsTheSkillOnTheSelectedPieces () {
-		Call (cb => API.SelectInitCharacter (cb, 11001, 21001));
 		StartStage (1, 20, NO_GOAL);
 		Assert.Equal ("20", Gage ());
 		Drag (7, 3, -60, 0);

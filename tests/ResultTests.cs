@@ -19,9 +19,8 @@ public class ResultTests : GameTest {
 
 	public ResultTests () {
 		StartGame ();
+		// a new account with its default characters, both rare 1 (10% bonus each)
 		LogIn ("リザルト");
-		// main character rare 1 (10% bonus), sub character rare 3 (30%)
-		Call (cb => API.SelectInitCharacter (cb, 11001, 21002));
 		UnityEngine.Random.InitState (7);
 	}
 
@@ -47,7 +46,7 @@ public class ResultTests : GameTest {
 		Assert.Contains ("puzzle ended_success", Output);
 		score = data.score;
 		Assert.Equal (11, data.achievement);
-		return score + (int)(score * 0.1f + score * 0.3f);
+		return score + (int)(score * 0.1f + score * 0.1f);
 	}
 
 	/// <summary>The clips' labels seen each frame from the start of the count until the buttons take taps.</summary>
@@ -129,14 +128,24 @@ public class ResultTests : GameTest {
 	}
 
 	[Fact]
-	public void BtnCancelLoadsTheMap () {
+	public void BtnCancelLoadsTheMapWhichOffersTheNextStageAndKeepsTheOneAfterLocked () {
 		Clear ();
 		PlayToTheButtons ();
 		Assert.True (UICamera.Tap (Find ("BtnCancel")));
 		Do ("wait 1");
 		Assert.NotNull (GameObject.Find ("MapScene"));
 		Assert.Null (GameObject.Find ("PuzzleScene"));
-		Assert.Equal ("ステージ 1", GameObject.Find ("WindowParent/MapSelectedStageDialog/ContentRoot/LblStage").GetComponent<UILabel> ().text);
+		string map = Screen ("MapMainView");
+		Assert.Contains ("LblEpisode \"はじまりの街 ★2\"", map);
+		Assert.Contains ("LblStage \"ステージ 1 ★★☆\"", map);
+		Assert.Contains ("LblStage \"ステージ 2 ☆☆☆\"", map);
+		Assert.False (UICamera.Tap (GameObject.Find ("MapMainView/Stages/Stage3")));
+		Assert.True (UICamera.Tap (GameObject.Find ("MapMainView/Stages/Stage2")));
+		Do ("wait 1");
+		Assert.Equal ("ステージ 2", GameObject.Find ("WindowParent/MapSelectedStageDialog(Clone)/ContentRoot/LblStage").GetComponent<UILabel> ().text);
+		Do ("tap WindowParent/MapSelectedStageDialog(Clone)/ContentRoot/BtnClose");
+		Assert.Null (GameObject.Find ("WindowParent/MapSelectedStageDialog(Clone)"));
+		Assert.NotNull (GameObject.Find ("MapMainView/Stages/Stage2"));
 		Assert.Empty (EngineLoop.Exceptions);
 	}
 

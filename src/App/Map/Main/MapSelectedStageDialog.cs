@@ -12,14 +12,13 @@ namespace App.Map.Main {
 	/// <summary>
 	/// The stage dialog of the map: the stage, its limit and star scores and the boosters in stock (101..105), which
 	/// a tap chooses. BtnStart starts the stage on the server (a life and the chosen boosters are used) and opens the
-	/// Puzzle scene with it; BtnClose closes. With _showOnStart it opens by itself on its stage.
+	/// Puzzle scene with it; BtnClose closes.
 	/// </summary>
 	public class MapSelectedStageDialog : QUALARO_Dialog {
 		private static readonly int[] BOOSTERS = { 101, 102, 103, 104, 105 };
 		[SerializeField] private int _seasonId = 1;
 		[SerializeField] private int _episodeId = 1;
 		[SerializeField] private int _stageId = 1;
-		[SerializeField] private bool _showOnStart;
 		[SerializeField] private UILabel _lblStage;
 		[SerializeField] private UILabel _lblLimit;
 		[SerializeField] private UILabel _lblScore;
@@ -31,13 +30,6 @@ namespace App.Map.Main {
 
 		/// <summary>The retry of a failed stage is the one an ad pays for.</summary>
 		public bool isRewardRetry { get; set; }
-
-		private void Start() {
-			if (_showOnStart) {
-				CreatePuzzle(_seasonId, _episodeId, _stageId, null, false);
-				ShowDefault();
-			}
-		}
 
 		public static MapSelectedStageDialog Create(Transform parent, int seasonId, int episodeId, int stageId, WindowDelegate callback, bool useAnimation) {
 			MapSelectedStageDialog dialog = QUALARO_Resourcse.InstantiateObject("Prefabs/Map/MapSelectedStageDialog", parent != null ? parent : windowParent).GetComponent<MapSelectedStageDialog>();
