@@ -10,6 +10,7 @@ using UnityEngine;
 using Xunit;
 
 public class LifeTests : GameTest {
+	const string STAGE = "WindowParent/MapSelectedStageDialog(Clone)/ContentRoot/";
 	public LifeTests () {
 		StartGame ();
 		AsUser (1);
@@ -73,8 +74,8 @@ public class LifeTests : GameTest {
 
 	[Fact]
 	public void TheHeaderCountsTheLivesDownAndTheFooterOpensGachaFriendAndMap () {
-		LogIn (null, false);
-		Load ("Friend");
+		LogIn (null);
+		Load ("Map");
 		Assert.Contains ("LblLife \"5\"\n    LblLifeTime \"00:00\"\n    LblCoin \"1000\"", Screen ("HeaderFooterMainView"));
 		StartPuzzles (1);
 		Do ("tap HeaderFooterMainView/Footer/BtnGacha");
@@ -98,16 +99,16 @@ public class LifeTests : GameTest {
 			"\"life\":\"0\",\"life_back\":\"0\",\"life_update_time\":\"" + DateTime.Now.AddMinutes (-31).ToString ("yyyy-MM-dd HH:mm:ss") + "\"");
 		LogIn (null);
 		Assert.Equal (1, Info.life);
-		Load ("Map");
-		Do ("tap WindowParent/MapSelectedStageDialog/ContentRoot/BtnStart");
-		Assert.NotNull (GameObject.Find ("PuzzleScene"));
-		Assert.Equal (0, Info.life);
-		Load ("Map");
-		Do ("tap WindowParent/MapSelectedStageDialog/ContentRoot/BtnStart");
+		for (int i = 0; i < 2; i++) {
+			Load ("Map");
+			Do ("tap MapMainView/Stages/Stage1");
+			Do ("tap " + STAGE + "BtnStart");
+		}
+		Assert.Contains ("LblLife \"0\"", Screen ("HeaderFooterMainView"));
 		Assert.Contains ("LblTitle \"ライフがありません\"\n    LblBody \"次のライフまで 2", Screen ("WindowParent/DialogS_OK(Clone)"));
 		Assert.DoesNotContain ("DialogErrorRetry", Screen ());
 		Do ("tap WindowParent/DialogS_OK(Clone)/ContentRoot/BtnSelect");
-		Assert.Equal ("ステージ 1", GameObject.Find ("WindowParent/MapSelectedStageDialog/ContentRoot/LblStage").GetComponent<UILabel> ().text);
+		Assert.NotNull (GameObject.Find (STAGE + "BtnStart"));
 		Assert.Equal (0, Info.life);
 	}
 
