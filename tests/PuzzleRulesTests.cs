@@ -284,6 +284,7 @@ public class PuzzleRulesTests : PuzzleTest {
 		Assert.Contains ("今だけ！チャンス！", Screen ("WindowParent/Dialog_Reward(Clone)"));
 		Tap ("WindowParent/Dialog_Reward(Clone)/ContentRoot/BtnSelect");
 		Do ("wait 15");
+		Assert.Contains ("ads: rewarded video reward-retry playing", Output);
 		Assert.True (Until (() => GameObject.Find ("WindowParent/Dialog_RewardSuccess2(Clone)") != null));
 		Assert.Equal (1, AppData.lifeData.GetMyInfo ().life);
 		Tap ("WindowParent/Dialog_RewardSuccess2(Clone)/ContentRoot/BtnSelect");
