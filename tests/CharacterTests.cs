@@ -31,14 +31,6 @@ public class CharacterTests : GameTest {
 		EngineLoop.RunUntilIdle ();
 	}
 
-	// the CDN's assets (the character bundles), as the Title scene downloads them
-	void Download () {
-		AppAsset.DownloadServerAssets (r => { }, LoadingSpinner.Open ());
-		EngineLoop.RunUntilIdle ();
-	}
-
-	static MovieClip Form (Component anim) { return anim.GetComponent<CharacterAnimation> ().movieClip.getChildAt<MovieClip> (0); }
-
 	// the puzzle drives the animation's OnUpdate each frame
 	static void Run (CharacterAnimation anim, int frames) {
 		for (int i = 0; i < frames; i++) { EngineLoop.Frame (); anim.OnUpdate (Time.deltaTime); }

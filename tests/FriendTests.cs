@@ -12,11 +12,12 @@ public class FriendTests : GameTest {
 	const string LIST = "WindowParent/FriendApprovalDialog(Clone)/", CONFIRM = LIST + "ConfirmDialog/ContentRoot/";
 
 	public FriendTests () {
-		StartGame (false);
-		LogIn ("ミナ", false);
+		StartGame ();
+		LogIn ("ミナ"); // with the masters: the friends' characters' stars
 	}
 
 	void Tap (string path) { Do ("tap " + path); Do ("wait 1"); }
+	string Thumbnail (string row) { return Screen (row + "/Thumbnail").Replace ("\r", ""); }
 	int Rows () { return Regex.Matches (Screen (LIST + "ContentRoot/ScrollView/Grid"), "FriendApprovalItem\\d\\d").Count; }
 	List<int> ServerRows (int kind) {
 		Call (cb => API.GetFriendList (cb, kind));
@@ -46,6 +47,18 @@ public class FriendTests : GameTest {
 		Assert.DoesNotContain ("FriendApprovalDialog", Screen ());
 		Assert.DoesNotContain ("IconLatest", Screen ());
 		Assert.False (UICamera.ignoreAllEvents);
+	}
+
+	[Fact]
+	public void RowsShowTheFriendsLeadingCharacterWithTheStarsTheFriendHasIt () {
+		Load ("Friend");
+		// ハル holds レッド at evolution 2 (two stars); the player holds no レッド
+		Assert.Equal ("Thumbnail [11001-2]\n  Rares\n    rare02\n", Thumbnail ("FriendMainView/FriendList/Friend101"));
+		Tap ("FriendMainView/FriendList/Friend101");
+		Assert.Equal ("Thumbnail [11001-2]\n  Rares\n    rare02\n", Thumbnail ("WindowParent/FriendDetailDialog(Clone)/ContentRoot/Friend"));
+		Tap ("WindowParent/FriendDetailDialog(Clone)/ContentRoot/BtnClose");
+		Tap ("FriendMainView/BtnApproval");
+		Assert.Equal ("Thumbnail [21001-1]\n  Rares\n    rare01\n", Thumbnail (LIST + "ContentRoot/ScrollView/Grid/FriendApprovalItem00"));
 	}
 
 	[Fact]

@@ -1,19 +1,25 @@
 // The Gacha scene: tabs with their balances, confirmed draws, shortages, the daily draw and the detail page, against the server stand-in.
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using App.Common.Display.Character;
 using App.Common.Data;
 using App.Common.Global;
+using Qualaro.Unity.Native;
+using Qualaro.Unity.Native.Module;
 using Qualaro.Unity.Utils;
 using UnityEngine;
 using Xunit;
 
 public class GachaTests : GameTest {
-	const string MAIN = "GachaMainView/", EXEC = "WindowParent/GachaExecDialog(Clone)/ContentRoot/", RESULT = "WindowParent/DialogM_OK(Clone)/ContentRoot/";
-	const string NORMAL = MAIN + "Normal/Pages/Grid/page_1/", PREMIUM = MAIN + "Premium/Pages/";
+	const string MAIN = "GachaMainView/", EXEC = "WindowParent/GachaExecDialog(Clone)/ContentRoot/", RESULT = "WindowParent/GachaResultDialog(Clone)/ContentRoot/";
+	const string NORMAL = MAIN + "Normal/Pages/Grid/page_1/", TICKET = MAIN + "Ticket/Pages/Grid/page_3/", PREMIUM = MAIN + "Premium/Pages/";
 
 	public GachaTests () {
 		// the user SQLite file the Title scene downloads (login writes the map data into it)
 		StartGame (false);
 		LogIn ("ミナ");
+		Download (); // the drawn characters' animations
 	}
 
 	void Tap (string path) { Do ("tap " + path); Do ("wait 1"); Assert.Empty (EngineLoop.Exceptions); }
@@ -53,7 +59,7 @@ public class GachaTests : GameTest {
 	}
 
 	[Fact]
-	public void OneAndTenDrawsConfirmTakeTheCostAndAddTheDrawnCharacters () {
+	public void OneAndTenDrawsConfirmTakeTheCostAndShowTheDrawnCharactersToShare () {
 		EndTutorial ();
 		Load ("Gacha");
 		string dialog = Exec (NORMAL + "BtnPlay1");
@@ -68,11 +74,37 @@ public class GachaTests : GameTest {
 		dialog = Exec (NORMAL + "BtnPlay10");
 		Assert.Contains ("LblCost \"900\"", dialog);
 		Assert.Contains ("ガチャを10回ひきますか？", dialog);
-		Assert.Equal (10, AppData.gachaData.results.Count);
-		Assert.Equal (10, Screen (RESULT + "LblBody").Trim ().Split ('\n').Length);
+		var results = AppData.gachaData.results;
+		Assert.Equal (10, results.Count);
 		Assert.Contains ("所持数：0枚", Screen (NORMAL));
+		Assert.All (results, r => Assert.Equal (r.Key, AppData.characterData.GetInfoById (r.Key).characterId));
+		// each drawn character's animation in its form, its name and a NEW mark for the new ones
+		CharacterAnimation[] shown = GameObject.Find (RESULT + "Grid").GetComponentsInChildren<CharacterAnimation> ();
+		Assert.Equal (results.ConvertAll (r => r.Key), shown.Select (a => a.characterId));
+		Assert.All (shown, a => Assert.Equal ("Stop1", Form (a).currentLabel));
+		string screen = Screen (RESULT + "Grid");
+		Assert.Equal (results.Count (r => r.Value), Regex.Matches (screen, "New \"NEW!\"").Count);
+		Assert.Contains ("LblName \"" + AppData.characterData.GetMasterById (results[9].Key).name + "\"", screen);
+		QUALARO_NativeLink.AddModule<QUALARO_SocialModule> (); // as the Title scene's setup does
+		Tap (RESULT + "BtnShare");
+		Do ("wait 2");
+		Assert.Matches ("share: ガチャ10連でノーマルの(レッド|ブルー|グリーン|イエロー|パープル|ピンク)が出た！", Output);
+		Tap (RESULT + "BtnSelect");
+		Assert.DoesNotContain ("GachaResultDialog", Screen ());
 		Assert.Equal (0, Coins ());
-		Assert.All (AppData.gachaData.results, r => Assert.Equal (r.Key, AppData.characterData.GetInfoById (r.Key).characterId));
+	}
+
+	[Fact]
+	public void DuplicatesGiveCherriesThatTheCherryTabShows () {
+		EndTutorial ();
+		Load ("Gacha");
+		Tap (MAIN + "TabTicket");
+		Exec (TICKET + "BtnPlay10"); // all 10 cherries for four characters: six or more duplicates
+		int duplicates = AppData.gachaData.results.Count (r => !r.Value);
+		Assert.InRange (duplicates, 6, 10);
+		Assert.Contains ("LblCost \"所持数：" + duplicates + "個\"", Screen (TICKET));
+		Call (cb => API.GetMainData (cb));
+		Assert.Equal (duplicates, AppData.itemData.cherry);
 	}
 
 	[Fact]

@@ -3,8 +3,11 @@ using System;
 using System.IO;
 using System.Linq;
 using App.Common.Data;
+using App.Common.Dialog;
+using App.Common.Display.Character;
 using App.Common.Global;
 using Microsoft.AspNetCore.Builder;
+using pumpkin.display;
 using Qualaro.Unity.Native;
 using Qualaro.Unity.Utils;
 using UnityEngine;
@@ -62,6 +65,15 @@ public abstract class GameTest : IDisposable {
 		QUALARO_Singleton<AppData>.instance.severVersion = false;
 		API.InitData ();
 	}
+
+	/// <summary>The CDN's assets (the character bundles), as the Title scene downloads them.</summary>
+	protected static void Download () {
+		AppAsset.DownloadServerAssets (r => { }, LoadingSpinner.Open ());
+		EngineLoop.RunUntilIdle ();
+	}
+
+	/// <summary>The character's own clip inside a CharacterAnimation (its label is the form shown).</summary>
+	protected static MovieClip Form (Component anim) { return anim.GetComponent<CharacterAnimation> ().movieClip.getChildAt<MovieClip> (0); }
 
 	protected static void AsUser (int id, int seq = 0) { AppSettings.userId = id; AppSettings.takeOverNum = seq; }
 

@@ -240,12 +240,11 @@ public partial class Game
 
 	static JsonObject Character(JsonObject u, int id) => Row(u["character_info"], r => I(r, "character_id") == id);
 
-	// a new character joins at evolution 1; one already owned gains 20 exp instead
-	static bool AddCharacter(JsonObject u, int id)
+	// a new character joins at evolution 1; one already owned gives cherries (1004) instead, as many as the settings say
+	bool AddCharacter(JsonObject u, int id)
 	{
-		var row = Character(u, id);
-		if (row != null) {
-			row["exp"] = Math.Min(100, I(row, "exp") + 20).ToString();
+		if (Character(u, id) != null) {
+			Give(u, 1004, I(_settings, "duplicate_cherry"));
 			return false;
 		}
 		u["character_info"].AsArray().Add(new JsonObject { ["character_id"] = id.ToString(), ["exp"] = "0", ["evolution"] = "1" });

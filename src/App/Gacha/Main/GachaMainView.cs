@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Qualaro.Unity.Base;
-using Qualaro.Unity.Display.Window;
 using App.Common.Data;
 using App.Common.Global;
 
@@ -54,11 +52,7 @@ namespace App.Gacha.Main {
 				foreach (GachaCategory category in _categories) {
 					category.UpdateDisplays();
 				}
-				string body = string.Empty;
-				foreach (KeyValuePair<int, bool> drawn in AppData.gachaData.results) {
-					body += AppData.characterData.GetMasterById(drawn.Key).name + (drawn.Value ? " NEW!" : string.Empty) + "\n";
-				}
-				QUALARO_Dialog.ShowWithDefault("DialogM_OK", "ガチャ結果", body.TrimEnd('\n'), null);
+				GachaResultDialog.Show(AppData.gachaData.results);
 			}, gachaId, gachaType);
 		}
 	}
