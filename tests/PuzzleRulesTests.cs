@@ -194,9 +194,13 @@ public class PuzzleRulesTests : PuzzleTest {
 		Assert.Equal (1, AppData.itemData.continueItemInfoData.item201Num);
 		Assert.Equal ("20", Label ("UI/LblLimit"));
 
-		// None left: the shop offers one.
+		// None left: the shop offers one; bought with jewels, it is ready to use.
 		Tap ("UI/Item204");
 		Assert.True (Until (() => GameObject.Find ("WindowParent/ItemPurchaseDialog(Clone)") != null));
+		Assert.Contains ("ジュエル3個で1個買いますか？", Screen ("WindowParent"));
+		Tap ("WindowParent/ItemPurchaseDialog(Clone)/ContentRoot/BtnSelect");
+		Assert.True (Until (() => Manager.mode == PuzzleManager.Mode.ITEM_SELECT));
+		Assert.Equal (new[] { 1, 7 }, new[] { Num (204), Num (1002) });
 		Assert.Empty (EngineLoop.Exceptions);
 	}
 
@@ -238,8 +242,25 @@ public class PuzzleRulesTests : PuzzleTest {
 	}
 
 	[Fact]
+	public void PlainLinesMissTheTurnStagesGoalAndAContinuePaidWithJewelsPlaysOn () {
+		StartStage (1, 20, MapSelectedStageDialog.CreateLocalData (1, 1, 1).score1);
+		for (int i = 0; i < 19; i++) {
+			DragAMove ();
+			Settle ();
+		}
+		DragAMove ();
+		Assert.True (Until (() => GameObject.Find ("WindowParent/ItemUseDialog(Clone)") != null, 30f));
+		Assert.Contains ("所持数 0", Screen ("WindowParent"));
+		Tap ("WindowParent/ItemUseDialog(Clone)/ContentRoot/BtnSelect");
+		Assert.True (Until (() => Label ("UI/LblLimit") == "5" && !Manager.pause, 10f));
+		Assert.Equal (PuzzleManager.Mode.PLAYING, Manager.mode);
+		Assert.Equal (new[] { 0, 8 }, new[] { Num (301), Num (1002) });
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void OutOfTurnsWithAContinueItemPlaysOnWithMoreTurns () {
-		Call (cb => API.PurchaseItem (cb, 1, 1, 1));
+		Call (cb => API.PurchaseItem (cb, 3, 3, 1));
 		Assert.Equal (1, Num (301));
 		StartStage (1, 1, NO_GOAL);
 		Drag (7, 3, -60, 0);
@@ -258,7 +279,7 @@ public class PuzzleRulesTests : PuzzleTest {
 
 	[Fact]
 	public void OutOfTurnsWithoutAContinueItemFailsAndTheRetryStartsTheStageAgain () {
-		for (int i = 0; i < 3; i++) Call (cb => API.PurchaseItem (cb, 1, 2, 1));
+		for (int i = 0; i < 3; i++) Call (cb => API.PurchaseItem (cb, 2, 1, 1));
 		Assert.True (AppData.itemData.matsuTotal < 2);
 		StartStage (1, 1, NO_GOAL);
 		int life = AppData.lifeData.GetMyInfo ().life;

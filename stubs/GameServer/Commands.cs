@@ -344,12 +344,12 @@ public partial class Game
 
 	JsonObject Shop(int kind, int num) => Q1("select * from shop_mst where shop_kind = $p0 and num = $p1", kind, num);
 
-	// shop_kind 1 or 2, num, count; item201..item206 when sent are the local counts, stored first
+	// shop_kind 1 to 3 (not lives, which healLife sells), num, count; item201..item206 when sent are the local counts, stored first
 	void PurchaseItem(Req q)
 	{
 		var shop = Shop(q.I("shop_kind"), q.I("num"));
 		int count = q.I("count");
-		if (shop == null || I(shop, "shop_kind") > 2 || count < 1)
+		if (shop == null || I(shop, "shop_kind") > 3 || I(shop, "item_id") == 0 || count < 1)
 			throw new Fail();
 		if (q.S("item201") != null)
 			SetItems(q, 201, 202, 203, 204, 205, 206);

@@ -12,9 +12,9 @@ INSERT INTO episode_remutation_mst VALUES (1, 1, 3, 1), (1, 1, 9, 4);
 -- puzzle_type 1 turns, 2 seconds; limit_value turns or seconds; score1..3 scores for 1..3 stars; star_coin coins per star
 CREATE TABLE episode_stage_mst (season_id INTEGER, episode_id INTEGER, stage_id INTEGER, episode_flg INTEGER, puzzle_type INTEGER, limit_value INTEGER, score1 INTEGER, score2 INTEGER, score3 INTEGER, star_coin INTEGER);
 INSERT INTO episode_stage_mst VALUES
- (1, 1, 1, 0, 1, 20, 1000, 3000, 5000, 30),
- (1, 1, 2, 0, 1, 20, 1500, 4000, 6000, 30),
- (1, 1, 3, 1, 2, 60, 2000, 5000, 8000, 50);
+ (1, 1, 1, 0, 1, 20, 9000, 13000, 17000, 30),
+ (1, 1, 2, 0, 1, 20, 10000, 13000, 16000, 30),
+ (1, 1, 3, 1, 2, 60, 23000, 30000, 35000, 50);
 
 CREATE TABLE episode_stage_reward_mst (season_id INTEGER, episode_id INTEGER, stage_id INTEGER,
  reward_start_ratio INTEGER, reward_shuffle_ratio INTEGER, reward_retry_ratio INTEGER, reward_clear_first_ratio INTEGER, reward_clear_repeat_ratio INTEGER,
@@ -55,13 +55,13 @@ INSERT INTO item_mst VALUES
  (1001, 'ジュエル(有償)', 5, 0, 0), (1002, 'ジュエル(無償)', 5, 0, 0), (1004, 'チェリー', 5, 0, 0),
  (1005, 'コイン', 5, 0, 0), (1006, 'チケット', 5, 0, 0);
 
--- shop_kind 1 items for jewels, 2 coins for jewels, 3 lives (num 1 refill, 2 sixty minutes of infinite lives), 4 jewels for money (price in yen)
+-- shop_kind 1 coins for jewels, 2 puzzle items, 3 lives (num 1 refill, 2 sixty minutes of infinite lives) and the continue item, 4 jewels for money (price in yen)
 CREATE TABLE shop_mst (shop_kind INTEGER, num INTEGER, item_id INTEGER, item_count INTEGER, price_item_id INTEGER, price INTEGER, product_id TEXT);
 INSERT INTO shop_mst VALUES
- (1, 1, 301, 1, 1002, 2, ''), (1, 2, 201, 1, 1002, 3, ''), (1, 3, 202, 1, 1002, 3, ''), (1, 4, 203, 1, 1002, 3, ''),
- (1, 5, 204, 1, 1002, 3, ''), (1, 6, 205, 1, 1002, 3, ''), (1, 7, 206, 1, 1002, 3, ''),
- (2, 1, 1005, 1000, 1002, 5, ''),
- (3, 1, 0, 5, 1002, 5, ''), (3, 2, 0, 60, 1002, 10, ''),
+ (1, 1, 1005, 1000, 1002, 5, ''),
+ (2, 1, 201, 1, 1002, 3, ''), (2, 2, 202, 1, 1002, 3, ''), (2, 3, 203, 1, 1002, 3, ''),
+ (2, 4, 204, 1, 1002, 3, ''), (2, 5, 205, 1, 1002, 3, ''), (2, 6, 206, 1, 1002, 3, ''),
+ (3, 1, 0, 5, 1002, 5, ''), (3, 2, 0, 60, 1002, 10, ''), (3, 3, 301, 1, 1002, 2, ''),
  (4, 1, 1001, 10, 0, 120, 'jewel_010'), (4, 2, 1001, 60, 0, 600, 'jewel_060');
 
 -- range 1..6 (character colour), rare 1..3

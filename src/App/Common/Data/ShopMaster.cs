@@ -3,8 +3,8 @@ using LitJson;
 namespace App.Common.Data
 {
 	/// <summary>
-	/// A shop entry (shop_mst): itemCount of itemId for price of priceItemId. shopKind 1 items and 2
-	/// coins for jewels, 3 lives, 4 jewels for money (productId, price in yen).
+	/// A shop entry (shop_mst): itemCount of itemId for price of priceItemId. shopKind 1 coins for jewels,
+	/// 2 the puzzle's items, 3 lives and the continue item (301), 4 jewels for money (productId, price in yen).
 	/// </summary>
 	public class ShopMaster
 	{

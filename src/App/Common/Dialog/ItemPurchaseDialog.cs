@@ -28,10 +28,14 @@ namespace App.Common.Dialog {
 				base.OnTap(target);
 				return;
 			}
+			// the puzzle items' counts on the device go first, and the device keeps the counts bought
 			API.PurchaseItem((result, connection) => {
 				isPurchase = result == API.Result.SUCCESS;
+				if (isPurchase) {
+					AppData.itemData.continueItemInfoData = AppData.itemData.CurrentContinueInfo();
+				}
 				base.OnTap(target);
-			}, _shop.shopKind, _shop.num, 1);
+			}, _shop.shopKind, _shop.num, 1, AppData.itemData.CurrentContinueInfo());
 		}
 	}
 }
