@@ -5,8 +5,16 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using pumpkin.display;
+using App.Puzzle.Main;
+using Qualaro.Unity.Display;
 
 public static class Player {
+	// The puzzle board moves its pieces in its own update, with no coroutine: until a move and its chain have settled, the game is busy.
+	static Player () {
+		EngineLoop.AddBusyCheck (() => PuzzleManager.instance != null && !PuzzleManager.instance.pause && PuzzleManager.instance.mode < PuzzleManager.Mode.END_CHEKING && PuzzleManager.instance.fieldPresenter?.isActing == true);
+	}
+
 	public static int Main (string[] args) {
 		string scene = args.FirstOrDefault (a => !a.StartsWith ("--")) ?? "Title";
 		int s = Array.IndexOf (args, "--script");
@@ -16,8 +24,9 @@ public static class Player {
 		while ((line = input.ReadLine ()) != null) {
 			if (line.Trim ().Length == 0 || line.TrimStart ().StartsWith ("#")) continue;
 			Console.WriteLine ("> " + line.Trim ());
-			if (!Execute (line)) break;
+			if (!Execute (line)) return 0;
 		}
+		Application.Quit ();
 		return 0;
 	}
 
@@ -32,7 +41,7 @@ public static class Player {
 		string[] p = line.Trim ().Split (' ', 2);
 		string rest = p.Length > 1 ? p[1].Trim () : "";
 		switch (p[0]) {
-		case "quit": return false;
+		case "quit": Application.Quit (); return false;
 		case "wait": EngineLoop.Run (float.Parse (rest, System.Globalization.CultureInfo.InvariantCulture)); break;
 		case "load": SceneManager.LoadScene (rest); break;
 		case "tree": Console.Write (Tree (rest)); return true;
@@ -78,13 +87,31 @@ public static class Player {
 
 	static void Tree (Transform t, int depth, StringBuilder sb) {
 		sb.Append (' ', depth * 2).Append (t.name);
+		// A touch target that code has moved (a board's piece) shows where it stands.
+		Vector3 at = t.localPosition;
+		if (t.GetComponent<Collider2D> () != null && (at.x != 0 || at.y != 0)) sb.Append (" (").Append (Mathf.RoundToInt (at.x)).Append (',').Append (Mathf.RoundToInt (at.y)).Append (')');
 		UILabel label = t.GetComponent<UILabel> ();
 		if (label != null) sb.Append (" \"").Append (label.text).Append ('"');
+		QUALARO_TextureLabel digits = t.GetComponent<QUALARO_TextureLabel> ();
+		if (digits != null) sb.Append (" \"").Append (digits.text).Append ('"');
 		UISprite sprite = t.GetComponent<UISprite> ();
 		if (sprite != null) sb.Append (" [").Append (sprite.spriteName).Append (']');
 		MovieClipBehaviour clip = t.GetComponent<MovieClipBehaviour> ();
-		if (clip != null && clip.movieClip != null) sb.Append (" <").Append (clip.movieClip.currentLabel).Append ('>');
+		if (clip != null && clip.movieClip != null) {
+			sb.Append (" <").Append (clip.movieClip.currentLabel).Append ('>');
+			InnerClips (clip.movieClip, sb);
+		}
 		sb.AppendLine ();
 		foreach (Transform c in t) if (c.gameObject.activeSelf) Tree (c, depth + 1, sb);
+	}
+
+	/// <summary>The labels of the clips inside a clip, depth first (a piece's colour, a trap's state), by name or else by symbol.</summary>
+	static void InnerClips (MovieClip mc, StringBuilder sb) {
+		for (int i = 0; i < mc.numChildren; i++) {
+			MovieClip c = mc.getChildAt<MovieClip> (i);
+			if (c == null) continue;
+			if (c.currentLabel != null) sb.Append (' ').Append (c.name ?? c.getSymbolName ()).Append (" <").Append (c.currentLabel).Append ('>');
+			InnerClips (c, sb);
+		}
 	}
 }

@@ -145,7 +145,7 @@ public class ApiTests : GameTest {
 		AsUser (user, seq);
 		Call (cb => API.ExecLogin (cb));
 		Do ("tap WindowParent/" + dialog + "(Clone)/ContentRoot/" + button);
-		Assert.Equal (new[] { API.Result.ERROR }, results.Distinct ());
+		Assert.Equal (new[] { API.Result.ERROR }, results);
 		Assert.Equal (userAfter, AppSettings.userId);
 	}
 

@@ -156,7 +156,7 @@ public class CharacterTests : GameTest {
 	public void HistoryRemembersShownCharactersAcrossARestartAndClearForgetsThem () {
 		CharacterShownInDetailHistory.RegistInitCharacter (); // the held characters count as shown
 		CharacterShownInDetailHistory.AddIsAlreadyShownInDetail (31001);
-		PlayerPrefs.Save ();
+		Do ("quit");
 		EngineLoop.Reset ();
 		CharacterShownInDetailHistory.LoadCharacterIdList ();
 		Assert.Equal ("11001,21001,31001", PlayerPrefs.GetString ("__Character_IsAlready_Shown_in_Detail__"));

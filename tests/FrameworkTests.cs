@@ -69,11 +69,11 @@ public class FrameworkTests : GameTest {
 		wrapper.InitWithResources ("Swfs/Common/uniCommonButton.swf", "Btn_ok");
 		wrapper.animationDelegate = (w, label) => ends.Add (label);
 		QualaroUnity.updateManager.AddUpdater (wrapper);
-		wrapper.GotoAndPlay ("Out", "Idling");
-		Assert.Equal ("Out", wrapper.selfObject.currentLabel);
+		wrapper.GotoAndPlay ("Over", "Out");
+		Assert.Equal ("Over", wrapper.selfObject.currentLabel);
 		Do ("wait 1");
-		Assert.Equal (new[] { "Idling" }, ends);
-		Assert.Equal ("Idling", wrapper.selfObject.currentLabel);
+		Assert.Equal (new[] { "Out" }, ends);
+		Assert.Equal ("Out", wrapper.selfObject.currentLabel);
 	}
 
 	[Fact]

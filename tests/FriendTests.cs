@@ -38,8 +38,7 @@ public class FriendTests : GameTest {
 		Assert.Equal (10, Rows ());
 		Assert.Contains ("\"ナツ\"", Screen (LIST));
 		Assert.DoesNotContain ("\"ハナ\"", Screen (LIST));
-		GameObject.Find (LIST + "ContentRoot/ScrollBar").GetComponent<UISlider> ().value = 1f;
-		Do ("wait 1");
+		Do ("drag " + LIST + "ContentRoot/DragScrollView 0 1000");
 		Assert.Equal (11, Rows ());
 		Assert.Contains ("\"ハナ\"", Screen (LIST));
 		Tap (LIST + "ContentRoot/BtnClose");

@@ -146,6 +146,20 @@ public class PuzzleRulesTests : PuzzleTest {
 	}
 
 	[Fact]
+	public void TheScreenShowsColoursAndTrapsAndTwoDragsInARowBothLand () {
+		StartStage (2, 20, NO_GOAL);
+		string screen = Screen ("PuzzleManager/Field");
+		Assert.Contains (At (6, 2).name + " (-105,-175) <Idling> PieceMC <Piece0" + At (6, 2).type + ">", screen);
+		Assert.Contains ("COVER_56 <Level_2>", screen);
+		Assert.Contains ("MULTISTAGE_63 (245,-245)", screen);
+		Do ("drag PuzzleManager/Field/Pieces/" + At (6, 2).name + " 0 -60");
+		Do ("drag PuzzleManager/Field/Pieces/" + At (5, 6).name + " 0 -60");
+		Assert.Equal ("18", Label ("UI/LblLimit"));
+		Assert.Contains ("COVER_56 <Level_1>", Screen ("PuzzleManager/Field"));
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void AFullSkillGaugeTappedRunsTheSkillOnTheSelectedPieces () {
 		Call (cb => API.SelectInitCharacter (cb, 11001, 21001));
 		StartStage (1, 20, NO_GOAL);

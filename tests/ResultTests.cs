@@ -141,6 +141,17 @@ public class ResultTests : GameTest {
 	}
 
 	[Fact]
+	public void TheScreenShowsTwoLitStarsAndTheCountedScore () {
+		int total = Clear ();
+		Assert.Contains ("Star1 <>", Screen (DIALOG.TrimEnd ('/')));
+		PlayToTheButtons ();
+		string screen = Screen (DIALOG.TrimEnd ('/'));
+		Assert.Contains ("LblScore \"" + total.ToString ("#,0") + "\"", screen);
+		Assert.Contains ("Star2 <Idling2>", screen);
+		Assert.Contains ("Star3 <>", screen);
+	}
+
+	[Fact]
 	public void TheSavedProgressShowsTheStageCleared () {
 		Clear ();
 		StageInfo info = AppData.mapData.GetStageInfoById (1, 1, 1);

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's layout and scrolling (UIGrid, UIScrollView, UIDragScrollView, UICenterOnChild, UIWrapContent): positions only, 1 touch pixel = 1 unit.
+// Stand-in for NGUI's layout and scrolling (UIGrid, UIScrollView, UIDragScrollView, UICenterOnChild, UIWrapContent): positions only, 1 touch pixel = 1 unit; widgets are measured from their centres.
 using UnityEngine;
 
 public class UIGrid : UIWidgetContainer {
@@ -30,6 +30,7 @@ public class UIScrollView : MonoBehaviour {
 	public delegate void OnDragNotification ();
 
 	public Movement movement = Movement.Horizontal;
+	public UIProgressBar horizontalScrollBar, verticalScrollBar;
 	public OnDragNotification onDragFinished;
 	public OnDragNotification onStoppedMoving;
 	public UICenterOnChild centerOnChild;
@@ -60,7 +61,24 @@ public class UIScrollView : MonoBehaviour {
 		transform.localPosition += relative;
 		UIPanel p = panel;
 		if (p != null) { Vector2 co = p.clipOffset; co.x -= relative.x; co.y -= relative.y; p.clipOffset = co; }
+		UpdateScrollbars ();
 	}
+
+	// A bar shows how far the content (its widgets' bounds) has moved past the panel's clip region: 0 at the start, 1 at the end.
+	public void UpdateScrollbars () {
+		UIPanel p = panel;
+		if (p == null || (horizontalScrollBar == null && verticalScrollBar == null)) return;
+		float left = float.MaxValue, bottom = float.MaxValue, right = float.MinValue, top = float.MinValue;
+		foreach (UIWidget w in GetComponentsInChildren<UIWidget> ()) {
+			Vector3 c = w.transform.position - transform.position;
+			left = Mathf.Min (left, c.x - w.width / 2f); right = Mathf.Max (right, c.x + w.width / 2f);
+			bottom = Mathf.Min (bottom, c.y - w.height / 2f); top = Mathf.Max (top, c.y + w.height / 2f);
+		}
+		Vector4 clip = p.baseClipRegion;
+		if (horizontalScrollBar != null) horizontalScrollBar.value = Moved (clip.x + p.clipOffset.x - clip.z / 2f - left, right - left - clip.z);
+		if (verticalScrollBar != null) verticalScrollBar.value = Moved (top - clip.y - p.clipOffset.y - clip.w / 2f, top - bottom - clip.w);
+	}
+	static float Moved (float moved, float room) { return room > 0f ? Mathf.Clamp01 (moved / room) : 0f; }
 
 	public void Press (bool pressed) {
 		if (!enabled) return;

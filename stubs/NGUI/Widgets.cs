@@ -67,9 +67,12 @@ public class UIPanel : UIRect {
 	public int startingRenderQueue = 3000;
 	[SerializeField] float mAlpha = 1f;
 	[SerializeField] Vector2 mClipOffset;
+	[SerializeField] Vector4 mClipRange;
 
 	public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01 (value); } }
 	public Vector2 clipOffset { get { return mClipOffset; } set { mClipOffset = value; } }
+	/// <summary>The clipped area before the offset: centre x, y and size width, height.</summary>
+	public Vector4 baseClipRegion { get { return mClipRange; } set { mClipRange = value; } }
 }
 
 [Serializable]

@@ -1,4 +1,5 @@
-// Stand-in for UniSWF's MovieClip / WWWMovieClip: the timeline comes from the swf's symbol table, one frame per engine frame.
+// Stand-in for UniSWF's MovieClip / WWWMovieClip: the timeline comes from the swf's symbol table, one frame per engine frame;
+// a new clip rests on its first frame until the code plays it (a WWWMovieClip made with autoPlay plays once loaded).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -37,7 +38,6 @@ namespace pumpkin.display {
 
 		public MovieClip(string swf, string symbolName) {
 			Load(swf, symbolName, null);
-			play();
 		}
 
 		internal void Load(string swf, string symbolName, string text) {
@@ -93,6 +93,7 @@ namespace pumpkin.display {
 	public class WWWMovieClip : MovieClip {
 		// The table <url>.json is fetched at once; COMPLETE or ERROR reaches the listeners at the next frame hook.
 		public WWWMovieClip(string url, string symbolName, bool autoPlay) : base(null, symbolName) {
+			if (autoPlay) play();
 			var www = new WWW(url + ".json");
 			string error = www.error, text = error == null ? www.text : null;
 			Later(() => {

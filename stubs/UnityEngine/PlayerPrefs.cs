@@ -1,4 +1,4 @@
-// Stand-in for Unity's PlayerPrefs: kept in memory, loaded from and saved (on Save) to playerprefs.json in Application.persistentDataPath.
+// Stand-in for Unity's PlayerPrefs: kept in memory, loaded from and saved (on Save and on Application.Quit) to playerprefs.json in Application.persistentDataPath.
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;

@@ -58,7 +58,8 @@ namespace UnityEngine {
 			File.WriteAllBytes (path, Texture2D.BlankPng);
 			Debug.Log ("CaptureScreenshot " + path);
 		}
-		public static void Quit () { Debug.Log ("Application.Quit"); }
+		/// <summary>As the Unity player quits: the PlayerPrefs are written.</summary>
+		public static void Quit () { Debug.Log ("Application.Quit"); PlayerPrefs.Save (); }
 	}
 
 	public static class Debug {

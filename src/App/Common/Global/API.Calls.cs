@@ -121,6 +121,10 @@ public partial class API {
 				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == REASON_TAKEN_OVER)
 				{
 					QUALARO_Dialog.ShowWithDefault("DialogMS_ONLY2", "引継ぎ処理済み", "この端末のゲームデータは\n新しい端末へ引継がれました。\n初期化して新しく\nゲームを始めます。\nアプリを再起動してください。", delegate(string type2, QUALARO_Window window2) {
+						// once, when the notice closes
+						if(type2.Equals("closed") == false)
+							return;
+
 						if(callback != null)
 							callback( Result.ERROR, target );
 					});

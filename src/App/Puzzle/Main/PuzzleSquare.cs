@@ -70,6 +70,7 @@ namespace App.Puzzle.Main {
 			statusTrap = type;
 			_trap.Init(this, value);
 			_trap.SetSwf();
+			_trap.trapWrapper.name = string.Format("{0}_{1:D2}", type, index);
 			_trap.Show();
 			return _trap.trapWrapper;
 		}

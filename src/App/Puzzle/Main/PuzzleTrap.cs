@@ -53,6 +53,8 @@ namespace App.Puzzle.Main {
 		/// <param name="square">Square.</param>
 		public void init( PuzzleTrapType type, PuzzleSquare square, int value, PuzzleFieldPresenter presenter ) {
 			Init( presenter, square.index, square.row, square.column );
+			// Init names the object after the piece on the square; the tap target takes its trap's name.
+			name = square.trapWrapper.name;
 			_type = type;
 			_square = square;
 			_value = value;
