@@ -31,14 +31,6 @@ public class CharacterTests : GameTest {
 		EngineLoop.RunUntilIdle ();
 	}
 
-	// the CDN's assets (the character bundles), as the Title scene downloads them
-	void Download () {
-		AppAsset.DownloadServerAssets (r => { }, LoadingSpinner.Open ());
-		EngineLoop.RunUntilIdle ();
-	}
-
-	static MovieClip Form (Component anim) { return anim.GetComponent<CharacterAnimation> ().movieClip.getChildAt<MovieClip> (0); }
-
 	// the puzzle drives the animation's OnUpdate each frame
 	static void Run (CharacterAnimation anim, int frames) {
 		for (int i = 0; i < frames; i++) { EngineLoop.Frame (); anim.OnUpdate (Time.deltaTime); }
@@ -111,12 +103,13 @@ public class CharacterTests : GameTest {
 
 		// the stage dialog's cards: the player's main and sub character, a tap opens the detail
 		Load ("Map");
-		string stage = Screen ("WindowParent/MapSelectedStageDialog/ContentRoot").Replace ("\r", "");
+		Do ("tap MapMainView/Stages/Stage1");
+		string stage = Screen ("WindowParent/MapSelectedStageDialog(Clone)/ContentRoot").Replace ("\r", "");
 		Assert.Contains ("CharaMain\n    Thumbnail [11001-1]", stage);
 		Assert.Contains ("CharaSub\n    Thumbnail [21001-1]", stage);
 		Assert.Contains ("Frame [40_flame_sub]", stage);
 		Assert.DoesNotContain ("SprName", stage);
-		Do ("tap WindowParent/MapSelectedStageDialog/ContentRoot/CharaMain");
+		Do ("tap WindowParent/MapSelectedStageDialog(Clone)/ContentRoot/CharaMain");
 		Assert.Contains ("LblTitle \"レッド\"", Screen ("WindowParent"));
 		Assert.DoesNotContain ("LoadingSpinner", Screen ());
 		Assert.Empty (EngineLoop.Exceptions);
