@@ -10,6 +10,7 @@ using UnityEngine;
 using Xunit;
 
 public class LifeTests : GameTest {
+	const string STAGE = "WindowParent/MapSelectedStageDialog(Clone)/ContentRoot/";
 	public LifeTests () {
 		StartGame ();
 		AsUser (1);
@@ -69,6 +70,46 @@ public class LifeTests : GameTest {
 		Life.isStop = false;
 		EngineLoop.Frame ();
 		Assert.Equal (2, Life.currentLife);
+	}
+
+	[Fact]
+	public void TheHeaderCountsTheLivesDownAndTheFooterOpensGachaFriendAndMap () {
+		LogIn (null);
+		Load ("Map");
+		Assert.Contains ("LblLife \"5\"\n    LblLifeTime \"00:00\"\n    LblCoin \"1000\"", Screen ("HeaderFooterMainView"));
+		StartPuzzles (1);
+		Do ("tap HeaderFooterMainView/Footer/BtnGacha");
+		Assert.NotNull (GameObject.Find ("GachaScene"));
+		string header = Screen ("HeaderFooterMainView/Header");
+		Assert.Contains ("LblLife \"4\"", header);
+		Do ("wait 3");
+		Assert.NotEqual (header, Screen ("HeaderFooterMainView/Header"));
+		Assert.Contains ("LblLifeTime \"29:5", Screen ("HeaderFooterMainView/Header"));
+		Do ("tap HeaderFooterMainView/Footer/BtnFriend");
+		Assert.NotNull (GameObject.Find ("FriendScene"));
+		Do ("tap HeaderFooterMainView/Footer/BtnMap");
+		Assert.NotNull (GameObject.Find ("MapScene"));
+	}
+
+	[Fact]
+	public void ALifeIsBackByTheServerClockAndAStartWithNoneSaysSo () {
+		// every account's last use 31 minutes ago with no life left: one has come back
+		StopServer ();
+		StartServer ("\"life\":\"5\",\"life_back\":\"5\",\"life_update_time\":\"\"",
+			"\"life\":\"0\",\"life_back\":\"0\",\"life_update_time\":\"" + DateTime.Now.AddMinutes (-31).ToString ("yyyy-MM-dd HH:mm:ss") + "\"");
+		LogIn (null);
+		Assert.Equal (1, Info.life);
+		for (int i = 0; i < 2; i++) {
+			Load ("Map");
+			Do ("tap MapMainView/Stages/Stage1");
+			Do ("tap " + STAGE + "BtnStart");
+		}
+		Assert.Contains ("LblLife \"0\"", Screen ("HeaderFooterMainView"));
+		Assert.Contains ("LblTitle \"ライフがありません\"\n    LblBody \"次のライフまで 2", Screen ("WindowParent/DialogS_OK(Clone)"));
+		Assert.DoesNotContain ("DialogErrorRetry", Screen ());
+		Do ("tap WindowParent/DialogS_OK(Clone)/ContentRoot/BtnSelect");
+		Assert.NotNull (GameObject.Find (STAGE + "BtnStart"));
+		Assert.Equal (0, Info.life);
 	}
 
 	[Fact]
