@@ -104,6 +104,17 @@ public class TitleTests : GameTest {
 	}
 
 	[Fact]
+	public void AnAccountTakenOverElsewhereGetsOneNoticeAtTheStart () {
+		StartServer ();
+		AsUser (1, 5);
+		Load ("Title");
+		Do ("wait 3");
+		Assert.Single (System.Text.RegularExpressions.Regex.Matches (Screen (), "引継ぎ処理済み"));
+		Do ("tap WindowParent/DialogMS_ONLY2(Clone)/ContentRoot/BtnSelect");
+		Assert.DoesNotContain ("ContentRoot", Screen ("WindowParent"));
+	}
+
+	[Fact]
 	public void WithTheServerStoppedTheSetupStopsAtTheServerDownDialog () {
 		StartServer ();
 		StopServer ();

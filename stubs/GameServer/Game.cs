@@ -64,7 +64,7 @@ public partial class Game
 						throw new Fail("100");
 					q.user = null;
 				}
-				else if (q.S("user_seq") is string seq && seq != S(q.user["account"], "take_over_num"))
+				else if ((command.needsUser || q.S("command") == "checkTakeover") && q.S("user_seq") is string seq && seq != S(q.user["account"], "take_over_num"))
 					throw new Fail("92");
 				command.run(q);
 			}
