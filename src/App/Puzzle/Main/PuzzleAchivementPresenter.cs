@@ -84,14 +84,13 @@ namespace App.Puzzle.Main {
 			_UpdateLimit();
 		}
 
-		/// <summary>With the limit used up the stars reached are kept (1, 11, 111) and the stage ends.</summary>
+		/// <summary>With the limit used up the stage ends once the board rests (a trap that goes during the last move's
+		/// breaking leaves the end to the board's own check when it rests).</summary>
 		public void CheckEnd() {
-			if (isEnd || _limit > 0f) {
+			if (isEnd || _limit > 0f || _manager.fieldPresenter.isActing) {
 				return;
 			}
 			isEnd = true;
-			int score = _puzzleData.score;
-			_puzzleData.achievement = score >= _puzzleData.score3 ? 111 : score >= _puzzleData.score2 ? 11 : score >= _puzzleData.score1 ? 1 : 0;
 			_OnPuzzleLimit();
 		}
 
@@ -103,8 +102,11 @@ namespace App.Puzzle.Main {
 			return _limit > 0f;
 		}
 
+		/// <summary>The score shown, and the stars it reaches (1, 11, 111) kept with it, the last bonus's points included.</summary>
 		public void UpdateScore() {
-			_ui.lblScore.text = _puzzleData.score.ToString();
+			int score = _puzzleData.score;
+			_puzzleData.achievement = score >= _puzzleData.score3 ? 111 : score >= _puzzleData.score2 ? 11 : score >= _puzzleData.score1 ? 1 : 0;
+			_ui.lblScore.text = score.ToString();
 			if (_ui.scoreGage != null) {
 				_ui.scoreGage.SetScoreGame(_puzzleData.score);
 			}
