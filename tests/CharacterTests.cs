@@ -31,14 +31,6 @@ public class CharacterTests : GameTest {
 		EngineLoop.RunUntilIdle ();
 	}
 
-	// the CDN's assets (the character bundles), as the Title scene downloads them
-	void Download () {
-		AppAsset.DownloadServerAssets (r => { }, LoadingSpinner.Open ());
-		EngineLoop.RunUntilIdle ();
-	}
-
-	static MovieClip Form (Component anim) { return anim.GetComponent<CharacterAnimation> ().movieClip.getChildAt<MovieClip> (0); }
-
 	// the puzzle drives the animation's OnUpdate each frame
 	static void Run (CharacterAnimation anim, int frames) {
 		for (int i = 0; i < frames; i++) { EngineLoop.Frame (); anim.OnUpdate (Time.deltaTime); }
@@ -157,7 +149,7 @@ public class CharacterTests : GameTest {
 	public void HistoryRemembersShownCharactersAcrossARestartAndClearForgetsThem () {
 		CharacterShownInDetailHistory.RegistInitCharacter (); // the held characters count as shown
 		CharacterShownInDetailHistory.AddIsAlreadyShownInDetail (31001);
-		PlayerPrefs.Save ();
+		Do ("quit");
 		EngineLoop.Reset ();
 		CharacterShownInDetailHistory.LoadCharacterIdList ();
 		Assert.Equal ("11001,21001,31001", PlayerPrefs.GetString ("__Character_IsAlready_Shown_in_Detail__"));
