@@ -59,6 +59,21 @@ public class TitleTests : GameTest {
 	}
 
 	[Fact]
+	public void AMadeUpSavedReceiptIsResentAtTheStartAndGivesNothing () {
+		StartServer ();
+		AsUser (1);
+		AppData.shopData.SetSavedReceiptInfo (new ReceiptInfo { num = 1, receipt = "{\"productId\":\"jewel_010\",\"purchaseState\":0,\"purchaseToken\":\"made-up\"}" });
+		Load ("Title");
+		Do ("wait 3");
+		Assert.Contains ("再送信しますか？", Screen ("WindowParent/DialogErrorRetry(Clone)"));
+		Do ("tap WindowParent/DialogErrorRetry(Clone)/ContentRoot/BtnCancel");
+		Do ("wait 3");
+		Do ("tap TitleMainView/Panel/BtnStart");
+		Assert.Equal ("Map", SceneManager.GetActiveScene ().name);
+		Assert.Equal (0, AppData.itemData.matsu);
+	}
+
+	[Fact]
 	public void HelpOpensTheHelpPageAndTakeOverMovesAnAccountHere () {
 		StartServer ();
 		// the take-over password set for account 1 on the old device
@@ -86,6 +101,17 @@ public class TitleTests : GameTest {
 		Do ("tap TitleMainView/Panel/BtnStart");
 		Assert.Equal ("Map", SceneManager.GetActiveScene ().name);
 		Assert.Equal ("テスト", AppData.userData.GetMyInfo ().nickname);
+	}
+
+	[Fact]
+	public void AnAccountTakenOverElsewhereGetsOneNoticeAtTheStart () {
+		StartServer ();
+		AsUser (1, 5);
+		Load ("Title");
+		Do ("wait 3");
+		Assert.Single (System.Text.RegularExpressions.Regex.Matches (Screen (), "引継ぎ処理済み"));
+		Do ("tap WindowParent/DialogMS_ONLY2(Clone)/ContentRoot/BtnSelect");
+		Assert.DoesNotContain ("ContentRoot", Screen ("WindowParent"));
 	}
 
 	[Fact]

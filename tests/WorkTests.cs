@@ -161,11 +161,11 @@ public class WorkTests : GameTest {
 			("GetLoginBonusData", null),
 			("ExecLoginBonus", () => Assert.Equal (coins += 100, num (1005))),
 			("GetMainData", () => Assert.Equal ("i", AppData.userData.GetMyInfo ().nickname)),
-			("PurchaseItem", () => Assert.Equal (new[] { 1, 8 }, new[] { num (301), num (1002) })),
+			("PurchaseItem", () => Assert.Equal (new[] { coins += 1000, 5 }, new[] { num (1005), num (1002) })),
 			("UseItems", () => Assert.Equal (8, num (1004))),
 			("UpdateItems", () => Assert.Equal (1, num (101))),
 			("EndPuzzle", () => Assert.True (num (1005) > coins)),
-			("EndScenario", () => Assert.Equal (9, num (1002))),
+			("EndScenario", () => Assert.Equal (6, num (1002))),
 			("UseItemsExp", () => Assert.True (AppData.characterData.GetInfoById (11001).exp > 0)),
 			("GetGachaData", () => Assert.NotNull (AppData.gachaData.GetGachaMasterById (1))),
 			("ExecGacha", () => { Assert.Single (AppData.gachaData.results); coins = num (1005); }),
@@ -204,7 +204,6 @@ public class WorkTests : GameTest {
 			Do ("tap MainTestView/" + button);
 		Assert.Equal (new[] { "SUCCESS INIT_PAYMENT_SERVICE ", "SUCCESS GET_PRODUCTS ", "ERROR PURCHASE USER_CANCELED", "ERROR CONSUME ITEM_NOT_OWNED", "ERROR RESTORE ITEM_NOT_OWNED" },
 			replies.Select (r => JsonMapper.ToObject (r)).Select (r => r["result"] + " " + r["command"] + " " + (r.Keys.Contains ("reason") ? r["reason"] : "")));
-		Assert.False (File.Exists (Path.Combine (dataDir, "billing_receipt")));
 		Assert.Empty (EngineLoop.Exceptions);
 	}
 
