@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using App.Common.Data;
+using App.Common.Dialog;
 using App.Common.Global;
 using Microsoft.AspNetCore.Builder;
 using Qualaro.Unity.Native;
@@ -71,6 +72,13 @@ public abstract class GameTest : IDisposable {
 		if (masters) Call (cb => API.GetInitializeDate (cb));
 		if (nickname != null) Call (cb => API.CreateAccount (cb, "0101", nickname, ""));
 		Call (cb => API.ExecLogin (cb));
+	}
+
+	/// <summary>The player's main and sub character, with their animations downloaded as the Title scene does.</summary>
+	protected static void Characters (int main, int sub) {
+		Call (cb => API.SelectInitCharacter (cb, main, sub));
+		AppAsset.DownloadServerAssets (r => { }, LoadingSpinner.Open ());
+		EngineLoop.RunUntilIdle ();
 	}
 
 	/// <summary>Sends the call and runs until idle; it must succeed.</summary>

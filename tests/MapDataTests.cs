@@ -13,7 +13,7 @@ public class MapDataTests : GameTest {
 	[Fact]
 	public void MasterQueriesGiveTheSeededRows () {
 		MapData map = AppData.mapData;
-		Assert.Equal (new[] { 1, 2, 3 }, map.GetStageMastersFromEpisode (1, 1).ConvertAll (s => s.stageId));
+		Assert.Equal (new[] { 1, 2, 3, 4 }, map.GetStageMastersFromEpisode (1, 1).ConvertAll (s => s.stageId));
 		Assert.Equal ("はじまりの街", map.GetEpisodeMasterById (1, 1).title);
 		StageRewardMaster reward = map.GetEpisodeStageRewardMastersFromId (1, 1, 2);
 		Assert.Equal (new[] { 204, 205, 206, 1005, 50 }, new[] { reward.startItem1, reward.startItem2, reward.startItem3, reward.resultItem, reward.resultItemNum });

@@ -3,6 +3,7 @@
 // covers and through a cage), B drags (5,6) down (a line beside the fence, the concrete and the item box), C drags (5,5)
 // left (a line beside the erosion). The other jobs play stage 1-1-1 of PuzzleTests.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using App.Common.Data;
 using App.Common.Global;
@@ -10,6 +11,7 @@ using App.Map.Main;
 using App.Puzzle.Main;
 using Qualaro.Unity.Net;
 using Qualaro.Unity.Utils;
+using pumpkin.display;
 using UnityEngine;
 using Xunit;
 
@@ -146,8 +148,8 @@ public class PuzzleRulesTests : PuzzleTest {
 	}
 
 	[Fact]
-	public void AFullSkillGaugeTappedRunsTheSkillOnTheSelectedPieces () {
-		Call (cb => API.SelectInitCharacter (cb, 11001, 21001));
+	public void AFullSkillGaugeTappedRunsTheRowSkillWithoutAChoiceAndItsCharacterJumps () {
+		Characters (11001, 21001);
 		StartStage (1, 20, NO_GOAL);
 		Assert.Equal ("20", Gage ());
 		Drag (7, 3, -60, 0);
@@ -160,16 +162,22 @@ public class PuzzleRulesTests : PuzzleTest {
 		Settle ();
 		Assert.Equal ("0", Gage ());
 		Assert.True (GameObject.Find ("UI/MainSkillGage/Tap").activeSelf);
+		MovieClip jump = GameObject.Find ("UI/MainCharacter").GetComponent<MovieClipBehaviour> ().movieClip.getChildAt<MovieClip> (0).getChildByName<MovieClip> ("JumpMC");
 		Tap ("UI/MainSkillGage");
-		Assert.True (Until (() => Manager.isModeSkillSelect));
-		Assert.Equal ("ヨコ一列\nあと7個選んでください", Label ("UI/MenuCover/LblDescription"));
-		var chosen = Enumerable.Range (0, 7).Select (c => At (0, c)).ToList ();
-		foreach (PuzzlePiece p in chosen.Take (6)) Tap (p.gameObject);
-		Assert.EndsWith ("あと1個選んでください", Label ("UI/MenuCover/LblDescription"));
-		Tap (chosen[6].gameObject);
-		Assert.True (Until (() => chosen.All (Breaking)));
-		Assert.Equal (PuzzleManager.Mode.PLAYING, Manager.mode);
+		Assert.StartsWith ("F2", jump.currentLabel);
+		bool asked = false;
+		var broken = new List<PuzzlePiece> ();
+		Assert.True (Until (() => {
+			asked |= Manager.isModeSkillSelect;
+			broken = Manager.fieldPresenter.pieces.Where (Breaking).ToList ();
+			return broken.Count > 0;
+		}));
+		Assert.False (asked);
+		Assert.StartsWith ("F3", jump.currentLabel);
+		Assert.Equal (8, broken.Count);
+		Assert.Single (broken.Select (p => p.row).Distinct ());
 		Settle ();
+		Assert.Equal (PuzzleManager.Mode.PLAYING, Manager.mode);
 		value = Manager.skillManager.GetValue (0);
 		Assert.True (value < 20);
 		Assert.Equal ((20 - value).ToString (), Gage ());

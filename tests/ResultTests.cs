@@ -21,7 +21,7 @@ public class ResultTests : GameTest {
 		StartGame ();
 		LogIn ("リザルト");
 		// main character rare 1 (10% bonus), sub character rare 3 (30%)
-		Call (cb => API.SelectInitCharacter (cb, 11001, 21002));
+		Characters (11001, 21002);
 		UnityEngine.Random.InitState (7);
 	}
 

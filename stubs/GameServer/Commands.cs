@@ -4,7 +4,7 @@ using System.Text.Json.Nodes;
 
 public partial class Game
 {
-	static readonly string[] MASTERS = { "item_mst", "shop_mst", "character_mst", "character_evolution_mst", "character_bonus_mst", "skill_mst",
+	static readonly string[] MASTERS = { "item_mst", "shop_mst", "character_mst", "character_evolution_mst", "character_bonus_mst", "skill_mst", "skill_effect_mst",
 		"login_bonus_mst", "review_mst", "scenario_mst", "advertment_mst", "fixed_phrase_mst" };
 	static readonly (string field, int item)[] BOOSTERS = { ("emission_block", 101), ("solar_block", 102), ("rainbow_block", 103), ("coin_up", 104), ("add_limit", 105) };
 	const int EXP_ITEM = 401, PRESENT_PAGE = 20;

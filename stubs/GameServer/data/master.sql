@@ -14,7 +14,8 @@ CREATE TABLE episode_stage_mst (season_id INTEGER, episode_id INTEGER, stage_id 
 INSERT INTO episode_stage_mst VALUES
  (1, 1, 1, 0, 1, 20, 1000, 3000, 5000, 30),
  (1, 1, 2, 0, 1, 20, 1500, 4000, 6000, 30),
- (1, 1, 3, 1, 2, 60, 2000, 5000, 8000, 50);
+ (1, 1, 3, 1, 2, 60, 2000, 5000, 8000, 50),
+ (1, 1, 4, 0, 1, 20, 2000, 5000, 8000, 50);
 
 CREATE TABLE episode_stage_reward_mst (season_id INTEGER, episode_id INTEGER, stage_id INTEGER,
  reward_start_ratio INTEGER, reward_shuffle_ratio INTEGER, reward_retry_ratio INTEGER, reward_clear_first_ratio INTEGER, reward_clear_repeat_ratio INTEGER,
@@ -22,7 +23,8 @@ CREATE TABLE episode_stage_reward_mst (season_id INTEGER, episode_id INTEGER, st
 INSERT INTO episode_stage_reward_mst VALUES
  (1, 1, 1, 50, 50, 50, 100, 30, 201, 202, 203, 1005, 50),
  (1, 1, 2, 50, 50, 50, 100, 30, 204, 205, 206, 1005, 50),
- (1, 1, 3, 50, 50, 50, 100, 30, 201, 204, 206, 1004, 1);
+ (1, 1, 3, 50, 50, 50, 100, 30, 201, 204, 206, 1004, 1),
+ (1, 1, 4, 50, 50, 50, 100, 30, 202, 203, 205, 1005, 50);
 
 -- kind: the trap type whose first appearance the stage shows
 CREATE TABLE episode_stage_open_mst (season_id INTEGER, episode_id INTEGER, stage_id INTEGER, num INTEGER, kind INTEGER);
@@ -33,7 +35,8 @@ CREATE TABLE episode_stage_remuneration_mst (season_id INTEGER, episode_id INTEG
 INSERT INTO episode_stage_remuneration_mst VALUES
  (1, 1, 1, 0, 2), (1, 1, 1, 1, 1), (1, 1, 1, 2, 1), (1, 1, 1, 3, 1),
  (1, 1, 2, 0, 3), (1, 1, 2, 1, 1), (1, 1, 2, 2, 1), (1, 1, 2, 3, 1),
- (1, 1, 3, 0, 4), (1, 1, 3, 1, 1), (1, 1, 3, 2, 1), (1, 1, 3, 3, 1);
+ (1, 1, 3, 0, 4), (1, 1, 3, 1, 1), (1, 1, 3, 2, 1), (1, 1, 3, 3, 1),
+ (1, 1, 4, 0, 3), (1, 1, 4, 1, 1), (1, 1, 4, 2, 1), (1, 1, 4, 3, 1);
 
 -- kind_id is an item id
 CREATE TABLE item_group_mst (item_group_id INTEGER, num INTEGER, kind_id INTEGER, count INTEGER);
@@ -83,11 +86,18 @@ INSERT INTO character_evolution_mst VALUES
 CREATE TABLE character_bonus_mst (rare INTEGER, bonus INTEGER);
 INSERT INTO character_bonus_mst VALUES (1, 10), (2, 20), (3, 30);
 
--- effect1: pieces broken
+-- gage: points to fill; effect1: the skill's effect (skill_effect_mst)
 CREATE TABLE skill_mst (skill_id INTEGER, name TEXT, description TEXT, gage INTEGER, effect1 INTEGER);
 INSERT INTO skill_mst VALUES
- (1, 'ヨコ一列', 'ヨコ一列を消す', 20, 7), (2, 'タテ一列', 'タテ一列を消す', 20, 7), (3, 'まわり', 'まわりのピースを消す', 25, 9),
- (4, 'ななめ', 'ななめに消す', 25, 7), (5, 'ランダム', 'ランダムに消す', 30, 10), (6, 'いろ', '同じ色を消す', 30, 12);
+ (1, 'ヨコ一列', 'ヨコ一列を消す', 20, 1), (2, 'タテ一列', 'タテ一列を消す', 20, 2), (3, 'まわり', 'まわりのピースを消す', 25, 3),
+ (4, 'ななめ', 'ななめに消す', 25, 4), (5, 'ランダム', 'ランダムに消す', 30, 5), (6, 'いろ', '同じ色を消す', 30, 6);
+
+-- kind: what each of num targets takes (1 its row, 2 its column, 3 the 3x3 around, 4 its diagonals, 5 the piece, 6 its colour);
+-- select_flg 1: the player selects the targets, 0: drawn at random
+CREATE TABLE skill_effect_mst (effect_id INTEGER, name TEXT, kind INTEGER, num INTEGER, select_flg INTEGER);
+INSERT INTO skill_effect_mst VALUES
+ (1, 'ヨコ一列を消す', 1, 1, 0), (2, 'タテ一列を消す', 2, 1, 0), (3, 'まわりのピースを消す', 3, 1, 1),
+ (4, 'ななめに消す', 4, 1, 1), (5, 'ランダムに消す', 5, 10, 0), (6, '同じ色を消す', 6, 1, 1);
 
 -- kind 1 normal (coins), 2 premium (jewels 1001, free ones spent first; use99 = the daily draw, paid jewels only), 3 ticket (cherries), 4 tutorial
 CREATE TABLE gacha_mst (gacha_id INTEGER, kind INTEGER, item_id INTEGER, use1 INTEGER, use10 INTEGER, use99 INTEGER, name TEXT);

@@ -54,6 +54,7 @@ namespace App.Common.Data
 			shopData.SetMastersFromJson(data["shop_mst"]);
 			characterData.SetMastersFromJson(data);
 			skillData.SetMastersFromJson(data["skill_mst"]);
+			skillData.SetEffectMastersFromJson(data["skill_effect_mst"]);
 			otherData.SetFixedPhraseMastersFromJson(data["fixed_phrase_mst"]);
 			otherData.SetAdvertmentMastersFromJson(data["advertment_mst"]);
 		}

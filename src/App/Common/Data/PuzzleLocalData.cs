@@ -4,8 +4,12 @@ using UnityEngine;
 namespace App.Common.Data {
 	/// <summary>
 	/// The stage being played: its ids and master values (type, limit, star scores), the boosters chosen, the layout
-	/// read from Resources "Puzzle/Stage/S_E_T" (first line the colour count, then one row of cells per line:
-	/// '0' a random colour, '1'..'6' a colour, '.' a hole) and what the play has reached.
+	/// and what the play has reached. The layout is the text Resources "Puzzle/Stage/S_E_T": the first line is the colour
+	/// count; then one row of cells per line ('0' a random colour, '1'..'6' a colour, '.' a hole); then lines
+	/// "row column KIND value" put on that square a trap (KIND a PuzzleTrapType, value its level) or another piece:
+	/// SKILL (value the gauge points it gives), ADD_TURN (value the turns or seconds it adds), ITEM (value the target
+	/// item 1..3), or a special piece of its cell's colour, EMISSION (value 1 its beam along the row, 2 the column), SUN,
+	/// RAINBOW or ROULETTE (value 0). E.g. "0 3 ITEM 1", "2 5 ADD_TURN 5", "4 4 SUN 0", "7 0 COVER 2".
 	/// </summary>
 	public class PuzzleLocalData {
 		public int seasonId, episodeId, stageId;
@@ -43,7 +47,7 @@ namespace App.Common.Data {
 			}
 		}
 		public int colorCount { get { return int.Parse(layout[0]); } }
-		/// <summary>The rows of cells; the lines after them place traps: "row column TRAP_TYPE value".</summary>
+		/// <summary>The rows of cells: the lines before the first one holding a space.</summary>
 		public int rowCount { get { int n = 1; while (n < layout.Length && layout[n].IndexOf(' ') < 0) n++; return n - 1; } }
 		public int columnCount { get { return layout[1].Length; } }
 

@@ -3,10 +3,11 @@ using LitJson;
 
 namespace App.Common.Data
 {
-	/// <summary>The skill masters.</summary>
+	/// <summary>The skill masters and their effects' masters.</summary>
 	public class SkillData
 	{
 		private List<SkillMaster> _masters = new List<SkillMaster>();
+		private List<SkillEffectMaster> _effectMasters = new List<SkillEffectMaster>();
 
 		public void SetMastersFromJson(JsonData data)
 		{
@@ -24,10 +25,20 @@ namespace App.Common.Data
 			return _masters.Find(master => master.skillId == skillId);
 		}
 
-		/// <summary>Null: there are no skill effect masters (see SkillEffectMaster).</summary>
+		public void SetEffectMastersFromJson(JsonData data)
+		{
+			_effectMasters.Clear();
+			for (int i = 0; i < data.Count; i++)
+			{
+				SkillEffectMaster master = new SkillEffectMaster();
+				master.SetData(data[i]);
+				_effectMasters.Add(master);
+			}
+		}
+
 		public SkillEffectMaster GetSkillEffectMasterById(int effectId)
 		{
-			return null;
+			return _effectMasters.Find(master => master.effectId == effectId);
 		}
 	}
 }

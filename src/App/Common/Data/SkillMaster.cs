@@ -2,7 +2,7 @@ using LitJson;
 
 namespace App.Common.Data
 {
-	/// <summary>A skill (skill_mst): gage is the points needed to fire it, effect1 the pieces it breaks.</summary>
+	/// <summary>A skill (skill_mst): gage is the points needed to fire it, effect1 what it does (SkillEffectMaster).</summary>
 	public class SkillMaster
 	{
 		public int skillId, gage, effect1;

@@ -32,8 +32,11 @@ namespace App.Puzzle.Main {
 			if (e.key.Equals("use_item")) {
 				_manager.UseItemWrappper(pe.text, pe.value);
 			}
-			else {
+			else if (pe.text.EndsWith("SkillGage")) {
 				_ExecuteSkill(pe.text);
+			}
+			else {
+				_ShowDetailDialog(pe.text);
 			}
 		}
 
@@ -137,7 +140,7 @@ namespace App.Puzzle.Main {
 			_ShowCover("アイテムを使う場所を選んでください", true);
 		}
 
-		public void SetCoverDisplayForSkill(SkillMaster effectMaster, int count) {
+		public void SetCoverDisplayForSkill(SkillEffectMaster effectMaster, int count) {
 			_ShowCover(effectMaster.name + "\nあと" + count + "個選んでください", false);
 		}
 
@@ -163,8 +166,17 @@ namespace App.Puzzle.Main {
 			}
 		}
 
-		/// <summary>Hook for a character's detail on a tap on its picture; the tutorial presenter keeps it shut.</summary>
+		/// <summary>A tap on a character's picture ("MainCharacter" is the main one's) shows its detail; the play waits until it closes.</summary>
 		protected virtual void _ShowDetailDialog(string objectName) {
+			if (!_manager.isModePlaying || _manager.pause) {
+				return;
+			}
+			_manager.pause = true;
+			_ui.characterList.OpenDetailDialog(objectName.StartsWith("Main") ? _manager.mainCharacterId : _manager.subCharacterId, (type, window) => {
+				if (type.Equals("closed")) {
+					_manager.pause = false;
+				}
+			}, null);
 		}
 	}
 }

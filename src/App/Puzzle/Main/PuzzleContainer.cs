@@ -3,6 +3,7 @@ using UnityEngine;
 using Qualaro.Unity.Base;
 using Qualaro.Unity.Display;
 using Qualaro.Unity.Event;
+using App.Common.Display.Character;
 using App.Puzzle.Main.UIParts;
 using App.Puzzle.Views;
 
@@ -18,7 +19,7 @@ namespace App.Puzzle.Main {
 		public MovieClipBehaviour effectParent;
 	}
 
-	/// <summary>The puzzle's UI: score, limit, gauges, item buttons, the cover, the telops. Menu and shuffle taps post their events; the cover's close ends an item selection.</summary>
+	/// <summary>The puzzle's UI: score, limit, gauges, item buttons, the cover, the telops, the characters. Menu, shuffle and character taps post their events; the cover's close ends an item selection.</summary>
 	public class PuzzleContainerUI : PuzzleContainer {
 		public UILabel lblScore;
 		public UILabel lblLimit;
@@ -30,7 +31,9 @@ namespace App.Puzzle.Main {
 		public List<PuzzleItemButton> itemButtons = new List<PuzzleItemButton>();
 		public List<PuzzleSkillGage> skillGages = new List<PuzzleSkillGage>();
 		public List<GameObject> skillTaps = new List<GameObject>();
-		public List<QUALARO_MovieClipBehaviour> characters = new List<QUALARO_MovieClipBehaviour>();
+		/// <summary>The main and the sub character beside the board.</summary>
+		public List<CharacterAnimation> characters = new List<CharacterAnimation>();
+		public CharacterList characterList;
 
 		public override void OnTap(GameObject target) {
 			if (target.name.Equals("BtnMenu")) {
@@ -41,6 +44,9 @@ namespace App.Puzzle.Main {
 			}
 			else if (target.name.Equals("BtnClose") && PuzzleManager.instance.isModeItemSelect) {
 				PuzzleManager.instance.FinishUseItem();
+			}
+			else if (characters.Exists(c => c.gameObject == target)) {
+				QUALARO_EventManager.GetDefault().Post(PuzzleEvent.Create("tap_character", null, 0, target.name, this));
 			}
 		}
 	}

@@ -35,10 +35,13 @@ namespace App.Puzzle.Main {
 			_SetTap(target, false);
 		}
 
-		/// <summary>After the cut-in the skill waits for its targets (none needed: it runs at once).</summary>
+		/// <summary>After the cut-in the skill waits for its targets (none to choose: it runs at once).</summary>
 		public void ShowSkillCutin(int executeId, int supportId, int direction) {
 			QUALARO_Action.CallWaitForSeconds(1f, () => {
-				_manager.SetSkillSelectMode();
+				_manager.animationPresenter.SkillCutinAfter();
+				if (_manager.skillManager.executingAction.needsSlectCount > 0) {
+					_manager.SetSkillSelectMode();
+				}
 				_manager.SelectPieceForSkill();
 			});
 		}

@@ -1,7 +1,7 @@
 using Qualaro.Unity.Event;
 
 namespace App.Puzzle.Main {
-	/// <summary>A puzzle event: "broken_trap" (square, trap type), "tap_character" (gauge name), "use_item" (item id, "support"/"break").</summary>
+	/// <summary>A puzzle event: "broken_trap" (square, trap type), "tap_character" (gauge or character name), "use_item" (item id, "support"/"break").</summary>
 	public class PuzzleEvent : QUALARO_Event {
 		public PuzzleSquare square;
 		public int value;

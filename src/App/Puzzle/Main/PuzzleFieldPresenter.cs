@@ -10,12 +10,13 @@ using App.Common.Global;
 namespace App.Puzzle.Main {
 	/// <summary>
 	/// The board. Setup builds the squares and pieces from the stage layout, with no line standing and a move left.
-	/// A drag swaps two pieces; the swap is kept only when it makes a line of three (or moves a rainbow), and then
-	/// uses a turn. Lines are found through ChainData, which also makes the special pieces (four: EMISSION, five:
-	/// RAINBOW, crossing: SUN); they break in waves (PuzzleBreakActionData), a special piece running its effect as it
-	/// breaks. The columns then drop and refill through ColumnInfo, new lines break again with the combo raised, and
+	/// A drag swaps two pieces; the swap is kept only when it makes a line of three, moves a rainbow or roulette or
+	/// swaps two special pieces (a combined effect), and then uses a turn. Lines are found through ChainData, which
+	/// also makes the special pieces (four: EMISSION, five: RAINBOW, crossing: SUN); they break in waves
+	/// (PuzzleBreakActionData), a special piece running its effect as it breaks. The columns then drop and refill through ColumnInfo, new lines break again with the combo raised, and
 	/// when the board rests the turn ends: combo telop, shuffle when no move is left, the limit checked. A hint shows
-	/// a move after a while without one. Traps come from the layout's trap lines; a trap that goes lets the column fall.
+	/// a move after a while without one. Traps and other pieces come from the layout's lines; a trap that goes lets the
+	/// column fall.
 	/// </summary>
 	public class PuzzleFieldPresenter : PuzzlePresenter {
 		private const float HINT_WAIT = 5f;
@@ -80,16 +81,19 @@ namespace App.Puzzle.Main {
 				_pieces[i] = p;
 				_keys[p.key] = p;
 			}
+			List<string[]> lines = new List<string>(layout).GetRange(_rows + 1, layout.Length - _rows - 1).ConvertAll(l => l.Split(' '));
 			int n = 0;
 			foreach (PuzzleSquare s in _squares) {
 				if (s.isEnable) {
 					char cell = layout[s.row + 1][s.column];
-					_Place(_pieces[n++], s, cell == '0' ? _SafeType(s) : cell - '0');
+					string[] line = lines.Find(t => int.Parse(t[0]) == s.row && int.Parse(t[1]) == s.column && !Enum.IsDefined(typeof(PuzzleTrapType), t[2]));
+					_Place(_pieces[n++], s, cell == '0' ? _SafeType(s) : cell - '0', line);
 				}
 			}
-			for (int i = _rows + 1; i < layout.Length; i++) {
-				string[] t = layout[i].Split(' ');
-				_trapManager.SetTrap((PuzzleTrapType)Enum.Parse(typeof(PuzzleTrapType), t[2]), _squares[int.Parse(t[0]) * _cols + int.Parse(t[1])], int.Parse(t[3]));
+			foreach (string[] t in lines) {
+				if (Enum.IsDefined(typeof(PuzzleTrapType), t[2])) {
+					_trapManager.SetTrap((PuzzleTrapType)Enum.Parse(typeof(PuzzleTrapType), t[2]), _squares[int.Parse(t[0]) * _cols + int.Parse(t[1])], int.Parse(t[3]));
+				}
 			}
 			mainCharaKind = _Kind(_manager.mainCharacterId);
 			subCharaKind = _Kind(_manager.subCharacterId);
@@ -241,9 +245,10 @@ namespace App.Puzzle.Main {
 			PuzzleSquare sa = _SquareOf(a), sb = _SquareOf(b);
 			_Link(a);
 			_Link(b);
-			PuzzlePiece rainbow = a.handler.isSpecialRainbow ? a : b.handler.isSpecialRainbow ? b : null;
+			PuzzlePiece colourless = _Colourless(a) ? a : _Colourless(b) ? b : null;
+			bool combined = !a.handler.isSpecialNone && !b.handler.isSpecialNone;
 			var chains = new List<ChainData>();
-			if (rainbow == null) {
+			if (colourless == null && !combined) {
 				foreach (PuzzlePiece p in new[] { a, b }) {
 					ChainData chain = _FindChain(p, true);
 					if (chain != null) {
@@ -265,14 +270,65 @@ namespace App.Puzzle.Main {
 			if (_puzzleData.isPuzzleTypeTurn) {
 				_manager.achivementPresenter.AddLimitValue(-1, false, false, false);
 			}
-			if (rainbow != null) {
-				// The rainbow takes the colour it was swapped with (none with another rainbow: any colour).
-				rainbow.handler.statusSpecialValue = (rainbow == a ? b : a).type;
-				_BreakOne(rainbow);
+			_manager.animationPresenter.NormalAction();
+			if (combined) {
+				_Combine(a, b);
+			}
+			else if (colourless != null) {
+				// A rainbow or roulette takes the colour it was swapped with.
+				colourless.handler.statusSpecialValue = (colourless == a ? b : a).type;
+				_BreakOne(colourless);
 			}
 			else {
 				_BreakChains(chains);
 			}
+		}
+
+		/// <summary>
+		/// Two special pieces swapped go off as one, centred where the dragged piece went, by the pair: two emissions
+		/// (EMISSION2) clear its row and column, an emission and a sun (EMISSION_SUN) three rows and three columns, two suns
+		/// (SUN2) the 5x5 around; a rainbow or roulette with another special (ROULETTE) turns every piece of that special's
+		/// colour into it and sets them off, with another rainbow or roulette it clears the board.
+		/// </summary>
+		private void _Combine(PuzzlePiece a, PuzzlePiece b) {
+			PuzzlePieceHandlerBase x = a.handler, y = b.handler;
+			PuzzlePiece partner = _Colourless(a) ? b : a;
+			PuzzleDefine.SpecialEffectType effect = _Colourless(a) || _Colourless(b) ? PuzzleDefine.SpecialEffectType.ROULETTE
+				: x.isSpecialSun && y.isSpecialSun ? PuzzleDefine.SpecialEffectType.SUN2
+				: x.isSpecialSun || y.isSpecialSun ? PuzzleDefine.SpecialEffectType.EMISSION_SUN : PuzzleDefine.SpecialEffectType.EMISSION2;
+			var area = new List<PuzzleSquare>();
+			if (effect == PuzzleDefine.SpecialEffectType.ROULETTE && !_Colourless(partner)) {
+				area.Add(_SquareOf(a));
+				area.Add(_SquareOf(b));
+				_Convert(area, partner.type, partner.handler.statusSpecial);
+			}
+			else {
+				foreach (PuzzleSquare s in _squares) {
+					int dr = Mathf.Abs(s.row - a.row), dc = Mathf.Abs(s.column - a.column);
+					if (effect == PuzzleDefine.SpecialEffectType.ROULETTE || (effect == PuzzleDefine.SpecialEffectType.EMISSION2 ? dr * dc == 0
+						: effect == PuzzleDefine.SpecialEffectType.EMISSION_SUN ? dr <= 1 || dc <= 1 : dr <= 2 && dc <= 2)) {
+						area.Add(s);
+					}
+				}
+			}
+			x.doneSpecialEffectFlag = y.doneSpecialEffectFlag = true;
+			a.isRunEffectBreaking = true;
+			_BreakArea(area, null, a.row, a.column);
+			_PlayEffect(effect, a.position, a);
+		}
+
+		/// <summary>The plain pieces of the colour become the special (an emission's beam at random) and join the area.</summary>
+		private void _Convert(List<PuzzleSquare> area, int colour, PuzzlePieceSpecialType special) {
+			foreach (PuzzlePiece q in _PlainPieces()) {
+				if (q.type == colour) {
+					q.handler.SetSpecialType(special, special == PuzzlePieceSpecialType.EMISSION ? UnityEngine.Random.Range(1, 3) : -1);
+					area.Add(q.mySquare);
+				}
+			}
+		}
+
+		private static bool _Colourless(PuzzlePiece p) {
+			return p.handler.isSpecialRainbow || p.handler.isSpecialRoulette;
 		}
 
 		// ---- lines
@@ -383,6 +439,7 @@ namespace App.Puzzle.Main {
 		/// <summary>The lines break; the special piece a line made stays; the squares around are hit as adjacent.</summary>
 		private void _BreakChains(List<ChainData> chains) {
 			_settling = _actingFlag = true;
+			_manager.animationPresenter.BreakPiece();
 			PuzzleBreakActionData action = _NewAction(PuzzleDefine.BreakType.CHAIN);
 			var around = new HashSet<PuzzleSquare>();
 			foreach (ChainData chain in chains) {
@@ -421,7 +478,8 @@ namespace App.Puzzle.Main {
 
 		/// <summary>
 		/// A special piece breaking: EMISSION clears its row (HORIZON beam) or column, SUN the eight around it,
-		/// RAINBOW every piece of one colour (the one it was swapped with, else any). Hits join the piece's action.
+		/// RAINBOW every piece of one colour (the one it was swapped with, else any), ROULETTE turns the pieces of that
+		/// colour into emissions that go off. Hits join the piece's action.
 		/// </summary>
 		public void ExecuteSpecialEffect(PuzzlePiece piece) {
 			PuzzlePieceHandlerBase h = piece.handler;
@@ -439,6 +497,10 @@ namespace App.Puzzle.Main {
 				for (int k = 0; k < 9; k++) {
 					area.Add(GetSquareByPosition(piece.row + k / 3 - 1, piece.column + k % 3 - 1, false));
 				}
+			}
+			else if (h.isSpecialRoulette) {
+				effect = PuzzleDefine.SpecialEffectType.ROULETTE;
+				_Convert(area, h.statusSpecialValue > 0 ? h.statusSpecialValue : _AnyColor(), PuzzlePieceSpecialType.EMISSION);
 			}
 			else if (h.isSpecialRainbow) {
 				effect = PuzzleDefine.SpecialEffectType.RAINBOW;
@@ -473,6 +535,11 @@ namespace App.Puzzle.Main {
 			}
 		}
 
+		/// <summary>A skill's area breaks, later the farther from its first target.</summary>
+		public void BreakBySkill(List<PuzzleSquare> area, PuzzleSquare from) {
+			_BreakArea(area, null, from.row, from.column);
+		}
+
 		public void ShowBreakMultiStage(Vector2 position, PuzzleSquare square, int index) {
 			_PlayEffect(PuzzleDefine.SpecialEffectType.SUN, position, null);
 		}
@@ -487,7 +554,8 @@ namespace App.Puzzle.Main {
 			wrapper.fieldContainer = _field;
 			wrapper.AddChildTo(_field.effectParent.movieClip, position.x, -position.y);
 			wrapper.Show();
-			while (!wrapper.isAnimationEnded) {
+			// A SUN ends with its first play here; the others with isEnded (SUN2 after its second half).
+			while (!wrapper.isAnimationEnded || type != PuzzleDefine.SpecialEffectType.SUN && !wrapper.isEnded) {
 				yield return null;
 			}
 			wrapper.Destroy();
@@ -644,7 +712,7 @@ namespace App.Puzzle.Main {
 				if (types == null || !types.TryGetValue(p, out t)) {
 					t = p.type;
 				}
-				grid[i] = p.handler.isSpecialRainbow ? RAINBOW : _Chainable(p) ? t : -1;
+				grid[i] = _Colourless(p) ? RAINBOW : _Chainable(p) ? t : -1;
 				movable[i] = _Swappable(p);
 			}
 			return grid;
@@ -820,12 +888,20 @@ namespace App.Puzzle.Main {
 
 		// ---- helpers
 
-		private void _Place(PuzzlePiece p, PuzzleSquare s, int type) {
+		/// <summary>A plain piece of the type, or the kind a layout line names (see PuzzleLocalData); a special one keeps the type.</summary>
+		private void _Place(PuzzlePiece p, PuzzleSquare s, int type, string[] line) {
 			p.gameObject.SetActive(true);
 			p.row = s.row;
 			p.column = s.column;
 			QUALARO_GOUtil.SetPosition(p.gameObject, s.x, s.y);
-			p.PrepareWithData(new PuzzleBlockData { pieceType = (int)PuzzleBlockData.PieceType.NORMAL, type = type });
+			PuzzleBlockData.PieceType kind = PuzzleBlockData.PieceType.NORMAL;
+			int value = line == null ? 0 : int.Parse(line[3]);
+			bool special = line != null && !Enum.TryParse(line[2], out kind);
+			p.PrepareWithData(special ? new PuzzleBlockData { pieceType = 80, subPieceType = (int)PuzzleBlockData.PieceType.NORMAL, subType = type }
+				: new PuzzleBlockData { pieceType = (int)kind, type = line == null ? type : kind == PuzzleBlockData.PieceType.ITEM ? value : 1, value = value });
+			if (special) {
+				p.handler.SetSpecialType((PuzzlePieceSpecialType)Enum.Parse(typeof(PuzzlePieceSpecialType), line[2]), value);
+			}
 			_columnInfos[s.column].Add(s.row, p.key);
 			_Link(p);
 		}

@@ -16,12 +16,12 @@ namespace App.Puzzle.Main {
 			return _piece.presenter.SelectForItem(_piece.mySquare) || base.OnRelease();
 		}
 
-		/// <summary>A rainbow piece loses its colour: it matches nothing and clears a colour when swapped.</summary>
+		/// <summary>A rainbow or roulette piece loses its colour: it matches nothing and goes off when swapped.</summary>
 		public override void SetSpecialType(PuzzlePieceSpecialType type, int subtype = -1, bool useAnimation = true, int skillType = -1) {
 			base.SetSpecialType(type, subtype, useAnimation, skillType);
 			_statusSpecial = type;
 			_statusSpecialValue = subtype;
-			if (type == PuzzlePieceSpecialType.RAINBOW) {
+			if (type == PuzzlePieceSpecialType.RAINBOW || type == PuzzlePieceSpecialType.ROULETTE) {
 				_piece.type = 0;
 			}
 			SetSpecialTypeViewNoAnimation(type, subtype, skillType, false);
