@@ -275,8 +275,8 @@ namespace App.Puzzle.Main {
 				_Combine(a, b);
 			}
 			else if (colourless != null) {
-				// A rainbow or roulette takes the colour it was swapped with.
-				colourless.handler.statusSpecialValue = (colourless == a ? b : a).type;
+				// A rainbow or roulette takes the colour it was swapped with (none: any colour).
+				colourless.handler.statusSpecialValue = (colourless == a ? b : a).ahf;
 				_BreakOne(colourless);
 			}
 			else {
