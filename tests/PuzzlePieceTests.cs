@@ -56,7 +56,6 @@ public class PuzzlePieceTests : PuzzleTest {
 
 	[Fact]
 	public void AStagePlacesEachKindAndALineUsesTheSkillExtendAndTargetItemBesideIt () {
-		Characters (11001, 21001);
 		StartStage (4, 20, NO_GOAL);
 		var kinds = new Dictionary<string, string> { ["6,0"] = "SKILL01", ["6,1"] = "ITEM01", ["6,2"] = "ADD_TURN01", ["0,3"] = "ITEM02", ["0,7"] = "ITEM03",
 			["3,5"] = "EMISSION_H", ["3,6"] = "EMISSION_V", ["5,3"] = "SUN", ["1,2"] = "RAINBOW", ["1,7"] = "ROULETTE" };
@@ -76,15 +75,15 @@ public class PuzzlePieceTests : PuzzleTest {
 		Assert.Empty (EngineLoop.Exceptions);
 	}
 
-	/// <summary>The main character's skill (skill_effect_mst) breaks its area: with a choice it asks for a piece, (3,3) is tapped; else it draws one.</summary>
+	/// <summary>The main character's skill with another effect (skill_effect_mst) breaks that area: with a choice it asks for a piece, (3,3) is tapped; else it draws one.</summary>
 	[Theory]
-	[InlineData (21001, "")]
-	[InlineData (31001, "まわりのピースを消す")]
-	[InlineData (41001, "ななめに消す")]
-	[InlineData (51001, "")]
-	[InlineData (61001, "同じ色を消す")]
-	public void EachSkillBreaksTheAreaOfItsEffect (int character, string choice) {
-		Characters (character, 11001);
+	[InlineData (2, "")]
+	[InlineData (3, "まわりのピースを消す")]
+	[InlineData (4, "ななめに消す")]
+	[InlineData (5, "")]
+	[InlineData (6, "同じ色を消す")]
+	public void EachSkillBreaksTheAreaOfItsEffect (int effect, string choice) {
+		AppData.skillData.GetSkillMasterAtId (1).effect1 = effect;
 		StartStage (1, 20, NO_GOAL);
 		Manager.AddSkillValue (99, 0);
 		Settle ();
@@ -99,12 +98,12 @@ public class PuzzlePieceTests : PuzzleTest {
 		List<PuzzlePiece> broken = null;
 		Assert.True (Until (() => (broken = Broken ()).Count > 0));
 		Func<PuzzlePiece, int> dr = p => Math.Abs (p.row - 3), dc = p => Math.Abs (p.column - 3);
-		switch (character) {
-		case 21001: Assert.Equal (8, broken.Count); Assert.Single (broken.Select (p => p.column).Distinct ()); break;
-		case 31001: Assert.Equal (9, broken.Count (p => dr (p) <= 1 && dc (p) <= 1)); break;
-		case 41001: Assert.Equal (14, broken.Count (p => dr (p) == dc (p))); break;
-		case 51001: Assert.Equal (10, broken.Count); break;
-		case 61001: Assert.Equal (Manager.fieldPresenter.pieces.Count (p => p.gameObject.activeSelf && p.type == colour), broken.Count (p => p.type == colour)); break;
+		switch (effect) {
+		case 2: Assert.Equal (8, broken.Count); Assert.Single (broken.Select (p => p.column).Distinct ()); break;
+		case 3: Assert.Equal (9, broken.Count (p => dr (p) <= 1 && dc (p) <= 1)); break;
+		case 4: Assert.Equal (14, broken.Count (p => dr (p) == dc (p))); break;
+		case 5: Assert.Equal (10, broken.Count); break;
+		case 6: Assert.Equal (Manager.fieldPresenter.pieces.Count (p => p.gameObject.activeSelf && p.type == colour), broken.Count (p => p.type == colour)); break;
 		}
 		Assert.Equal (broken.Count, Manager.fieldPresenter.pieces.Count (Breaking));
 		Settle ();
@@ -114,9 +113,8 @@ public class PuzzlePieceTests : PuzzleTest {
 
 	[Fact]
 	public void TheCharactersMoveWithThePlayAndATapOnOneShowsItsDetail () {
-		Characters (11001, 21001);
 		StartStage (1, 1, 100);
-		MovieClip form = Clip ("UI/SubCharacter").getChildAt<MovieClip> (0), jump = form.getChildByName<MovieClip> ("JumpMC");
+		MovieClip form = Form (GameObject.Find ("UI/SubCharacter").transform), jump = form.getChildByName<MovieClip> ("JumpMC");
 		Assert.Equal ("Stop1", form.currentLabel);
 		Assert.Equal ("S1", jump.currentLabel);
 		Tap (GameObject.Find ("UI/SubCharacter"));

@@ -149,7 +149,6 @@ public class PuzzleRulesTests : PuzzleTest {
 
 	[Fact]
 	public void AFullSkillGaugeTappedRunsTheRowSkillWithoutAChoiceAndItsCharacterJumps () {
-		Characters (11001, 21001);
 		StartStage (1, 20, NO_GOAL);
 		Assert.Equal ("20", Gage ());
 		Drag (7, 3, -60, 0);
@@ -162,7 +161,7 @@ public class PuzzleRulesTests : PuzzleTest {
 		Settle ();
 		Assert.Equal ("0", Gage ());
 		Assert.True (GameObject.Find ("UI/MainSkillGage/Tap").activeSelf);
-		MovieClip jump = GameObject.Find ("UI/MainCharacter").GetComponent<MovieClipBehaviour> ().movieClip.getChildAt<MovieClip> (0).getChildByName<MovieClip> ("JumpMC");
+		MovieClip jump = Form (GameObject.Find ("UI/MainCharacter").transform).getChildByName<MovieClip> ("JumpMC");
 		Tap ("UI/MainSkillGage");
 		Assert.StartsWith ("F2", jump.currentLabel);
 		bool asked = false;
