@@ -17,6 +17,7 @@ using Xunit;
 
 public class PuzzleRulesTests : PuzzleTest {
 	const int NO_GOAL = 1000000;
+	const int SEED = 1;
 
 	static PuzzleSquare Sq (int row, int col) { return Manager.fieldPresenter.GetSquareByPosition (row, col, false); }
 	static string TrapLabel (int row, int col) { return Sq (row, col).trapWrapper.selfObject.currentLabel; }
@@ -148,6 +149,20 @@ public class PuzzleRulesTests : PuzzleTest {
 	}
 
 	[Fact]
+	public void TheScreenShowsColoursAndTrapsAndTwoDragsInARowBothLand () {
+		StartStage (2, 20, NO_GOAL);
+		string screen = Screen ("PuzzleManager/Field");
+		Assert.Contains (At (6, 2).name + " (-105,-175) <Idling> PieceMC <Piece0" + At (6, 2).type + ">", screen);
+		Assert.Contains ("COVER_56 <Level_2>", screen);
+		Assert.Contains ("MULTISTAGE_63 (245,-245)", screen);
+		Do ("drag PuzzleManager/Field/Pieces/" + At (6, 2).name + " 0 -60");
+		Do ("drag PuzzleManager/Field/Pieces/" + At (5, 6).name + " 0 -60");
+		Assert.Equal ("18", Label ("UI/LblLimit"));
+		Assert.Contains ("COVER_56 <Level_1>", Screen ("PuzzleManager/Field"));
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void AFullSkillGaugeTappedRunsTheRowSkillWithoutAChoiceAndItsCharacterJumps () {
 		StartStage (1, 20, NO_GOAL);
 		Assert.Equal ("20", Gage ());
@@ -202,9 +217,13 @@ public class PuzzleRulesTests : PuzzleTest {
 		Assert.Equal (1, AppData.itemData.continueItemInfoData.item201Num);
 		Assert.Equal ("20", Label ("UI/LblLimit"));
 
-		// None left: the shop offers one.
+		// None left: the shop offers one; bought with jewels, it is ready to use.
 		Tap ("UI/Item204");
 		Assert.True (Until (() => GameObject.Find ("WindowParent/ItemPurchaseDialog(Clone)") != null));
+		Assert.Contains ("ジュエル3個で1個買いますか？", Screen ("WindowParent"));
+		Tap ("WindowParent/ItemPurchaseDialog(Clone)/ContentRoot/BtnSelect");
+		Assert.True (Until (() => Manager.mode == PuzzleManager.Mode.ITEM_SELECT));
+		Assert.Equal (new[] { 1, 7 }, new[] { Num (204), Num (1002) });
 		Assert.Empty (EngineLoop.Exceptions);
 	}
 
@@ -246,8 +265,25 @@ public class PuzzleRulesTests : PuzzleTest {
 	}
 
 	[Fact]
+	public void PlainLinesMissTheTurnStagesGoalAndAContinuePaidWithJewelsPlaysOn () {
+		StartStage (1, 20, MapSelectedStageDialog.CreateLocalData (1, 1, 1).score1);
+		for (int i = 0; i < 19; i++) {
+			DragAMove ();
+			Settle ();
+		}
+		DragAMove ();
+		Assert.True (Until (() => GameObject.Find ("WindowParent/ItemUseDialog(Clone)") != null, 30f));
+		Assert.Contains ("所持数 0", Screen ("WindowParent"));
+		Tap ("WindowParent/ItemUseDialog(Clone)/ContentRoot/BtnSelect");
+		Assert.True (Until (() => Label ("UI/LblLimit") == "5" && !Manager.pause, 10f));
+		Assert.Equal (PuzzleManager.Mode.PLAYING, Manager.mode);
+		Assert.Equal (new[] { 0, 8 }, new[] { Num (301), Num (1002) });
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void OutOfTurnsWithAContinueItemPlaysOnWithMoreTurns () {
-		Call (cb => API.PurchaseItem (cb, 1, 1, 1));
+		Call (cb => API.PurchaseItem (cb, 3, 3, 1));
 		Assert.Equal (1, Num (301));
 		StartStage (1, 1, NO_GOAL);
 		Drag (7, 3, -60, 0);
@@ -265,11 +301,11 @@ public class PuzzleRulesTests : PuzzleTest {
 	}
 
 	[Fact]
-	public void OutOfTurnsWithoutAContinueItemFailsAndTheRetryStartsTheStageAgain () {
-		for (int i = 0; i < 3; i++) Call (cb => API.PurchaseItem (cb, 1, 2, 1));
+	public void OutOfTurnsWithoutAContinueItemFailsAndTheRetryAdGivesTheLifeTheStartNeeds () {
+		for (int i = 0; i < 3; i++) Call (cb => API.PurchaseItem (cb, 2, 1, 1));
 		Assert.True (AppData.itemData.matsuTotal < 2);
+		for (int i = 0; i < 5; i++) Call (cb => API.StartPuzzle (cb, 1, 1, 1, 0, 0, 0, 0, 0));
 		StartStage (1, 1, NO_GOAL);
-		int life = AppData.lifeData.GetMyInfo ().life;
 		PuzzleManager first = Manager;
 		Drag (7, 3, -60, 0);
 		Assert.True (Until (() => GameObject.Find ("WindowParent/ItemUseDialog(Clone)") != null, 30f));
@@ -284,9 +320,19 @@ public class PuzzleRulesTests : PuzzleTest {
 		Tap ("WindowParent/PuzzleFailedDialog(Clone)/ContentRoot/BtnSelect");
 		Assert.True (Until (() => GameObject.Find ("WindowParent/MapSelectedStageDialog/ContentRoot/BtnStart") != null));
 		Assert.Equal ("ステージ 1", Label ("WindowParent/MapSelectedStageDialog/ContentRoot/LblStage"));
+		// no item 1007: the retry offers the ad (a roll under the stage's retry ratio, 50)
+		UnityEngine.Random.InitState (SEED);
 		Tap ("WindowParent/MapSelectedStageDialog/ContentRoot/BtnStart");
+		Assert.True (Until (() => GameObject.Find ("WindowParent/Dialog_Reward(Clone)") != null));
+		Assert.Contains ("今だけ！チャンス！", Screen ("WindowParent/Dialog_Reward(Clone)"));
+		Tap ("WindowParent/Dialog_Reward(Clone)/ContentRoot/BtnSelect");
+		Do ("wait 15");
+		Assert.Contains ("ads: rewarded video reward-retry playing", Output);
+		Assert.True (Until (() => GameObject.Find ("WindowParent/Dialog_RewardSuccess2(Clone)") != null));
+		Assert.Equal (1, AppData.lifeData.GetMyInfo ().life);
+		Tap ("WindowParent/Dialog_RewardSuccess2(Clone)/ContentRoot/BtnSelect");
 		Assert.True (Until (() => Manager != null && Manager != first && Manager.isRunning, 10f));
-		Assert.Equal (life - 1, AppData.lifeData.GetMyInfo ().life);
+		Assert.Equal (0, AppData.lifeData.GetMyInfo ().life);
 		Assert.Equal ("20", Label ("UI/LblLimit"));
 		Assert.DoesNotContain ("ended_faild", Output);
 		Assert.Empty (EngineLoop.Exceptions);

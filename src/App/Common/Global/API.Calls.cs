@@ -121,6 +121,10 @@ public partial class API {
 				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == REASON_TAKEN_OVER)
 				{
 					QUALARO_Dialog.ShowWithDefault("DialogMS_ONLY2", "引継ぎ処理済み", "この端末のゲームデータは\n新しい端末へ引継がれました。\n初期化して新しく\nゲームを始めます。\nアプリを再起動してください。", delegate(string type2, QUALARO_Window window2) {
+						// once, when the notice closes
+						if(type2.Equals("closed") == false)
+							return;
+
 						if(callback != null)
 							callback( Result.ERROR, target );
 					});
@@ -259,12 +263,14 @@ public partial class API {
 		QUALARO_Dialog.ShowWithDefault("DialogM_OK", "サーバーエラー", "サーバーに接続できませんでした。\n時間をおいてお試しください。", null);
 	}
 
-	/// <summary>The player's profile, items, lives, characters, scenarios and stage progress.</summary>
+	/// <summary>The player's profile, items, lives (AppLife counts them from then on), characters, scenarios and stage progress.</summary>
 	private static void _SetMainData( JsonData jsonData )
 	{
 		AppData.userData.SetMyUserInfoFromJson(jsonData["user_info"]);
 		AppData.itemData.SetInfosFromJson(jsonData["item_info"]);
 		AppData.lifeData.SetMyLifeInfoFromJson(jsonData["user_life_info"][0]);
+		if(QUALARO_SingletonMonoBehaviour<AppLife>.instance.lifeManager == null)
+			AppLife.Setup();
 		AppData.characterData.InsertInfos(jsonData["character_info"]);
 		AppData.scenarioData.SetInfosFromJson(jsonData["scenario_info"]);
 		AppData.mapData.SetSeasonInfosFromJson(jsonData["season_info"]);
