@@ -77,7 +77,7 @@ public class PuzzlePieceTests : PuzzleTest {
 
 	/// <summary>The main character's skill with another effect (skill_effect_mst) breaks that area: with a choice it asks for a piece, (3,3) is tapped; else it draws one.</summary>
 	[Theory]
-	[InlineData (2, "")]
+	[InlineData (2, "タテ一列を消す")]
 	[InlineData (3, "まわりのピースを消す")]
 	[InlineData (4, "ななめに消す")]
 	[InlineData (5, "")]
@@ -98,14 +98,10 @@ public class PuzzlePieceTests : PuzzleTest {
 		List<PuzzlePiece> broken = null;
 		Assert.True (Until (() => (broken = Broken ()).Count > 0));
 		Func<PuzzlePiece, int> dr = p => Math.Abs (p.row - 3), dc = p => Math.Abs (p.column - 3);
-		switch (effect) {
-		case 2: Assert.Equal (8, broken.Count); Assert.Single (broken.Select (p => p.column).Distinct ()); break;
-		case 3: Assert.Equal (9, broken.Count (p => dr (p) <= 1 && dc (p) <= 1)); break;
-		case 4: Assert.Equal (14, broken.Count (p => dr (p) == dc (p))); break;
-		case 5: Assert.Equal (10, broken.Count); break;
-		case 6: Assert.Equal (Manager.fieldPresenter.pieces.Count (p => p.gameObject.activeSelf && p.type == colour), broken.Count (p => p.type == colour)); break;
-		}
-		Assert.Equal (broken.Count, Manager.fieldPresenter.pieces.Count (Breaking));
+		Func<PuzzlePiece, bool> area = effect == 2 ? p => dc (p) == 0 : effect == 3 ? p => dr (p) <= 1 && dc (p) <= 1
+			: effect == 4 ? p => dr (p) == dc (p) : effect == 6 ? p => p.type == colour : p => true;
+		Assert.Equal (effect == 5 ? 10 : Manager.fieldPresenter.pieces.Count (p => p.gameObject.activeSelf && area (p)), broken.Count);
+		Assert.All (broken, p => Assert.True (area (p)));
 		Settle ();
 		Assert.Equal (PuzzleManager.Mode.PLAYING, Manager.mode);
 		Assert.Empty (EngineLoop.Exceptions);

@@ -96,7 +96,7 @@ INSERT INTO skill_mst VALUES
 -- select_flg 1: the player selects the targets, 0: drawn at random
 CREATE TABLE skill_effect_mst (effect_id INTEGER, name TEXT, kind INTEGER, num INTEGER, select_flg INTEGER);
 INSERT INTO skill_effect_mst VALUES
- (1, 'ヨコ一列を消す', 1, 1, 0), (2, 'タテ一列を消す', 2, 1, 0), (3, 'まわりのピースを消す', 3, 1, 1),
+ (1, 'ヨコ一列を消す', 1, 1, 0), (2, 'タテ一列を消す', 2, 1, 1), (3, 'まわりのピースを消す', 3, 1, 1),
  (4, 'ななめに消す', 4, 1, 1), (5, 'ランダムに消す', 5, 10, 0), (6, '同じ色を消す', 6, 1, 1);
 
 -- kind 1 normal (coins), 2 premium (jewels 1001, free ones spent first; use99 = the daily draw, paid jewels only), 3 ticket (cherries), 4 tutorial
