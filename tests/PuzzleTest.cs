@@ -9,6 +9,7 @@ public abstract class PuzzleTest : GameTest {
 	protected PuzzleTest () {
 		StartGame ();
 		LogIn ("パズル");
+		Download ();
 		UnityEngine.Random.InitState (7);
 	}
 

@@ -21,6 +21,7 @@ public class ResultTests : GameTest {
 		StartGame ();
 		// a new account with its default characters, both rare 1 (10% bonus each)
 		LogIn ("リザルト");
+		Download ();
 		UnityEngine.Random.InitState (7);
 	}
 
