@@ -11,6 +11,7 @@ public abstract class PuzzleTest : GameTest {
 		StartGame ();
 		LogIn ("パズル");
 		if (tutorialsDone) EndTutorials ();
+		Download ();
 		UnityEngine.Random.InitState (7);
 	}
 

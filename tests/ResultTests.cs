@@ -22,6 +22,7 @@ public class ResultTests : GameTest {
 		// a new account with its default characters, both rare 1 (10% bonus each)
 		LogIn ("リザルト");
 		EndTutorials ();
+		Download ();
 		UnityEngine.Random.InitState (7);
 	}
 
