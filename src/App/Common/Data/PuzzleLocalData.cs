@@ -9,7 +9,9 @@ namespace App.Common.Data {
 	/// "row column KIND value" put on that square a trap (KIND a PuzzleTrapType, value its level) or another piece:
 	/// SKILL (value the gauge points it gives), ADD_TURN (value the turns or seconds it adds), ITEM (value the target
 	/// item 1..3), or a special piece of its cell's colour, EMISSION (value 1 its beam along the row, 2 the column), SUN,
-	/// RAINBOW or ROULETTE (value 0). E.g. "0 3 ITEM 1", "2 5 ADD_TURN 5", "4 4 SUN 0", "7 0 COVER 2".
+	/// RAINBOW or ROULETTE (value 0). E.g. "0 3 ITEM 1", "2 5 ADD_TURN 5", "4 4 SUN 0", "7 0 COVER 2". A line "DROP column
+	/// colours" gives the colours that refill that column before random ones, the first falling first (stage 1's fixed
+	/// tutorial board).
 	/// </summary>
 	public class PuzzleLocalData {
 		public int seasonId, episodeId, stageId;

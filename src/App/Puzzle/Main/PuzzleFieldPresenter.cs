@@ -6,6 +6,7 @@ using Qualaro.Unity.Utils;
 using Qualaro.Utils;
 using App.Common.Data;
 using App.Common.Global;
+using App.Common.Tutorial;
 
 namespace App.Puzzle.Main {
 	/// <summary>
@@ -27,6 +28,7 @@ namespace App.Puzzle.Main {
 		private ColumnInfo[] _columnInfos;
 		private PuzzleTrapManager _trapManager;
 		private Dictionary<string, PuzzlePiece> _keys = new Dictionary<string, PuzzlePiece>();
+		private Dictionary<int, Queue<int>> _drops = new Dictionary<int, Queue<int>>();
 		private List<PuzzleBreakActionData> _actions = new List<PuzzleBreakActionData>();
 		private List<PuzzlePiece> _hintPieces = new List<PuzzlePiece>();
 		private PuzzlePiece _swapA, _swapB;
@@ -82,6 +84,10 @@ namespace App.Puzzle.Main {
 				_keys[p.key] = p;
 			}
 			List<string[]> lines = new List<string>(layout).GetRange(_rows + 1, layout.Length - _rows - 1).ConvertAll(l => l.Split(' '));
+			foreach (string[] t in lines.FindAll(t => t[0].Equals("DROP"))) {
+				_drops[int.Parse(t[1])] = new Queue<int>(Array.ConvertAll(t[2].ToCharArray(), ch => ch - '0'));
+			}
+			lines.RemoveAll(t => t[0].Equals("DROP"));
 			int n = 0;
 			foreach (PuzzleSquare s in _squares) {
 				if (s.isEnable) {
@@ -199,6 +205,7 @@ namespace App.Puzzle.Main {
 				if (!_manager.pause) {
 					_turnEnd = false;
 					_actingFlag = false;
+					TutorialManager.tutorialStepWaitFlag = false;
 					_manager.achivementPresenter.CheckEnd();
 				}
 			}
@@ -616,7 +623,7 @@ namespace App.Puzzle.Main {
 					p.column = c;
 					p.ResetSquareRef();
 					QUALARO_GOUtil.SetPosition(p.gameObject, start.x, start.y);
-					p.PrepareWithPieceType(PuzzleBlockData.PieceType.NORMAL, GetPieceTypeRandom(PuzzleBlockData.PieceType.NORMAL));
+					p.PrepareWithPieceType(PuzzleBlockData.PieceType.NORMAL, _drops.ContainsKey(c) && _drops[c].Count > 0 ? _drops[c].Dequeue() : GetPieceTypeRandom(PuzzleBlockData.PieceType.NORMAL));
 					info.Add(free[i], p.key);
 					p.SetFall(_FallPath(p, -(i + 1), free[i], c, start));
 					moved = true;
