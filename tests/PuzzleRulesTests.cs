@@ -138,6 +138,12 @@ public class PuzzleRulesTests : PuzzleTest {
 	}
 
 	[Fact]
+	public void ATimeStagesPanelsShowTheirColourOnTheirColourLayer () {
+		StartStage (3, 60, NO_GOAL);
+		Assert.Contains (At (0, 0).name + " (-245,245) <Idling> PieceMC <Piece_Time> ColorMC <Piece0" + At (0, 0).type + ">", Screen ("PuzzleManager/Field"));
+	}
+
+	[Fact]
 	public void AFullSkillGaugeTappedRunsTheRowSkillWithoutAChoiceAndItsCharacterJumps () {
 		StartStage (1, 20, NO_GOAL);
 		Assert.Equal ("20", Gage ());

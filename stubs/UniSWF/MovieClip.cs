@@ -12,7 +12,8 @@ namespace pumpkin.display {
 		static readonly List<MovieClip> playing = new List<MovieClip>();
 		static List<Action> later = new List<Action>();
 
-		static MovieClip() { EngineLoop.AddFrameHook(TickAll); EngineLoop.AddBusyCheck(() => playing.Count > 0); }
+		// A clip that has played longer than its timeline without a stop has jumped back: it loops (an idling jump), which keeps nothing busy.
+		static MovieClip() { EngineLoop.AddFrameHook(TickAll); EngineLoop.AddBusyCheck(() => playing.Exists(mc => mc.played <= mc.def.frames)); }
 
 		internal static void Later(Action a) { later.Add(a); }
 
@@ -21,6 +22,7 @@ namespace pumpkin.display {
 			later = new List<Action>();
 			foreach (var a in now) a();
 			foreach (var mc in playing.ToArray()) {
+				mc.played++;
 				if (mc.frame < mc.def.frames) mc.frame++;
 				if (mc.frame >= mc.def.frames) mc.stop();
 			}
@@ -32,7 +34,7 @@ namespace pumpkin.display {
 		public readonly Graphics graphics = new Graphics();
 		Symbol def;
 		string symbol;
-		int frame = 1;
+		int frame = 1, played;
 
 		public MovieClip(string uri) : this(uri.Substring(0, Math.Max(0, uri.LastIndexOf(':'))), uri.Substring(uri.LastIndexOf(':') + 1)) { }
 
@@ -64,7 +66,7 @@ namespace pumpkin.display {
 			}
 		}
 
-		public void play() { if (!isPlaying) playing.Add(this); }
+		public void play() { if (!isPlaying) { played = 0; playing.Add(this); } }
 		public void stop() { playing.Remove(this); }
 		public void setFrame(int f) { frame = Math.Clamp(f, 1, def.frames); }
 		public void gotoAndPlay(object to) { Goto(to); play(); }

@@ -65,9 +65,12 @@ namespace App.Puzzle.Main {
 			ChangePieceMcLabel(string.Format("{0}{1:D2}", _pieceType == PuzzleBlockData.PieceType.NORMAL ? "Piece" : _pieceType.ToString(), _type));
 		}
 
+		/// <summary>A look that names no colour (a special, a time stage's panel) shows the piece's colour on its layer "ColorMC".</summary>
 		public void ChangePieceMcLabel(string label) {
 			if (pieceMc != null) {
 				pieceMc.gotoAndStop(label);
+				bool unnamed = _pieceType == PuzzleBlockData.PieceType.NORMAL && _type > 0 && !label.StartsWith("Piece0");
+				pieceMc.getChildByName<MovieClip>("ColorMC").gotoAndStop(unnamed ? string.Format("Piece{0:D2}", _type) : (object)1);
 			}
 		}
 
