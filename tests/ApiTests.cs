@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using App.Common.Data;
 using App.Common.Global;
 using Qualaro.Unity.Net;

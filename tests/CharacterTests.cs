@@ -1,34 +1,18 @@
 // The character views (animation, thumbnail, detail card, evolution), the detail history and the pulldown, on user 1's data.
 using System.Collections.Generic;
-using System.IO;
 using System.Threading;
-using App.Common.Data;
-using App.Common.Dialog;
 using App.Common.Display;
 using App.Common.Display.Character;
-using App.Common.Global;
 using App.Common.Utils;
 using pumpkin.display;
-using Qualaro.Unity.Native;
 using Qualaro.Unity.Utils;
 using UnityEngine;
 using Xunit;
 
 public class CharacterTests : GameTest {
 	public CharacterTests () {
-		QUALARO_NativeLink.Init ();
-		StartServer ();
-		API.InitData ();
-		// as the Title scene: the SQLite files, the masters, then the login as user 1
-		string dir = QUALARO_AssetManager.dataPath + "assets/";
-		Directory.CreateDirectory (dir);
-		foreach (string file in new[] { URL.SQLITE_FILE_NAME, URL.SQLITE_USER_FILE_NAME })
-			File.WriteAllBytes (dir + file, new WWW (URL.CDN_ORIGIN + "assets/" + file).bytes);
-		AppSettings.userId = 1;
-		AppSettings.takeOverNum = 0;
-		API.GetInitializeDate (null);
-		API.ExecLogin (null);
-		EngineLoop.RunUntilIdle ();
+		StartGame ();
+		LogIn (null);
 	}
 
 	// the puzzle drives the animation's OnUpdate each frame

@@ -45,24 +45,6 @@ public class FrameworkTests : GameTest {
 	}
 
 	[Fact]
-	public void ALockedTouchReachesNoButton () {
-		var events = new List<string> ();
-		QUALARO_Dialog.ShowWithDefault ("DialogS_OK", "エラー", "", (type, window) => events.Add (type));
-		Do ("wait 1");
-		QUALARO_TouchInterceptor.Lock ();
-		QUALARO_TouchInterceptor.Lock ();
-		QUALARO_TouchInterceptor.Unlock ();
-		Do ("tap WindowParent/DialogS_OK(Clone)/ContentRoot/BtnSelect");
-		Do ("wait 1");
-		Assert.Contains ("not touchable now", Output);
-		Assert.Equal (new[] { "opened" }, events);
-		QUALARO_TouchInterceptor.Unlock ();
-		Do ("tap WindowParent/DialogS_OK(Clone)/ContentRoot/BtnSelect");
-		Do ("wait 1");
-		Assert.Equal (new[] { "opened", "closed" }, events);
-	}
-
-	[Fact]
 	public void MovieClipWrapperPlaysALabelAndReportsItsEnd () {
 		var ends = new List<string> ();
 		var wrapper = new QUALARO_MovieClipWrapper ();
@@ -89,8 +71,12 @@ public class FrameworkTests : GameTest {
 		EventDelegate.Add (trigger.onPress, () => labels.Add (button.movieClip.currentLabel));
 		EventDelegate.Add (trigger.onRelease, () => labels.Add (button.movieClip.currentLabel));
 		Assert.Contains ("BtnCancel <Idling>", Screen ("WindowParent"));
+		// the lock counts: two locks and one unlock keep it
 		QUALARO_TouchInterceptor.Lock ();
+		QUALARO_TouchInterceptor.Lock ();
+		QUALARO_TouchInterceptor.Unlock ();
 		Do ("tap " + path);
+		Assert.Contains ("not touchable now", Output);
 		Assert.Empty (labels);
 		Assert.Equal (new[] { "opened" }, events);
 		QUALARO_TouchInterceptor.Unlock ();

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using App.Common.Data;
 using App.Common.Global;
-using Qualaro.Unity.Utils;
-using UnityEngine;
 using Xunit;
 
 public class FriendTests : GameTest {

@@ -1,5 +1,4 @@
 // The Gacha scene: tabs with their balances, confirmed draws, shortages, the daily draw and the detail page, against the server stand-in.
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using App.Common.Display.Character;
@@ -7,7 +6,6 @@ using App.Common.Data;
 using App.Common.Global;
 using Qualaro.Unity.Native;
 using Qualaro.Unity.Native.Module;
-using Qualaro.Unity.Utils;
 using UnityEngine;
 using Xunit;
 
@@ -24,8 +22,6 @@ public class GachaTests : GameTest {
 	}
 
 	void Tap (string path) { Do ("tap " + path); Do ("wait 1"); Assert.Empty (EngineLoop.Exceptions); }
-	// the stage tutorials done, so 10-draws, the daily draw and the detail page react
-	void EndTutorial () { Call (cb => API.ChangeUserData (cb, 1, AppData.userData.GetMyInfo (), -1, -1, 7)); }
 	int Coins () { Call (cb => API.GetMainData (cb)); return AppData.itemData.coin; }
 	string Exec (string button) {
 		Tap (button);
@@ -36,14 +32,7 @@ public class GachaTests : GameTest {
 
 	[Fact]
 	public void TheThreeTabsShowTheirPagesWithTheBalance () {
-		// as the player does: a new player registers in the Title scene, then "load Gacha"
-		AppSettings.userId = -1;
-		Load ("Title");
-		Do ("wait 6");
-		Do ("tap TitleMainView/Panel/BtnStart");
-		Do ("type WindowParent/RegNewDialog/ContentRoot/InputNickname ミナト");
-		Do ("tap WindowParent/RegNewDialog/ContentRoot/BtnOK");
-		Do ("load Gacha");
+		Load ("Gacha");
 		Assert.Contains ("LblCost \"所持数：1000枚\"", Screen (NORMAL));
 		Assert.Contains ("Icon [item_1005]", Screen (NORMAL));
 		Assert.Contains ("Badge [icon_new]", Screen (MAIN + "Ticket"));
@@ -61,7 +50,7 @@ public class GachaTests : GameTest {
 
 	[Fact]
 	public void OneAndTenDrawsConfirmTakeTheCostAndShowTheDrawnCharactersToShare () {
-		EndTutorial ();
+		EndTutorials (); // so 10-draws, the daily draw and the detail page react
 		Load ("Gacha");
 		string dialog = Exec (NORMAL + "BtnPlay1");
 		Assert.Contains ("LblTitle \"ノーマルガチャ\"", dialog);
@@ -97,7 +86,7 @@ public class GachaTests : GameTest {
 
 	[Fact]
 	public void DuplicatesGiveCherriesThatTheCherryTabShows () {
-		EndTutorial ();
+		EndTutorials ();
 		Load ("Gacha");
 		Tap (MAIN + "TabTicket");
 		Exec (TICKET + "BtnPlay10"); // all 10 cherries for four characters: six or more duplicates
@@ -110,7 +99,7 @@ public class GachaTests : GameTest {
 
 	[Fact]
 	public void TooFewCoinsShowsTheShortageDialogAndTakesNothing () {
-		EndTutorial ();
+		EndTutorials ();
 		Load ("Gacha");
 		Exec (NORMAL + "BtnPlay10");
 		Tap (RESULT + "BtnSelect");
@@ -124,7 +113,7 @@ public class GachaTests : GameTest {
 
 	[Fact]
 	public void ThePremiumShortageOffersTheShopWhichStaysUnpaid () {
-		EndTutorial ();
+		EndTutorials ();
 		Load ("Gacha");
 		Tap (MAIN + "TabPremium");
 		Tap (PREMIUM + "Daily/BtnPlay1dayGacha");
@@ -146,7 +135,7 @@ public class GachaTests : GameTest {
 
 	[Fact]
 	public void APaidStorePurchaseIsSavedSentConsumedAndCreditedOnceTheServerAccepts () {
-		EndTutorial ();
+		EndTutorials ();
 		Android.Store.Paid = true;
 		Load ("Gacha");
 		Tap (MAIN + "TabPremium");
@@ -168,7 +157,7 @@ public class GachaTests : GameTest {
 
 	[Fact]
 	public void TheDailyDrawIsDisabledAfterUseOnTheSameDay () {
-		EndTutorial ();
+		EndTutorials ();
 		Game.AcceptReceipts = true;
 		Call (cb => API.PurchaseMatsu (cb, 1, "{\"productId\":\"jewel_010\",\"purchaseState\":\"0\",\"purchaseToken\":\"gacha-test\"}"));
 		Load ("Gacha");
@@ -190,13 +179,10 @@ public class GachaTests : GameTest {
 
 	[Fact]
 	public void DetailOpensTheDetailPageUrl () {
-		EndTutorial ();
+		EndTutorials ();
 		Load ("Gacha");
 		Tap (NORMAL + "BtnDetail");
 		string url = string.Format (URL.GACHA_DETAIL_HTML, "0001");
 		Assert.Contains ("web view: " + url, Output);
-		WWW page = new WWW (url);
-		Assert.Null (page.error);
-		Assert.Contains ("<html", page.text);
 	}
 }

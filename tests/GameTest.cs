@@ -86,6 +86,24 @@ public abstract class GameTest : IDisposable {
 		Call (cb => API.ExecLogin (cb));
 	}
 
+	/// <summary>The item groups from the master file, as the Title scene's login step reads them.</summary>
+	protected static void LoadItemGroups () {
+		SqliteDatabase db = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+		db.SetSqliteDatabase (URL.SQLITE_FILE_NAME);
+		AppData.itemData.SetGroupMastersFromSql (db.ExecuteQuery ("select * from item_group_mst"));
+	}
+
+	/// <summary>Logs in again as the same player, as a new start of the game does.</summary>
+	protected void Restart () {
+		int id = AppSettings.userId, seq = AppSettings.takeOverNum;
+		EngineLoop.Reset ();
+		StartGame ();
+		AsUser (id, seq);
+		Call (cb => API.GetInitializeDate (cb));
+		Call (cb => API.ExecLogin (cb));
+		UnityEngine.Random.InitState (7);
+	}
+
 	/// <summary>The player has seen every tutorial: the server keeps it in the user's tutorial_num.</summary>
 	protected static void EndTutorials () {
 		Call (cb => API.ChangeUserData (cb, 1, AppData.userData.GetMyInfo (), -1, -1, (uint)App.Common.Tutorial.TutorialManager.Sequence.ALL));

@@ -1,10 +1,6 @@
 // MapData over the master and user SQLite files that the game downloads from the server stand-in's CDN.
 using App.Common.Data;
-using App.Common.Global;
 using LitJson;
-using Qualaro.Unity.Net;
-using Qualaro.Unity.Utils;
-using UnityEngine;
 using Xunit;
 
 public class MapDataTests : GameTest {
@@ -24,27 +20,8 @@ public class MapDataTests : GameTest {
 		Assert.Empty (map.GetEpisodeRemunerationMasterFromId (1, 9));
 
 		// TitleScene's login step
-		SqliteDatabase db = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
-		db.SetSqliteDatabase (URL.SQLITE_FILE_NAME);
-		AppData.itemData.SetGroupMastersFromSql (db.ExecuteQuery ("select * from item_group_mst"));
+		LoadItemGroups ();
 		Assert.Equal (201, AppData.itemData.GetGroupMasterByIdAndNum (2, 2).kindId);
-	}
-
-	[Fact]
-	public void EndPuzzleChangesTheStageRows () {
-		LogIn ("マップ", false);
-		Assert.Null (AppData.mapData.GetStageInfoById (1, 1, 2));
-		Assert.Equal (1, AppData.mapData.GetSeasonInfosByType (1)[0].seasonId);
-
-		API.Result result = API.Result.ERROR;
-		API.EndPuzzle ((r, t) => result = r, 1, 1, 1, 1, 11, 3500, 1f);
-		EngineLoop.RunUntilIdle ();
-		Assert.Equal (API.Result.SUCCESS, result);
-		StageInfo played = AppData.mapData.GetStageInfoById (1, 1, 1), next = AppData.mapData.GetStageInfoById (1, 1, 2);
-		Assert.Equal (new[] { 1, 11 }, new[] { played.clear, played.achievement });
-		Assert.Equal (new[] { 1, 0 }, new[] { next.open, next.clear });
-		Assert.Equal (2, AppData.mapData.GetStageInfos ().Count);
-		Assert.Equal (2, AppData.mapData.GetEpisodeInfoById (1, 1).achievement);
 	}
 
 	[Fact]

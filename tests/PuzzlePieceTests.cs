@@ -14,11 +14,9 @@ using Xunit;
 public class PuzzlePieceTests : PuzzleTest {
 	const int NO_GOAL = 1000000;
 
-	static bool Breaking (PuzzlePiece p) { return p.gameObject.activeSelf && (p.isBreak || p.isAction || p.isActionEnd); }
+	static new bool Breaking (PuzzlePiece p) { return p.gameObject.activeSelf && (p.isBreak || p.isAction || p.isActionEnd); }
 	static List<PuzzlePiece> Broken () { return Manager.fieldPresenter.pieces.Where (Breaking).ToList (); }
 	static MovieClip Clip (string path) { return GameObject.Find (path).GetComponent<MovieClipBehaviour> ().movieClip; }
-	static void Tap (GameObject go) { Assert.True (Until (() => UICamera.Tap (go))); }
-	static void Settle () { Assert.True (Until (() => !Manager.fieldPresenter.isActing && !Manager.pause, 30f)); }
 
 	/// <summary>Two specials at (3,3) and (3,4), the first dragged right: their pair's clip plays and its area around (3,4) breaks; a roulette turns the partner's colour into the partner's special (or emissions).</summary>
 	[Theory]

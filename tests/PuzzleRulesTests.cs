@@ -9,8 +9,6 @@ using App.Common.Data;
 using App.Common.Global;
 using App.Map.Main;
 using App.Puzzle.Main;
-using Qualaro.Unity.Net;
-using Qualaro.Unity.Utils;
 using pumpkin.display;
 using UnityEngine;
 using Xunit;
@@ -21,17 +19,8 @@ public class PuzzleRulesTests : PuzzleTest {
 
 	static PuzzleSquare Sq (int row, int col) { return Manager.fieldPresenter.GetSquareByPosition (row, col, false); }
 	static string TrapLabel (int row, int col) { return Sq (row, col).trapWrapper.selfObject.currentLabel; }
-	static bool Breaking (PuzzlePiece p) { return p != null && (p.isBreak || p.isAction || p.isActionEnd || !p.gameObject.activeSelf); }
 	static string Gage () { return GameObject.Find ("UI/MainSkillGage/Num").GetComponent<Qualaro.Unity.Display.QUALARO_TextureLabel> ().text; }
 	static int Num (int itemId) { return AppData.itemData.GetInfoById (itemId).num; }
-
-	/// <summary>A tap as soon as touch is back (taps lock it for a moment).</summary>
-	static void Tap (GameObject go) { Assert.True (Until (() => UICamera.Tap (go))); }
-	static void Tap (string path) { Tap (GameObject.Find (path)); }
-
-	static void Settle () {
-		Assert.True (Until (() => !Manager.fieldPresenter.isActing && !Manager.pause, 30f));
-	}
 
 	/// <summary>Drags a piece that the trap on its square holds: nothing moves.</summary>
 	static void AssertFixed (int row, int col) {
@@ -269,6 +258,7 @@ public class PuzzleRulesTests : PuzzleTest {
 		StartStage (1, 1, NO_GOAL);
 		Drag (7, 3, -60, 0);
 		Assert.True (Until (() => GameObject.Find ("WindowParent/ItemUseDialog(Clone)") != null, 30f));
+		Assert.Contains ("コンティニューを使いますか？", Screen ("WindowParent"));
 		Assert.Contains ("所持数 1", Screen ("WindowParent"));
 		Tap ("WindowParent/ItemUseDialog(Clone)/ContentRoot/BtnSelect");
 		Assert.True (Until (() => Label ("UI/LblLimit") == "5" && !Manager.pause, 10f));

@@ -1,4 +1,4 @@
-// A logged-in player on the puzzle board, through PuzzleManager as PuzzleScene joins it (PuzzleTests, PuzzleRulesTests).
+// A logged-in player on the puzzle board, through PuzzleManager as PuzzleScene joins it (the puzzle, tutorial and result tests).
 using System;
 using App.Common.Data;
 using App.Map.Main;
@@ -18,6 +18,16 @@ public abstract class PuzzleTest : GameTest {
 	protected static PuzzleManager Manager { get { return PuzzleManager.instance; } }
 	protected static PuzzlePiece At (int row, int col) { return Manager.fieldPresenter.GetPieceByPosition (row, col); }
 	protected static string Label (string path) { return GameObject.Find (path).GetComponent<UILabel> ().text; }
+	protected static bool Breaking (PuzzlePiece p) { return p != null && (p.isBreak || p.isAction || p.isActionEnd || !p.gameObject.activeSelf); }
+
+	/// <summary>A tap as soon as touch is back (taps lock it for a moment).</summary>
+	protected static void Tap (GameObject go) { Assert.True (Until (() => UICamera.Tap (go))); }
+	protected static void Tap (string path) { Tap (GameObject.Find (path)); }
+
+	/// <summary>Runs frames until the board rests after a move.</summary>
+	protected static void Settle () {
+		Assert.True (Until (() => !Manager.fieldPresenter.isActing && !Manager.pause, 30f));
+	}
 
 	/// <summary>Stage 1-1-N as the stage dialog makes it (the master's values), with the limit and goal given.</summary>
 	protected void StartStage (int stage, int limit = 20, int score1 = 1000) {

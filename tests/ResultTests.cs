@@ -2,32 +2,19 @@
 // scores 150), reported with endPuzzle, then PuzzleResultMainDialog over the board.
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 using App.Common.Data;
-using App.Common.Global;
-using App.Map.Main;
 using App.Puzzle.Main;
-using LitJson;
 using Qualaro.Unity.Base;
 using Qualaro.Unity.Display;
-using Qualaro.Unity.Utils;
 using UnityEngine;
 using Xunit;
 
-public class ResultTests : GameTest {
+// The player is a new account with its default characters, both rare 1 (10% bonus each).
+public class ResultTests : PuzzleTest {
 	const string DIALOG = "WindowParent/PuzzleResultMainDialog(Clone)/";
 
-	public ResultTests () {
-		StartGame ();
-		// a new account with its default characters, both rare 1 (10% bonus each)
-		LogIn ("リザルト");
-		EndTutorials ();
-		Download ();
-		UnityEngine.Random.InitState (7);
-	}
-
 	static GameObject Find (string path) { return GameObject.Find (DIALOG + path); }
-	static string Label (string path) { return Find (path).GetComponent<UILabel> ().text; }
+	static new string Label (string path) { return Find (path).GetComponent<UILabel> ().text; }
 	static int Score () { return int.Parse (Find ("LblScore").GetComponent<QUALARO_TextureLabel> ().text, NumberStyles.AllowThousands, CultureInfo.InvariantCulture); }
 	static bool Tappable (string path) { return Find (path).GetComponent<Collider2D> ().enabled; }
 
@@ -35,15 +22,11 @@ public class ResultTests : GameTest {
 
 	/// <summary>Plays 1-1-1 with one turn to a clear at two stars until the result is up; gives the score with the character bonus.</summary>
 	int Clear () {
-		PuzzleLocalData data = MapSelectedStageDialog.CreateLocalData (1, 1, 1);
-		data.limit = 1;
-		data.score1 = 100;
+		StartStage (1, 1, 100);
+		PuzzleLocalData data = AppData.puzzleLocalData;
 		data.score2 = 120;
 		data.score3 = 1000000;
-		AppData.SetPuzzleLocalData (data);
-		Load ("Puzzle");
-		Do ("wait 4");
-		Assert.True (UICamera.Drag (PuzzleManager.instance.fieldPresenter.GetPieceByPosition (7, 3).gameObject, new Vector2 (-60, 0)));
+		Drag (7, 3, -60, 0);
 		Assert.True (Until (() => Find ("") != null, 30f));
 		Assert.Contains ("puzzle ended_success", Output);
 		score = data.score;
@@ -163,25 +146,16 @@ public class ResultTests : GameTest {
 	}
 
 	[Fact]
-	public void TheSavedProgressShowsTheStageCleared () {
+	public void ANewStartShowsTheClearedStageAndTheRewardsTheServerKept () {
 		Clear ();
-		StageInfo info = AppData.mapData.GetStageInfoById (1, 1, 1);
-		Assert.Equal (new[] { 1, 1, 11 }, new[] { info.open, info.clear, info.achievement });
-		info = AppData.mapData.GetStageInfoById (1, 1, 2);
-		Assert.Equal (new[] { 1, 0, 0 }, new[] { info.open, info.clear, info.achievement });
-
-		WWWForm form = new WWWForm ();
-		form.AddField ("user_id", AppSettings.userId.ToString ());
-		form.AddField ("category", "main");
-		form.AddField ("command", "getMainData");
-		JsonData reply = JsonMapper.ToObject (new WWW (URL.API_URL, form).text);
-		JsonData stage = Rows (reply["stage_info"]).First (r => (string)r["stage_id"] == "1");
-		Assert.Equal (new[] { "1", "11", score.ToString () }, new[] { (string)stage["clear"], (string)stage["achievement"], (string)stage["high_score"] });
-		Assert.Contains (Rows (reply["stage_info"]), r => (string)r["stage_id"] == "2" && (string)r["open"] == "1");
-		Assert.Equal ("2", (string)reply["episode_info"][0]["achievement"]);
-		Assert.Contains (Rows (reply["item_info"]), r => (string)r["item_id"] == "1005" && (string)r["num"] == "1260");
-		Assert.Contains (Rows (reply["item_info"]), r => (string)r["item_id"] == "201" && (string)r["num"] == "2");
+		Restart ();
+		Load ("Map");
+		string map = Screen ("MapMainView");
+		Assert.Contains ("LblEpisode \"はじまりの街 ★2\"", map);
+		Assert.Contains ("LblStage \"ステージ 1 ★★☆\"", map);
+		Assert.True (UICamera.Tap (GameObject.Find ("MapMainView/Stages/Stage2")));
+		Assert.Contains ("LblCoin \"1260\"", Screen ("HeaderFooterMainView"));
+		Assert.Equal (2, AppData.itemData.GetInfoById (201).num);
+		Assert.Empty (EngineLoop.Exceptions);
 	}
-
-	static IEnumerable<JsonData> Rows (JsonData list) { for (int i = 0; i < list.Count; i++) yield return list[i]; }
 }

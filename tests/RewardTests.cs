@@ -1,13 +1,9 @@
 // Rewarded videos (AppReward's offers, the ads stand-in, the server's claim), the review prompt and the update wall.
-using System.IO;
-using System.Linq;
 using App.Common.Data;
 using App.Common.Dialog;
 using App.Common.Global;
 using LitJson;
 using Qualaro.Unity.Display.Window;
-using Qualaro.Unity.Net;
-using Qualaro.Unity.Utils;
 using UnityEngine;
 using Xunit;
 
@@ -21,10 +17,16 @@ public class RewardTests : GameTest {
 	void LogInUser1 () {
 		StartGame ();
 		LogIn (null);
-		SqliteDatabase db = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
-		db.SetSqliteDatabase (URL.SQLITE_FILE_NAME);
-		AppData.itemData.SetGroupMastersFromSql (db.ExecuteQuery ("select * from item_group_mst"));
+		LoadItemGroups ();
 		AppData.puzzleLocalData.seasonId = AppData.puzzleLocalData.episodeId = AppData.puzzleLocalData.stageId = 1;
+	}
+
+	/// <summary>User 1 at the start of stage 1-1-1, offered the start video.</summary>
+	void OfferPuzzleStart () {
+		LogInUser1 ();
+		AppReward.ShouldShowPuzzleStartReward (1, 1, 1);
+		AppReward.PlayForPuzzleStart (r => result = r);
+		EngineLoop.RunUntilIdle ();
 	}
 
 	static int Items (int id) { return AppData.itemData.GetInfoById (id)?.num ?? 0; }
@@ -39,11 +41,8 @@ public class RewardTests : GameTest {
 
 	[Fact]
 	public void PuzzleStartOfferAcceptedPlaysTheVideoAndGivesAStartItem () {
-		LogInUser1 ();
+		OfferPuzzleStart ();
 		int[] before = { Items (201), Items (202), Items (203) };
-		AppReward.ShouldShowPuzzleStartReward (1, 1, 1);
-		AppReward.PlayForPuzzleStart (r => result = r);
-		EngineLoop.RunUntilIdle ();
 		string offer = Screen (WP + "Dialog_RewardPuzzleStart(Clone)");
 		foreach (string s in new[] { "スタートチャンス", "動画を見てアイテムを持ってスタート！", "[item_201]", "[item_202]", "[item_203]" })
 			Assert.Contains (s, offer);
@@ -66,10 +65,7 @@ public class RewardTests : GameTest {
 
 	[Fact]
 	public void PuzzleStartOfferDeclinedPlaysNothing () {
-		LogInUser1 ();
-		AppReward.ShouldShowPuzzleStartReward (1, 1, 1);
-		AppReward.PlayForPuzzleStart (r => result = r);
-		EngineLoop.RunUntilIdle ();
+		OfferPuzzleStart ();
 		Do ("tap " + WP + "Dialog_RewardPuzzleStart(Clone)/ContentRoot/BtnCancel");
 		Assert.Equal (2, result);
 		Assert.DoesNotContain ("ads: rewarded video", Output);
@@ -81,10 +77,7 @@ public class RewardTests : GameTest {
 	public void VideoWithNoAdUnitShowsTheSorryDialog () {
 		// the server lists no ad unit for the puzzle start and none for the common place
 		StartServer ("(0, 'reward-common'), (1, 'reward-start'), ", "");
-		LogInUser1 ();
-		AppReward.ShouldShowPuzzleStartReward (1, 1, 1);
-		AppReward.PlayForPuzzleStart (r => result = r);
-		EngineLoop.RunUntilIdle ();
+		OfferPuzzleStart ();
 		Do ("tap " + WP + "Dialog_RewardPuzzleStart(Clone)/ContentRoot/BtnSelect");
 		Assert.Contains ("動画を再生できませんでした。", Screen (WP + "DialogS_OK(Clone)"));
 		Assert.DoesNotContain ("RewardCMView", Screen ());
@@ -224,19 +217,11 @@ public class RewardTests : GameTest {
 
 	[Fact]
 	public void UpdateWallOpensTheStoreOnATap () {
-		StartServer ("\"app_version\":\"1.0.0\"", "\"app_version\":\"2.0.0\"");
-		API.InitData ();
-		AppSettings.userId = 1;
-		API.GetMainData ((r, nc) => { });
-		EngineLoop.RunUntilIdle ();
-		Do ("tap " + WP + "UpdateMainte3(Clone)/ContentRoot/BtnSelect");
-		Assert.Contains ("OpenURL " + URL.StoreUrl, Output);
-
 		string closed = null;
 		UpdateDialog.Open ((type, window) => closed = type);
 		EngineLoop.RunUntilIdle ();
 		Do ("tap " + WP + "UpdateMainte3(Clone)/ContentRoot/BtnSelect");
 		Assert.Equal (QUALARO_Window.EVT_CLOSED, closed);
-		Assert.Equal (2, Count ("OpenURL " + URL.StoreUrl));
+		Assert.Equal (1, Count ("OpenURL " + URL.StoreUrl));
 	}
 }

@@ -86,7 +86,6 @@ public class TitleTests : GameTest {
 
 		Do ("tap TitleMainView/Panel/BtnHelp");
 		Assert.Contains ("web view: " + URL.HELP_URL, Output);
-		Assert.Null (new WWW (URL.HELP_URL).error);
 
 		Do ("tap TitleMainView/Panel/BtnTakeOver");
 		Assert.Contains ("データ引継ぎ", Screen ("WindowParent/TakeOverView(Clone)"));

@@ -30,17 +30,6 @@ public class TutorialTests : PuzzleTest {
 		Assert.True (Until (() => TutorialManager.currentSequenceNum != step || TutorialManager.IsNotExecuting (), 10f));
 	}
 
-	/// <summary>Logs in again as the same player, as a new start of the game does.</summary>
-	void Restart () {
-		int id = AppSettings.userId, seq = AppSettings.takeOverNum;
-		EngineLoop.Reset ();
-		StartGame ();
-		AsUser (id, seq);
-		Call (cb => API.GetInitializeDate (cb));
-		Call (cb => API.ExecLogin (cb));
-		UnityEngine.Random.InitState (7);
-	}
-
 	[Fact]
 	public void StageOneRunsItsSequenceOnThePlayersMovesAndTheStageEndKeepsIt () {
 		StartStage (1, 10);
