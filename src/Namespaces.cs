@@ -16,9 +16,6 @@ namespace App.Common.Puzzle { }
 namespace App.Common.Text { }
 namespace App.Common.Util { }
 namespace App.Common.Utility { }
-namespace App.Friend.List { }
-namespace App.HeaderFooter.Main { }
-namespace App.Map.Main { }
 namespace App.Model.Utils { }
 namespace App.Puzzle.Common { }
 namespace App.Puzzle.Data { }
@@ -40,8 +37,5 @@ namespace Qualaro.Unity.Timer { }
 namespace afm { }
 namespace LibUni.Utils { }
 namespace LibUniSWF { }
-namespace LibUniSWF.Data.Display { }
 namespace Pandora.Easing { }
 namespace PandoraUtil.CsvToPandoras { }
-namespace UILib.Display { }
-namespace App.Common.Dialog { }
