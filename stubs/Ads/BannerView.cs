@@ -21,7 +21,6 @@ namespace GoogleMobileAds.Api {
 		protected BannerView (string adUnitId, string kind) { _unitId = adUnitId; _kind = kind; }
 
 		public void LoadAd (AdRequest request) { AdsPlugin.Later (0f, () => { _loaded = true; Print (); }); }
-		public void Show () { _visible = true; Print (); }
 		public void Hide () { _visible = false; Debug.Log ("ads: " + _kind + " " + _unitId + " hidden"); }
 		public void Destroy () { _loaded = false; }
 		void Print () { if (_loaded && _visible) Debug.Log ("ads: " + _kind + " " + _unitId + " shown"); }

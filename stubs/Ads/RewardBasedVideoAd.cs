@@ -14,10 +14,7 @@ namespace GoogleMobileAds.Api {
 		}
 	}
 
-	public class Reward : EventArgs {
-		public string Type { get; set; }
-		public double Amount { get; set; }
-	}
+	public class Reward : EventArgs { }
 
 	public class RewardBasedVideoAd {
 		/// <summary>Simulated seconds a video plays.</summary>
@@ -42,7 +39,7 @@ namespace GoogleMobileAds.Api {
 			Debug.Log ("ads: rewarded video " + _unitId + " playing (" + VIDEO_LENGTH + " s)");
 			_unitId = null;
 			AdsPlugin.Later (VIDEO_LENGTH, () => {
-				OnAdRewarded?.Invoke (this, new Reward { Type = "reward", Amount = 1 });
+				OnAdRewarded?.Invoke (this, new Reward ());
 				OnAdClosed?.Invoke (this, EventArgs.Empty);
 			});
 		}

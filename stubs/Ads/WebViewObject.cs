@@ -2,9 +2,7 @@
 using UnityEngine;
 
 public class WebViewObject : MonoBehaviour {
-	bool _visible;
-
 	public void Init () { }
 	public void LoadURL (string url) { Debug.Log ("web view: " + url); }
-	public void SetVisibility (bool v) { _visible = v; }
+	public void SetVisibility (bool v) { }
 }

@@ -26,14 +26,13 @@ public class UIGrid : UIWidgetContainer {
 }
 
 public class UIScrollView : MonoBehaviour {
-	public enum Movement { Horizontal, Vertical, Unrestricted, Custom }
+	public enum Movement { Horizontal, Vertical }
 	public delegate void OnDragNotification ();
 
 	public Movement movement = Movement.Horizontal;
 	public UIProgressBar horizontalScrollBar, verticalScrollBar;
 	public OnDragNotification onDragFinished;
 	public OnDragNotification onStoppedMoving;
-	public UICenterOnChild centerOnChild;
 
 	bool mInit, mDragged;
 	Vector3 mStartPos;
@@ -120,8 +119,6 @@ public class UICenterOnChild : MonoBehaviour {
 	UIScrollView mScrollView;
 	GameObject mCenteredObject;
 
-	public GameObject centeredObject { get { return mCenteredObject; } }
-
 	void Start () { Recenter (); }
 	void OnEnable () { if (mScrollView != null) Recenter (); }
 	void OnDragFinished () { if (enabled) Recenter (); }
@@ -130,7 +127,6 @@ public class UICenterOnChild : MonoBehaviour {
 		if (mScrollView == null) {
 			mScrollView = UIScrollView.Find (transform);
 			if (mScrollView == null) return false;
-			mScrollView.centerOnChild = this;
 			mScrollView.onDragFinished += OnDragFinished;
 		}
 		return true;

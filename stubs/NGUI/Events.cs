@@ -101,13 +101,6 @@ public class EventDelegate {
 		list.Add (del);
 		return del;
 	}
-
-	public static bool Remove (List<EventDelegate> list, Callback callback) {
-		if (list != null)
-			for (int i = 0; i < list.Count; i++)
-				if (list[i] != null && list[i].mCallback == callback) { list.RemoveAt (i); return true; }
-		return false;
-	}
 }
 
 // Touch delivery as NGUI's UICamera does it, driven by the player: messages go to the touched object's components.
@@ -148,9 +141,7 @@ public class UICamera : MonoBehaviour {
 
 public class UIWidgetContainer : MonoBehaviour { }
 
-public class UIButtonColor : UIWidgetContainer { }
-
-public class UIButton : UIButtonColor {
+public class UIButton : UIWidgetContainer {
 	public static UIButton current;
 	public List<EventDelegate> onClick = new List<EventDelegate> ();
 

@@ -22,8 +22,6 @@ public abstract class UITweener : MonoBehaviour {
 		}
 	}
 
-	public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01 (value); } }
-
 	static UITweener () { EngineLoop.AddBusyCheck (() => FindObjectsOfType<UITweener> ().Any (t => t.enabled)); }
 
 	protected virtual void Start () { Update (); }
@@ -59,9 +57,6 @@ public abstract class UITweener : MonoBehaviour {
 		if (!enabled) { enabled = true; mStarted = false; }
 		Update ();
 	}
-
-	public void PlayForward () { Play (true); }
-	public void PlayReverse () { Play (false); }
 
 	public void ResetToBeginning () {
 		mStarted = false;
@@ -127,7 +122,5 @@ public class TweenScale : UITweener {
 	public Vector3 from = Vector3.one;
 	public Vector3 to = Vector3.one;
 
-	public Vector3 value { get { return transform.localScale; } set { transform.localScale = value; } }
-
-	protected override void OnUpdate (float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
+	protected override void OnUpdate (float factor, bool isFinished) { transform.localScale = from * (1f - factor) + to * factor; }
 }

@@ -61,7 +61,7 @@ public class UILabel : UIWidget {
 }
 
 public class UIPanel : UIRect {
-	public enum RenderQueue { Automatic, StartAt, Explicit }
+	public enum RenderQueue { Automatic, StartAt }
 
 	public RenderQueue renderQueue = RenderQueue.Automatic;
 	public int startingRenderQueue = 3000;
@@ -78,17 +78,11 @@ public class UIPanel : UIRect {
 [Serializable]
 public class UISpriteData {
 	public string name = "Sprite";
-	public int x, y, width, height;
+	public int width, height;
 }
 
 public class UIAtlas : MonoBehaviour {
-	[SerializeField] Material material;
-	[SerializeField] Texture mTexture;
 	[SerializeField] List<UISpriteData> mSprites = new List<UISpriteData> ();
-
-	public Material spriteMaterial { get { return material; } set { material = value; } }
-	public Texture texture { get { return material != null && material.mainTexture != null ? material.mainTexture : mTexture; } set { mTexture = value; } }
-	public List<UISpriteData> spriteList { get { return mSprites; } set { mSprites = value; } }
 
 	public UISpriteData GetSprite (string name) {
 		if (mSprites != null && !string.IsNullOrEmpty (name))

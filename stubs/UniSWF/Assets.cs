@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 namespace pumpkin.display {
-	public class BitmapData {
-		public string uri;
-		public Texture texture;
-	}
+	public class BitmapData { }
 
 	public class BitmapAssetInfo {
 		public string textureUri;

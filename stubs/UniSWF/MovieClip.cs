@@ -55,7 +55,6 @@ namespace pumpkin.display {
 
 		public string getSymbolName() { return symbol; }
 		public int totalFrames { get { return def.frames; } }
-		public int currentFrame { get { return frame; } }
 		public bool isPlaying { get { return playing.Contains(this); } }
 
 		public string currentLabel {
@@ -88,8 +87,7 @@ namespace pumpkin.display {
 	}
 
 	public class Graphics {
-		public Texture texture;
-		public void drawRectUV(Texture texture, Rect uv, Rect rect) { this.texture = texture; }
+		public void drawRectUV(Texture texture, Rect uv, Rect rect) { }
 	}
 
 	public class WWWMovieClip : MovieClip {

@@ -73,6 +73,6 @@ namespace pumpkin.swf {
 	}
 
 	public class TextureManager {
-		public BitmapData getBitmapDataFromSceneTexture(string uri, Texture texture) { return new BitmapData { uri = uri, texture = texture }; }
+		public BitmapData getBitmapDataFromSceneTexture(string uri, Texture texture) { return new BitmapData(); }
 	}
 }

@@ -5,12 +5,9 @@ namespace UnityEngine {
 	public class AndroidJavaObject : IDisposable {
 		protected readonly string className;
 		public AndroidJavaObject (string className, params object[] args) { this.className = className; }
-		public void Call (string method, params object[] args) { Android.Device.Call (className, method, args); }
-		public T Call<T> (string method, params object[] args) { return (T)Android.Device.Call (className, method, args); }
 		public void CallStatic (string method, params object[] args) { Android.Device.Call (className, method, args); }
 		public T CallStatic<T> (string method, params object[] args) { return (T)Android.Device.Call (className, method, args); }
 		public T GetStatic<T> (string field) { return (T)Android.Device.Call (className, field, null); }
-		public T Get<T> (string field) { return (T)Android.Device.Call (className, field, null); }
 		public void Dispose () { }
 	}
 	public class AndroidJavaClass : AndroidJavaObject {

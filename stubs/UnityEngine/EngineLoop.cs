@@ -10,7 +10,7 @@ namespace UnityEngine {
 		public const float FrameTime = 1f / 30f;
 		static readonly List<GameObject> objects = new List<GameObject> ();
 		static readonly List<Routine> routines = new List<Routine> ();
-		static readonly List<(MonoBehaviour owner, string method, float at, float repeat)> invokes = new List<(MonoBehaviour, string, float, float)> ();
+		static readonly List<(MonoBehaviour owner, string method, float at)> invokes = new List<(MonoBehaviour, string, float)> ();
 		static readonly List<(Object obj, float at)> destroys = new List<(Object, float)> ();
 		static readonly List<Action> hooks = new List<Action> ();
 		static readonly Queue<(string obj, string method, string arg)> messages = new Queue<(string, string, string)> ();
@@ -26,9 +26,7 @@ namespace UnityEngine {
 			internal float until;
 			internal int frame;
 			internal bool done;
-			internal string method;
 			internal Coroutine handle;
-			internal bool Holds (IEnumerator e) { return stack.Contains (e); }
 		}
 
 		/// <summary>Drops every object, routine and timer and restarts the clock (tests).</summary>
@@ -81,7 +79,6 @@ namespace UnityEngine {
 			foreach (var inv in invokes.Where (i => i.at <= Time.time).ToList ()) {
 				invokes.Remove (inv);
 				if (inv.owner == null) continue;
-				if (inv.repeat > 0) invokes.Add ((inv.owner, inv.method, inv.at + inv.repeat, inv.repeat));
 				Call (inv.owner, inv.method);
 			}
 			foreach (Routine r in routines.ToList ()) if (!(r.wait is WaitForEndOfFrame)) Step (r);
@@ -116,7 +113,7 @@ namespace UnityEngine {
 			if (active && b.enabled && !enabledSet.Contains (b)) { enabledSet.Add (b); Call (b, "OnEnable"); }
 			else if ((!active || !b.enabled) && enabledSet.Remove (b)) {
 				Call (b, "OnDisable");
-				if (!active && b is MonoBehaviour mb) StopRoutines (mb, r => true);
+				if (!active && b is MonoBehaviour mb) StopRoutines (mb);
 			}
 		}
 
@@ -139,7 +136,7 @@ namespace UnityEngine {
 				if (c is Transform) { DestroyNow (c.gameObject); return; }
 				if (c is Behaviour b) {
 					if (enabledSet.Remove (b)) Call (b, "OnDisable");
-					if (b is MonoBehaviour mb) { StopRoutines (mb, r => true); CancelInvoke (mb, null); }
+					if (b is MonoBehaviour mb) { StopRoutines (mb); CancelInvoke (mb); }
 					if (awoken.Remove (b)) Call (b, "OnDestroy");
 					started.Remove (b);
 				}
@@ -189,14 +186,13 @@ namespace UnityEngine {
 		}
 
 		// ---- Invoke
-		internal static void AddInvoke (MonoBehaviour owner, string method, float time, float repeat) { invokes.Add ((owner, method, Time.time + time, repeat)); }
-		internal static void CancelInvoke (MonoBehaviour owner, string method) { invokes.RemoveAll (i => ReferenceEquals (i.owner, owner) && (method == null || i.method == method)); }
-		internal static bool IsInvoking (MonoBehaviour owner, string method) { return invokes.Any (i => ReferenceEquals (i.owner, owner) && (method == null || i.method == method)); }
+		internal static void AddInvoke (MonoBehaviour owner, string method, float time) { invokes.Add ((owner, method, Time.time + time)); }
+		internal static void CancelInvoke (MonoBehaviour owner) { invokes.RemoveAll (i => ReferenceEquals (i.owner, owner)); }
 
 		// ---- coroutines
 		internal static Coroutine StartRoutine (MonoBehaviour owner, IEnumerator e) {
 			if (e == null) return null;
-			var r = new Routine { owner = owner, handle = new Coroutine (), frame = -1, method = e.GetType ().Name.Split ('>')[0].TrimStart ('<') };
+			var r = new Routine { owner = owner, handle = new Coroutine (), frame = -1 };
 			r.handle.routine = r;
 			r.stack.Push (e);
 			if (!owner.gameObject.activeInHierarchy) { Debug.LogError ("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!"); r.done = true; return r.handle; }
@@ -204,8 +200,8 @@ namespace UnityEngine {
 			Step (r);
 			return r.handle;
 		}
-		internal static void StopRoutines (MonoBehaviour owner, Func<Routine, bool> match) {
-			foreach (Routine r in routines.Where (r => ReferenceEquals (r.owner, owner) && match (r)).ToList ()) { r.done = true; routines.Remove (r); }
+		internal static void StopRoutines (MonoBehaviour owner) {
+			foreach (Routine r in routines.Where (r => ReferenceEquals (r.owner, owner)).ToList ()) { r.done = true; routines.Remove (r); }
 		}
 		static bool Waiting (Routine r) {
 			switch (r.wait) {

@@ -29,9 +29,6 @@ namespace UnityEngine {
 		public static void SetInt (string key, int value) { S.Remove (key); S.i[key] = value; }
 		public static void SetFloat (string key, float value) { S.Remove (key); S.f[key] = value; }
 		public static void SetString (string key, string value) { S.Remove (key); S.s[key] = value; }
-		public static bool HasKey (string key) => S.i.ContainsKey (key) || S.f.ContainsKey (key) || S.s.ContainsKey (key);
-		public static void DeleteKey (string key) => S.Remove (key);
-		public static void DeleteAll () { store = new Store (); }
 		public static void Save () {
 			Directory.CreateDirectory (Application.persistentDataPath);
 			File.WriteAllText (FilePath, JsonSerializer.Serialize (S, options));

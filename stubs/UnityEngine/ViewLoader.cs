@@ -143,7 +143,7 @@ namespace UnityEngine {
 		}
 
 		static GameObject Clone (GameObject src, Transform parent, Dictionary<object, object> map, List<(Component, Component)> pairs) {
-			var go = new GameObject (src.name) { layer = src.layer, tag = src.tag };
+			var go = new GameObject (src.name) { layer = src.layer };
 			go.activeSelfFlag = src.activeSelfFlag;
 			map[src] = go;
 			map[src.transform] = go.transform;

@@ -6,7 +6,7 @@ using System.Net.Http;
 using System.Text;
 
 namespace UnityEngine {
-	public enum AudioType { UNKNOWN = 0, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
+	public enum AudioType { MPEG = 13, WAV = 20 }
 
 	public class WWW : CustomYieldInstruction, IDisposable {
 		static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds (30) };
@@ -15,7 +15,6 @@ namespace UnityEngine {
 
 		public WWW (string url) : this (url, (byte[])null, null) { }
 		public WWW (string url, WWWForm form) : this (url, form.data, form.headers) { }
-		public WWW (string url, byte[] postData) : this (url, postData, null) { }
 		public WWW (string url, byte[] postData, Dictionary<string, string> headers) {
 			this.url = url;
 			try {
@@ -51,15 +50,12 @@ namespace UnityEngine {
 		public string url { get; private set; }
 		public bool isDone { get; private set; }
 		public float progress => isDone ? 1f : 0f;
-		public float uploadProgress => isDone ? 1f : 0f;
 		public string error { get; private set; }
 		public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string> (StringComparer.OrdinalIgnoreCase);
 		public byte[] bytes => data ?? new byte[0];
-		public int bytesDownloaded => bytes.Length;
 		public long size => bytes.Length;
 		public string text => data == null ? "" : Encoding.UTF8.GetString (data).TrimStart ('\uFEFF');
 		public Texture2D texture { get { var t = new Texture2D (2, 2); t.LoadImage (bytes); return t; } }
-		public AudioClip GetAudioClip (bool threeD) => GetAudioClip (threeD, false, AudioType.UNKNOWN);
 		public AudioClip GetAudioClip (bool threeD, bool stream, AudioType audioType) => new AudioClip { name = url };
 		public AssetBundle assetBundle => bundle ?? (bundle = AssetBundle.LoadFromMemory (bytes));
 		public void Dispose () { data = null; }
@@ -71,7 +67,6 @@ namespace UnityEngine {
 		bool multipart;
 
 		public void AddField (string fieldName, string value) => parts.Add ((fieldName, value ?? "", null, null, null));
-		public void AddField (string fieldName, int i) => AddField (fieldName, i.ToString ());
 		public void AddBinaryData (string fieldName, byte[] contents, string fileName = null, string mimeType = null) {
 			multipart = true;
 			parts.Add ((fieldName, null, contents ?? new byte[0], fileName ?? "file.dat", mimeType ?? "application/octet-stream"));
