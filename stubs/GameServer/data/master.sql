@@ -127,7 +127,7 @@ INSERT INTO scenario_mst VALUES (10001, 1002, 1);
 
 -- advertment_id: 0 common, 1 puzzle start, 2 shuffle, 3 result, 4 retry, 5 login bonus
 CREATE TABLE advertment_mst (advertment_id INTEGER, unit_id TEXT);
-INSERT INTO advertment_mst VALUES (0, 'reward-common'), (1, 'reward-start'), (2, 'reward-shuffle'), (3, 'reward-result'), (4, 'reward-retry'), (5, 'reward-loginbonus');
+INSERT INTO advertment_mst VALUES (0, 'reward-common'), (1, 'reward-start'), (2, 'reward-shuffle'), (3, 'reward-retry'), (4, 'reward-result'), (5, 'reward-loginbonus');
 
 -- type 1 push, 2 puzzle result, 3 episode clear, 4 gacha, 5 lottery, 6 profile
 CREATE TABLE fixed_phrase_mst (type INTEGER, num INTEGER, message TEXT);

@@ -10,8 +10,8 @@ namespace App.Common.Data
 			COMMON,
 			PUZZLE_START,
 			PUZZLE_SHUFFLE,
-			PUZZLE_RESULT,
 			PUZZLE_RETRY,
+			PUZZLE_RESULT,
 			LOGIN_BONUS,
 		}
 

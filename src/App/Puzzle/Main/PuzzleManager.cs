@@ -2759,7 +2759,7 @@ namespace App.Puzzle.Main
 								// none, the retry is flagged as an ad reward retry.
 								if (!CheckUseItem(1007, 1, 1, false))
 								{
-									AppReward.SetPlayReward(4);
+									AppReward.SetPlayReward(3);
 									_mapSelectedStageDialog.isRewardRetry = true;
 									pause = true;
 								}
@@ -2785,7 +2785,7 @@ namespace App.Puzzle.Main
 							});
 							if (!CheckUseItem(1007, 1, 1, false))
 							{
-								AppReward.SetPlayReward(4);
+								AppReward.SetPlayReward(3);
 								_mapSelectedStageDialog.isRewardRetry = true;
 								pause = true;
 							}
