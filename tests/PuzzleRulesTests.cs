@@ -197,6 +197,9 @@ public class PuzzleRulesTests : PuzzleTest {
 		Assert.Equal (0, AppData.itemData.continueItemInfoData.item204Num);
 		Assert.Equal (1, AppData.itemData.continueItemInfoData.item201Num);
 		Assert.Equal ("20", Label ("UI/LblLimit"));
+		// a stage started next leaves the count the device keeps
+		Call (cb => API.StartPuzzle (cb, 1, 1, 1, 0, 0, 0, 0, 0));
+		Assert.Equal (0, Num (204));
 
 		// None left: the shop offers one; bought with jewels, it is ready to use.
 		Tap ("UI/Item204");

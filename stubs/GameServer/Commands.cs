@@ -254,7 +254,9 @@ public partial class Game
 		UseLife(q.user);
 		foreach (int id in used)
 			Pay(q.user, id, 1);
-		Put(q, "user_life_info", "item_info");
+		// the boosters only: the items used in play are counted on the device until it sends them (updateItemsLocal)
+		Put(q, "user_life_info");
+		q.reply["item_info"] = new JsonArray(q.user["item_info"].AsArray().Where(i => BOOSTERS.Any(b => b.item == I(i, "item_id"))).Select(i => i.DeepClone()).ToArray());
 	}
 
 	// clear_flg 1 = cleared: coins per star (star_coin x coin_rate), best achievement, first clear items, the next stage opened
