@@ -137,13 +137,14 @@ public class ApiTests : GameTest {
 		Assert.Equal ((0, 3), (loads, errors));
 	}
 
-	// unknown account: the user cancels, the id is forgotten; taken over (another device's seq): a notice, then ERROR
+	// unknown account: the user cancels, the id is forgotten; taken over (another device's seq): a notice, then ERROR once
 	[Theory]
-	[InlineData (999, 0, "DialogErrorRetry", "BtnCancel", -1)]
-	[InlineData (1, 5, "DialogMS_ONLY2", "BtnSelect", 1)]
-	public void ErrorReasonsEndTheCallWithTheirDialog (int user, int seq, string dialog, string button, int userAfter) {
+	[InlineData (999, 0, "DialogErrorRetry", "BtnCancel", -1, false)]
+	[InlineData (1, 5, "DialogMS_ONLY2", "BtnSelect", 1, false)]
+	[InlineData (1, 5, "DialogMS_ONLY2", "BtnSelect", 1, true)]
+	public void ErrorReasonsEndTheCallWithTheirDialog (int user, int seq, string dialog, string button, int userAfter, bool start) {
 		AsUser (user, seq);
-		Call (cb => API.ExecLogin (cb));
+		if (start) Call (cb => API.StartPuzzle (cb, 1, 1, 1, 0, 0, 0, 0, 0)); else Call (cb => API.ExecLogin (cb));
 		Do ("tap WindowParent/" + dialog + "(Clone)/ContentRoot/" + button);
 		Assert.Equal (new[] { API.Result.ERROR }, results);
 		Assert.Equal (userAfter, AppSettings.userId);

@@ -222,7 +222,7 @@ public partial class API {
 				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == "92")
 				{
 					Qualaro.Unity.Display.Window.QUALARO_Dialog.ShowWithDefault("DialogMS_ONLY2", "引継ぎ処理済み", "この端末のゲームデータは\n新しい端末へ引継がれました。\n初期化して新しく\nゲームを始めます。\nアプリを再起動してください。", delegate(string type2, Qualaro.Unity.Display.Window.QUALARO_Window window2) {
-						if(callback != null)
+						if(callback != null && type2.Equals("closed"))
 							callback( API.Result.ERROR, target );
 					});
 					return;
@@ -347,7 +347,7 @@ public partial class API {
 				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == "92")
 				{
 					Qualaro.Unity.Display.Window.QUALARO_Dialog.ShowWithDefault("DialogMS_ONLY2", "引継ぎ処理済み", "この端末のゲームデータは\n新しい端末へ引継がれました。\n初期化して新しく\nゲームを始めます。\nアプリを再起動してください。", delegate(string type2, Qualaro.Unity.Display.Window.QUALARO_Window window2) {
-						if(callback != null)
+						if(callback != null && type2.Equals("closed"))
 							callback( API.Result.ERROR, target );
 					});
 					return;
@@ -473,7 +473,7 @@ public partial class API {
 				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == "92")
 				{
 					Qualaro.Unity.Display.Window.QUALARO_Dialog.ShowWithDefault("DialogMS_ONLY2", "引継ぎ処理済み", "この端末のゲームデータは\n新しい端末へ引継がれました。\n初期化して新しく\nゲームを始めます。\nアプリを再起動してください。", delegate(string type2, Qualaro.Unity.Display.Window.QUALARO_Window window2) {
-						if(callback != null)
+						if(callback != null && type2.Equals("closed"))
 							callback( API.Result.ERROR, target );
 					});
 					return;
@@ -580,7 +580,7 @@ public partial class API {
 				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == "92")
 				{
 					Qualaro.Unity.Display.Window.QUALARO_Dialog.ShowWithDefault("DialogMS_ONLY2", "引継ぎ処理済み", "この端末のゲームデータは\n新しい端末へ引継がれました。\n初期化して新しく\nゲームを始めます。\nアプリを再起動してください。", delegate(string type2, Qualaro.Unity.Display.Window.QUALARO_Window window2) {
-						if(callback != null)
+						if(callback != null && type2.Equals("closed"))
 							callback( API.Result.ERROR, target );
 					});
 					return;
@@ -687,7 +687,7 @@ public partial class API {
 				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == "92")
 				{
 					Qualaro.Unity.Display.Window.QUALARO_Dialog.ShowWithDefault("DialogMS_ONLY2", "引継ぎ処理済み", "この端末のゲームデータは\n新しい端末へ引継がれました。\n初期化して新しく\nゲームを始めます。\nアプリを再起動してください。", delegate(string type2, Qualaro.Unity.Display.Window.QUALARO_Window window2) {
-						if(callback != null)
+						if(callback != null && type2.Equals("closed"))
 							callback( API.Result.ERROR, target );
 					});
 					return;
@@ -795,7 +795,7 @@ public partial class API {
 					// This uses the heavy-display version of the moved-account dialog, unlike the
 					// other calls.
 					Qualaro.Unity.Display.Window.QUALARO_Dialog.ShowWithDefaultForHeavyDisplay("DialogMS_ONLY2", "引継ぎ処理済み", "この端末のゲームデータは\n新しい端末へ引継がれました。\n初期化して新しく\nゲームを始めます。\nアプリを再起動してください。", delegate(string type2, Qualaro.Unity.Display.Window.QUALARO_Window window2) {
-						if(callback != null)
+						if(callback != null && type2.Equals("closed"))
 							callback( API.Result.ERROR, target );
 					});
 					return;
