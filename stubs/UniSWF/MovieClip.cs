@@ -13,7 +13,7 @@ namespace pumpkin.display {
 		static List<Action> later = new List<Action>();
 
 		// A clip that has played longer than its timeline without a stop has jumped back: it loops (an idling jump), which keeps nothing busy.
-		static MovieClip() { EngineLoop.AddFrameHook(TickAll); EngineLoop.AddBusyCheck(() => playing.Exists(mc => mc.played <= mc.def.frames)); }
+		static MovieClip() { EngineLoop.AddFrameHook(TickAll); EngineLoop.AddBusyCheck(() => { lock (playing) return playing.Exists(mc => mc.played <= mc.def.frames); }); }
 
 		internal static void Later(Action a) { later.Add(a); }
 
@@ -21,7 +21,9 @@ namespace pumpkin.display {
 			var now = later;
 			later = new List<Action>();
 			foreach (var a in now) a();
-			foreach (var mc in playing.ToArray()) {
+			MovieClip[] clips;
+			lock (playing) clips = playing.ToArray();
+			foreach (var mc in clips) {
 				mc.played++;
 				if (mc.frame < mc.def.frames) mc.frame++;
 				if (mc.frame >= mc.def.frames) mc.stop();
@@ -56,7 +58,7 @@ namespace pumpkin.display {
 		public string getSymbolName() { return symbol; }
 		public int totalFrames { get { return def.frames; } }
 		public int currentFrame { get { return frame; } }
-		public bool isPlaying { get { return playing.Contains(this); } }
+		public bool isPlaying { get { lock (playing) return playing.Contains(this); } }
 
 		public string currentLabel {
 			get {
@@ -66,8 +68,9 @@ namespace pumpkin.display {
 			}
 		}
 
-		public void play() { if (!isPlaying) { played = 0; playing.Add(this); } }
-		public void stop() { playing.Remove(this); }
+		// the game may play a clip from a pool thread (a character's skill cut-in)
+		public void play() { lock (playing) if (!playing.Contains(this)) { played = 0; playing.Add(this); } }
+		public void stop() { lock (playing) playing.Remove(this); }
 		public void setFrame(int f) { frame = Math.Clamp(f, 1, def.frames); }
 		public void gotoAndPlay(object to) { Goto(to); play(); }
 		public void gotoAndStop(object to) { Goto(to); stop(); }
