@@ -57,7 +57,6 @@ namespace pumpkin.display {
 
 		public string getSymbolName() { return symbol; }
 		public int totalFrames { get { return def.frames; } }
-		public int currentFrame { get { return frame; } }
 		public bool isPlaying { get { lock (playing) return playing.Contains(this); } }
 
 		public string currentLabel {
@@ -91,8 +90,7 @@ namespace pumpkin.display {
 	}
 
 	public class Graphics {
-		public Texture texture;
-		public void drawRectUV(Texture texture, Rect uv, Rect rect) { this.texture = texture; }
+		public void drawRectUV(Texture texture, Rect uv, Rect rect) { }
 	}
 
 	public class WWWMovieClip : MovieClip {
