@@ -88,18 +88,18 @@ namespace App.Puzzle.Main {
 				_drops[int.Parse(t[1])] = new Queue<int>(Array.ConvertAll(t[2].ToCharArray(), ch => ch - '0'));
 			}
 			lines.RemoveAll(t => t[0].Equals("DROP"));
+			List<string[]> traps = lines.FindAll(t => Enum.IsDefined(typeof(PuzzleTrapType), t[2]));
+			lines.RemoveAll(traps.Contains);
 			int n = 0;
 			foreach (PuzzleSquare s in _squares) {
 				if (s.isEnable) {
 					char cell = layout[s.row + 1][s.column];
-					string[] line = lines.Find(t => int.Parse(t[0]) == s.row && int.Parse(t[1]) == s.column && !Enum.IsDefined(typeof(PuzzleTrapType), t[2]));
+					string[] line = lines.Find(t => int.Parse(t[0]) == s.row && int.Parse(t[1]) == s.column);
 					_Place(_pieces[n++], s, cell == '0' ? _SafeType(s) : cell - '0', line);
 				}
 			}
-			foreach (string[] t in lines) {
-				if (Enum.IsDefined(typeof(PuzzleTrapType), t[2])) {
-					_trapManager.SetTrap((PuzzleTrapType)Enum.Parse(typeof(PuzzleTrapType), t[2]), _squares[int.Parse(t[0]) * _cols + int.Parse(t[1])], int.Parse(t[3]));
-				}
+			foreach (string[] t in traps) {
+				_trapManager.SetTrap((PuzzleTrapType)Enum.Parse(typeof(PuzzleTrapType), t[2]), _squares[int.Parse(t[0]) * _cols + int.Parse(t[1])], int.Parse(t[3]));
 			}
 			mainCharaKind = _Kind(_manager.mainCharacterId);
 			subCharaKind = _Kind(_manager.subCharacterId);
