@@ -10,9 +10,14 @@ using App.Puzzle.Main;
 using Qualaro.Unity.Display;
 
 public static class Player {
-	// The puzzle board moves its pieces in its own update, with no coroutine: until a move and its chain have settled, the game is busy.
+	// The puzzle board moves its pieces in its own update, with no coroutine: until a move, its chain and its combo telop have settled, the game is busy.
 	static Player () {
-		EngineLoop.AddBusyCheck (() => PuzzleManager.instance != null && !PuzzleManager.instance.pause && PuzzleManager.instance.mode < PuzzleManager.Mode.END_CHEKING && PuzzleManager.instance.fieldPresenter?.isActing == true);
+		EngineLoop.AddBusyCheck (BoardActing);
+	}
+
+	static bool BoardActing () {
+		PuzzleManager m = PuzzleManager.instance;
+		return m != null && m.mode < PuzzleManager.Mode.END_CHEKING && m.fieldPresenter?.isActing == true && (!m.pause || ((PuzzleContainerUI)m.effectPresenter.view).comboTelop.gameObject.activeSelf);
 	}
 
 	public static int Main (string[] args) {
@@ -67,7 +72,8 @@ public static class Player {
 			}
 		default: Console.WriteLine ("unknown command " + p[0] + " (tap, drag, type, wait, load, tree, quit)"); return true;
 		}
-		EngineLoop.RunUntilIdle ();
+		// A board's chain and telops hold the command however long they last.
+		do EngineLoop.RunUntilIdle (); while (BoardActing ());
 		return true;
 	}
 
@@ -87,9 +93,10 @@ public static class Player {
 
 	static void Tree (Transform t, int depth, StringBuilder sb) {
 		sb.Append (' ', depth * 2).Append (t.name);
-		// A touch target that code has moved (a board's piece) shows where it stands.
+		// A touch target that code has moved (a board's piece) and a tutorial's hint show where they stand.
 		Vector3 at = t.localPosition;
-		if (t.GetComponent<Collider2D> () != null && (at.x != 0 || at.y != 0)) sb.Append (" (").Append (Mathf.RoundToInt (at.x)).Append (',').Append (Mathf.RoundToInt (at.y)).Append (')');
+		Collider2D c2 = t.GetComponent<Collider2D> ();
+		if ((c2 != null || t.parent?.name == "TutorialWindow") && (at.x != 0 || at.y != 0)) sb.Append (" (").Append (Mathf.RoundToInt (at.x)).Append (',').Append (Mathf.RoundToInt (at.y)).Append (')');
 		UILabel label = t.GetComponent<UILabel> ();
 		if (label != null) sb.Append (" \"").Append (label.text).Append ('"');
 		QUALARO_TextureLabel digits = t.GetComponent<QUALARO_TextureLabel> ();
@@ -101,6 +108,9 @@ public static class Player {
 			sb.Append (" <").Append (clip.movieClip.currentLabel).Append ('>');
 			InnerClips (clip.movieClip, sb);
 		}
+		// A touch target that can't be touched now (a closed stage, a piece a tutorial step leaves out).
+		Collider c3 = t.GetComponent<Collider> ();
+		if (c2 != null && !c2.enabled || c3 != null && !c3.enabled) sb.Append (" <disabled>");
 		sb.AppendLine ();
 		foreach (Transform c in t) if (c.gameObject.activeSelf) Tree (c, depth + 1, sb);
 	}
