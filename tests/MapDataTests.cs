@@ -12,7 +12,7 @@ public class MapDataTests : GameTest {
 		Assert.Equal (new[] { 1, 2, 3, 4 }, map.GetStageMastersFromEpisode (1, 1).ConvertAll (s => s.stageId));
 		Assert.Equal ("はじまりの街", map.GetEpisodeMasterById (1, 1).title);
 		StageRewardMaster reward = map.GetEpisodeStageRewardMastersFromId (1, 1, 2);
-		Assert.Equal (new[] { 204, 205, 206, 1005, 50 }, new[] { reward.startItem1, reward.startItem2, reward.startItem3, reward.resultItem, reward.resultItemNum });
+		Assert.Equal (new[] { 101, 104, 105, 1005, 50 }, new[] { reward.startItem1, reward.startItem2, reward.startItem3, reward.resultItem, reward.resultItemNum });
 		Assert.Equal (3, map.GetEpisodeStageRemutationFromIdAndNum (1, 1, 2, 0).itemGroupId);
 		Assert.Equal (3, map.GetEpisodeStageMasterByEpisodeFlg (1, 1).stageId);
 		Assert.Null (map.GetStageMasterById (1, 1, 9));

@@ -42,9 +42,9 @@ public class RewardTests : GameTest {
 	[Fact]
 	public void PuzzleStartOfferAcceptedPlaysTheVideoAndGivesAStartItem () {
 		OfferPuzzleStart ();
-		int[] before = { Items (201), Items (202), Items (203) };
+		int[] before = { Items (101), Items (102), Items (103) };
 		string offer = Screen (WP + "Dialog_RewardPuzzleStart(Clone)");
-		foreach (string s in new[] { "スタートチャンス", "動画を見てアイテムを持ってスタート！", "[item_201]", "[item_202]", "[item_203]" })
+		foreach (string s in new[] { "スタートチャンス", "動画を見てアイテムを持ってスタート！", "[item_101]", "[item_102]", "[item_103]" })
 			Assert.Contains (s, offer);
 
 		Do ("tap " + WP + "Dialog_RewardPuzzleStart(Clone)/ContentRoot/BtnSelect");
@@ -56,7 +56,7 @@ public class RewardTests : GameTest {
 		Assert.DoesNotContain ("RewardCMView", Screen ());
 		Assert.DoesNotContain ("Dialog_Reward", Screen ());
 		RewardRecieveItem got = Assert.Single (AppData.otherData.GetRewardRecieveItems ());
-		int i = got.itemId - 201;
+		int i = got.itemId - 101;
 		Assert.InRange (i, 0, 2);
 		Assert.Equal (before[i] + 1, Items (got.itemId));
 		Assert.False (UICamera.ignoreAllEvents);

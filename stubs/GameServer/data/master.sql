@@ -21,10 +21,10 @@ CREATE TABLE episode_stage_reward_mst (season_id INTEGER, episode_id INTEGER, st
  reward_start_ratio INTEGER, reward_shuffle_ratio INTEGER, reward_retry_ratio INTEGER, reward_clear_first_ratio INTEGER, reward_clear_repeat_ratio INTEGER,
  start_item1 INTEGER, start_item2 INTEGER, start_item3 INTEGER, result_item INTEGER, result_item_num INTEGER);
 INSERT INTO episode_stage_reward_mst VALUES
- (1, 1, 1, 50, 50, 50, 100, 30, 201, 202, 203, 1005, 50),
- (1, 1, 2, 50, 50, 50, 100, 30, 204, 205, 206, 1005, 50),
- (1, 1, 3, 50, 50, 50, 100, 30, 201, 204, 206, 1004, 1),
- (1, 1, 4, 50, 50, 50, 100, 30, 202, 203, 205, 1005, 50);
+ (1, 1, 1, 50, 50, 50, 100, 30, 101, 102, 103, 1005, 50),
+ (1, 1, 2, 50, 50, 50, 100, 30, 101, 104, 105, 1005, 50),
+ (1, 1, 3, 50, 50, 50, 100, 30, 102, 103, 105, 1004, 1),
+ (1, 1, 4, 50, 50, 50, 100, 30, 101, 103, 104, 1005, 50);
 
 -- kind: the trap type whose first appearance the stage shows
 CREATE TABLE episode_stage_open_mst (season_id INTEGER, episode_id INTEGER, stage_id INTEGER, num INTEGER, kind INTEGER);
@@ -125,7 +125,7 @@ INSERT INTO review_mst VALUES (1, 'ジュエル5個', 10);
 CREATE TABLE scenario_mst (scenario_id INTEGER, reward_item_id INTEGER, reward_item_num INTEGER);
 INSERT INTO scenario_mst VALUES (10001, 1002, 1);
 
--- advertment_id: 0 common, 1 puzzle start, 2 shuffle, 3 result, 4 retry, 5 login bonus
+-- advertment_id: 0 common, 1 puzzle start, 2 shuffle, 3 retry, 4 result, 5 login bonus
 CREATE TABLE advertment_mst (advertment_id INTEGER, unit_id TEXT);
 INSERT INTO advertment_mst VALUES (0, 'reward-common'), (1, 'reward-start'), (2, 'reward-shuffle'), (3, 'reward-retry'), (4, 'reward-result'), (5, 'reward-loginbonus');
 
