@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using App.Common.Data;
 using App.Common.Global;
-using App.Map.Main;
 using App.Puzzle.Main;
 using pumpkin.display;
 using UnityEngine;
@@ -239,7 +238,7 @@ public class PuzzleRulesTests : PuzzleTest {
 
 	[Fact]
 	public void PlainLinesMissTheTurnStagesGoalAndAContinuePaidWithJewelsPlaysOn () {
-		StartStage (1, 20, MapSelectedStageDialog.CreateLocalData (1, 1, 1).score1);
+		StartStage (1, 20, NO_GOAL);
 		for (int i = 0; i < 19; i++) {
 			DragAMove ();
 			Settle ();

@@ -26,7 +26,7 @@ namespace pumpkin.display {
 			foreach (var mc in clips) {
 				mc.played++;
 				if (mc.frame < mc.def.frames) mc.frame++;
-				if (mc.frame >= mc.def.frames) mc.stop();
+				if (mc.frame >= mc.def.frames || mc.def.stops.Contains(mc.frame)) mc.stop();
 			}
 		}
 
@@ -81,11 +81,12 @@ namespace pumpkin.display {
 		}
 	}
 
-	// Parsed entry of a symbol table: { "frames": n, "labels": { name: frame }, "children": { name: symbol } }.
+	// Parsed entry of a symbol table: { "frames": n, "labels": { name: frame }, "stops": [ frames whose timeline stops ], "children": { name: symbol } }.
 	internal class Symbol {
 		internal static readonly Symbol Empty = new Symbol();
 		public int frames = 1;
 		public List<KeyValuePair<string, int>> labels = new List<KeyValuePair<string, int>>();
+		public List<int> stops = new List<int>();
 		public Dictionary<string, string> children = new Dictionary<string, string>();
 	}
 

@@ -57,6 +57,7 @@ namespace pumpkin.swf {
 				var s = new Symbol();
 				if (p.Value.TryGetProperty("frames", out var f)) s.frames = f.GetInt32();
 				if (p.Value.TryGetProperty("labels", out var l)) s.labels = l.EnumerateObject().Select(q => new KeyValuePair<string, int>(q.Name, q.Value.GetInt32())).OrderBy(q => q.Value).ToList();
+				if (p.Value.TryGetProperty("stops", out var st)) s.stops = st.EnumerateArray().Select(q => q.GetInt32()).ToList();
 				if (p.Value.TryGetProperty("children", out var c)) foreach (var q in c.EnumerateObject()) s.children[q.Name] = q.Value.GetString();
 				table[p.Name] = s;
 			}

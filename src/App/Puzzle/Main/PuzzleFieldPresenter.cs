@@ -524,6 +524,12 @@ namespace App.Puzzle.Main {
 			}
 			piece.isRunEffectBreaking = true;
 			_BreakArea(area, piece, piece.row, piece.column);
+			if (h.isSpecialSun && !h.executeSun) {
+				// A SUN's first blast: its wrapper plays "Out" once and the piece stays flashing, out of the action, until _Settle.
+				h.executeSun = true;
+				h.SetSpecialEffect(effect);
+				piece.SetWait(true);
+			}
 			_PlayEffect(effect, piece.position, piece);
 		}
 
@@ -557,15 +563,24 @@ namespace App.Puzzle.Main {
 		}
 
 		private IEnumerator _Effect(PuzzleDefine.SpecialEffectType type, Vector2 position, PuzzlePiece piece) {
-			PuzzlePieceEffectMCWrapper wrapper = PuzzlePieceEffectMCWrapper.Create(type);
+			// A SUN piece's blasts play its own wrapper (made at the first), which ends after the second.
+			PuzzlePieceEffectMCWrapper wrapper = type == PuzzleDefine.SpecialEffectType.SUN && piece != null ? piece.handler.effectMcWrapper : PuzzlePieceEffectMCWrapper.Create(type);
 			wrapper.fieldContainer = _field;
-			wrapper.AddChildTo(_field.effectParent.movieClip, position.x, -position.y);
+			if (wrapper.selfObject.parent == null) {
+				wrapper.AddChildTo(_field.effectParent.movieClip, position.x, -position.y);
+			}
+			else {
+				wrapper.x = position.x;
+				wrapper.y = -position.y;
+			}
 			wrapper.Show();
-			// A SUN ends with its first play here; the others with isEnded (SUN2 after its second half).
+			// A SUN's blast ends with its play; the others with isEnded (SUN2 after its second half).
 			while (!wrapper.isAnimationEnded || type != PuzzleDefine.SpecialEffectType.SUN && !wrapper.isEnded) {
 				yield return null;
 			}
-			wrapper.Destroy();
+			if (piece == null || wrapper.isEnded) {
+				wrapper.Destroy();
+			}
 			if (piece != null) {
 				piece.isRunEffectBreaking = false;
 			}
@@ -662,6 +677,19 @@ namespace App.Puzzle.Main {
 			foreach (PuzzlePiece p in _pieces) {
 				if (p.gameObject.activeSelf) {
 					_Link(p);
+				}
+			}
+			// A SUN that went off once goes off again now that the board has fallen.
+			PuzzlePiece[] suns = Array.FindAll(_pieces, p => p.gameObject.activeSelf && p.handler != null && p.handler.executeSun && p.isWait);
+			if (suns.Length > 0) {
+				PuzzleBreakActionData action = _NewAction(PuzzleDefine.BreakType.EFFECT);
+				foreach (PuzzlePiece p in suns) {
+					if (p.SetBreak(action.id, PuzzleDefine.BreakType.EFFECT)) {
+						action.AddPiece(p, PuzzleDefine.BreakType.EFFECT);
+					}
+				}
+				if (action.pieces.Count > 0) {
+					return;
 				}
 			}
 			List<ChainData> chains = _FindAllChains();

@@ -45,7 +45,7 @@ namespace App.Puzzle.Main {
 				_doneSpecialEffectFlag = true;
 				_piece.presenter.ExecuteSpecialEffect(_piece);
 			}
-			PlayAnimation("out");
+			PlayAnimation(_piece.isWait ? "sun_flashing" : "out");
 		}
 	}
 }
