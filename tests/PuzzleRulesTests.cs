@@ -200,6 +200,26 @@ public class PuzzleRulesTests : PuzzleTest {
 	}
 
 	[Fact]
+	public void AnItemWithTooFewJewelsAsksToBuyJewelsAndBuysNothing () {
+		for (int i = 0; i < 3; i++) Call (cb => API.PurchaseItem (cb, 2, 1, 1));
+		Call (cb => API.UseItems (cb, new Dictionary<int, int> { { 204, 1 } }, true));
+		StartStage (1, 20, NO_GOAL);
+		Tap ("UI/Item204");
+		Assert.True (Until (() => GameObject.Find ("WindowParent/ItemPurchaseDialog(Clone)") != null));
+		Tap ("WindowParent/ItemPurchaseDialog(Clone)/ContentRoot/BtnSelect");
+		Assert.True (Until (() => GameObject.Find ("WindowParent/DialogS_OKC(Clone)") != null));
+		Assert.Contains ("ジュエルが足りません", Screen ("WindowParent"));
+		Tap ("WindowParent/DialogS_OKC(Clone)/ContentRoot/BtnSelect");
+		Assert.True (Until (() => GameObject.Find ("WindowParent/MatsuPurchaseDialog(Clone)") != null));
+		Tap ("WindowParent/MatsuPurchaseDialog(Clone)/ContentRoot/BtnCancel");
+		Assert.True (Until (() => GameObject.Find ("WindowParent/ItemPurchaseDialog(Clone)") == null && !Manager.pause));
+		Assert.Equal (PuzzleManager.Mode.PLAYING, Manager.mode);
+		Call (cb => API.ExecLogin (cb));
+		Assert.Equal (new[] { 0, 1 }, new[] { Num (204), Num (1002) });
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void TheMenuPausesAndResumesRetryRestartsTheStageAndBackToTheMapLoadsMap () {
 		StartStage (1, 20, NO_GOAL);
 		Tap ("UI/BtnMenu");

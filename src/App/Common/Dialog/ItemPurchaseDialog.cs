@@ -5,7 +5,10 @@ using App.Common.Data;
 using App.Common.Global;
 
 namespace App.Common.Dialog {
-	/// <summary>Offers an item of the shop for jewels; OK buys it on the server (PurchaseItem) and sets isPurchase.</summary>
+	/// <summary>
+	/// Offers an item of the shop for jewels; OK buys it on the server (PurchaseItem) and sets isPurchase. With too few
+	/// jewels OK asks instead whether to buy jewels and may open the jewel shop; the offer closes after them, unbought.
+	/// </summary>
 	public class ItemPurchaseDialog : QUALARO_Dialog {
 		public enum Type { PUZZLE }
 
@@ -26,6 +29,24 @@ namespace App.Common.Dialog {
 		public override void OnTap(GameObject target) {
 			if (target != _btnSelect || _shop == null) {
 				base.OnTap(target);
+				return;
+			}
+			if (AppData.itemData.matsuTotal < _shop.price) {
+				MatsuPurchaseDialog.ShowConfirm((type, window) => {
+					if (!type.Equals("closed")) {
+						return;
+					}
+					if (((QUALARO_Dialog)window).isLastTapOk) {
+						MatsuPurchaseDialog.Show((type2, window2) => {
+							if (type2.Equals("closed")) {
+								base.OnTap(target);
+							}
+						});
+					}
+					else {
+						base.OnTap(target);
+					}
+				}, false);
 				return;
 			}
 			// the puzzle items' counts on the device go first, and the device keeps the counts bought
