@@ -29,6 +29,7 @@ public class GachaTests : GameTest {
 		Tap (EXEC + "BtnSelect");
 		return dialog;
 	}
+	void Draws (string button, int times) { for (int i = 0; i < times; i++) { Exec (button); Tap (RESULT + "BtnSelect"); } }
 
 	[Fact]
 	public void TheThreeTabsShowTheirPagesWithTheBalance () {
@@ -88,27 +89,38 @@ public class GachaTests : GameTest {
 	public void DuplicatesGiveCherriesThatTheCherryTabShows () {
 		EndTutorials ();
 		Load ("Gacha");
-		Tap (MAIN + "TabTicket");
-		Exec (TICKET + "BtnPlay10"); // all 10 cherries for four characters: six or more duplicates
+		Exec (NORMAL + "BtnPlay10"); // ten draws of six characters: four or more duplicates
 		int duplicates = AppData.gachaData.results.Count (r => !r.Value);
-		Assert.InRange (duplicates, 6, 10);
-		Assert.Contains ("LblCost \"所持数：" + duplicates + "個\"", Screen (TICKET));
+		Assert.InRange (duplicates, 4, 10);
+		Tap (RESULT + "BtnSelect");
+		Tap (MAIN + "TabTicket");
+		Assert.Contains ("LblCost \"所持数：" + (10 + duplicates) + "個\"", Screen (TICKET));
 		Call (cb => API.GetMainData (cb));
-		Assert.Equal (duplicates, AppData.itemData.cherry);
+		Assert.Equal (10 + duplicates, AppData.itemData.cherry);
+	}
+
+	[Fact]
+	public void WithAllItsCharactersOwnedTheCherryDrawShowsTheNoticeAndTakesNothing () {
+		Load ("Gacha");
+		Tap (MAIN + "TabTicket");
+		Draws (TICKET + "BtnPlay1", 4); // only characters not owned yet: the four
+		Tap (TICKET + "BtnPlay1");
+		Assert.DoesNotContain ("GachaExecDialog", Screen ());
+		Assert.Contains ("今はひけないよ！", Screen ("WindowParent/DialogS_OK(Clone)"));
+		Assert.Contains ("所持数：6個", Screen (TICKET));
 	}
 
 	[Fact]
 	public void TooFewCoinsShowsTheShortageDialogAndTakesNothing () {
 		EndTutorials ();
 		Load ("Gacha");
-		Exec (NORMAL + "BtnPlay10");
-		Tap (RESULT + "BtnSelect");
+		Draws (NORMAL + "BtnPlay1", 2); // too few draws to own all six, which would stop the draw first
 		Tap (NORMAL + "BtnPlay10");
 		Assert.DoesNotContain ("GachaExecDialog", Screen ());
 		Assert.Contains ("LblTitle \"コインが足りないよ！\"", Screen ("WindowParent/DialogS_OK(Clone)"));
 		Tap ("WindowParent/DialogS_OK(Clone)/ContentRoot/BtnSelect");
-		Assert.Equal (100, Coins ());
-		Assert.Contains ("所持数：100枚", Screen (NORMAL));
+		Assert.Equal (800, Coins ());
+		Assert.Contains ("所持数：800枚", Screen (NORMAL));
 	}
 
 	[Fact]

@@ -433,13 +433,14 @@ public partial class Game
 
 	// ---- gacha: kind 1 normal, 2 premium, 3 ticket, 4 tutorial; gacha_type 1, 10 or 99 (premium's daily draw, paid jewels, once a day)
 
-	static bool OnlyNew(JsonObject gacha) => I(gacha, "kind") == 2 || I(gacha, "kind") == 4;
+	static bool OnlyNew(JsonObject gacha) => I(gacha, "kind") != 1;
 
-	// what a draw can give; premium and tutorial draws give only characters not owned yet
+	// what a draw can give, nothing once the whole lineup is owned; all but the normal draw give only characters not owned yet
 	List<JsonObject> Pool(JsonObject u, JsonObject gacha)
 	{
 		var pool = Q("select * from gacha_lineup_mst where gacha_id = $p0", I(gacha, "gacha_id"));
-		return OnlyNew(gacha) ? pool.Where(c => Character(u, I(c, "character_id")) == null).ToList() : pool;
+		var lacking = pool.Where(c => Character(u, I(c, "character_id")) == null).ToList();
+		return OnlyNew(gacha) || lacking.Count == 0 ? lacking : pool;
 	}
 
 	JsonArray GachaMasters(JsonObject u)
