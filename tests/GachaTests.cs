@@ -89,9 +89,9 @@ public class GachaTests : GameTest {
 	public void DuplicatesGiveCherriesThatTheCherryTabShows () {
 		EndTutorials ();
 		Load ("Gacha");
-		Exec (NORMAL + "BtnPlay10"); // ten draws of six characters: four or more duplicates
+		Exec (NORMAL + "BtnPlay10"); // ten draws of six characters, two of them owned: six or more duplicates
 		int duplicates = AppData.gachaData.results.Count (r => !r.Value);
-		Assert.InRange (duplicates, 4, 10);
+		Assert.InRange (duplicates, 6, 10);
 		Tap (RESULT + "BtnSelect");
 		Tap (MAIN + "TabTicket");
 		Assert.Contains ("LblCost \"所持数：" + (10 + duplicates) + "個\"", Screen (TICKET));
@@ -114,7 +114,7 @@ public class GachaTests : GameTest {
 	public void TooFewCoinsShowsTheShortageDialogAndTakesNothing () {
 		EndTutorials ();
 		Load ("Gacha");
-		Draws (NORMAL + "BtnPlay1", 2); // too few draws to own all six, which would stop the draw first
+		Draws (NORMAL + "BtnPlay1", 2); // too few to own all six, which would stop the draw first
 		Tap (NORMAL + "BtnPlay10");
 		Assert.DoesNotContain ("GachaExecDialog", Screen ());
 		Assert.Contains ("LblTitle \"コインが足りないよ！\"", Screen ("WindowParent/DialogS_OK(Clone)"));
