@@ -103,7 +103,7 @@ public class TitleTests : GameTest {
 	}
 
 	[Fact]
-	public void AnAccountTakenOverElsewhereGetsOneNoticeAtTheStart () {
+	public void AnAccountTakenOverElsewhereGetsOneNoticeAtTheStartThenIsForgotten () {
 		StartServer ();
 		AsUser (1, 5);
 		Load ("Title");
@@ -111,6 +111,7 @@ public class TitleTests : GameTest {
 		Assert.Single (System.Text.RegularExpressions.Regex.Matches (Screen (), "引継ぎ処理済み"));
 		Do ("tap WindowParent/DialogMS_ONLY2(Clone)/ContentRoot/BtnSelect");
 		Assert.DoesNotContain ("ContentRoot", Screen ("WindowParent"));
+		Assert.Equal (-1, AppSettings.userId); // forgotten: the next start registers a new player
 	}
 
 	[Fact]

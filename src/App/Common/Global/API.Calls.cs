@@ -311,12 +311,18 @@ public partial class API {
 		}, () => GetInitializeDate(callback));
 	}
 
-	/// <summary>Asks whether this device's account was moved to another device; if so the take-over notice opens.</summary>
+	/// <summary>
+	/// Asks whether this device's account was moved to another device; if so the take-over notice opens,
+	/// and once it closes the account is forgotten on the device, so the next start registers a new one.
+	/// </summary>
 	public static void CheckTakeover()
 	{
 		Dictionary<string, string> parameters = new Dictionary<string, string>();
 
-		_Send("account", "checkTakeover", parameters, null, null, CheckTakeover, false);
+		_Send("account", "checkTakeover", parameters, delegate(Result result, QUALARO_NetConnection target) {
+			if(result == Result.ERROR && AppData.Str(target.responseJsonObject, "reason") == REASON_TAKEN_OVER)
+				AppSettings.userId = -1;
+		}, null, CheckTakeover, false);
 	}
 
 	/// <summary>The reply's time sets QualaroUnity.nowTime.</summary>
