@@ -162,6 +162,7 @@ public class CharacterTests : GameTest {
 		Do ("tap ContactPulldown(Clone)/BtnArrow");
 		Assert.Equal (-127f, list.localPosition.y);
 		Assert.Contains ("BtnArrow [80_pulldown_btn_on]", Screen ());
+		Assert.Contains ("PulldownListItem2 (0,-130)", Screen ()); // rows one under another
 		Do ("tap ContactPulldown(Clone)/List/Content/Grid/PulldownListItem1");
 		Assert.Equal (240f, list.localPosition.y);
 		string screen = Screen ();
