@@ -74,6 +74,18 @@ public class TutorialTests : PuzzleTest {
 	}
 
 	[Fact]
+	public void AStepRefusesASwapTowardAPieceItDoesNotLetBeTouched () {
+		StartStage (1);
+		PlayStep ();
+		Drag (3, 5, 0, -60); // (3,5) is let, (4,5) below it is not
+		Do ("wait 2");
+		Assert.Equal (4, TutorialManager.currentSequenceNum);
+		Assert.Equal ("20", Label ("UI/LblLimit"));
+		PlayStep ();
+		Assert.Equal (5, TutorialManager.currentSequenceNum);
+	}
+
+	[Fact]
 	public void ATrapSequenceShowsItsTrapOnceAndTheServerKeepsIt () {
 		Call (cb => API.ChangeUserData (cb, 1, AppData.userData.GetMyInfo (), -1, -1, 7));
 		Assert.True (TutorialManager.isEnded);

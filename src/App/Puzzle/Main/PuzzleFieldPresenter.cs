@@ -221,7 +221,9 @@ namespace App.Puzzle.Main {
 				return;
 			}
 			PuzzlePiece partner = piece.GetPerimeterPieceByDirection(direction);
-			if (!_Swappable(piece) || !_Swappable(partner)) {
+			// While a tutorial step lets only some pieces be touched (their colliders), a swap takes both from those; a
+			// rainbow or roulette let alone goes with any neighbour.
+			if (!_Swappable(piece) || !_Swappable(partner) || !partner.GetComponent<BoxCollider2D>().enabled && !_Colourless(piece)) {
 				return;
 			}
 			ClearHint();
