@@ -1,6 +1,7 @@
 using UnityEngine;
 using Qualaro.Unity.Event;
 using App.Common.Data;
+using App.Common.Tutorial;
 
 namespace App.Puzzle.Main {
 	/// <summary>
@@ -12,6 +13,7 @@ namespace App.Puzzle.Main {
 	public class PuzzleAchivementPresenter : PuzzlePresenter, QUALARO_IEventReciever {
 		private PuzzleContainerUI _ui;
 		private float _limit;
+		private bool _endAfterTutorial;
 
 		public bool isEnd { get; set; }
 		public bool isComplete { get { return _puzzleData.score >= _puzzleData.score1; } }
@@ -68,8 +70,16 @@ namespace App.Puzzle.Main {
 			return true;
 		}
 
+		/// <summary>A time stage's clock, which stands still while a tutorial runs; a limit reached in a tutorial ends the stage once it is over.</summary>
 		public override void OnUpdate(float delta) {
-			if (!_puzzleData.isPuzzleTypeTime || _limit <= 0f || !_manager.isRunning || !_manager.isModePlaying || _manager.pause) {
+			if (!_manager.isRunning || !_manager.isModePlaying || _manager.pause || !TutorialManager.IsNotExecuting()) {
+				return;
+			}
+			if (_endAfterTutorial) {
+				_endAfterTutorial = false;
+				CheckEnd();
+			}
+			if (!_puzzleData.isPuzzleTypeTime || _limit <= 0f) {
 				return;
 			}
 			_limit = Mathf.Max(0f, _limit - delta);
@@ -91,6 +101,10 @@ namespace App.Puzzle.Main {
 		/// breaking leaves the end to the board's own check when it rests).</summary>
 		public void CheckEnd() {
 			if (isEnd || _limit > 0f || _manager.fieldPresenter.isActing) {
+				return;
+			}
+			if (!TutorialManager.IsNotExecuting()) {
+				_endAfterTutorial = true;
 				return;
 			}
 			isEnd = true;
