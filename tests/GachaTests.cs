@@ -1,9 +1,10 @@
-// The Gacha scene: tabs with their balances, confirmed draws, shortages, the daily draw and the detail page, against the server stand-in.
+// The Gacha scene: tabs with their balances, confirmed draws, shortages, the daily draw, the detail page and the tutorial's draw, against the server stand-in.
 using System.Linq;
 using System.Text.RegularExpressions;
 using App.Common.Display.Character;
 using App.Common.Data;
 using App.Common.Global;
+using App.Common.Tutorial;
 using Qualaro.Unity.Native;
 using Qualaro.Unity.Native.Module;
 using UnityEngine;
@@ -175,6 +176,29 @@ public class GachaTests : GameTest {
 		Load ("Gacha");
 		Tap (MAIN + "TabPremium");
 		Assert.Contains ("BtnPlay1dayGacha <Disabled>", Screen (PREMIUM + "Daily"));
+	}
+
+	[Fact]
+	public void AfterTheStageTutorialsTheMapLeadsToAFreeTutorialDrawThatEndsTheTutorial () {
+		Call (cb => API.ChangeUserData (cb, 1, AppData.userData.GetMyInfo (), -1, -1, 7));
+		DownloadSqlite (); // the Map's masters
+		Load ("Map");
+		Assert.Contains ("ガチャでなかまをふやそう", Screen ("TutorialWindow"));
+		Tap ("HeaderFooterMainView/Footer/BtnGacha");
+		Assert.Equal (9, TutorialManager.currentSequenceNum);
+		Assert.Contains ("LblCost \"0\"", Exec (PREMIUM + "Grid/page_2/BtnPlay1"));
+		Assert.Contains ("LblTitle \"ガチャ結果\"", Screen (RESULT));
+		Assert.Contains (AppData.gachaData.results[0].Key, new[] { 31001, 41001 }); // the tutorial lottery's
+		Assert.Contains ("有償0個 無償10個", Screen (PREMIUM + "Grid/page_2"));
+		Assert.True (TutorialManager.isEnded);
+		Assert.Null (GameObject.Find ("TutorialWindow"));
+		Tap (RESULT + "BtnSelect");
+		Tap (PREMIUM + "Grid/page_2/BtnPlay10");
+		Assert.Contains ("ジュエルが足りません。", Screen ("WindowParent/DialogS_OKC(Clone)"));
+
+		Restart ();
+		Load ("Map");
+		Assert.True (TutorialManager.IsNotExecuting ());
 	}
 
 	[Fact]

@@ -87,7 +87,8 @@ public class TutorialTests : PuzzleTest {
 
 	[Fact]
 	public void ATrapSequenceShowsItsTrapOnceAndTheServerKeepsIt () {
-		Call (cb => API.ChangeUserData (cb, 1, AppData.userData.GetMyInfo (), -1, -1, 7));
+		uint done = 7 | (uint)TutorialManager.Sequence.GACHA;
+		Call (cb => API.ChangeUserData (cb, 1, AppData.userData.GetMyInfo (), -1, -1, done));
 		Assert.True (TutorialManager.isEnded);
 		StartStage (2);
 		Assert.True (TutorialManager.IsExecuting (TutorialManager.Sequence.PUZZLE_TRAP_COVER));
@@ -99,7 +100,7 @@ public class TutorialTests : PuzzleTest {
 		PlayStep ();
 		Assert.True (TutorialManager.IsNotExecuting ());
 		Assert.Null (GameObject.Find ("TutorialWindow"));
-		Assert.Equal (7u | (uint)TutorialManager.Sequence.PUZZLE_TRAP_COVER, AppData.userData.GetMyInfo ().tutorialNum);
+		Assert.Equal (done | (uint)TutorialManager.Sequence.PUZZLE_TRAP_COVER, AppData.userData.GetMyInfo ().tutorialNum);
 
 		// After a new start the next trap's sequence runs, not the cover's again.
 		Restart ();

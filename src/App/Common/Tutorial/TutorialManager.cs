@@ -35,8 +35,9 @@ namespace App.Common.Tutorial {
 			PUZZLE_TARGET_ITEM2 = 1 << 9,
 			PUZZLE_TARGET_ITEM3 = 1 << 10,
 			PUZZLE_TIME_STAGE = 1 << 11,
+			GACHA = 1 << 12,
 			/// <summary>Every sequence: NeedsBegin(ALL) holds while any of them is not done.</summary>
-			ALL = (1 << 12) - 1,
+			ALL = (1 << 13) - 1,
 		}
 
 		private static List<string[]> _steps;
@@ -61,9 +62,9 @@ namespace App.Common.Tutorial {
 			}
 		}
 
-		/// <summary>The stage tutorials are all done.</summary>
+		/// <summary>The stage tutorials and the gacha's that follows them are all done.</summary>
 		public static bool isEnded {
-			get { return !NeedsBegin(Sequence.STAGE01 | Sequence.STAGE02 | Sequence.STAGE03); }
+			get { return !NeedsBegin(Sequence.STAGE01 | Sequence.STAGE02 | Sequence.STAGE03 | Sequence.GACHA); }
 		}
 
 		/// <summary>Some of the sequences are not in the user's tutorial_num yet.</summary>
@@ -120,7 +121,7 @@ namespace App.Common.Tutorial {
 		public static void Finish() {
 			currentSequence = Sequence.NONE;
 			_callback = null;
-			_stepWait = false;
+			_stepWait = stepLock = false;
 			HideHintAll();
 			if (_window != null) {
 				UnityEngine.Object.Destroy(_window);

@@ -3,6 +3,7 @@ using UnityEngine;
 using Qualaro.Unity.Base;
 using App.Common.Data;
 using App.Common.Global;
+using App.Common.Tutorial;
 
 namespace App.Gacha.Main {
 	/// <summary>
@@ -24,7 +25,15 @@ namespace App.Gacha.Main {
 				for (int i = 0; i < _categories.Length; i++) {
 					_categories[i].Setup(this, AppData.gachaData.GetGachaMasterByType(TYPES[i]));
 				}
-				_Select(0);
+				if (!TutorialManager.NeedsBeginGacha()) {
+					_Select(0);
+					return;
+				}
+				// The gacha's tutorial step 9: the premium page's one draw (GachaCategoryPage), the window's tap held.
+				_Select(2);
+				TutorialManager.stepLock = true;
+				TutorialManager.Begin(TutorialManager.Sequence.GACHA, null, 9);
+				TutorialManager.ShowHint(TutorialHintType.CIRCLE_L, _categories[2].nowPage.transform.Find("BtnPlay1").position, 0, 1f);
 			});
 		}
 
@@ -44,7 +53,11 @@ namespace App.Gacha.Main {
 			_categories[index].Show();
 		}
 
+		/// <summary>A TUTORIAL draw is from the tutorial lottery; the gacha tutorial's draw ends its sequence.</summary>
 		public void StartGacha(int gachaId, int gachaType, GachaMaster.Type type) {
+			if (type == GachaMaster.Type.TUTORIAL) {
+				gachaId = AppData.gachaData.GetGachaMasterByType(type)[0].gachaId;
+			}
 			API.ExecGacha((result, target) => {
 				if (result != API.Result.SUCCESS) {
 					return;
@@ -53,6 +66,9 @@ namespace App.Gacha.Main {
 					category.UpdateDisplays();
 				}
 				GachaResultDialog.Show(AppData.gachaData.results);
+				if (TutorialManager.IsExecuting(TutorialManager.Sequence.GACHA)) {
+					TutorialManager.Save(TutorialManager.Sequence.GACHA, TutorialManager.Finish, true);
+				}
 			}, gachaId, gachaType);
 		}
 	}

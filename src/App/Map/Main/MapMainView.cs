@@ -2,6 +2,7 @@ using UnityEngine;
 using Qualaro.Unity.Base;
 using Qualaro.Unity.Utils;
 using App.Common.Data;
+using App.Common.Tutorial;
 
 namespace App.Map.Main {
 	/// <summary>
@@ -16,6 +17,12 @@ namespace App.Map.Main {
 		[SerializeField] private Transform _stages;
 
 		private void Start() {
+			// The gacha's tutorial step waits for the footer's gacha button; the stages wait until it is done.
+			bool tutorial = TutorialManager.NeedsBeginGacha();
+			if (tutorial) {
+				TutorialManager.Begin(TutorialManager.Sequence.GACHA, null, 8);
+				TutorialManager.ShowHint(TutorialHintType.CIRCLE_L, GameObject.Find("HeaderFooterMainView/Footer/BtnGacha").transform.position, 0, 1f);
+			}
 			MapData map = AppData.mapData;
 			EpisodeInfo episode = map.GetEpisodeInfoById(_seasonId, _episodeId);
 			_lblEpisode.text = map.GetEpisodeMasterById(_seasonId, _episodeId).title + " ★" + map.GetTotalStarCountForEpisode(_seasonId, _episodeId);
@@ -28,7 +35,7 @@ namespace App.Map.Main {
 				stage.name = "Stage" + stageId;
 				stage.GetComponentInChildren<UILabel>().text = "ステージ " + stageId + " " + new string('★', stars) + new string('☆', 3 - stars);
 				UIButton button = stage.GetComponent<UIButton>();
-				button.isEnabled = episode != null && episode.open == 1 && info != null && info.open == 1;
+				button.isEnabled = !tutorial && episode != null && episode.open == 1 && info != null && info.open == 1;
 				EventDelegate.Set(button.onClick, () => MapSelectedStageDialog.Create(null, _seasonId, _episodeId, stageId, null, false).ShowDefault());
 			}
 		}
