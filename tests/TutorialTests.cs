@@ -53,8 +53,9 @@ public class TutorialTests : PuzzleTest {
 		Assert.Equal (At (3, 2).transform.localPosition + new Vector3 (0, -110), Window ("Hint0").transform.localPosition);
 		Assert.Equal ("9", Label ("UI/LblLimit"));
 
-		while (!TutorialManager.IsNotExecuting ()) PlayStep ();
-		Assert.Equal (16, TutorialManager.currentSequenceNum);
+		int last = 0;
+		while (!TutorialManager.IsNotExecuting ()) { last = TutorialManager.currentSequenceNum; PlayStep (); }
+		Assert.Equal (16, last);
 		Assert.Null (GameObject.Find ("TutorialWindow"));
 		Assert.Equal (64, Touchable ().Length);
 		Assert.Equal ((uint)TutorialManager.Sequence.STAGE01, AppData.puzzleLocalData.updateTutorialNum);

@@ -118,8 +118,10 @@ namespace App.Common.Tutorial {
 			}, 1, AppData.userData.GetMyInfo(), -1, -1, (uint)sequence, !showSpinner);
 		}
 
+		/// <summary>Ends the sequence: no step is current, so a step number left from it opens no later step's path.</summary>
 		public static void Finish() {
 			currentSequence = Sequence.NONE;
+			currentSequenceNum = 0;
 			_callback = null;
 			_stepWait = stepLock = false;
 			HideHintAll();
