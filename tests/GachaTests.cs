@@ -214,6 +214,38 @@ public class GachaTests : GameTest {
 	}
 
 	[Fact]
+	public void APremiumDrawBeforeTheStageTutorialsEndIsTheTutorialsOneDrawAndLaterOnesCost () {
+		Load ("Gacha");
+		Tap (MAIN + "TabPremium");
+		Draws (PREMIUM + "Grid/page_2/BtnPlay1", 3);
+		Assert.Contains ("有償0個 無償0個", Screen (PREMIUM + "Grid/page_2")); // the first free, then 5 jewels each
+		Assert.Empty (EngineLoop.Exceptions);
+		Call (cb => API.ChangeUserData (cb, 1, AppData.userData.GetMyInfo (), -1, -1, 7));
+		Restart ();
+		Load ("Map");
+		Assert.True (TutorialManager.isEnded);
+		Assert.Null (GameObject.Find ("TutorialWindow"));
+		Assert.DoesNotContain ("<disabled>", Screen ("MapMainView/Stages/Stage1"));
+	}
+
+	[Fact]
+	public void WithTheTutorialLotteryOwnedTheGachaTutorialDrawsADuplicateAndEnds () {
+		Load ("Gacha");
+		Tap (MAIN + "TabTicket");
+		Draws (TICKET + "BtnPlay1", 4); // the cherry draw's four, the tutorial lottery's two among them
+		Call (cb => API.ChangeUserData (cb, 1, AppData.userData.GetMyInfo (), -1, -1, 7));
+		DownloadSqlite ();
+		Load ("Map");
+		Tap ("HeaderFooterMainView/Footer/BtnGacha");
+		Exec (PREMIUM + "Grid/page_2/BtnPlay1");
+		Assert.Contains (AppData.gachaData.results[0].Key, new[] { 31001, 41001 });
+		Assert.False (AppData.gachaData.results[0].Value);
+		Assert.Equal (7, AppData.itemData.cherry); // 10, less four draws, and one for the duplicate
+		Assert.True (TutorialManager.isEnded);
+		Assert.Null (GameObject.Find ("TutorialWindow"));
+	}
+
+	[Fact]
 	public void DetailOpensTheDetailPageUrl () {
 		EndTutorials ();
 		Load ("Gacha");

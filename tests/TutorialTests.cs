@@ -75,6 +75,25 @@ public class TutorialTests : PuzzleTest {
 	}
 
 	[Fact]
+	public void AStageWhoseTutorialWillRunOffersNoBoostersOthersDo () {
+		const string DIALOG = "WindowParent/MapSelectedStageDialog(Clone)/ContentRoot/";
+		Load ("Map");
+		Do ("tap MapMainView/Stages/Stage1");
+		Assert.Null (GameObject.Find (DIALOG + "Booster101"));
+		Tap (DIALOG + "BtnStart");
+		Assert.True (Until (() => TutorialManager.IsExecuting (TutorialManager.Sequence.STAGE01), 10f));
+		Assert.Empty (AppData.puzzleLocalData.useItemIds);
+		Assert.Equal (1, AppData.itemData.GetInfoById (101).num);
+
+		Call (cb => API.ChangeUserData (cb, 1, AppData.userData.GetMyInfo (), -1, -1, (uint)TutorialManager.Sequence.STAGE01));
+		TutorialManager.Finish ();
+		Load ("Map");
+		Do ("tap MapMainView/Stages/Stage1");
+		Do ("tap " + DIALOG + "Booster101");
+		Assert.True (GameObject.Find (DIALOG + "Booster101/Check").activeSelf);
+	}
+
+	[Fact]
 	public void AStepRefusesASwapTowardAPieceItDoesNotLetBeTouched () {
 		StartStage (1);
 		PlayStep ();

@@ -434,12 +434,17 @@ public partial class Game
 	// ---- gacha: kind 1 normal, 2 premium, 3 ticket, 4 tutorial; gacha_type 1, 10 or 99 (premium's daily draw, paid jewels, once a day)
 
 	static bool OnlyNew(JsonObject gacha) => I(gacha, "kind") != 1;
+	const uint GACHA_TUTORIAL = 1 << 12;
+	static uint Tutorials(JsonObject u) => uint.Parse(S(u["user_info"], "tutorial_num"));
 
-	// what a draw can give, nothing once the whole lineup is owned; all but the normal draw give only characters not owned yet
+	// what a draw can give, nothing once the whole lineup is owned; all but the normal draw give only characters not owned yet.
+	// The tutorial lottery is the gacha tutorial's one draw: while tutorial_num lacks it, a character not owned, or any of its lineup once all are
 	List<JsonObject> Pool(JsonObject u, JsonObject gacha)
 	{
 		var pool = Q("select * from gacha_lineup_mst where gacha_id = $p0", I(gacha, "gacha_id"));
 		var lacking = pool.Where(c => Character(u, I(c, "character_id")) == null).ToList();
+		if (I(gacha, "kind") == 4)
+			return (Tutorials(u) & GACHA_TUTORIAL) != 0 ? new List<JsonObject>() : lacking.Count > 0 ? lacking : pool;
 		return OnlyNew(gacha) || lacking.Count == 0 ? lacking : pool;
 	}
 
@@ -473,9 +478,11 @@ public partial class Game
 		}
 		if (type == 99)
 			daily["last_exec_date"] = Time(DateTime.Now);
+		if (kind == 4)
+			q.user["user_info"]["tutorial_num"] = (Tutorials(q.user) | GACHA_TUTORIAL).ToString();
 		q.reply["gacha_result"] = result;
 		q.reply["gacha_mst"] = GachaMasters(q.user);
-		Put(q, "character_info", "item_info", "gacha_discount_info");
+		Put(q, "character_info", "item_info", "gacha_discount_info", "user_info");
 	}
 
 	// ---- friends: rows {user_id (who asked), friend_user_id, status 1 asked / 2 friends, send_life1 / send_life2 (last heart from each side)}

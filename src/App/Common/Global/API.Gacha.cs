@@ -20,7 +20,7 @@ public partial class API {
 		}, () => GetGachaData(callback));
 	}
 
-	/// <summary>gachaType 1 or 10 draws, 99 the daily draw; the reply's gacha_result lists the characters drawn.</summary>
+	/// <summary>gachaType 1 or 10 draws, 99 the daily draw; the reply's gacha_result lists the characters drawn; its user_info has the gacha tutorial once the tutorial lottery was drawn.</summary>
 	public static void ExecGacha( ResponseCallback callback, int gachaId, int gachaType )
 	{
 		Dictionary<string, string> parameters = new Dictionary<string, string>() {
@@ -33,6 +33,7 @@ public partial class API {
 			AppData.gachaData.SetResultsFromJson(jsonData["gacha_result"]);
 			AppData.characterData.InsertInfos(jsonData["character_info"]);
 			AppData.itemData.SetInfosFromJson(jsonData["item_info"]);
+			AppData.userData.SetMyUserInfoFromJson(jsonData["user_info"]);
 		}, () => ExecGacha(callback, gachaId, gachaType));
 	}
 

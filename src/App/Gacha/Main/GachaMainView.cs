@@ -53,10 +53,14 @@ namespace App.Gacha.Main {
 			_categories[index].Show();
 		}
 
-		/// <summary>A TUTORIAL draw is from the tutorial lottery; the gacha tutorial's draw ends its sequence.</summary>
+		/// <summary>
+		/// A TUTORIAL draw is from the tutorial lottery while it can be drawn (once), else the page's own draw at the cost its
+		/// confirm dialog showed; the gacha tutorial's draw ends its sequence.
+		/// </summary>
 		public void StartGacha(int gachaId, int gachaType, GachaMaster.Type type) {
-			if (type == GachaMaster.Type.TUTORIAL) {
-				gachaId = AppData.gachaData.GetGachaMasterByType(type)[0].gachaId;
+			GachaMaster tutorial = AppData.gachaData.GetGachaMasterByType(GachaMaster.Type.TUTORIAL)[0];
+			if (type == GachaMaster.Type.TUTORIAL && tutorial.canExec == 1) {
+				gachaId = tutorial.gachaId;
 			}
 			API.ExecGacha((result, target) => {
 				if (result != API.Result.SUCCESS) {

@@ -12,8 +12,9 @@ using App.Common.Tutorial;
 namespace App.Map.Main {
 	/// <summary>
 	/// The stage dialog of the map: the stage, its limit and star scores and the boosters in stock (101..105), which
-	/// a tap chooses. BtnStart starts the stage on the server (a life and the chosen boosters are used) and opens the
-	/// Puzzle scene with it, first offering the retry ad when the dialog is a failed stage's retry; BtnClose closes.
+	/// a tap chooses; a stage whose stage tutorial will run offers none. BtnStart starts the stage on the server (a life
+	/// and the chosen boosters are used) and opens the Puzzle scene with it, first offering the retry ad when the dialog
+	/// is a failed stage's retry; BtnClose closes.
 	/// </summary>
 	public class MapSelectedStageDialog : QUALARO_Dialog {
 		private static readonly int[] BOOSTERS = { 101, 102, 103, 104, 105 };
@@ -28,6 +29,7 @@ namespace App.Map.Main {
 		[SerializeField] private CharacterList _charaList;
 		private LoadingSpinner _spinner;
 		private List<int> _selected = new List<int>();
+		private bool _tutorialStage;
 
 		/// <summary>The retry of a failed stage is the one an ad pays for.</summary>
 		public bool isRewardRetry { get; set; }
@@ -49,6 +51,7 @@ namespace App.Map.Main {
 			_lblLimit.text = data.isPuzzleTypeTime ? data.limit + "秒" : data.limit + "手";
 			_lblScore.text = data.score1 + " / " + data.score2 + " / " + data.score3;
 			_selected.Clear();
+			_tutorialStage = _RunsStageTutorial(stageId);
 			_UpdateBoosters();
 			UserInfo me = AppData.userData.GetMyInfo();
 			_ShowCharacter(_charaMain, me.characterId, true);
@@ -98,6 +101,7 @@ namespace App.Map.Main {
 		private void _UpdateBoosters() {
 			foreach (int id in BOOSTERS) {
 				Transform booster = _contentRoot.transform.Find("Booster" + id);
+				booster.gameObject.SetActive(!_tutorialStage);
 				ItemInfo info = AppData.itemData.GetInfoById(id);
 				booster.Find("LblNum").GetComponent<UILabel>().text = (info == null ? 0 : info.num).ToString();
 				booster.Find("Check").gameObject.SetActive(_selected.Contains(id));
@@ -138,6 +142,16 @@ namespace App.Map.Main {
 			return new PuzzleLocalData { seasonId = seasonId, episodeId = episodeId, stageId = stageId, puzzleType = master.puzzleType,
 				limit = master.limitValue, score1 = master.score1, score2 = master.score2, score3 = master.score3,
 				isTutorial = TutorialManager.NeedsBegin(TutorialManager.Sequence.ALL) };
+		}
+
+		/// <summary>The stage's own tutorial will run on it: PuzzleManager begins the first of STAGE01..03 not done on the stage of that number.</summary>
+		private static bool _RunsStageTutorial(int stageId) {
+			for (int i = 0; i < 3; i++) {
+				if (TutorialManager.NeedsBegin((TutorialManager.Sequence)(1u << i))) {
+					return stageId == i + 1;
+				}
+			}
+			return false;
 		}
 
 		private static int _Uses(int[] itemIds, int id) {
