@@ -95,7 +95,7 @@ public partial class Game
 			info["character_id"] = main.ToString();
 		if (sub != -1)
 			info["character_id_sub"] = sub.ToString();
-		info["tutorial_num"] = (uint.Parse(S(info, "tutorial_num")) | tutorial).ToString();
+		AddTutorials(q.user, tutorial);
 		Put(q, "user_info");
 	}
 
@@ -293,8 +293,7 @@ public partial class Game
 		changes.Insert(0, info.DeepClone());
 		var episode = Row(q.user["episode_info"], r => I(r, "season_id") == s && I(r, "episode_id") == e);
 		episode["achievement"] = q.user["stage_info"].AsArray().Where(r => I(r, "season_id") == s && I(r, "episode_id") == e).Sum(r => Stars(I(r, "achievement"))).ToString();
-		var user = q.user["user_info"];
-		user["tutorial_num"] = (uint.Parse(S(user, "tutorial_num")) | tutorial).ToString();
+		AddTutorials(q.user, tutorial);
 		q.reply["highscore"] = record ? "1" : "0";
 		q.reply["stage_info_change"] = changes;
 		q.reply["star"] = stars;
@@ -436,6 +435,7 @@ public partial class Game
 	static bool OnlyNew(JsonObject gacha) => I(gacha, "kind") != 1;
 	const uint GACHA_TUTORIAL = 1 << 12;
 	static uint Tutorials(JsonObject u) => uint.Parse(S(u["user_info"], "tutorial_num"));
+	static void AddTutorials(JsonObject u, uint done) => u["user_info"]["tutorial_num"] = (Tutorials(u) | done).ToString();
 
 	// what a draw can give, nothing once the whole lineup is owned; all but the normal draw give only characters not owned yet.
 	// The tutorial lottery is the gacha tutorial's one draw: while tutorial_num lacks it, a character not owned, or any of its lineup once all are
@@ -479,7 +479,7 @@ public partial class Game
 		if (type == 99)
 			daily["last_exec_date"] = Time(DateTime.Now);
 		if (kind == 4)
-			q.user["user_info"]["tutorial_num"] = (Tutorials(q.user) | GACHA_TUTORIAL).ToString();
+			AddTutorials(q.user, GACHA_TUTORIAL);
 		q.reply["gacha_result"] = result;
 		q.reply["gacha_mst"] = GachaMasters(q.user);
 		Put(q, "character_info", "item_info", "gacha_discount_info", "user_info");
