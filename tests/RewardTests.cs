@@ -212,6 +212,15 @@ public class RewardTests : GameTest {
 		Assert.Equal (QUALARO_Window.EVT_CLOSED, closed);
 		Assert.DoesNotContain ("RevDialog", Screen ());
 		Assert.Contains ("\"review_status\":\"2\"", ServerUser (AppSettings.userId));
+
+		// opened with no one to tell: closing the ask-again dialog without OK closes it all
+		Call (cb => API.CreateAccount (cb, "0101", "ミナ", ""));
+		ReviewDialog.Open ();
+		EngineLoop.RunUntilIdle ();
+		Do ("tap " + REV + "Star2");
+		Do ("tap " + REV + "Review");
+		Do ("tap " + WP + "PlsRevDialog(Clone)/ContentRoot/BtnCancel");
+		Assert.DoesNotContain ("RevDialog", Screen ());
 		Assert.Empty (EngineLoop.Exceptions);
 	}
 

@@ -178,10 +178,10 @@ namespace App.Common.Dialog
                         if (dialog.isLastTapOk)
                         {
                             // The reward is shown only when the player tapped OK in PlsRevDialog;
-                            // otherwise the caller's delegate is called directly.
+                            // otherwise the caller's delegate, if one was given, is called directly.
                             _OpenDialog(callBack);
                         }
-                        else
+                        else if (callBack != null)
                         {
                             callBack(type, window);
                         }
