@@ -1,10 +1,10 @@
 // The character views (animation, thumbnail, detail card, evolution), the detail history and the pulldown, on user 1's data.
 using System.Collections.Generic;
-using System.Threading;
 using App.Common.Display;
 using App.Common.Display.Character;
 using App.Common.Utils;
 using pumpkin.display;
+using Qualaro.Unity.Base;
 using Qualaro.Unity.Utils;
 using UnityEngine;
 using Xunit;
@@ -48,8 +48,8 @@ public class CharacterTests : GameTest {
 		Assert.Equal ("Skill_Left_in", chara.currentLabel);
 		Assert.Equal ("S1", jump.currentLabel);
 		Assert.Equal (0f, jump.alpha);
-		SpinWait.SpinUntil (() => chara.isPlaying, 5000); // the cut-in restarts on a pool thread after 250 ms
-		Thread.Sleep (50);
+		Run (anim, 9); // the cut-in restarts after 0.25 s, in the engine's frames
+		Assert.True (chara.isPlaying);
 		Assert.Equal (1f, jump.alpha);
 		anim.SkillCutinAfter ();
 		Assert.Equal ("F3", jump.currentLabel);
@@ -65,6 +65,8 @@ public class CharacterTests : GameTest {
 		Assert.Equal ("CharacterThumbnail(Clone) [21001-2]\n  Rares\n    rare01\n", Screen ("Opened/CharacterThumbnail(Clone)").Replace ("\r", ""));
 		Assert.Equal ("CharacterThumbnail2", opened.GetComponent<UISprite> ().atlas.name);
 		Assert.Equal ("CharacterThumbnail(Clone) [0]\n  Rares\n", Screen ("Closed/CharacterThumbnail(Clone)").Replace ("\r", ""));
+		opened.SetSize (60, 60);
+		Assert.Equal (60, opened.GetComponent<UISprite> ().width);
 		opened.isRare3 (21002);
 		Assert.Contains ("rare04", Screen ("Opened"));
 		Assert.DoesNotContain ("rare01", Screen ("Opened"));
@@ -118,6 +120,11 @@ public class CharacterTests : GameTest {
 		foreach (string line in new[] { "Star2", "BonusLabel \"獲得スコア+10%\"", "LblSkillName \"ヨコ一列\"", "LblSkill \"ヨコ一列を消す\"", "LblSkillGage \"20\"", "Thumbnail [11001-2]" })
 			Assert.Contains (line, screen);
 		Assert.DoesNotContain ("Star3", screen);
+		MovieClip telop = ep.transform.Find ("Camera/Telop").GetComponent<QUALARO_MovieClipBehaviour> ().movieClip;
+		Assert.True (Until (() => telop.currentLabel == "Level_Telop"));
+		EngineLoop.Run (0.4f);
+		Assert.Equal ("Level_Telop", telop.currentLabel);
+		Assert.False (ep.transform.Find ("Camera/LevelUpTelop").GetComponent<QUALARO_MovieClipBehaviour> ().movieClip.isPlaying); // Display1 played through
 
 		Do ("tap EvolutionProduction(Clone)/Camera/PanelParam/BtnOK"); // before the panel has slid in
 		Assert.False (ep.isPlaying);

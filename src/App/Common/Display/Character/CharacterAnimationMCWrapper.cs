@@ -6,7 +6,6 @@ using pumpkin.display;
 using System;
 
 using pumpkin.swf;
-using System.Threading;
 using Qualaro.Unity.Utils;
 using App.Common.Puzzle;
 using UnityEngine;
@@ -301,13 +300,12 @@ namespace App.Common.Display.Character
             GotoAndPlay(_direction == 0 ? "Skill_Left_in" : "Skill_Right_in");
             _PlayJumpS1();
 			GotoAndStop(_direction == 0 ? "Skill_Left_in" : "Skill_Right_in");
-            // The jump clip is hidden, then after 250 ms a pool thread shows it again and restarts
-            // the cut-in.
+            // The jump clip is hidden, then after 250 ms the main thread shows it again and
+            // restarts the cut-in.
             _jumpMc.alpha = 0;
             
-            ThreadPool.QueueUserWorkItem(state =>
+            QUALARO_Action.CallWaitForSeconds(0.25f, () =>
             {
-                Thread.Sleep(250);
                 _jumpMc.alpha = 1;
                 GotoAndPlay(_direction == 0 ? "Skill_Left_in" : "Skill_Right_in");
                 _PlayJumpS1();

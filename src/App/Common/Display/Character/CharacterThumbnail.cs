@@ -353,11 +353,11 @@ namespace App.Common.Display.Character
 		/// <param name="height">高さをドット単位で指定</param>
 		public void SetSize(int width, int height)
 		{
+			// NGUI's MakePixelPerfect resizes a simple sprite to its native pixels, so it runs
+			// before the width and height are set.
+			_sprite.MakePixelPerfect();
 			_sprite.width = width;
 			_sprite.height = height;
-			// NGUI's MakePixelPerfect can resize the sprite to its native pixels, which may
-			// override the width and height set just above.
-			_sprite.MakePixelPerfect();
 		}
 	}
 }

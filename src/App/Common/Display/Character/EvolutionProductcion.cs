@@ -133,10 +133,12 @@ namespace App.Common.Display.Character
 
 			
 			// Resets the per-play flags before the coroutine starts, so a repeated Play can
-			// trigger the dialog and jingle again.
+			// trigger the dialog, jingle and fade-in again and wait for the slide before OK.
 			_jingle = false;
 			_isDialogMoved = false;
 			_isPlaying = false;
+			_isMoved = false;
+			_skipflg = false;
 
 			// The old form is shown stopped until the telop reaches the Change label.
 			_charaAnimationObj.SetData(characterId, prevEvol);
@@ -272,7 +274,8 @@ namespace App.Common.Display.Character
 			if (label == null) { return; }
 
 			// レベルアップテロップ
-			if (label.Equals(LEVEL_TELOP))
+			// Started only on the frame its label is first reached, like the sound cues below.
+			if (_prevLabel.Equals(LEVEL_TELOP) == false && label.Equals(LEVEL_TELOP))
 			{
 				if (_evoluion == 2)
 				{
