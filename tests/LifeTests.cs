@@ -127,6 +127,18 @@ public class LifeTests : GameTest {
 	}
 
 	[Fact]
+	public void ShareWithNoScreenshotWrittenReportsFailureAndFreesTouch () {
+		QUALARO_NativeLink.AddModule<QUALARO_SocialModule> ();
+		Directory.CreateDirectory (Path.Combine (dataDir, "puzzmatsu2_share_ss.png")); // the capture can't write its file
+		int? result = null;
+		AppSocial.ShareTwitterPuzzle (3, 11, 1234567, r => result = r);
+		EngineLoop.Run (7f);
+		Assert.Equal (1, result);
+		Assert.False (UICamera.ignoreAllEvents);
+		Assert.DoesNotContain ("share:", Output);
+	}
+
+	[Fact]
 	public void DeniedPermissionShowsTheDialogAndReportsFailure () {
 		QUALARO_NativeLink.AddModule<QUALARO_SocialModule> ();
 		int? result = null;

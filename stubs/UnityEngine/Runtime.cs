@@ -40,7 +40,8 @@ namespace UnityEngine {
 		public static void OpenURL (string url) { Debug.Log ("OpenURL " + url); }
 		public static void CaptureScreenshot (string filename) {
 			string path = persistentDataPath + "/" + filename.TrimStart ('/');
-			File.WriteAllBytes (path, Texture2D.BlankPng);
+			try { File.WriteAllBytes (path, Texture2D.BlankPng); } // as in Unity, a failed write is logged, not thrown
+			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException) { Debug.LogError ("CaptureScreenshot: " + e.Message); return; }
 			Debug.Log ("CaptureScreenshot " + path);
 		}
 		/// <summary>As the Unity player quits: the PlayerPrefs are written.</summary>

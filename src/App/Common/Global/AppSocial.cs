@@ -198,11 +198,24 @@ namespace App.Common.Global
 			UnityEngine.Application.CaptureScreenshot(SS_FILENAME);
 	
 			
-			// Polls every 0.2 seconds until the file appears; if capture never writes it, this
-			// never ends and touch stays locked.
+			// Polls every 0.2 seconds until the file appears and its size holds between two polls,
+			// so a capture still being written is not shared; with none after 5 seconds the share
+			// fails and touch is unlocked.
+			long size = -1, lastSize;
+			float waited = 0f;
 			do{
 				yield return new WaitForSeconds(0.2f);
-			}while(!System.IO.File.Exists(screenShotPath));
+				waited += 0.2f;
+				lastSize = size;
+				size = System.IO.File.Exists(screenShotPath) ? new System.IO.FileInfo(screenShotPath).Length : -1;
+			}while((size <= 0 || size != lastSize) && waited < 5f);
+			
+			if( size <= 0 || size != lastSize )
+			{
+				QUALARO_TouchInterceptor.Unlock();
+				_ShowResultDialog(1, callback);
+				yield break;
+			}
 			
 			
 			// Twitterに共有
