@@ -255,6 +255,7 @@ namespace App.Common.Display
 
 		public void SetDefault()
 		{
+			_selectedListItem = null;
 			if( _selectedLabel )
 			{
 				_selectedLabel.text = "選択してください(必須)";

@@ -261,8 +261,7 @@ public partial class API {
 				if(errorDialog.isLastTapOk == true)
 				{
 					// もう一度押下
-					if(callback != null)
-						callback( API.Result.ERROR, target );
+					StartPuzzle( callback, seasonId, episodeId, stageId, emissionBlock, solarBlock, rainbowBlock, coinUp, addLimit );
 				}
 				else
 				{

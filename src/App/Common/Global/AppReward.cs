@@ -407,6 +407,7 @@ namespace App.Common.Global
 					});
 				}
 				else cmView.CloseDialog(cmView.Close);
+				www.Dispose();
 				yield break;
 			}
 			
@@ -434,6 +435,7 @@ namespace App.Common.Global
 				});
 				yield break;
 			}
+			www.Dispose();
 			
 			// 動画再生をプラグインに登録
 			PluginManager.PlayReward( master.unitId, delegate(System.EventArgs args){

@@ -95,13 +95,13 @@ namespace App.Common.Display.Controls {
 					GotoAndPlay ("Out");
 				}
 
-				// Time since the press; a release within 0.2 s waits that same time before its
-				// sound, and a slower one plays it at once. For example, a release 0.15 s after
-				// the press waits 0.15 s.
+				// Time since the press; a release within 0.2 s waits the rest of the 0.2 s before
+				// its sound, and a slower one plays it at once. For example, a release 0.15 s after
+				// the press waits 0.05 s.
 				float currentTime = Time.time - _pressTime;
 				if( currentTime < 0.2f )
 				{
-					Invoke("PlayReleaseSe", currentTime);
+					Invoke("PlayReleaseSe", 0.2f - currentTime);
 				}
 				else
 				{
