@@ -98,6 +98,7 @@ public class PuzzleRulesTests : PuzzleTest {
 		StartStage (2, 20, NO_GOAL);
 		Func<int> erosions = () => Manager.fieldPresenter.squares.Count (s => s.isTrapErosion);
 		Assert.Equal (1, erosions ());
+		Assert.Equal ("Idling", TrapLabel (7, 4)); // its Create has played
 		AssertFixed (7, 4);
 		PuzzlePiece eroded = At (7, 4);
 		Drag (5, 5, -60, 0);

@@ -66,10 +66,12 @@ namespace App.Puzzle.Main
         /// <param name="animation">Animation.</param>
         public override void PlayAnimation(string animation)
         {
-            // Idling holds on its frame. Out plays through to Out_end, and the end callback for
-            // Out_end removes the trap. Any other label is ignored here.
+            // Create plays through to Idling, which holds on its frame. Out plays through to
+            // Out_end, and the end callback for Out_end removes the trap.
             if (animation.Equals(LABEL_IDLING)){
             	_trapMcWrapper.GotoAndStop(animation);
+            }else if (animation.Equals(LABEL_CREATE)){
+            	_trapMcWrapper.GotoAndPlay(animation, LABEL_IDLING, false);
             }else if (animation.Equals(LABEL_OUT)){
             	_trapMcWrapper.GotoAndPlay(animation, LABEL_OUT_END, false);
                 // Clearing _stepNext holds the step until the Out animation finishes.
@@ -81,7 +83,10 @@ namespace App.Puzzle.Main
 		/// <param name="wrapper">QUALARO_MovieClipWrapper.</param>
 		/// <param name="label">Label.</param>
 		public override void OnAnimationEnded(Qualaro.Unity.Base.QUALARO_MovieClipWrapper wrapper, string label) {
-			// Only the end of the Out animation finishes the break. Other labels pass through.
+			// The end of Create holds Idling; only the end of the Out animation finishes the break.
+			if (label.Equals(LABEL_IDLING)) {
+				PlayAnimation(LABEL_IDLING);
+			}
 			if (label.Equals(LABEL_OUT_END)) {
 				if (_square!=null){
 					// The piece is read before OnRecieveBrokenTrap, so it is still at hand for the
