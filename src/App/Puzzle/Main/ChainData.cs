@@ -104,9 +104,8 @@ namespace App.Puzzle.Main {
 							piece.SetBreakStatusDefinite();
 						}
 						_hBreak = true;
-						// Records the length of the line that was touched last, not the longest
-						// line.
-						_hBreakCount = count;
+						// Records the length of the longest line.
+						_hBreakCount = Mathf.Max( _hBreakCount, count );
 					}
 				}
 			}
@@ -129,7 +128,7 @@ namespace App.Puzzle.Main {
 							piece.SetBreakStatusDefinite();
 						}
 						_vBreak = true;
-						_vBreakCount = count;
+						_vBreakCount = Mathf.Max( _vBreakCount, count );
 					}
 				}
 			}
@@ -308,8 +307,9 @@ namespace App.Puzzle.Main {
 								if( !ps[ i ].handler.isSpecialNone ) {
 									if( changePiece == null ) {
 										// When the crossing piece is already special, a random
-										// piece from that row is chosen instead.
-										changePiece = ps[ UnityEngine.Random.Range( 0, ps.Count ) ];
+										// plain piece from that row is chosen instead.
+										List<PuzzlePiece> plain = ps.FindAll( x => x.handler.isSpecialNone );
+										changePiece = plain.Count > 0 ? plain[ UnityEngine.Random.Range( 0, plain.Count ) ] : ps[ UnityEngine.Random.Range( 0, ps.Count ) ];
 									}
 									isBreak = true;
 									break;

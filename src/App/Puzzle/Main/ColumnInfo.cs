@@ -60,6 +60,9 @@ namespace App.Puzzle.Main {
 				squares.Add( r, square );
 			}
 			else {
+				if( squares[ r ].isEnable ) {
+					maxCount--;
+				}
 				squares[ r ] = square;
 			}
 			// Only enabled squares add to maxCount, and lowerLimitRow keeps the lowest row among
@@ -221,9 +224,9 @@ namespace App.Puzzle.Main {
 		/// </summary>
 		public void CleanUp() {
 			foreach( KeyValuePair<int, PuzzleSquare> kv in squares ) {
-				// Blocked squares are skipped; other bookings are freed when the square's piece is
-				// gone or no longer holds the booking key.
-				if( !IsEnable( kv.Key, false ) ) {
+				// Blocked and unbooked squares are skipped; other bookings are freed when the
+				// square's piece is gone or no longer holds the booking key.
+				if( !IsEnable( kv.Key, false ) || kv.Value.reservePieceKey.Equals( string.Empty ) ) {
 					continue;
 				}
 				bool isSub = false;

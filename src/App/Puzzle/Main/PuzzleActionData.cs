@@ -87,11 +87,13 @@ namespace App.Puzzle.Main {
 		/// <returns><c>true</c>, if pieces was added, <c>false</c> otherwise.</returns>
 		/// <param name="aPieces">Pieces.</param>
 		public bool AddPieces( List<PuzzlePiece> aPieces, PuzzleDefine.BreakType breakType ) {
-			// Each result is ignored and the method always returns false, whatever was added.
+			bool isAdded = false;
 			foreach( PuzzlePiece piece in aPieces ) {
-				AddPiece( piece, breakType );
+				if( AddPiece( piece, breakType ) ) {
+					isAdded = true;
+				}
 			}
-			return false;
+			return isAdded;
 		}
 
 		/// <summary>

@@ -632,8 +632,8 @@ namespace App.Puzzle.Main
 					// 通常ピースタイプ
 					pt = (PuzzleBlockData.PieceType)blockData.pieceType;
 					t = blockData.type;
+					val = blockData.value;
 				}
-				val = blockData.value;
 			} else {
 				// 指定なしの場合は通常Pieceのタイプ1にして出すこととする
 				pt = PuzzleBlockData.PieceType.NORMAL;
@@ -1404,11 +1404,10 @@ namespace App.Puzzle.Main
 			if ((int)pieceType != 0 || type != -1) {
 				presenter.manager.puzzleData.UpdateProgressValue((int)pieceType, type);
 				
-				// Here _mySquare is used without a null check, unlike in SetBreakPiece.
 				if ( ahf == _presenter.mainCharaKind ) {
 					_presenter.manager.effectPresenter.SetSkillGlitter(
 						ahf,
-						_mySquare.position,
+						mySquare.position,
 						0,
 						(() => { _presenter.manager.AddSkillValue( 1, 0 ); _presenter.manager.achivementPresenter.UpdateSkillDisplay(); } ),
 						0
@@ -1418,7 +1417,7 @@ namespace App.Puzzle.Main
 				if ( ahf == _presenter.subCharaKind ) {
 					_presenter.manager.effectPresenter.SetSkillGlitter(
 						ahf,
-						_mySquare.position,
+						mySquare.position,
 						1,
 						(() => { _presenter.manager.AddSkillValue( 1, 1 ); _presenter.manager.achivementPresenter.UpdateSkillDisplay(); } ),
 						1
@@ -1433,7 +1432,7 @@ namespace App.Puzzle.Main
 				if ( typeBef == _presenter.mainCharaKind ) {
 					_presenter.manager.effectPresenter.SetSkillGlitter(
 						typeBef,
-						_mySquare.position,
+						mySquare.position,
 						0,
 						(() => { _presenter.manager.AddSkillValue( 1, 0 ); _presenter.manager.achivementPresenter.UpdateSkillDisplay(); } ),
 						0
@@ -1443,7 +1442,7 @@ namespace App.Puzzle.Main
 				if ( typeBef == _presenter.subCharaKind ) {
 					_presenter.manager.effectPresenter.SetSkillGlitter(
 						typeBef,
-						_mySquare.position,
+						mySquare.position,
 						1,
 						(() => { _presenter.manager.AddSkillValue( 1, 1 ); _presenter.manager.achivementPresenter.UpdateSkillDisplay(); } ),
 						1

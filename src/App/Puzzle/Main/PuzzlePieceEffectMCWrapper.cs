@@ -110,8 +110,8 @@ namespace App.Puzzle.Main
 		}
 
 		/// <summary>
-		/// For EMISSION, H_BREAK, V_BREAK and SUN, this waits while the clip is unloaded or still
-		/// on "Idling". Other types call back at once.
+		/// For EMISSION, H_BREAK, V_BREAK and SUN, this waits while the clip is unloaded or not
+		/// yet on "Idling". Other types call back at once.
 		/// </summary>
 		IEnumerator _CheckPrepareEnd()
 		{
@@ -120,14 +120,14 @@ namespace App.Puzzle.Main
 				_type.Equals( PuzzleDefine.SpecialEffectType.V_BREAK )
 			)
 			{
-				while( selfObject == null || selfObject.currentLabel.Equals("Idling") )
+				while( selfObject == null || !selfObject.currentLabel.Equals("Idling") )
 				{
 					yield return null;
 				}
 			}
 			else if( _type.Equals( PuzzleDefine.SpecialEffectType.SUN ) )
 			{
-				while( selfObject == null || selfObject.currentLabel.Equals("Idling") )
+				while( selfObject == null || !selfObject.currentLabel.Equals("Idling") )
 				{
 					yield return null;
 				}
