@@ -1,9 +1,14 @@
 // The Qualaro framework: actions, fonts, dialogs and the touch lock, driven frame by frame.
 using System.Collections.Generic;
+using System.IO;
 using App.Common.Display.Controls;
+using App.Common.Global;
+using pumpkin.display;
 using pumpkin.src;
 using Qualaro.Unity.Base;
 using Qualaro.Unity.Display.Window;
+using Qualaro.Unity.Native;
+using Qualaro.Unity.Native.Module;
 using Qualaro.Unity.Utils;
 using UnityEngine;
 using Xunit;
@@ -54,8 +59,70 @@ public class FrameworkTests : GameTest {
 		wrapper.GotoAndPlay ("Over", "Out");
 		Assert.Equal ("Over", wrapper.selfObject.currentLabel);
 		Do ("wait 1");
-		Assert.Equal (new[] { "Out" }, ends);
+		Assert.Equal (new[] { "Out", "animation_stop" }, ends);
 		Assert.Equal ("Out", wrapper.selfObject.currentLabel);
+		// played with no label tracked, its stop is reported too
+		wrapper.GotoAndPlay ("Over");
+		Do ("wait 1");
+		Assert.Equal (new[] { "Out", "animation_stop", "animation_stop" }, ends);
+	}
+
+	[Fact]
+	public void MovieClipBehaviourDropsEveryTrackedLabelOfAStoppedClip () {
+		var events = new List<QUALARO_MovieClipBehaviour.MCBBEvent> ();
+		var clip = new GameObject ("Clip").AddComponent<QUALARO_MovieClipBehaviour> ();
+		var mc = new MovieClip ("Swfs/Common/uniCommonButton.swf", "Btn_ok");
+		QualaroUnity.updateManager.AddUpdater (clip);
+		clip.GotoAndStop ("Idling", mc);
+		clip.Play (mc, "Over", (e, t) => events.Add (e));
+		clip.SetTargetLabel (mc, "Out");
+		clip.Stop (mc, true);
+		clip.GotoAndPlay ("Over", mc);
+		Do ("wait 1");
+		Assert.Empty (events);
+	}
+
+	[Fact]
+	public void AnExternalClipLoadedAgainBeforeItCameIsFreedWithItsLastUser () {
+		QUALARO_MovieClipBehaviour.DestroySwfs ();
+		string a = "file://" + dataDir + "/a.swf", b = "file://" + dataDir + "/b.swf";
+		foreach (string f in new[] { "/a", "/b" }) File.WriteAllText (dataDir + f + ".swf.json", "{ \"S\": { \"frames\": 3 } }");
+		var clip = new GameObject ("External").AddComponent<QUALARO_MovieClipBehaviour> ();
+		clip.swf = ""; // as Unity leaves a new component's string field
+		clip.SetExternalSwf (a, "S");
+		clip.SetExternalSwf (b, "S");
+		EngineLoop.RunUntilIdle ();
+		Assert.Equal (3, new MovieClip (b, "S").totalFrames);
+		GameObject.Destroy (clip.gameObject);
+		EngineLoop.Frame ();
+		Assert.Equal (1, new MovieClip (b, "S").totalFrames); // b's table is unloaded
+		QUALARO_MovieClipBehaviour.DestroySwfs ();
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void APermissionAskedFromAPermissionsAnswerIsAnsweredToo () {
+		QUALARO_NativeLink.Init ();
+		var system = QUALARO_NativeLink.GetModule<QUALARO_SystemModule> ();
+		var grants = new List<int> ();
+		system.RequestPermission (NativePermission.READ_EXTERNAL_STORAGE, (p, r) => {
+			grants.Add (r);
+			if (grants.Count == 1) system.RequestPermission (NativePermission.READ_EXTERNAL_STORAGE, (p2, r2) => grants.Add (r2));
+		});
+		EngineLoop.RunUntilIdle ();
+		Assert.Equal (new[] { 0, 0 }, grants);
+	}
+
+	[Fact]
+	public void CheckFilesWithNoFolderDownloadsEveryAsset () {
+		QUALARO_NativeLink.Init ();
+		StartServer ();
+		var events = new List<QUALARO_AssetManager.Type> ();
+		QUALARO_AssetManager.serverOrigin = URL.CDN_ORIGIN;
+		QUALARO_AssetManager.CheckFiles (t => events.Add (t), null, URL.CDN_ORIGIN + "assets/assets_info_puzz2.json");
+		EngineLoop.RunUntilIdle ();
+		Assert.Equal (QUALARO_AssetManager.Type.COMPLETE, events[^1]);
+		Assert.True (File.Exists (Path.Combine (dataDir, "assets/ab/00/chara11001")));
 	}
 
 	[Fact]

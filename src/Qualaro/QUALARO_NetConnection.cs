@@ -385,16 +385,18 @@ namespace Qualaro
 					
 					_isConnect = true;
 					// Each Request bumps the count, and CheckTimeout stops watching once the count
-					// no longer matches its own, so a newer Request ends the older wait loop.
-					this._connectCount++;
+					// no longer matches its own, so a newer Request ends the older wait loop; the
+					// older request then ends without a result, the newer one reports.
+					int connectCount = ++this._connectCount;
 					if( _isLocal == false )
 					{
-						yield return this._behaviour.StartCoroutine( CheckTimeout( this._connectCount ) );
+						yield return this._behaviour.StartCoroutine( CheckTimeout( connectCount ) );
 					}
 					else
 					{
 						yield return this._www;
 					}
+					if( connectCount != this._connectCount ) yield break;
 
 					if( _isLocal == true )
 					{

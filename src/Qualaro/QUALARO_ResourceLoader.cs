@@ -282,6 +282,8 @@ namespace Qualaro
 							this._AddCacheResource( target );
 							this._NotifyLoaded( url );
 							this._Finish( url );
+							// Already out of _connectings, so _Finish could not dispose it.
+							target.Dispose();
 						}
 						else
 						{

@@ -269,10 +269,10 @@ namespace Qualaro.Unity.Base
 				{
 					_wwwMovieClip.unload();
 					Resources.UnloadAsset(GetComponent<GUITexture>());
-					// Records the swf name here, but this branch adds no URL to _swfUrlName.
-					// DestroySwfs indexes both lists with the same i, so the two lists stay paired
-					// only while entries are added together.
+					// Records the swf name and its URL together: DestroySwfs indexes both lists
+					// with the same i.
 					_swfName.Add(swf);
+					_swfUrlName.Add(_url);
 					var m	=	meshRenderer.materials;
 					for(int i=0; i<m.Length; i++)
 					{
@@ -533,13 +533,14 @@ namespace Qualaro.Unity.Base
 			_isFreeFlg			=	true;
 			
 			// The callback runs after loading, and _url may have been changed by a later
-			// SetExternalSwf call by then. The count is raised only on success, which keeps it
-			// paired with the decrement in OnDestroy.
+			// SetExternalSwf call by then, so the count raised is that of the URL loaded. The
+			// count is raised only on success, which keeps it paired with the decrement in
+			// OnDestroy.
 			QUALARO_MovieClipWrapper.CreateMovieClipFromWWW(url,mcName,e =>
             {
 				if( e.type.Equals(CEvent.COMPLETE) )
 				{
-					_updateUseCount(_url,true);
+					_updateUseCount(url,true);
 					_wwwMovieClip		=	e.target as WWWMovieClip;
 					movieClip.addChild(_wwwMovieClip);
 					DispatchEvent(MCBBEvent.LOAD_COMPLETE);
@@ -656,13 +657,12 @@ namespace Qualaro.Unity.Base
 		{
 			int i=0;
 			int len = _targetLabels.Count;
-			// Disables only the first entry for mc. Later entries for the same clip stay active.
+			// Disables every entry for mc.
 			for(i=0;i<len;++i)
 			{
 				if(_targetLabels[i].target == mc)
 				{
 					_targetLabels[i].enabled = false;
-					break;
 				}
 			}
 		}

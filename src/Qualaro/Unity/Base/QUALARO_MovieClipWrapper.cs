@@ -716,7 +716,7 @@ namespace Qualaro.Unity.Base
                     GotoAndPlay(_animationInfo.toLabel, _animationInfo.targetLabel, _animationInfo.loop);
                 }
             }
-            else if (_selfObject != null && !_selfObject.isPlaying)
+            else if (_selfObject != null)
             {
                 // 停止検知
                 if (_lastFramePlaying && !_selfObject.isPlaying)

@@ -290,7 +290,8 @@ public class QUALARO_AssetManager : QUALARO_SingletonMonoBehaviour<QUALARO_Asset
 
 		public int Prepare() {
 			localJson = JsonMapper.ToObject(localJsonStr);
-			if(!localJson.Keys.Contains("version") || !localJson.Keys.Contains("assets")) {
+			// srvInfoVersionData is unset when the server list lacks its version or assets.
+			if(!localJson.Keys.Contains("version") || !localJson.Keys.Contains("assets") || srvInfoVersionData == null) {
 				return -1;
 			}
 
@@ -413,8 +414,8 @@ public class QUALARO_AssetManager : QUALARO_SingletonMonoBehaviour<QUALARO_Asset
 
 		foreach(KeyValuePair<string, string> item in urls) {
 			// Keys in the folder but not in the requested list are skipped and left out of the
-			// total, so progress counts only real downloads.
-			if(item.Key.Contains(am._folderName) && !isNew) {
+			// total, so progress counts only real downloads. An empty folder name skips none.
+			if(!am._folderName.Equals(string.Empty) && item.Key.Contains(am._folderName) && !isNew) {
 				flag = true;
 				foreach(string Url in am._loadLists) {
 					if(Url == item.Key) {
@@ -449,7 +450,7 @@ public class QUALARO_AssetManager : QUALARO_SingletonMonoBehaviour<QUALARO_Asset
 			}
 
 			bool flag = false;
-			if(key.Contains(_folderName) && !_isNew) {
+			if(!_folderName.Equals(string.Empty) && key.Contains(_folderName) && !_isNew) {
 				flag = true;
 				foreach(string Url in _loadLists) {
 					if(Url == key) {
@@ -627,15 +628,15 @@ public class QUALARO_AssetManager : QUALARO_SingletonMonoBehaviour<QUALARO_Asset
 
 	public static AssetBundle LoadAssetBundle(string url) {
 		Dictionary<string, AssetBundle > caches = QUALARO_AssetManager.instance._cachedBundles;
-		// A cached entry that is null counts as missing and leads to a fresh load, but Add then
-		// throws because the key is still present.
+		// A cached entry that is null counts as missing and leads to a fresh load, which takes
+		// its place.
 		if(caches.ContainsKey(url) && caches[url] != null) {
 			return caches[url];
 		}
 
 		byte[] bytes = File.ReadAllBytes(QUALARO_AssetManager.dataPath + url);
 		AssetBundle bundle = AssetBundle.LoadFromMemory(bytes);
-		caches.Add(url, bundle);
+		caches[url] = bundle;
 
 		return bundle;
 	}
@@ -657,9 +658,11 @@ public class QUALARO_AssetManager : QUALARO_SingletonMonoBehaviour<QUALARO_Asset
 		QUALARO_NetConnection.Create(QUALARO_NetConnection.RequestType.GET, QUALARO_AssetManager.localPathRoot + url, null, delegate (QUALARO_NetConnection.EventType type, QUALARO_NetConnection target) {
 			if(type == QUALARO_NetConnection.EventType.FINISHED) {
 				if(target.isSuccess) {
-					// The bundle is cached on success; a failed load hands null to the callback
-					// and caches nothing.
-					caches.Add(url, target.www.assetBundle);
+					// The bundle is cached on success, unless an overlapping load of the url
+					// cached one first; a failed load hands null to the callback and caches nothing.
+					if(!caches.ContainsKey(url) || caches[url] == null) {
+						caches[url] = target.www.assetBundle;
+					}
 					if(callback != null) {
 						callback(caches[url]);
 					}

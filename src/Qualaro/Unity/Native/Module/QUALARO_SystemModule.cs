@@ -124,9 +124,11 @@ namespace Qualaro.Unity.Native.Module
 				grant = -1;
 			}
 			if (_requestPermissionCallback != null) {
-				_requestPermissionCallback(permission, grant);
-				// Cleared after the call, so a repeated reply does not fire the callback twice.
+				// Cleared before the call, so a repeated reply does not fire the callback twice and
+				// a request made from the callback keeps its own.
+				RequestPermissionCallback callback = _requestPermissionCallback;
 				_requestPermissionCallback = null;
+				callback(permission, grant);
 			}
 		}
 	}
