@@ -88,7 +88,6 @@ public class FrameworkTests : GameTest {
 		string a = "file://" + dataDir + "/a.swf", b = "file://" + dataDir + "/b.swf";
 		foreach (string f in new[] { "/a", "/b" }) File.WriteAllText (dataDir + f + ".swf.json", "{ \"S\": { \"frames\": 3 } }");
 		var clip = new GameObject ("External").AddComponent<QUALARO_MovieClipBehaviour> ();
-		clip.swf = ""; // as Unity leaves a new component's string field
 		clip.SetExternalSwf (a, "S");
 		clip.SetExternalSwf (b, "S");
 		EngineLoop.RunUntilIdle ();

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -81,6 +82,10 @@ namespace UnityEngine {
 		public Component AddComponent (Type type) {
 			if (type == typeof (Transform)) return _transform;
 			var c = (Component)Activator.CreateInstance (type, true);
+			// as Unity's serializer: a serialized string field left unset is empty, not null
+			for (Type s = type; s != typeof (MonoBehaviour) && s != null; s = s.BaseType)
+				foreach (var f in s.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (f.FieldType == typeof (string) && (f.IsPublic || f.IsDefined (typeof (SerializeField))) && f.GetValue (c) == null) f.SetValue (c, "");
 			c.go = this;
 			components.Add (c);
 			foreach (RequireComponent r in type.GetCustomAttributes (typeof (RequireComponent), true))
