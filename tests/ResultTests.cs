@@ -77,6 +77,22 @@ public class ResultTests : PuzzleTest {
 		Assert.Empty (EngineLoop.Exceptions);
 	}
 
+	[Theory]
+	[InlineData ("(2, 1, 1005, 200),", null)]
+	[InlineData ("(2, 1, 1005, 200), (2, 2, 201, 1), (2, 3, 204, 1),", "item_201")]
+	public void AFirstClearOfOneOrThreeRewardsShowsThemInTheRowsThereAre (string group, string second) {
+		StopServer ();
+		StartServer ("(2, 1, 1005, 200), (2, 2, 201, 1),", group);
+		LogIn ("パズル");
+		EndTutorials ();
+		UnityEngine.Random.InitState (7);
+		Clear ();
+		PlayToTheButtons ();
+		Assert.Equal (new[] { "初クリア報酬!", "", "200枚", "item_1005" }, Row ("Item1"));
+		Assert.Equal (second, Find ("Item2")?.transform.Find ("Icon").GetComponent<UISprite> ().spriteName);
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
 	string[] Row (string item) {
 		return new[] { Label (item + "/LblClearBonus"), Label (item + "/LblClearBonusS"), Label (item + "/LblItemCnt"), Find (item + "/Icon").GetComponent<UISprite> ().spriteName };
 	}

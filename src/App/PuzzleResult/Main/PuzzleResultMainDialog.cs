@@ -213,11 +213,11 @@ namespace App.PuzzleResult.Main
 			_resultItems [1].gameObject.SetActive (false);
 			_resultItems [2].gameObject.SetActive (false);
 			_firstClearData = AppData.itemData.GetFirstClearItemData ();
-			// First clear rows fill slots 1 and up; only slots 0 to 2 exist, so more than two
-			// entries would overrun the list.
-			if(localData.firstClearFlag && _firstClearData.Count > 1)
+			// First clear rows fill slots 1 and up; only slots 0 to 2 exist, so entries past the
+			// second are not shown.
+			if(localData.firstClearFlag && _firstClearData.Count > 0)
 			{
-				for (int i = 0; i < _firstClearData.Count; i++) {
+				for (int i = 0; i < _firstClearData.Count && i + 1 < _resultItems.Count; i++) {
 					_resultItems [i + 1].gameObject.SetActive (true);
 					_resultItems [i + 1].SetItem (_firstClearData [i].itemId);
 					_resultItems [i + 1].SetClearBonus ("初クリア報酬!", string.Empty, _firstClearData [i].num);
@@ -344,7 +344,7 @@ namespace App.PuzzleResult.Main
 
             bool flg = true;
 			// リワードが出るか判定されてなくて、ご褒美が出るか判定する
-			flg = AppReward.ShouldShowPuzzleResultReward(localData.seasonId, localData.episodeId, localData.stageId, _firstClearData.Count > 1);
+			flg = AppReward.ShouldShowPuzzleResultReward(localData.seasonId, localData.episodeId, localData.stageId, _firstClearData.Count > 0);
 
 
 			if ( flg == true ) {
@@ -474,9 +474,8 @@ namespace App.PuzzleResult.Main
 
         private void ClearReword()
         {
-            // Plays the jingle and clears the first clear data only when it has more than one
-            // entry.
-            if (localData.puzzleClearFlg && _firstClearData.Count > 1)
+            // Plays the jingle and clears the first clear data only when it has an entry.
+            if (localData.puzzleClearFlg && _firstClearData.Count > 0)
             {
                 AppSound.PlaySE(AppSound.SEType.ResultJingle02);
                 AppData.itemData.DeleteFirstClearItemData();
