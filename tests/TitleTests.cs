@@ -131,4 +131,38 @@ public class TitleTests : GameTest {
 		Assert.Null (GameObject.Find ("TitleMainView"));
 		Assert.Equal ("Title", SceneManager.GetActiveScene ().name);
 	}
+
+	[Fact]
+	public void AFailedDatabaseDownloadSaysSoAndRunsAgainOnceTheDialogCloses () {
+		StartServer ();
+		Load ("Title");
+		// the server stops once the master database has come (step 5), so the user database fails
+		Assert.True (Until (() => GameObject.Find ("WindowParent/LoadingView(Clone)/LblDebug")?.GetComponent<UILabel> ().text == "5-1", 10f));
+		StopServer ();
+		Do ("wait 1");
+		Assert.Contains ("もう一度お試しください", Screen ("WindowParent/DialogError(Clone)"));
+		StartServer ();
+		Do ("tap WindowParent/DialogError(Clone)/ContentRoot/BtnSelect");
+		Do ("wait 3");
+		Do ("tap TitleMainView/Panel/BtnStart");
+		Do ("type " + REG + "InputNickname ミナト");
+		Do ("tap " + REG + "BtnOK");
+		Assert.Equal ("Map", SceneManager.GetActiveScene ().name);
+		Assert.True (File.Exists (Path.Combine (dataDir, "assets", "user.sqlite")));
+		Assert.Empty (EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void ContinueItemsTheServerRefusesAtTheLoginEndInTheErrorAndTheStartButton () {
+		StartServer ();
+		AsUser (99); // an account the server doesn't know
+		AppData.itemData.continueItemInfoData = new ItemContinueInfo { item201Num = 1 };
+		Load ("Title");
+		Do ("wait 3");
+		Do ("tap TitleMainView/Panel/BtnStart");
+		Do ("tap WindowParent/DialogErrorRetry(Clone)/ContentRoot/BtnCancel");
+		Assert.Contains ("もう一度お試しください", Screen ("WindowParent/DialogError(Clone)"));
+		Assert.DoesNotContain ("LoadingSpinner", Screen ("WindowParent"));
+		Assert.True (GameObject.Find ("TitleMainView/Panel/BtnStart").GetComponent<Collider2D> ().enabled);
+	}
 }

@@ -352,7 +352,7 @@ namespace App.Title
 						});
 						break;
 					// The main database is fetched first and the user database only after it
-					// succeeds. A failure in either leaves the sequence where it is.
+					// succeeds. A failure in either takes the error path.
 					case SetupSeq.SQLITE_GET:
 						LoadingView.SetDebugLabelSeq(1);
 						this.GetSqliteFile(delegate (Type type)
@@ -370,6 +370,7 @@ namespace App.Title
 									else
 									{
 										LoadingView.SetDebugLabelSeq(4);
+										this._OnSetuped((int)QUALARO_NetConnection.NetworkError.UNKNOWN);
 									}
 								},
 								URL.CDN_ORIGIN, URL.SQLITE_USER_FILE_NAME
@@ -378,6 +379,7 @@ namespace App.Title
 							else
 							{
 								LoadingView.SetDebugLabelSeq(5);
+								this._OnSetuped((int)QUALARO_NetConnection.NetworkError.UNKNOWN);
 							}
 						},
 					URL.CDN_ORIGIN, URL.SQLITE_FILE_NAME
@@ -411,9 +413,9 @@ namespace App.Title
 						LoadingView.SetDebugLabelSeq(5);
 						AppData.itemData.SetGroupMastersFromSql(GmDT);
 						LoadingView.SetDebugLabelSeq(6);
-						sqlite = null;
-						LoadingView.SetDebugLabelSeq(7);
 						DestroyImmediate(sqlite);
+						LoadingView.SetDebugLabelSeq(7);
+						sqlite = null;
 
 						LoadingView.SetDebugLabelSeq(8);
 
@@ -470,15 +472,20 @@ namespace App.Title
 				QUALARO_TouchInterceptor.UnlockAbsolute();
 				ErrorDialog.Error1((string errorResult, QUALARO_Window window) =>
 				{
-
+					// A step before LOGIN runs again once this dialog closes.
+					if (errorResult == QUALARO_Window.EVT_CLOSED && this._setupSequence < SetupSeq.LOGIN)
+					{
+						this._OnSetuped((int)QUALARO_NetConnection.NetworkError.SUCCESS);
+					}
 				});
 
 				this._mainView.PlayBtnActive(true);
 
-				// After a failure the sequence is parked at LOGIN, so the next successful call
-				// moves on to GET_STARTUP_SRV_DATA and skips the earlier steps. The re-enabled
-				// play button is the way back in.
-				this._setupSequence = SetupSeq.LOGIN;
+				// A failure before LOGIN parks the sequence just before the failed step, so the next
+				// success runs that step again. A later failure parks it at LOGIN, so the next
+				// successful login moves on to GET_STARTUP_SRV_DATA; the re-enabled play button is
+				// the way back in.
+				this._setupSequence = this._setupSequence < SetupSeq.LOGIN ? this._setupSequence - 1 : SetupSeq.LOGIN;
 				// 何かエラーがあり、リセットします。
 				// NOTE: セットアップの状態も戻しておかないと"セットアップ中"なんだから動作しないですよ、のエラーになる。
 
@@ -527,7 +534,7 @@ namespace App.Title
 			this._spinner.ShowSpinner();
 			ItemContinueInfo info = AppData.itemData.continueItemInfoData;
 			// Saved continue item counts are sent to the server before login. A server error stops
-			// here with only the spinner closed.
+			// here with only the spinner closed; any other failure takes the error path.
 			if (info != null)
 			{
 				int item201Num = info.item201Num;
@@ -546,6 +553,11 @@ namespace App.Title
 					else if (result.Equals(API.Result.SERVER_ERROR))
 					{
 						this._spinner.CloseSpinner();
+					}
+					else
+					{
+						this._spinner.CloseSpinner();
+						this._OnSetuped((int)result);
 					}
 				},
 				item201Num,
@@ -572,11 +584,11 @@ namespace App.Title
 					if(App.Common.Data.AppData.userData.GetMyInfo() == null || App.Common.Data.AppData.userData.GetMyInfo().characterId == 0 ||
 							App.Common.Data.AppData.userData.GetMyInfo().characterIdSub == 0)
 					{
-						// A player missing either character gets the default pair. The login
-						// result, not the selection result, is what advances the sequence.
+						// A player missing either character gets the default pair. The selection
+						// result is what advances the sequence.
 						API.SelectInitCharacter((result2, target2) =>
 						{
-							this._OnSetuped((int)result);
+							this._OnSetuped((int)result2);
 						}, 
 						11001,
 						21001);
