@@ -42,9 +42,14 @@ namespace App.Work.MainTest
 				// keep this name.
 				case "ShareButton":
 				{
-					// int.Parse throws on empty or non-numeric input; the value goes through uint
+					// Empty or non-numeric input starts nothing; the value goes through uint
 					// before being cast to the Sequence enum.
-					TutorialManager.Sequence sequence = (TutorialManager.Sequence)(uint)(int.Parse(_input.value));
+					int number;
+					if (!int.TryParse(_input.value, out number))
+					{
+						break;
+					}
+					TutorialManager.Sequence sequence = (TutorialManager.Sequence)(uint)number;
 					TutorialManager.Begin(sequence, _OnTutorialSequenceEvent);
 					break;
 				}
