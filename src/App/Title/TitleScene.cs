@@ -310,8 +310,8 @@ namespace App.Title
 				else
 				{
 					LoadingView.SetDebugLabelSeq(4);
-					// A payment service failure takes the error path and resets the sequence to
-					// LOGIN.
+					// A payment service failure takes the error path, which runs this step again
+					// once its dialog closes.
 					this._OnSetuped((int)QUALARO_NetConnection.NetworkError.UNKNOWN);
 				}
 			});
