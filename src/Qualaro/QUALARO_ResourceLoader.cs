@@ -282,8 +282,6 @@ namespace Qualaro
 							this._AddCacheResource( target );
 							this._NotifyLoaded( url );
 							this._Finish( url );
-							// Already out of _connectings, so _Finish could not dispose it.
-							target.Dispose();
 						}
 						else
 						{
@@ -304,6 +302,8 @@ namespace Qualaro
 								this._ClearCache( url );
 							}
 						}
+						// Already out of _connectings, so _Finish could not dispose it.
+						target.Dispose();
 					}
 					else if( type.Equals( QUALARO_NetConnection.EventType.PROGRESS ) == true )
 					{

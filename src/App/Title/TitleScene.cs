@@ -556,7 +556,6 @@ namespace App.Title
 					}
 					else
 					{
-						this._spinner.CloseSpinner();
 						this._OnSetuped((int)result);
 					}
 				},
