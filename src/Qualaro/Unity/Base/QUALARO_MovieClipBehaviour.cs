@@ -174,7 +174,7 @@ namespace Qualaro.Unity.Base
 		
 		protected int 	_isDefaultAnimation	=	0;
 		
-		private float _alpyaSyndBefore = -1;
+		private float _prevPanelAlpha = -1;
 		private Rect rectZero = new Rect(0,0,0,0);
 		private Rect rectNone = new Rect(0,0,1,1);
 
@@ -484,28 +484,28 @@ namespace Qualaro.Unity.Base
 				{
 					// -1 marks that no alpha has been seen yet, and the first reading becomes the
 					// baseline.
-					if(_alpyaSyndBefore == -1)
+					if(_prevPanelAlpha == -1)
 					{
-						_alpyaSyndBefore = uip.alpha;
+						_prevPanelAlpha = uip.alpha;
 					}
 					
 					// While the panel alpha is falling, uip.alpha - 1 is 0 or less for alpha in
 					// 0..1, so the clip is hidden at once. For example, 0.8 gives -0.2, which is
 					// clamped to 0. While the alpha is rising or steady, the clip follows it.
-					if(_alpyaSyndBefore > uip.alpha)
+					if(_prevPanelAlpha > uip.alpha)
 					{
-						float ner = uip.alpha - 1.0f;
-						if(ner < 0)
+						float clipAlpha = uip.alpha - 1.0f;
+						if(clipAlpha < 0)
 						{
-							ner	= 0.0f;
+							clipAlpha	= 0.0f;
 						}
-						movieClip.alpha	=	ner;
+						movieClip.alpha	=	clipAlpha;
 					}
 					else
 					{
 						movieClip.alpha	=	uip.alpha;
 					}
-					_alpyaSyndBefore = uip.alpha;
+					_prevPanelAlpha = uip.alpha;
 					
 				}
 
