@@ -12,71 +12,71 @@ namespace Qualaro.Unity.Utils {
 	/// target, so callers always get a completion.
 	/// </summary>
 	public class QUALARO_Action {
-		public static List<Keyframe> eadinBounds;
-		public static List<Keyframe> eadoutBounds;
-		public static List<Keyframe> eadinScales;
-		public static List<Keyframe> eadoutScales;
-		public static List<Keyframe> eadinFades;
-		public static List<Keyframe> eadoutFades;
-		public static List<Keyframe> eadinMoves;
-		public static List<Keyframe> eadoutMoves;
+		public static List<Keyframe> easeInBounds;
+		public static List<Keyframe> easeOutBounds;
+		public static List<Keyframe> easeInScales;
+		public static List<Keyframe> easeOutScales;
+		public static List<Keyframe> easeInFades;
+		public static List<Keyframe> easeOutFades;
+		public static List<Keyframe> easeInMoves;
+		public static List<Keyframe> easeOutMoves;
 		
 		/// <summary>
 		/// Curve keys are (progress, factor) pairs over 0..1. Values above 1 or below 0 overshoot.
-		/// With eadinBounds, a scale from 0 to 2 reaches 2.1 at 60% of the duration and then
+		/// With easeInBounds, a scale from 0 to 2 reaches 2.1 at 60% of the duration and then
 		/// settles back.
 		/// </summary>
 		static QUALARO_Action () {
-			eadinBounds = new List<Keyframe> ();
-			eadinBounds.Add (new Keyframe (0f, 0f));
-			eadinBounds.Add (new Keyframe (0.6f, 1.05f));
-			eadinBounds.Add (new Keyframe (0.8f, 0.95f));
-			eadinBounds.Add (new Keyframe (1f, 1f));
+			easeInBounds = new List<Keyframe> ();
+			easeInBounds.Add (new Keyframe (0f, 0f));
+			easeInBounds.Add (new Keyframe (0.6f, 1.05f));
+			easeInBounds.Add (new Keyframe (0.8f, 0.95f));
+			easeInBounds.Add (new Keyframe (1f, 1f));
 			
-			eadoutBounds = new List<Keyframe> ();
-			eadoutBounds.Add (new Keyframe (0f, 1f));
-			eadoutBounds.Add (new Keyframe (0.2f, 0.95f));
-			eadoutBounds.Add (new Keyframe (0.4f, 1.05f));
-			eadoutBounds.Add (new Keyframe (1f, 0f));
+			easeOutBounds = new List<Keyframe> ();
+			easeOutBounds.Add (new Keyframe (0f, 1f));
+			easeOutBounds.Add (new Keyframe (0.2f, 0.95f));
+			easeOutBounds.Add (new Keyframe (0.4f, 1.05f));
+			easeOutBounds.Add (new Keyframe (1f, 0f));
 			
-			eadinScales = new List<Keyframe> ();
-			eadinScales.Add (new Keyframe (0f, 0.94f, 0f, DegreesToTan (0f)));
-			eadinScales.Add (new Keyframe (0.33f, 1f, DegreesToTan (9f), DegreesToTan (9f)));
-			eadinScales.Add (new Keyframe (0.66f, 1.02f, 0f, 0f));
-			eadinScales.Add (new Keyframe (1f, 1f, DegreesToTan (-9f), 0f));
+			easeInScales = new List<Keyframe> ();
+			easeInScales.Add (new Keyframe (0f, 0.94f, 0f, DegreesToTan (0f)));
+			easeInScales.Add (new Keyframe (0.33f, 1f, DegreesToTan (9f), DegreesToTan (9f)));
+			easeInScales.Add (new Keyframe (0.66f, 1.02f, 0f, 0f));
+			easeInScales.Add (new Keyframe (1f, 1f, DegreesToTan (-9f), 0f));
 			
-			eadoutScales = new List<Keyframe> ();
-			eadoutScales.Add (new Keyframe (0f, 1f, 0f, DegreesToTan (8f)));
-			eadoutScales.Add (new Keyframe (0.44f, 1.02f, 0f, 0f));
-			eadoutScales.Add (new Keyframe (0.66f, 1f, DegreesToTan (-10f), DegreesToTan (-10f)));
-			eadoutScales.Add (new Keyframe (1f, 0.94f, 0f, 0f));
+			easeOutScales = new List<Keyframe> ();
+			easeOutScales.Add (new Keyframe (0f, 1f, 0f, DegreesToTan (8f)));
+			easeOutScales.Add (new Keyframe (0.44f, 1.02f, 0f, 0f));
+			easeOutScales.Add (new Keyframe (0.66f, 1f, DegreesToTan (-10f), DegreesToTan (-10f)));
+			easeOutScales.Add (new Keyframe (1f, 0.94f, 0f, 0f));
 			
-			eadinFades = new List<Keyframe> ();
-			eadinFades.Add (new Keyframe (0f, 0f, 0f, DegreesToTan (0f)));
-			eadinFades.Add (new Keyframe (0.33f, 1f, DegreesToTan (9f), 0f));
-			eadinFades.Add (new Keyframe (0.66f, 1f, 0f, 0f));
-			eadinFades.Add (new Keyframe (1f, 1f, 0f, 0f));
+			easeInFades = new List<Keyframe> ();
+			easeInFades.Add (new Keyframe (0f, 0f, 0f, DegreesToTan (0f)));
+			easeInFades.Add (new Keyframe (0.33f, 1f, DegreesToTan (9f), 0f));
+			easeInFades.Add (new Keyframe (0.66f, 1f, 0f, 0f));
+			easeInFades.Add (new Keyframe (1f, 1f, 0f, 0f));
 			
-			eadoutFades = new List<Keyframe> ();
-			eadoutFades.Add (new Keyframe (0f, 1f, 0f, 0f));
-			eadoutFades.Add (new Keyframe (0.44f, 1f, 0f, 0f));
-			eadoutFades.Add (new Keyframe (0.66f, 1f, 0f, DegreesToTan (-9f)));
-			eadoutFades.Add (new Keyframe (1f, 0f, 0f, 0f));
+			easeOutFades = new List<Keyframe> ();
+			easeOutFades.Add (new Keyframe (0f, 1f, 0f, 0f));
+			easeOutFades.Add (new Keyframe (0.44f, 1f, 0f, 0f));
+			easeOutFades.Add (new Keyframe (0.66f, 1f, 0f, DegreesToTan (-9f)));
+			easeOutFades.Add (new Keyframe (1f, 0f, 0f, 0f));
 			
-			eadinMoves = new List<Keyframe> ();
-			eadinMoves.Add (new Keyframe (0f, 0f, 0f, 0f));
-			eadinMoves.Add (new Keyframe (0.76f, 1.033f, 0f, 0f));
-			eadinMoves.Add (new Keyframe (0.84f, 1f, DegreesToTan (10f), DegreesToTan (10f)));
-			eadinMoves.Add (new Keyframe (0.92f, 0.98f, 0f, 0f));
-			eadinMoves.Add (new Keyframe (1f, 1f, DegreesToTan (-10f), 0f));
+			easeInMoves = new List<Keyframe> ();
+			easeInMoves.Add (new Keyframe (0f, 0f, 0f, 0f));
+			easeInMoves.Add (new Keyframe (0.76f, 1.033f, 0f, 0f));
+			easeInMoves.Add (new Keyframe (0.84f, 1f, DegreesToTan (10f), DegreesToTan (10f)));
+			easeInMoves.Add (new Keyframe (0.92f, 0.98f, 0f, 0f));
+			easeInMoves.Add (new Keyframe (1f, 1f, DegreesToTan (-10f), 0f));
 			
-			eadoutMoves = new List<Keyframe> ();
+			easeOutMoves = new List<Keyframe> ();
 			// The small negative values move the target backwards first, by up to 5% of the
 			// distance, before it travels to the end.
-			eadoutMoves.Add (new Keyframe (0f, 0f, 0f, 0f));
-			eadoutMoves.Add (new Keyframe (0.17f, -0.01f, 0f, 0f));
-			eadoutMoves.Add (new Keyframe (0.46f, -0.05f, 0f, 0f));
-			eadoutMoves.Add (new Keyframe (1f, 1f, DegreesToTan (-8f), 0f));
+			easeOutMoves.Add (new Keyframe (0f, 0f, 0f, 0f));
+			easeOutMoves.Add (new Keyframe (0.17f, -0.01f, 0f, 0f));
+			easeOutMoves.Add (new Keyframe (0.46f, -0.05f, 0f, 0f));
+			easeOutMoves.Add (new Keyframe (1f, 1f, DegreesToTan (-8f), 0f));
 		}
 
 		static MonoBehaviour _monoBehaviour;

@@ -53,17 +53,17 @@ namespace Qualaro.Unity.Display.Window {
 				transform.localPosition = Vector3.zero;
 			}
 			if (isFade) {
-				QUALARO_Action.FadeToKeyFrame(gameObject, DURATION, 0f, 1f, 0f, QUALARO_Action.eadinFades, t => _OnOpened());
+				QUALARO_Action.FadeToKeyFrame(gameObject, DURATION, 0f, 1f, 0f, QUALARO_Action.easeInFades, t => _OnOpened());
 			} else {
-				QUALARO_Action.BoundScaleTo(gameObject, DURATION, Vector3.one, 0f, QUALARO_Action.eadinScales, t => _OnOpened());
+				QUALARO_Action.BoundScaleTo(gameObject, DURATION, Vector3.one, 0f, QUALARO_Action.easeInScales, t => _OnOpened());
 			}
 		}
 
 		public void Close() {
 			if (isFade) {
-				QUALARO_Action.FadeToKeyFrame(gameObject, DURATION, 1f, 0f, 0f, QUALARO_Action.eadoutFades, t => _OnClosed());
+				QUALARO_Action.FadeToKeyFrame(gameObject, DURATION, 1f, 0f, 0f, QUALARO_Action.easeOutFades, t => _OnClosed());
 			} else {
-				QUALARO_Action.BoundScaleTo(gameObject, DURATION, Vector3.one, 0f, QUALARO_Action.eadoutScales, t => _OnClosed());
+				QUALARO_Action.BoundScaleTo(gameObject, DURATION, Vector3.one, 0f, QUALARO_Action.easeOutScales, t => _OnClosed());
 			}
 		}
 

@@ -8,7 +8,7 @@ namespace Qualaro.Unity.Display.Window {
 	public class QUALARO_WindowAnimatorMoveKeyFrame : QUALARO_IWindowAnimator {
 		public IEnumerator PlayOpen(QUALARO_Window window, float duration = 0.4f, float delay = 0.2f, Action callack = null) {
 			Vector3 to = window.transform.localPosition;
-			yield return _Move(window.gameObject, duration, to + new Vector3(Screen.width, 0f, 0f), to, delay, QUALARO_Action.eadinMoves);
+			yield return _Move(window.gameObject, duration, to + new Vector3(Screen.width, 0f, 0f), to, delay, QUALARO_Action.easeInMoves);
 			if (callack != null) {
 				callack();
 			}
@@ -16,7 +16,7 @@ namespace Qualaro.Unity.Display.Window {
 
 		public IEnumerator PlayClose(QUALARO_Window window, float duration = 0.4f, float delay = 0.2f) {
 			Vector3 from = window.transform.localPosition;
-			yield return _Move(window.gameObject, duration, from, from - new Vector3(Screen.width, 0f, 0f), delay, QUALARO_Action.eadoutMoves);
+			yield return _Move(window.gameObject, duration, from, from - new Vector3(Screen.width, 0f, 0f), delay, QUALARO_Action.easeOutMoves);
 		}
 
 		private IEnumerator _Move(GameObject target, float duration, Vector3 from, Vector3 to, float delay, System.Collections.Generic.List<Keyframe> frames) {
