@@ -114,7 +114,7 @@ public class QUALARO_AssetManager : QUALARO_SingletonMonoBehaviour<QUALARO_Asset
 		am.OnCallback = callback;
 		am.OnError = errCallback;
 		am.SetLoadUrls(lists);
-		am.ChackFolderName(folder);
+		am.SetFolderName(folder);
 
 		string dateTime = System.DateTime.Now.ToString("yyyyMMddHHmmssff");
 		assetsInfoUrl = QUALARO_AssetManager.GetRandomQueryAddedUrl(assetsInfoUrl, dateTime);
@@ -205,7 +205,7 @@ public class QUALARO_AssetManager : QUALARO_SingletonMonoBehaviour<QUALARO_Asset
 		_loadLists = lists;
 	}
 
-	public void ChackFolderName(string folderName) {
+	public void SetFolderName(string folderName) {
 		_folderName = folderName;
 	}
 
@@ -233,7 +233,7 @@ public class QUALARO_AssetManager : QUALARO_SingletonMonoBehaviour<QUALARO_Asset
 			return -1;
 		}
 		DispatchEvent(Type.CHECK_COMPLETE);
-		QUALARO_AssetManager.LoadAssets(am._assetsInfoChecker.getTargetAssets, _eventDelegate, _errorEventDelegate);
+		QUALARO_AssetManager.LoadAssets(am._assetsInfoChecker.targetAssets, _eventDelegate, _errorEventDelegate);
 		return 0;
 	}
 
@@ -244,7 +244,7 @@ public class QUALARO_AssetManager : QUALARO_SingletonMonoBehaviour<QUALARO_Asset
 		public JsonData srvJson = null;
 		public string localJsonStr = string.Empty;
 		public string srvJsonStr = string.Empty;
-		public Dictionary<string, string> getTargetAssets = new Dictionary<string, string>();
+		public Dictionary<string, string> targetAssets = new Dictionary<string, string>();
 
 		public bool isUpdated = false;
 		public bool isAppVerLower = false;
@@ -358,11 +358,11 @@ public class QUALARO_AssetManager : QUALARO_SingletonMonoBehaviour<QUALARO_Asset
 						// "assets/x.ab" with key "1.2.0-003" becomes "assets/1.2.0-003/x.ab".
 						string url = ((string)srvs[key]["url"]).Replace("$pf$", QualaroUnity.platformName).Replace("assets/", "assets/" + versionDirKey + "/");
 						
-						if(getTargetAssets.ContainsKey(newKey)) {
-							getTargetAssets[newKey] = QUALARO_AssetManager.serverOrigin + url;
+						if(targetAssets.ContainsKey(newKey)) {
+							targetAssets[newKey] = QUALARO_AssetManager.serverOrigin + url;
 						}
 						else {
-							getTargetAssets.Add(newKey, QUALARO_AssetManager.serverOrigin + url);
+							targetAssets.Add(newKey, QUALARO_AssetManager.serverOrigin + url);
 						}
 					}
 				}
@@ -387,8 +387,8 @@ public class QUALARO_AssetManager : QUALARO_SingletonMonoBehaviour<QUALARO_Asset
 
 	private static void _UpdateDownloadFileKey() {
 		string downKeys = string.Empty;
-		Dictionary<string, string> getTargetAssets = QUALARO_AssetManager.instance._assetsInfoChecker.getTargetAssets;
-		foreach(KeyValuePair<string, string> item in getTargetAssets) {
+		Dictionary<string, string> targetAssets = QUALARO_AssetManager.instance._assetsInfoChecker.targetAssets;
+		foreach(KeyValuePair<string, string> item in targetAssets) {
 			// Keys are joined with '|', the separator CompareFileVersion splits on.
 			downKeys += (downKeys.Equals(string.Empty)) ? item.Key : ("|" + item.Key);
 		}
@@ -406,25 +406,25 @@ public class QUALARO_AssetManager : QUALARO_SingletonMonoBehaviour<QUALARO_Asset
 		if(isNew) {
 			AssetsInfoChecker aic = am._assetsInfoChecker;
 			aic.Prepare();
-			QUALARO_AssetManager.instance._assetsInfoChecker.getTargetAssets = urls;
+			QUALARO_AssetManager.instance._assetsInfoChecker.targetAssets = urls;
 		}
 
 		int denyCnt = 0;
-		bool flag = false;
+		bool isDenied = false;
 
 		foreach(KeyValuePair<string, string> item in urls) {
 			// Keys in the folder but not in the requested list are skipped and left out of the
 			// total, so progress counts only real downloads. An empty folder name skips none.
 			if(!am._folderName.Equals(string.Empty) && item.Key.Contains(am._folderName) && !isNew) {
-				flag = true;
+				isDenied = true;
 				foreach(string Url in am._loadLists) {
 					if(Url == item.Key) {
-						flag = false;
+						isDenied = false;
 						break;
 					}
 				}
 
-				if(flag) {
+				if(isDenied) {
 					denyCnt++;
 				}
 			}
@@ -449,21 +449,21 @@ public class QUALARO_AssetManager : QUALARO_SingletonMonoBehaviour<QUALARO_Asset
 				break;
 			}
 
-			bool flag = false;
+			bool isDenied = false;
 			if(!_folderName.Equals(string.Empty) && key.Contains(_folderName) && !_isNew) {
-				flag = true;
+				isDenied = true;
 				foreach(string Url in _loadLists) {
 					if(Url == key) {
 						_loadLists.Remove(Url);
-						flag = false;
+						isDenied = false;
 						break;
 					}
 				}
 			}
 
-			if(flag) {
+			if(isDenied) {
 				_failedCount = 0;
-				QUALARO_AssetManager.instance._assetsInfoChecker.getTargetAssets.Remove(key);
+				QUALARO_AssetManager.instance._assetsInfoChecker.targetAssets.Remove(key);
 				DispatchEvent(Type.PROGRESS);
 				_Load(urls);
 				return;
@@ -554,7 +554,7 @@ public class QUALARO_AssetManager : QUALARO_SingletonMonoBehaviour<QUALARO_Asset
 				File.WriteAllBytes(savedPath, www.bytes);
 				// The entry is removed from the target list and the pending keys are saved again,
 				// so a resume skips files already written.
-				QUALARO_AssetManager.instance._assetsInfoChecker.getTargetAssets.Remove(path);
+				QUALARO_AssetManager.instance._assetsInfoChecker.targetAssets.Remove(path);
 				_UpdateDownloadFileKey();
 				return 0;
 			} catch(SystemException) {
