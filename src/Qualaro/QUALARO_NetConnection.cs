@@ -462,7 +462,7 @@ namespace Qualaro
 					
 					float stopTime = 0.0f;
 					float stopStartTime = Time.time;
-					float stopTimePercent = -1.0f;
+					float lastProgress = -1.0f;
 					
 					this._notConnect = false;
 					this._disposeFlag = false;
@@ -472,9 +472,9 @@ namespace Qualaro
 					{
 						// The first five polls always reset the stall timer, so a stall can be
 						// flagged no sooner than about 0.5 s plus 5 s after the start.
-						if( stopTimePercent != this._www.progress || loopCnt < 5 )
+						if( lastProgress != this._www.progress || loopCnt < 5 )
 						{
-							stopTimePercent = this._www.progress;
+							lastProgress = this._www.progress;
 							stopStartTime = Time.time;
 							stopTime = 0.0f;
 							
