@@ -216,8 +216,8 @@ namespace Qualaro.Unity.Base
             
             // Scanning moves the playhead through every frame. Labels are collected in first-seen
             // order, and null, empty or duplicate labels are skipped.
-            int l = mc.totalFrames;
-            for (int i = 0; i < l; i++)
+            int frameCount = mc.totalFrames;
+            for (int i = 0; i < frameCount; i++)
             {
                 mc.setFrame(i);
                 if (mc.currentLabel == null || mc.currentLabel == string.Empty) continue;
