@@ -83,12 +83,12 @@ public class BindAdTool
         }
     }
 
-    public static void CopyText(string inputId)
+    public static void CopyText(string inputText)
     {
         if (Application.platform != RuntimePlatform.OSXEditor)
         {
             // The native return value is discarded.
-            _CopyText(inputId);
+            _CopyText(inputText);
         }
     }
 }
