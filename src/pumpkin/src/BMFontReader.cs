@@ -66,8 +66,8 @@ namespace pumpkin.src
 		{
 			foreach(XmlNode node in pParent) {
 				if (node.Name == "page") {
-					int pageId = Int32.Parse((node.Attributes["id"] as XmlNode).InnerText);
-					string file = (node.Attributes["file"] as XmlNode).InnerText;
+					int pageId = Int32.Parse(node.Attributes["id"].InnerText);
+					string file = node.Attributes["file"].InnerText;
 					// The file name without ".png" becomes the texture URI of every glyph on that
 					// page.
 					file = file.Replace(".png","");
@@ -84,19 +84,19 @@ namespace pumpkin.src
 
 			foreach(XmlNode node in pParent) {
 				if (node.Name == "char") {
-					int pageId = Int32.Parse((node.Attributes["page"] as XmlNode).InnerText);
-					char charCode = (char)Int32.Parse((node.Attributes["id"] as XmlNode).InnerText);
+					int pageId = Int32.Parse(node.Attributes["page"].InnerText);
+					char charCode = (char)Int32.Parse(node.Attributes["id"].InnerText);
 
 					//assetInfo
-					float x1 = Single.Parse((node.Attributes["x"] as XmlNode).InnerText);
-					float y1 = Single.Parse((node.Attributes["y"] as XmlNode).InnerText);
-					float w1 = Single.Parse((node.Attributes["width"] as XmlNode).InnerText);
-					float h1 = Single.Parse((node.Attributes["height"] as XmlNode).InnerText);
+					float x1 = Single.Parse(node.Attributes["x"].InnerText);
+					float y1 = Single.Parse(node.Attributes["y"].InnerText);
+					float w1 = Single.Parse(node.Attributes["width"].InnerText);
+					float h1 = Single.Parse(node.Attributes["height"].InnerText);
 
 					//charInfo
-					float xoffset = Single.Parse((node.Attributes["xoffset"] as XmlNode).InnerText);
-					float yoffset = Single.Parse((node.Attributes["yoffset"] as XmlNode).InnerText);
-					float xadvance = Single.Parse((node.Attributes["xadvance"] as XmlNode).InnerText);
+					float xoffset = Single.Parse(node.Attributes["xoffset"].InnerText);
+					float yoffset = Single.Parse(node.Attributes["yoffset"].InnerText);
+					float xadvance = Single.Parse(node.Attributes["xadvance"].InnerText);
 
 					BitmapAssetInfo assetInfo = new BitmapAssetInfo();
 					// The page id must already be in pages. The pages element has to come before
