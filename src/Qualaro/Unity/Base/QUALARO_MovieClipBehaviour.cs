@@ -573,7 +573,7 @@ namespace Qualaro.Unity.Base
 		{
 			// An explicit mc wins. Otherwise the external clip is used once SetExternalSwf has
 			// been called, and that clip stays null until loading completes.
-			MovieClip t	=	mc != null ? mc : (!_useExternalSwf ? this.movieClip : (MovieClip)_wwwMovieClip);
+			MovieClip t	=	mc != null ? mc : (!_useExternalSwf ? this.movieClip : _wwwMovieClip);
 			
 			if(removeTargetLabel)
 			{
@@ -589,7 +589,7 @@ namespace Qualaro.Unity.Base
 		
 		public void Play(MovieClip mc = null,string targetLabel = "",MCBBCallback callback = null)
 		{
-			MovieClip t	=	mc != null ? mc : (!_useExternalSwf ? this.movieClip : (MovieClip)_wwwMovieClip);
+			MovieClip t	=	mc != null ? mc : (!_useExternalSwf ? this.movieClip : _wwwMovieClip);
 			
 			if(t != null)
 			{
@@ -613,7 +613,7 @@ namespace Qualaro.Unity.Base
 									string targetLabel = "",
 		                        	MCBBCallback callback = null)
 		{
-			MovieClip t	=	mc != null ? mc : (!_useExternalSwf ? this.movieClip : (MovieClip)_wwwMovieClip);
+			MovieClip t	=	mc != null ? mc : (!_useExternalSwf ? this.movieClip : _wwwMovieClip);
 			if(t != null)
 			{
 				if(callback != null)
@@ -631,7 +631,7 @@ namespace Qualaro.Unity.Base
 		
 		public void Stop(MovieClip mc = null,bool removeTargetLabel = false)
 		{
-			MovieClip t	=	mc != null ? mc : (!_useExternalSwf ? this.movieClip : (MovieClip)_wwwMovieClip);
+			MovieClip t	=	mc != null ? mc : (!_useExternalSwf ? this.movieClip : _wwwMovieClip);
 			if(removeTargetLabel)
 			{
 				_RemoveTargetLabel(t);
