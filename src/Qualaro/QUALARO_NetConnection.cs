@@ -261,7 +261,6 @@ namespace Qualaro
 				{
 					try
 					{
-						float time = Time.realtimeSinceStartup;
 						this._responseJsonObject = JsonMapper.ToObject( this._www.text );
 						if( this._data["command"].Equals( "execLogin" ) )
 						{
@@ -326,8 +325,6 @@ namespace Qualaro
 				/// </summary>
 				private IEnumerator RequestCoroutine()
 				{
-					float timeCount = Time.realtimeSinceStartup;
-
 					if( this._requestType == RequestType.POST )
 					{
 						foreach( KeyValuePair<string, string> nameAndValue in this._data )

@@ -52,7 +52,6 @@ namespace Qualaro
 					{
 						if( _instance == null )
 						{
-							bool isFind = false;
 							_instance = QUALARO_ResourceLoader.FindObjectOfType<QUALARO_ResourceLoader>();
 							if( _instance == null )
 							{

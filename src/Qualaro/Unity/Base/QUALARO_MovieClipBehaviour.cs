@@ -345,7 +345,6 @@ namespace Qualaro.Unity.Base
 			if(len != 0)
 			{
 				int i = 0;
-				i=0;
 				for(;i<len;++i)
 				{
 					
