@@ -261,7 +261,6 @@ namespace Qualaro
 				{
 					try
 					{
-						float time = Time.realtimeSinceStartup;
 						this._responseJsonObject = JsonMapper.ToObject( this._www.text );
 						if( this._data["command"].Equals( "execLogin" ) )
 						{
@@ -326,8 +325,6 @@ namespace Qualaro
 				/// </summary>
 				private IEnumerator RequestCoroutine()
 				{
-					float timeCount = Time.realtimeSinceStartup;
-
 					if( this._requestType == RequestType.POST )
 					{
 						foreach( KeyValuePair<string, string> nameAndValue in this._data )
@@ -462,7 +459,7 @@ namespace Qualaro
 					
 					float stopTime = 0.0f;
 					float stopStartTime = Time.time;
-					float stopTimePercent = -1.0f;
+					float lastProgress = -1.0f;
 					
 					this._notConnect = false;
 					this._disposeFlag = false;
@@ -472,9 +469,9 @@ namespace Qualaro
 					{
 						// The first five polls always reset the stall timer, so a stall can be
 						// flagged no sooner than about 0.5 s plus 5 s after the start.
-						if( stopTimePercent != this._www.progress || loopCnt < 5 )
+						if( lastProgress != this._www.progress || loopCnt < 5 )
 						{
-							stopTimePercent = this._www.progress;
+							lastProgress = this._www.progress;
 							stopStartTime = Time.time;
 							stopTime = 0.0f;
 							
