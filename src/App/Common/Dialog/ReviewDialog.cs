@@ -44,7 +44,7 @@ namespace App.Common.Dialog
             // Blocks further taps for half a second so one touch cannot fire two actions.
             AppTouch.instance.DisabledTouch(0.5f);
 
-            UISprite uis = target.GetComponent<UISprite>();
+            UISprite sprite = target.GetComponent<UISprite>();
 
             switch (target.name)
             {
@@ -55,24 +55,24 @@ namespace App.Common.Dialog
                 case "Star5":
                     // The star number comes from the object name, for example "Star3" gives 3,
                     // which lights stars one to three.
-                    string ret = target.name.Replace("Star", string.Empty);
-                    int num = Int32.Parse(ret);
+                    string starText = target.name.Replace("Star", string.Empty);
+                    int starNumber = Int32.Parse(starText);
 
-                    bool ed = false;
+                    bool turnedOff = false;
                     // Tapping the first star again while it is the only star lit turns it off, so
                     // the rating can go back to zero.
-                    if (num == 1)
+                    if (starNumber == 1)
                     {
                         // _count is the number of stars that were off after the last tap, so 4
                         // means only the first star is lit.
-                        if (_count == 4 && uis.spriteName == "10_review_star_on")
+                        if (_count == 4 && sprite.spriteName == "10_review_star_on")
                         {
-                            uis.spriteName = "10_review_star_off";
-                            ed = true;
+                            sprite.spriteName = "10_review_star_off";
+                            turnedOff = true;
                             _btnReview.Disabled(true);
                         }
                     }
-                    if (ed)
+                    if (turnedOff)
                     {
                         return;
                     }
@@ -82,7 +82,7 @@ namespace App.Common.Dialog
                     _count = 0;
                     for (int i = 0; i < _stars.Length; i++)
                     {
-                        if (num - 1 >= i)
+                        if (starNumber - 1 >= i)
                         {
                             _stars[i].spriteName = "10_review_star_on";
                         }
@@ -111,7 +111,7 @@ namespace App.Common.Dialog
                 case "Review":
                     // The server is told of the review first, and the star count is read only when
                     // the call succeeds, so nothing happens if it fails.
-                    API.WriteReview(0, (API.Result result, QUALARO_NetConnection target2) =>
+                    API.WriteReview(0, (API.Result result, QUALARO_NetConnection connection) =>
                     {
                         if (result == API.Result.SUCCESS)
                         {
@@ -138,7 +138,7 @@ namespace App.Common.Dialog
                 case "NoFuture":
                     // Closes only when the server accepts the decline; after a failed call the
                     // dialog stays open.
-                    API.WriteReview(1, (API.Result result, QUALARO_NetConnection target2) =>
+                    API.WriteReview(1, (API.Result result, QUALARO_NetConnection connection) =>
                     {
                         if (result == API.Result.SUCCESS)
                         {
@@ -212,11 +212,11 @@ namespace App.Common.Dialog
         public static GameObject Open(QUALARO_Window.WindowDelegate callback = null, Transform tm = null)
         {
             GameObject go = QUALARO_Resourcse.InstantiateObject("Prefabs/Dialog/RevDialog", QUALARO_Window.windowParent);
-            ReviewDialog closeDialog = go.GetComponent<ReviewDialog>();
-            closeDialog.windowDelegate = callback;
-            closeDialog.ShowDefault();
+            ReviewDialog reviewDialog = go.GetComponent<ReviewDialog>();
+            reviewDialog.windowDelegate = callback;
+            reviewDialog.ShowDefault();
             // SetUp runs after ShowDefault so the review button starts out disabled.
-            closeDialog.SetUp();
+            reviewDialog.SetUp();
             return go;
         }
     }

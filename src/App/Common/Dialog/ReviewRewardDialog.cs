@@ -45,32 +45,32 @@ namespace App.Common.Dialog
             // "90_2" on ItemCount10 and "90_5" on ItemCount1.
             string numStr = string.Empty + num;
             int numLength = numStr.Length;
-            string numName;
-            string spriteName;
+            string digitSprite;
+            string childName;
 
             for (int i = 0; i < numLength; i++)
             {
-                numName = "90_" + numStr.Substring(i, 1);
+                digitSprite = "90_" + numStr.Substring(i, 1);
                 // Math.Pow returns a double, which prints as a whole number here ("10", "100"),
                 // and this must match the child names in the prefab.
-                spriteName = "ItemCount" + System.Math.Pow(10, numLength - i - 1);
-                _contentRoot.transform.Find(spriteName).gameObject.SetActive(true);
-                _contentRoot.transform.Find(spriteName).gameObject.GetComponent<UISprite>().spriteName = numName;
+                childName = "ItemCount" + System.Math.Pow(10, numLength - i - 1);
+                _contentRoot.transform.Find(childName).gameObject.SetActive(true);
+                _contentRoot.transform.Find(childName).gameObject.GetComponent<UISprite>().spriteName = digitSprite;
             }
 
             //追加（×）
-            numName = "90_x";
+            digitSprite = "90_x";
             // The "×" sign goes in the place just above the highest digit, for example
             // ItemCount100 for a two-digit count.
-            spriteName = "ItemCount" + System.Math.Pow(10, numLength);
+            childName = "ItemCount" + System.Math.Pow(10, numLength);
             
-            Vector3 v = _contentRoot.transform.Find(spriteName).localPosition;
+            Vector3 v = _contentRoot.transform.Find(childName).localPosition;
             // The x is moved 3 units left on every call, so calling SetData twice on one dialog
             // moves it twice.
             v.x -= 3.0f;
-            _contentRoot.transform.Find(spriteName).localPosition = v;
-            _contentRoot.transform.Find(spriteName).gameObject.SetActive(true);
-            _contentRoot.transform.Find(spriteName).gameObject.GetComponent<UISprite>().spriteName = numName;
+            _contentRoot.transform.Find(childName).localPosition = v;
+            _contentRoot.transform.Find(childName).gameObject.SetActive(true);
+            _contentRoot.transform.Find(childName).gameObject.GetComponent<UISprite>().spriteName = digitSprite;
             
             SetTitleText(title);
             SetBodyText(body);
