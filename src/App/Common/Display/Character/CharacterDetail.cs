@@ -265,10 +265,10 @@ namespace App.Common.Display.Character
 			// Two digits are drawn from separate sprites. For example, exp 47 gives tens 4
 			// ("40_thumbnail_4") and ones 7 ("40_thumbnail_7"). Exp values of 1 to 9 get a tens
 			// digit of 0.
-			int num = _characterInfo.exp / 10;
-			_expXXGameObject.transform.Find("ExpXX10").transform.gameObject.GetComponent<UISprite>().spriteName = "40_thumbnail_" + num;
-			int num2 = _characterInfo.exp % 10;
-			_expXXGameObject.transform.Find("ExpXX1").transform.gameObject.GetComponent<UISprite>().spriteName = "40_thumbnail_" + num2;
+			int tens = _characterInfo.exp / 10;
+			_expXXGameObject.transform.Find("ExpXX10").transform.gameObject.GetComponent<UISprite>().spriteName = "40_thumbnail_" + tens;
+			int ones = _characterInfo.exp % 10;
+			_expXXGameObject.transform.Find("ExpXX1").transform.gameObject.GetComponent<UISprite>().spriteName = "40_thumbnail_" + ones;
 		}
 	}
 }

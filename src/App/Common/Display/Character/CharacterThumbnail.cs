@@ -117,12 +117,12 @@ namespace App.Common.Display.Character
 		bool _isRare = true;
 
 		/// <summary>
-		/// Shows at most one star object for the rarity. When flg is false, star stays -1 and every
+		/// Shows at most one star object for the rarity. When show is false, star stays -1 and every
 		/// star is hidden. A nonzero friendUserId reads the star from that friend's data.
 		/// </summary>
-		public void isRare(bool flg, int friendUserId = 0)
+		public void isRare(bool show, int friendUserId = 0)
 		{
-			_isRare = flg;
+			_isRare = show;
 			int star = -1;
 			if (_isRare)
 			{
@@ -158,9 +158,9 @@ namespace App.Common.Display.Character
 		/// <summary>
 		/// Same as isRare, but the star is read from the passed character info through GetStar2.
 		/// </summary>
-		public void isRare2(bool flg, CharacterInfo friendCharacterInfo)
+		public void isRare2(bool show, CharacterInfo friendCharacterInfo)
 		{
-			_isRare = flg;
+			_isRare = show;
 			int star = -1;
 			if (_isRare)
 			{
@@ -278,12 +278,12 @@ namespace App.Common.Display.Character
 		/// <param name="opened">覚醒状態</param>
 		protected void _SetAtlas(int characterId, int evolution, bool opened)
 		{
-			int range1 = AppUtil.GetCharacterRangeFromId(_characterId);
-			int range2 = AppUtil.GetCharacterRangeFromId(characterId);
+			int currentRange = AppUtil.GetCharacterRangeFromId(_characterId);
+			int newRange = AppUtil.GetCharacterRangeFromId(characterId);
 
 			// The atlas is swapped only when the range or the open state changes. Otherwise only
 			// the id and evolution are updated, and the sprite keeps its current atlas.
-			if ((range2 != range1) || (opened != this._opened))
+			if ((newRange != currentRange) || (opened != this._opened))
 			{
 				_sprite.atlas = LoadAtlasFromCacheOrLocalFile(characterId);
 

@@ -119,13 +119,13 @@ namespace App.Common.Display.Character
 			SkillEffectMaster prevSkillEffMst1 = AppData.skillData.GetSkillEffectMasterById(prevSkillMst.effect1);
 
 			// スキル能力表示
-			GameObject StarInEvolutions = transform.Find("Camera/PanelParam/StarsInEvolution").gameObject;
+			GameObject starsInEvolution = transform.Find("Camera/PanelParam/StarsInEvolution").gameObject;
 
 			// Looks up six stars by name, "Star1" to "Star6", so the prefab must contain all six.
 			_sprStars = new GameObject[6];
 			for (int i = 0; i < 6; i++)
 			{
-				_sprStars[i] = StarInEvolutions.transform.Find("Star" + (i + 1)).gameObject;
+				_sprStars[i] = starsInEvolution.transform.Find("Star" + (i + 1)).gameObject;
 			}
 
 			_SetRare(_evoluion);
@@ -311,16 +311,16 @@ namespace App.Common.Display.Character
 			// values are copied onto it by hand.
 			if (_charaAnimationObjAfter != null)
 			{
-				TweenAlpha tw = _charaAnimationObjAfter.gameObject.GetComponent<TweenAlpha>();
-				if (tw != null)
+				TweenAlpha twAlpha = _charaAnimationObjAfter.gameObject.GetComponent<TweenAlpha>();
+				if (twAlpha != null)
 				{
-					_charaAnimationObjAfter.SetImageAlpha(tw.value);
+					_charaAnimationObjAfter.SetImageAlpha(twAlpha.value);
 				}
-				TweenPosition tw2 = _charaAnimationObjAfter.gameObject.GetComponent<TweenPosition>();
-				if (tw2 != null)
+				TweenPosition twPosition = _charaAnimationObjAfter.gameObject.GetComponent<TweenPosition>();
+				if (twPosition != null)
 				{
 					// Only y is taken from the tween. x is fixed at 0 and z at 1.
-					_charaAnimationObjAfter.transform.localPosition = new Vector3(0, tw2.value.y, 1f);
+					_charaAnimationObjAfter.transform.localPosition = new Vector3(0, twPosition.value.y, 1f);
 				}
 			}
 
