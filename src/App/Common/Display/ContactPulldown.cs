@@ -126,12 +126,12 @@ namespace App.Common.Display
 			yield return null;
 		}
 
-		public override void OnTap( GameObject gameObject )
+		public override void OnTap( GameObject target )
 		{
 			// Touch is blocked for half a second so a second tap cannot start another slide while
 			// one is running.
 			AppTouch.instance.DisabledTouch(0.5f);
-			string name = gameObject.name;
+			string name = target.name;
 			if( name.Equals( "BtnArrow" ) )
 			{
 				this.Display( !_showing );
@@ -228,7 +228,7 @@ namespace App.Common.Display
 			{
 				yield return new WaitForSeconds(0.5f);
 				_isInit = true;
-				bool			flg = false;
+				bool			closed = false;
 				QUALARO_ActionParameter	param;
 				param			= new QUALARO_ActionParameter();
 				param.duration		= 0.3f;
@@ -236,12 +236,12 @@ namespace App.Common.Display
 				param.to			= new Vector3( 0, 240, 0 );
 				param.callback		= delegate( GameObject target )
 				{
-					flg	= true;
+					closed	= true;
 					return;
 				};
 				QUALARO_Action.MoveTo( _listContent, param );
 				// Waits for the closing slide to finish before onOpenPulldown is raised.
-				while( !flg )
+				while( !closed )
 				{
 					yield return null;
 				}

@@ -47,7 +47,7 @@ namespace App.Common.Display
 			_label.text = option;
 		}
 
-		public override void OnTap( GameObject gameObject )
+		public override void OnTap( GameObject target )
 		{
 			AppTouch.instance.DisabledTouch(0.5f);
 			// A row with no pulldown assigned still blocks touch for half a second but selects

@@ -21,7 +21,7 @@ namespace App.Common.Display.Controls {
 		/************************************
 		*  変数宣言　
 		*************************************/
-		protected static bool  buttonFlag = false;
+		protected static bool  recentlyReleased = false;
 
 		protected List<EventDelegate> clickEvents;
 		protected EventDelegate _onClickEvent;
@@ -145,19 +145,19 @@ namespace App.Common.Display.Controls {
 		/// <summary>
 		/// Btn_cash用
 		/// </summary>
-		public void AddItemButtonValue( int num, int nummath ){
+		public void AddItemButtonValue( int place, int value ){
 			MovieClip Btn = this.movieClip.getChildByName("BtnMain") as MovieClip;
 			MovieClip BuyBtn = Btn.getChildByName("BuyBtn") as MovieClip;
-			MovieClip NumMC = BuyBtn.getChildByName("NumMC" + num.ToString()) as MovieClip;
+			MovieClip NumMC = BuyBtn.getChildByName("NumMC" + place.ToString()) as MovieClip;
 			
-			// num picks a digit counting from the right, starting at 1. For example, with nummath
-			// 305, num 1 shows Num5 and num 3 shows Num3, and num 4 shows NoNum because 305 has
+			// place picks a digit counting from the right, starting at 1. For example, with value
+			// 305, place 1 shows Num5 and place 3 shows Num3, and place 4 shows NoNum because 305 has
 			// only three digits.
-			if( nummath.ToString().Length < num ) {
+			if( value.ToString().Length < place ) {
 				NumMC.gotoAndStop( "NoNum" );
 			}
 			else {
-				NumMC.gotoAndStop( "Num" + nummath.ToString().Substring( nummath.ToString().Length - num, 1  )  );
+				NumMC.gotoAndStop( "Num" + value.ToString().Substring( value.ToString().Length - place, 1  )  );
 			}
 
 		}
@@ -193,9 +193,9 @@ namespace App.Common.Display.Controls {
 		public void SetActive( bool value ) {
 			
 			// HitAreaが存在していた場合はそちらの表示も切り替える
-			Transform go = this.transform.Find("HitArea");
-			if( go != null ) {
-				go.gameObject.SetActive( value );
+			Transform hitArea = this.transform.Find("HitArea");
+			if( hitArea != null ) {
+				hitArea.gameObject.SetActive( value );
 			}
 
 			this.gameObject.SetActive( value );

@@ -74,7 +74,7 @@ namespace App.Common.Display.Controls {
 			if (!_isDisabled) {
 				// A release within 0.1 s of the one that set the shared flag clears onClick for
 				// 0.1 s and then puts it back, which drops any click that arrives in that time.
-				if(UniSwfButton.buttonFlag)
+				if(UniSwfButton.recentlyReleased)
 				{
 					// clickEvents is null only when no restore is pending, so overlapping releases
 					// never overwrite the saved handlers.
@@ -90,18 +90,18 @@ namespace App.Common.Display.Controls {
 				}
 				else
 				{
-					UniSwfButton.buttonFlag = true;
-					QUALARO_Action.CallWaitForSeconds(0.1f, ()=>{ UniSwfButton.buttonFlag = false; });
+					UniSwfButton.recentlyReleased = true;
+					QUALARO_Action.CallWaitForSeconds(0.1f, ()=>{ UniSwfButton.recentlyReleased = false; });
 					GotoAndPlay ("Out");
 				}
 
 				// Time since the press; a release within 0.2 s waits the rest of the 0.2 s before
 				// its sound, and a slower one plays it at once. For example, a release 0.15 s after
 				// the press waits 0.05 s.
-				float currentTime = Time.time - _pressTime;
-				if( currentTime < 0.2f )
+				float elapsed = Time.time - _pressTime;
+				if( elapsed < 0.2f )
 				{
-					Invoke("PlayReleaseSe", 0.2f - currentTime);
+					Invoke("PlayReleaseSe", 0.2f - elapsed);
 				}
 				else
 				{
@@ -167,16 +167,16 @@ namespace App.Common.Display.Controls {
 		/// <summary>
 		/// Btn_cash用
 		/// </summary>
-		public void AddItemButtonValue( int num, int nummath ){
+		public void AddItemButtonValue( int place, int value ){
 			MovieClip Btn = this.movieClip.getChildByName("BtnMain") as MovieClip;
 			MovieClip BuyBtn = Btn.getChildByName("BuyBtn") as MovieClip;
-			MovieClip NumMC = BuyBtn.getChildByName("NumMC" + num.ToString()) as MovieClip;
+			MovieClip NumMC = BuyBtn.getChildByName("NumMC" + place.ToString()) as MovieClip;
 			
-			if( nummath.ToString().Length < num ) {
+			if( value.ToString().Length < place ) {
 				NumMC.gotoAndStop( "NoNum" );
 			}
 			else {
-				NumMC.gotoAndStop( "Num" + nummath.ToString().Substring( nummath.ToString().Length - num, 1  )  );
+				NumMC.gotoAndStop( "Num" + value.ToString().Substring( value.ToString().Length - place, 1  )  );
 			}				
 			
 		}
@@ -211,9 +211,9 @@ namespace App.Common.Display.Controls {
 		public void SetActive( bool value ) {
 			
 			// HitAreaが存在していた場合はそちらの表示も切り替える
-			Transform go = this.transform.Find("HitArea");
-			if( go != null ) {
-				go.gameObject.SetActive( value );
+			Transform hitArea = this.transform.Find("HitArea");
+			if( hitArea != null ) {
+				hitArea.gameObject.SetActive( value );
 			}
 			
 			this.gameObject.SetActive( value );
