@@ -67,9 +67,9 @@ namespace App.Common.Global
 		 */
 		public static bool ShouldShowPuzzleStartReward( int seasonId, int episodeId, int stageid )
 		{
-			var stageRewardMasters = AppData.mapData.GetEpisodeStageRewardMastersFromId (seasonId, episodeId, stageid);
+			var stageRewardMaster = AppData.mapData.GetEpisodeStageRewardMastersFromId (seasonId, episodeId, stageid);
 			
-			if (stageRewardMasters == null) {
+			if (stageRewardMaster == null) {
 				return false;
 			}
 			
@@ -84,7 +84,7 @@ namespace App.Common.Global
 			// 0 never shows it and 100 always does.
 			int randInt = UnityEngine.Random.Range(0, 100);
 			
-			bool isShow = randInt < stageRewardMasters.rewardStartRatio;
+			bool isShow = randInt < stageRewardMaster.rewardStartRatio;
 
 			return isShow;
 		}
@@ -94,9 +94,9 @@ namespace App.Common.Global
 		 */
 		public static bool ShouldShowPuzzleShuffleReward( int seasonId, int episodeId, int stageid )
 		{
-			var stageRewardMasters = AppData.mapData.GetEpisodeStageRewardMastersFromId (seasonId, episodeId, stageid);
+			var stageRewardMaster = AppData.mapData.GetEpisodeStageRewardMastersFromId (seasonId, episodeId, stageid);
 			
-			if (stageRewardMasters == null) {
+			if (stageRewardMaster == null) {
 				return false;
 			}			
 
@@ -107,7 +107,7 @@ namespace App.Common.Global
 			
 			int randInt = UnityEngine.Random.Range (0, 100);
 			
-			bool isShow = randInt < stageRewardMasters.rewardShuffleRatio;
+			bool isShow = randInt < stageRewardMaster.rewardShuffleRatio;
 			
 			return isShow;
 		}
@@ -117,9 +117,9 @@ namespace App.Common.Global
 		 */
 		public static bool ShouldShowPuzzleRetryReward( int seasonId, int episodeId, int stageid )
 		{
-			var stageRewardMasters = AppData.mapData.GetEpisodeStageRewardMastersFromId (seasonId, episodeId, stageid);
+			var stageRewardMaster = AppData.mapData.GetEpisodeStageRewardMastersFromId (seasonId, episodeId, stageid);
 			
-			if (stageRewardMasters == null) {
+			if (stageRewardMaster == null) {
 				return false;
 			}		
 			
@@ -130,7 +130,7 @@ namespace App.Common.Global
 			
 			int randInt = UnityEngine.Random.Range (0, 100);
 			
-			bool isShow = randInt < stageRewardMasters.rewardRetryRatio;
+			bool isShow = randInt < stageRewardMaster.rewardRetryRatio;
 
 			return isShow;
 		}
@@ -140,9 +140,9 @@ namespace App.Common.Global
 		 */
 		public static bool ShouldShowPuzzleResultReward( int seasonId, int episodeId, int stageid, bool isFirst )
 		{
-			var stageRewardMasters = AppData.mapData.GetEpisodeStageRewardMastersFromId (seasonId, episodeId, stageid);
+			var stageRewardMaster = AppData.mapData.GetEpisodeStageRewardMastersFromId (seasonId, episodeId, stageid);
 			
-			if (stageRewardMasters == null) {
+			if (stageRewardMaster == null) {
 				return false;
 			}		
 			
@@ -154,7 +154,7 @@ namespace App.Common.Global
 			int randInt = UnityEngine.Random.Range (0, 100);
 			
 			// The first clear and later clears use separate ratios.
-			bool isShow = randInt < (isFirst ? stageRewardMasters.rewardClearFirstRatio : stageRewardMasters.rewardClearRepeatRatio);
+			bool isShow = randInt < (isFirst ? stageRewardMaster.rewardClearFirstRatio : stageRewardMaster.rewardClearRepeatRatio);
 
 			return isShow;
 		}	
@@ -439,10 +439,10 @@ namespace App.Common.Global
 			
 			// 動画再生をプラグインに登録
 			PluginManager.PlayReward( master.unitId, delegate(System.EventArgs args){
-				AdsEventArgs ars = args as AdsEventArgs;
+				AdsEventArgs adsArgs = args as AdsEventArgs;
 				
 				// 再生成功
-				if( ars.result == 0 )
+				if( adsArgs.result == 0 )
 				{
 					// The reward is claimed only after the plugin reports result 0; a server
 					// failure still shows the error dialog.
