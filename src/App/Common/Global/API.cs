@@ -219,7 +219,7 @@ public partial class API {
 				// reason "92" means this account has been moved to another device. The notice is
 				// the last step here: the callback gets ERROR only after the dialog is closed, and
 				// no retry is offered.
-				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == "92")
+				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == REASON_TAKEN_OVER)
 				{
 					Qualaro.Unity.Display.Window.QUALARO_Dialog.ShowWithDefault("DialogMS_ONLY2", "引継ぎ処理済み", "この端末のゲームデータは\n新しい端末へ引継がれました。\n初期化して新しく\nゲームを始めます。\nアプリを再起動してください。", delegate(string type2, Qualaro.Unity.Display.Window.QUALARO_Window window2) {
 						if(callback != null && type2.Equals("closed"))
@@ -343,7 +343,7 @@ public partial class API {
 					return;
 				}
 
-				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == "92")
+				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == REASON_TAKEN_OVER)
 				{
 					Qualaro.Unity.Display.Window.QUALARO_Dialog.ShowWithDefault("DialogMS_ONLY2", "引継ぎ処理済み", "この端末のゲームデータは\n新しい端末へ引継がれました。\n初期化して新しく\nゲームを始めます。\nアプリを再起動してください。", delegate(string type2, Qualaro.Unity.Display.Window.QUALARO_Window window2) {
 						if(callback != null && type2.Equals("closed"))
@@ -469,7 +469,7 @@ public partial class API {
 					return;
 				}
 
-				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == "92")
+				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == REASON_TAKEN_OVER)
 				{
 					Qualaro.Unity.Display.Window.QUALARO_Dialog.ShowWithDefault("DialogMS_ONLY2", "引継ぎ処理済み", "この端末のゲームデータは\n新しい端末へ引継がれました。\n初期化して新しく\nゲームを始めます。\nアプリを再起動してください。", delegate(string type2, Qualaro.Unity.Display.Window.QUALARO_Window window2) {
 						if(callback != null && type2.Equals("closed"))
@@ -576,7 +576,7 @@ public partial class API {
 					return;
 				}
 
-				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == "92")
+				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == REASON_TAKEN_OVER)
 				{
 					Qualaro.Unity.Display.Window.QUALARO_Dialog.ShowWithDefault("DialogMS_ONLY2", "引継ぎ処理済み", "この端末のゲームデータは\n新しい端末へ引継がれました。\n初期化して新しく\nゲームを始めます。\nアプリを再起動してください。", delegate(string type2, Qualaro.Unity.Display.Window.QUALARO_Window window2) {
 						if(callback != null && type2.Equals("closed"))
@@ -683,7 +683,7 @@ public partial class API {
 					return;
 				}
 
-				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == "92")
+				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == REASON_TAKEN_OVER)
 				{
 					Qualaro.Unity.Display.Window.QUALARO_Dialog.ShowWithDefault("DialogMS_ONLY2", "引継ぎ処理済み", "この端末のゲームデータは\n新しい端末へ引継がれました。\n初期化して新しく\nゲームを始めます。\nアプリを再起動してください。", delegate(string type2, Qualaro.Unity.Display.Window.QUALARO_Window window2) {
 						if(callback != null && type2.Equals("closed"))
@@ -789,7 +789,7 @@ public partial class API {
 					return;
 				}
 
-				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == "92")
+				if(_checkTakeOver(jsonData) && jsonData["reason"].ToString() == REASON_TAKEN_OVER)
 				{
 					// This uses the heavy-display version of the moved-account dialog, unlike the
 					// other calls.
