@@ -75,7 +75,7 @@ namespace App.Common.Global
 			
 			// Sets the claim type before the random roll, so the argument changes even when the ad
 			// is not shown.
-			_arg.type = 1;
+			_arg.type = (int)MtRewardType.PUZZLE_START;
 			_arg.seasonId = seasonId;
 			_arg.episodeId = episodeId;
 			_arg.stageId = stageid;
@@ -100,7 +100,7 @@ namespace App.Common.Global
 				return false;
 			}			
 
-			_arg.type = 2;
+			_arg.type = (int)MtRewardType.PUZZLE_SHUFFLE;
 			_arg.seasonId = seasonId;
 			_arg.episodeId = episodeId;
 			_arg.stageId = stageid;
@@ -123,7 +123,7 @@ namespace App.Common.Global
 				return false;
 			}		
 			
-			_arg.type = 3;
+			_arg.type = (int)MtRewardType.PUZZLE_RETRY;
 			_arg.seasonId = seasonId;
 			_arg.episodeId = episodeId;
 			_arg.stageId = stageid;
@@ -146,7 +146,7 @@ namespace App.Common.Global
 				return false;
 			}		
 			
-			_arg.type = 4;
+			_arg.type = (int)MtRewardType.PUZZLE_RESULT;
 			_arg.seasonId = seasonId;
 			_arg.episodeId = episodeId;
 			_arg.stageId = stageid;
@@ -168,7 +168,7 @@ namespace App.Common.Global
 				return false;
 			}
 
-			_arg.type = 5;
+			_arg.type = (int)MtRewardType.LOGIN_BONUS;
 			_arg.loginbonusId = master.loginBonusId;
 			
 			int randInt = UnityEngine.Random.Range (0, 100);
