@@ -161,9 +161,7 @@ namespace App.Common.Dialog
             // show PlsRevDialog first.
             if (star > 3)
             {
-                string url = string.Empty;
-                url = URL.StoreUrl;
-                Application.OpenURL(url);
+                Application.OpenURL(URL.StoreUrl);
                 _OpenDialog(this.windowDelegate);
             }
             else

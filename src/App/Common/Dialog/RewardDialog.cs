@@ -54,7 +54,7 @@ namespace App.Common.Dialog
                     SetTitleText("シャッフルチャンス");
                     
                     // The shuffle balloon is moved up by 1 unit on every call to SetData.
-                    Transform tf = base.transform.Find("ContentRoot/CmBalloon").transform;
+                    Transform tf = transform.Find("ContentRoot/CmBalloon");
                     tf.localPosition = new Vector2(tf.localPosition.x, tf.localPosition.y + 1f);
                 }
                 else if (type.Equals(MtRewardType.PUZZLE_RETRY))

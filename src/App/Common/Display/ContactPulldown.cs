@@ -95,7 +95,7 @@ namespace App.Common.Display
 				}
 				else
 				{
-					go = GameObject.Instantiate( _originalListItem.gameObject ) as GameObject;
+					go = GameObject.Instantiate( _originalListItem.gameObject );
 					QUALARO_GOUtil.AddChild( _originalListItem.transform.parent, go.transform );
 				}
 				go.SetActive( true );

@@ -110,11 +110,10 @@ namespace App.Common.Display.Character
                 float tmpScaleX = scaleX;
                 float tmpScaleY = scaleY;
     
-                int charaIdTemp = _characterId;
                 InitWithAssetBundle(
-                    AppAsset.GetCharacterAnimationBundlePath(charaIdTemp),
-                    AppAsset.GetCharacterAnimationSwfPath(charaIdTemp),
-                    AppAsset.GetCharacterAnimationSymbolName(charaIdTemp)
+                    AppAsset.GetCharacterAnimationBundlePath(_characterId),
+                    AppAsset.GetCharacterAnimationSwfPath(_characterId),
+                    AppAsset.GetCharacterAnimationSymbolName(_characterId)
                 );
                 _InitJumpMc();
                 if (tmpParent != null)
@@ -142,7 +141,6 @@ namespace App.Common.Display.Character
                 float tmpScaleX = scaleX;
                 float tmpScaleY = scaleY;
 
-                int charaIdTemp = _characterId;
                 InitWithResources("Swfs/ChapterCharacter/uniMapCharacter.swf", "MapCharacter");
                 _InitJumpMc();
                 

@@ -207,7 +207,7 @@ namespace App.Common.Display.Character
 		public override void OnTap(GameObject target)
 		{
 			// Touch is blocked for half a second so a double tap cannot open the detail twice.
-			QUALARO_SingletonMonoBehaviour<AppTouch>.instance.DisabledTouch(0.5f);
+			AppTouch.instance.DisabledTouch(0.5f);
 			base.OnTap(target);
 			if (_charaList != null)
 			{
@@ -239,9 +239,9 @@ namespace App.Common.Display.Character
 			// All four exp badges are hidden first, so exactly one ends up visible for the current
 			// exp value.
 			_expMaxGameObject.SetActive(false);
-			_expXXGameObject.gameObject.SetActive(false);
-			_exp0GameObject.gameObject.SetActive(false);
-			_expXXXGameObject.gameObject.SetActive(false);
+			_expXXGameObject.SetActive(false);
+			_exp0GameObject.SetActive(false);
+			_expXXXGameObject.SetActive(false);
 			// Exp 100 is the top case: the max badge shows only at evolution 3, and any other
 			// evolution shows the XXX badge.
 			if (_characterInfo.exp == 100)
@@ -266,9 +266,9 @@ namespace App.Common.Display.Character
 			// ("40_thumbnail_4") and ones 7 ("40_thumbnail_7"). Exp values of 1 to 9 get a tens
 			// digit of 0.
 			int tens = _characterInfo.exp / 10;
-			_expXXGameObject.transform.Find("ExpXX10").transform.gameObject.GetComponent<UISprite>().spriteName = "40_thumbnail_" + tens;
+			_expXXGameObject.transform.Find("ExpXX10").GetComponent<UISprite>().spriteName = "40_thumbnail_" + tens;
 			int ones = _characterInfo.exp % 10;
-			_expXXGameObject.transform.Find("ExpXX1").transform.gameObject.GetComponent<UISprite>().spriteName = "40_thumbnail_" + ones;
+			_expXXGameObject.transform.Find("ExpXX1").GetComponent<UISprite>().spriteName = "40_thumbnail_" + ones;
 		}
 	}
 }

@@ -317,12 +317,12 @@ namespace App.Common.Display.Character
 				// A missing child throws, which is swallowed.
 				if (_rare1 == null)
 				{
-					_rare1 = transform.Find("Rares").transform.Find("rare01").gameObject;
-					_rare2 = transform.Find("Rares").transform.Find("rare02").gameObject;
-					_rare3 = transform.Find("Rares").transform.Find("rare03").gameObject;
-					_rare4 = transform.Find("Rares").transform.Find("rare04").gameObject;
-					_rare5 = transform.Find("Rares").transform.Find("rare05").gameObject;
-					_rare6 = transform.Find("Rares").transform.Find("rare06").gameObject;
+					_rare1 = transform.Find("Rares").Find("rare01").gameObject;
+					_rare2 = transform.Find("Rares").Find("rare02").gameObject;
+					_rare3 = transform.Find("Rares").Find("rare03").gameObject;
+					_rare4 = transform.Find("Rares").Find("rare04").gameObject;
+					_rare5 = transform.Find("Rares").Find("rare05").gameObject;
+					_rare6 = transform.Find("Rares").Find("rare06").gameObject;
 				}
 			}
 			catch (Exception e)

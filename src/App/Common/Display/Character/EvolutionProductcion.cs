@@ -78,9 +78,8 @@ namespace App.Common.Display.Character
 		public static EvolutionProductcion Create(Transform parent = null)
 		{
 			GameObject go = QUALARO_Resourcse.InstantiateObject("Prefabs/Character/EvolutionProduction", parent);
-			EvolutionProductcion ep = go.GetComponent<EvolutionProductcion>();
 
-			return ep;
+			return go.GetComponent<EvolutionProductcion>();
 		}
 
 		private void Awake()
@@ -90,8 +89,8 @@ namespace App.Common.Display.Character
 
 		protected void _InitObjects()
 		{
-			_paramObj.gameObject.SetActive(false);
-			_BtnOkObj.gameObject.SetActive(false);
+			_paramObj.SetActive(false);
+			_BtnOkObj.SetActive(false);
 		}
 
 		/// <summary>
@@ -152,8 +151,7 @@ namespace App.Common.Display.Character
 
 		private void _SetBonus(int characterId)
 		{
-			GameObject go = transform.Find("Camera/PanelParam/BonusLabel").gameObject;
-			UILabel bonusLabel = go.GetComponent<UILabel>();
+			UILabel bonusLabel = transform.Find("Camera/PanelParam/BonusLabel").GetComponent<UILabel>();
 			int grade = AppUtil.GetCharacterGradeFromId(characterId);
 			CharacterBonusMaster bonusMaster = AppData.characterData.GetBonusMasterFromRare(grade);
 			bonusLabel.text = "獲得スコア+" + bonusMaster.bonus + "%";
@@ -217,7 +215,7 @@ namespace App.Common.Display.Character
 			// The new form starts invisible. Update and CharaMove later fade it in through a
 			// TweenAlpha.
 			_charaAnimationObjAfter.SetImageAlpha( 0.0f );
-			_charaAnimationObjAfter.gameObject.transform.localScale = new Vector2(1.3f, 1.3f);
+			_charaAnimationObjAfter.transform.localScale = new Vector2(1.3f, 1.3f);
 
 			_txtSkillName.text = _skillMst.name;
 			_skillDescription.text = _skillMst.description;
@@ -229,7 +227,7 @@ namespace App.Common.Display.Character
 
 			_charaAnimationObjAfter.SetStop(_evoluion);
 
-			_paramObj.gameObject.SetActive(true);
+			_paramObj.SetActive(true);
 
 			// The voice comes one second after the parameter panel appears.
 			yield return new WaitForSeconds(1.0f);
@@ -297,7 +295,7 @@ namespace App.Common.Display.Character
 			// schedules the move only once. The new form is made by the coroutine, after Update.
 			if (_telop.movieClip.currentLabel == CHANGE && _charaAnimationObjAfter != null)
 			{
-				_charaAnimationObjAfter.gameObject.transform.localPosition = new Vector2(0.0f, 40.0f);
+				_charaAnimationObjAfter.transform.localPosition = new Vector2(0.0f, 40.0f);
 				_charaAnimationObjAfter.gameObject.GetComponent<Renderer>().material.color = new Color(1, 1, 1, 0.0f);
 
 				if (!_isMoved)
@@ -403,7 +401,7 @@ namespace App.Common.Display.Character
 		private void DialogMove()
 		{
 			TweenPosition twPosition
-				= _paramObj.gameObject.AddComponent<TweenPosition>();
+				= _paramObj.AddComponent<TweenPosition>();
 			twPosition.duration = 0.3f;
 			twPosition.from = new Vector2(618.0f, -390.0f);
 			twPosition.to = new Vector2(0.0f, -390.0f);
