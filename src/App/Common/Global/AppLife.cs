@@ -26,8 +26,8 @@ namespace App.Common.Global
 		{
 			AppLife instance = QUALARO_SingletonMonoBehaviour<AppLife>.instance;
 
-			QUALARO_SingletonMonoBehaviour<AppLife>.instance._lifeManger = new QUALARO_LifeManager();
-			QUALARO_SingletonMonoBehaviour<AppLife>.instance._lifeMangerBack = new QUALARO_LifeManager();
+			instance._lifeManger = new QUALARO_LifeManager();
+			instance._lifeMangerBack = new QUALARO_LifeManager();
 			// 更新登録
 			QualaroUnity.updateManager.AddUpdater(instance, false, 100);
 		}

@@ -84,9 +84,7 @@ namespace App.Common.Global
 			// 0 never shows it and 100 always does.
 			int randInt = UnityEngine.Random.Range(0, 100);
 			
-			bool isShow = randInt < stageRewardMaster.rewardStartRatio;
-
-			return isShow;
+			return randInt < stageRewardMaster.rewardStartRatio;
 		}
 
 		/**
@@ -107,9 +105,7 @@ namespace App.Common.Global
 			
 			int randInt = UnityEngine.Random.Range (0, 100);
 			
-			bool isShow = randInt < stageRewardMaster.rewardShuffleRatio;
-			
-			return isShow;
+			return randInt < stageRewardMaster.rewardShuffleRatio;
 		}
 
 		/**
@@ -130,9 +126,7 @@ namespace App.Common.Global
 			
 			int randInt = UnityEngine.Random.Range (0, 100);
 			
-			bool isShow = randInt < stageRewardMaster.rewardRetryRatio;
-
-			return isShow;
+			return randInt < stageRewardMaster.rewardRetryRatio;
 		}
 
 		/**
@@ -154,9 +148,7 @@ namespace App.Common.Global
 			int randInt = UnityEngine.Random.Range (0, 100);
 			
 			// The first clear and later clears use separate ratios.
-			bool isShow = randInt < (isFirst ? stageRewardMaster.rewardClearFirstRatio : stageRewardMaster.rewardClearRepeatRatio);
-
-			return isShow;
+			return randInt < (isFirst ? stageRewardMaster.rewardClearFirstRatio : stageRewardMaster.rewardClearRepeatRatio);
 		}	
 
 		/**
@@ -173,9 +165,7 @@ namespace App.Common.Global
 			
 			int randInt = UnityEngine.Random.Range (0, 100);
 			
-			bool isShow = randInt < master.rewardRatio;
- 
-			return isShow;
+			return randInt < master.rewardRatio;
 		}
 
 		/**
@@ -341,7 +331,7 @@ namespace App.Common.Global
 			
 			// Runs right after Show and reads master without a null check, so master must not be
 			// null here.
-			_showingDialog.SetRewardData((int)master.rewardItem, master.rewardItemNum);
+			_showingDialog.SetRewardData(master.rewardItem, master.rewardItemNum);
 		}
 		
 		/**

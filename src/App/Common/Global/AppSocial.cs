@@ -67,7 +67,7 @@ namespace App.Common.Global
 				}
 				
 				// メッセージ置き換え
-				message = message.Replace( "$episodeNum", episodeNum.ToString() );
+				message = message.Replace( "$episodeNum", episodeNum );
 				message = message.Replace( "$episodeName", episodeName );
 			}
 			

@@ -49,8 +49,7 @@ namespace App.Common.Utils
 				LoadCharacterIdList ();
 			}
 			// Linear search; fine for small lists, cost grows with every recorded id.
-			bool result = _shownCharacterList.Exists ( n => n == characterId );
-			return result;
+			return _shownCharacterList.Exists ( n => n == characterId );
 		}
 
 		/// <summary>
