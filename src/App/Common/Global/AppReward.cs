@@ -67,15 +67,15 @@ namespace App.Common.Global
 		 */
 		public static bool ShouldShowPuzzleStartReward( int seasonId, int episodeId, int stageid )
 		{
-			var stageRewardMasters = AppData.mapData.GetEpisodeStageRewardMastersFromId (seasonId, episodeId, stageid);
+			var stageRewardMaster = AppData.mapData.GetEpisodeStageRewardMastersFromId (seasonId, episodeId, stageid);
 			
-			if (stageRewardMasters == null) {
+			if (stageRewardMaster == null) {
 				return false;
 			}
 			
 			// Sets the claim type before the random roll, so the argument changes even when the ad
 			// is not shown.
-			_arg.type = 1;
+			_arg.type = (int)MtRewardType.PUZZLE_START;
 			_arg.seasonId = seasonId;
 			_arg.episodeId = episodeId;
 			_arg.stageId = stageid;
@@ -84,9 +84,7 @@ namespace App.Common.Global
 			// 0 never shows it and 100 always does.
 			int randInt = UnityEngine.Random.Range(0, 100);
 			
-			bool isShow = randInt < stageRewardMasters.rewardStartRatio;
-
-			return isShow;
+			return randInt < stageRewardMaster.rewardStartRatio;
 		}
 
 		/**
@@ -94,22 +92,20 @@ namespace App.Common.Global
 		 */
 		public static bool ShouldShowPuzzleShuffleReward( int seasonId, int episodeId, int stageid )
 		{
-			var stageRewardMasters = AppData.mapData.GetEpisodeStageRewardMastersFromId (seasonId, episodeId, stageid);
+			var stageRewardMaster = AppData.mapData.GetEpisodeStageRewardMastersFromId (seasonId, episodeId, stageid);
 			
-			if (stageRewardMasters == null) {
+			if (stageRewardMaster == null) {
 				return false;
 			}			
 
-			_arg.type = 2;
+			_arg.type = (int)MtRewardType.PUZZLE_SHUFFLE;
 			_arg.seasonId = seasonId;
 			_arg.episodeId = episodeId;
 			_arg.stageId = stageid;
 			
 			int randInt = UnityEngine.Random.Range (0, 100);
 			
-			bool isShow = randInt < stageRewardMasters.rewardShuffleRatio;
-			
-			return isShow;
+			return randInt < stageRewardMaster.rewardShuffleRatio;
 		}
 
 		/**
@@ -117,22 +113,20 @@ namespace App.Common.Global
 		 */
 		public static bool ShouldShowPuzzleRetryReward( int seasonId, int episodeId, int stageid )
 		{
-			var stageRewardMasters = AppData.mapData.GetEpisodeStageRewardMastersFromId (seasonId, episodeId, stageid);
+			var stageRewardMaster = AppData.mapData.GetEpisodeStageRewardMastersFromId (seasonId, episodeId, stageid);
 			
-			if (stageRewardMasters == null) {
+			if (stageRewardMaster == null) {
 				return false;
 			}		
 			
-			_arg.type = 3;
+			_arg.type = (int)MtRewardType.PUZZLE_RETRY;
 			_arg.seasonId = seasonId;
 			_arg.episodeId = episodeId;
 			_arg.stageId = stageid;
 			
 			int randInt = UnityEngine.Random.Range (0, 100);
 			
-			bool isShow = randInt < stageRewardMasters.rewardRetryRatio;
-
-			return isShow;
+			return randInt < stageRewardMaster.rewardRetryRatio;
 		}
 
 		/**
@@ -140,13 +134,13 @@ namespace App.Common.Global
 		 */
 		public static bool ShouldShowPuzzleResultReward( int seasonId, int episodeId, int stageid, bool isFirst )
 		{
-			var stageRewardMasters = AppData.mapData.GetEpisodeStageRewardMastersFromId (seasonId, episodeId, stageid);
+			var stageRewardMaster = AppData.mapData.GetEpisodeStageRewardMastersFromId (seasonId, episodeId, stageid);
 			
-			if (stageRewardMasters == null) {
+			if (stageRewardMaster == null) {
 				return false;
 			}		
 			
-			_arg.type = 4;
+			_arg.type = (int)MtRewardType.PUZZLE_RESULT;
 			_arg.seasonId = seasonId;
 			_arg.episodeId = episodeId;
 			_arg.stageId = stageid;
@@ -154,9 +148,7 @@ namespace App.Common.Global
 			int randInt = UnityEngine.Random.Range (0, 100);
 			
 			// The first clear and later clears use separate ratios.
-			bool isShow = randInt < (isFirst ? stageRewardMasters.rewardClearFirstRatio : stageRewardMasters.rewardClearRepeatRatio);
-
-			return isShow;
+			return randInt < (isFirst ? stageRewardMaster.rewardClearFirstRatio : stageRewardMaster.rewardClearRepeatRatio);
 		}	
 
 		/**
@@ -168,14 +160,12 @@ namespace App.Common.Global
 				return false;
 			}
 
-			_arg.type = 5;
+			_arg.type = (int)MtRewardType.LOGIN_BONUS;
 			_arg.loginbonusId = master.loginBonusId;
 			
 			int randInt = UnityEngine.Random.Range (0, 100);
 			
-			bool isShow = randInt < master.rewardRatio;
- 
-			return isShow;
+			return randInt < master.rewardRatio;
 		}
 
 		/**
@@ -341,7 +331,7 @@ namespace App.Common.Global
 			
 			// Runs right after Show and reads master without a null check, so master must not be
 			// null here.
-			_showingDialog.SetRewardData((int)master.rewardItem, master.rewardItemNum);
+			_showingDialog.SetRewardData(master.rewardItem, master.rewardItemNum);
 		}
 		
 		/**
@@ -439,10 +429,10 @@ namespace App.Common.Global
 			
 			// 動画再生をプラグインに登録
 			PluginManager.PlayReward( master.unitId, delegate(System.EventArgs args){
-				AdsEventArgs ars = args as AdsEventArgs;
+				AdsEventArgs adsArgs = args as AdsEventArgs;
 				
 				// 再生成功
-				if( ars.result == 0 )
+				if( adsArgs.result == 0 )
 				{
 					// The reward is claimed only after the plugin reports result 0; a server
 					// failure still shows the error dialog.
