@@ -904,7 +904,7 @@ namespace App.Puzzle.Main
 			if (type.Equals("step"))
 			{
 				// Hint circles are drawn 110 units below the piece position.
-				Vector3 vector = new Vector3(0f, -110f, 0f);
+				Vector3 hintOffset = new Vector3(0f, -110f, 0f);
 				int currentSequenceNum = TutorialManager.currentSequenceNum;
 				if (TutorialManager.IsExecuting(TutorialManager.Sequence.STAGE01))
 				{
@@ -912,149 +912,149 @@ namespace App.Puzzle.Main
 					{
 						// From step 3, every piece is untappable.
 						PuzzlePiece[] pieces = fieldPresenter.pieces;
-						for (int k = 0; k < pieces.GetLength(0); k++)
+						for (int i = 0; i < pieces.GetLength(0); i++)
 						{
-							pieces[k].GetComponent<BoxCollider2D>().enabled = false;
+							pieces[i].GetComponent<BoxCollider2D>().enabled = false;
 						}
 						uiBaria.SetUI(true);
 					}
 					else if (currentSequenceNum == 4)
 					{
-						PuzzlePiece pieceByPosition = fieldPresenter.GetPieceByPosition(3, 3);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition.transform.localPosition + vector, 0, 0.7f);
-						pieceByPosition = fieldPresenter.GetPieceByPosition(3, 4);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition.transform.localPosition + vector, 1, 0.7f);
-						pieceByPosition = fieldPresenter.GetPieceByPosition(3, 6);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition.transform.localPosition + vector, 2, 0.7f);
-						PuzzlePiece[] pieces2 = fieldPresenter.pieces;
-						for (int l = 0; l < pieces2.GetLength(0); l++)
+						PuzzlePiece piece = fieldPresenter.GetPieceByPosition(3, 3);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 0, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(3, 4);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 1, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(3, 6);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 2, 0.7f);
+						PuzzlePiece[] pieces = fieldPresenter.pieces;
+						for (int i = 0; i < pieces.GetLength(0); i++)
 						{
 							// Step numbers and board cells match the fixed tutorial board. Only
 							// the pieces of the expected move keep a collider, so any other tap is
 							// ignored. Here only (3,5) and (3,6) can be touched.
-							pieces2[l].GetComponent<BoxCollider2D>().enabled = (pieces2[l].row == 3 && pieces2[l].column == 5) || (pieces2[l].row == 3 && pieces2[l].column == 6);
+							pieces[i].GetComponent<BoxCollider2D>().enabled = (pieces[i].row == 3 && pieces[i].column == 5) || (pieces[i].row == 3 && pieces[i].column == 6);
 						}
 					}
 					else if (currentSequenceNum == 5)
 					{
-						PuzzlePiece pieceByPosition2 = fieldPresenter.GetPieceByPosition(3, 2);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition2.transform.localPosition + vector, 0, 0.7f);
-						pieceByPosition2 = fieldPresenter.GetPieceByPosition(4, 3);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition2.transform.localPosition + vector, 1, 0.7f);
-						pieceByPosition2 = fieldPresenter.GetPieceByPosition(3, 4);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition2.transform.localPosition + vector, 2, 0.7f);
-						pieceByPosition2 = fieldPresenter.GetPieceByPosition(3, 5);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition2.transform.localPosition + vector, 3, 0.7f);
-						PuzzlePiece[] pieces3 = fieldPresenter.pieces;
-						for (int m = 0; m < pieces3.GetLength(0); m++)
+						PuzzlePiece piece = fieldPresenter.GetPieceByPosition(3, 2);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 0, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(4, 3);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 1, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(3, 4);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 2, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(3, 5);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 3, 0.7f);
+						PuzzlePiece[] pieces = fieldPresenter.pieces;
+						for (int i = 0; i < pieces.GetLength(0); i++)
 						{
-							pieces3[m].GetComponent<BoxCollider2D>().enabled = (pieces3[m].row == 3 && pieces3[m].column == 3) || (pieces3[m].row == 4 && pieces3[m].column == 3);
+							pieces[i].GetComponent<BoxCollider2D>().enabled = (pieces[i].row == 3 && pieces[i].column == 3) || (pieces[i].row == 4 && pieces[i].column == 3);
 						}
 					}
 					else if (currentSequenceNum == 6)
 					{
-						PuzzlePiece pieceByPosition3 = fieldPresenter.GetPieceByPosition(3, 3);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition3.transform.localPosition + vector, 0, 0.7f);
-						pieceByPosition3 = fieldPresenter.GetPieceByPosition(2, 4);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition3.transform.localPosition + vector, 1, 0.7f);
-						pieceByPosition3 = fieldPresenter.GetPieceByPosition(2, 5);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition3.transform.localPosition + vector, 2, 0.7f);
-						PuzzlePiece[] pieces4 = fieldPresenter.pieces;
-						for (int n = 0; n < pieces4.GetLength(0); n++)
+						PuzzlePiece piece = fieldPresenter.GetPieceByPosition(3, 3);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 0, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(2, 4);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 1, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(2, 5);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 2, 0.7f);
+						PuzzlePiece[] pieces = fieldPresenter.pieces;
+						for (int i = 0; i < pieces.GetLength(0); i++)
 						{
-							pieces4[n].GetComponent<BoxCollider2D>().enabled = (pieces4[n].row == 3 && pieces4[n].column == 3) || (pieces4[n].row == 2 && pieces4[n].column == 3);
+							pieces[i].GetComponent<BoxCollider2D>().enabled = (pieces[i].row == 3 && pieces[i].column == 3) || (pieces[i].row == 2 && pieces[i].column == 3);
 						}
 					}
 					else if (currentSequenceNum == 7)
 					{
-						PuzzlePiece pieceByPosition4 = fieldPresenter.GetPieceByPosition(3, 3);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition4.transform.localPosition + vector, 0, 0.7f);
-						pieceByPosition4 = fieldPresenter.GetPieceByPosition(1, 4);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition4.transform.localPosition + vector, 1, 0.7f);
-						pieceByPosition4 = fieldPresenter.GetPieceByPosition(2, 4);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition4.transform.localPosition + vector, 2, 0.7f);
-						pieceByPosition4 = fieldPresenter.GetPieceByPosition(3, 5);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition4.transform.localPosition + vector, 3, 0.7f);
-						pieceByPosition4 = fieldPresenter.GetPieceByPosition(3, 6);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition4.transform.localPosition + vector, 4, 0.7f);
-						PuzzlePiece[] pieces5 = fieldPresenter.pieces;
-						for (int num = 0; num < pieces5.GetLength(0); num++)
+						PuzzlePiece piece = fieldPresenter.GetPieceByPosition(3, 3);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 0, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(1, 4);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 1, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(2, 4);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 2, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(3, 5);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 3, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(3, 6);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 4, 0.7f);
+						PuzzlePiece[] pieces = fieldPresenter.pieces;
+						for (int i = 0; i < pieces.GetLength(0); i++)
 						{
-							pieces5[num].GetComponent<BoxCollider2D>().enabled = (pieces5[num].row == 3 && pieces5[num].column == 3) || (pieces5[num].row == 3 && pieces5[num].column == 4);
+							pieces[i].GetComponent<BoxCollider2D>().enabled = (pieces[i].row == 3 && pieces[i].column == 3) || (pieces[i].row == 3 && pieces[i].column == 4);
 						}
 					}
 					else if (currentSequenceNum == 8)
 					{
-						PuzzlePiece pieceByPosition5 = fieldPresenter.GetPieceByPosition(3, 4);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition5.transform.localPosition + vector, 0, 0.7f);
-						pieceByPosition5 = fieldPresenter.GetPieceByPosition(3, 5);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition5.transform.localPosition + vector, 1, 0.7f);
-						pieceByPosition5 = fieldPresenter.GetPieceByPosition(4, 6);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition5.transform.localPosition + vector, 2, 0.7f);
-						PuzzlePiece[] pieces6 = fieldPresenter.pieces;
-						for (int num2 = 0; num2 < pieces6.GetLength(0); num2++)
+						PuzzlePiece piece = fieldPresenter.GetPieceByPosition(3, 4);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 0, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(3, 5);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 1, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(4, 6);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 2, 0.7f);
+						PuzzlePiece[] pieces = fieldPresenter.pieces;
+						for (int i = 0; i < pieces.GetLength(0); i++)
 						{
-							pieces6[num2].GetComponent<BoxCollider2D>().enabled = (pieces6[num2].row == 3 && pieces6[num2].column == 6) || (pieces6[num2].row == 4 && pieces6[num2].column == 6);
+							pieces[i].GetComponent<BoxCollider2D>().enabled = (pieces[i].row == 3 && pieces[i].column == 6) || (pieces[i].row == 4 && pieces[i].column == 6);
 						}
 					}
 					else if (currentSequenceNum == 9)
 					{
-						PuzzlePiece pieceByPosition6 = fieldPresenter.GetPieceByPosition(2, 2);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition6.transform.localPosition + vector, 0, 0.7f);
-						pieceByPosition6 = fieldPresenter.GetPieceByPosition(2, 3);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition6.transform.localPosition + vector, 1, 0.7f);
-						pieceByPosition6 = fieldPresenter.GetPieceByPosition(1, 4);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition6.transform.localPosition + vector, 2, 0.7f);
-						pieceByPosition6 = fieldPresenter.GetPieceByPosition(2, 5);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition6.transform.localPosition + vector, 3, 0.7f);
-						pieceByPosition6 = fieldPresenter.GetPieceByPosition(2, 6);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition6.transform.localPosition + vector, 4, 0.7f);
-						PuzzlePiece[] pieces7 = fieldPresenter.pieces;
-						for (int num3 = 0; num3 < pieces7.GetLength(0); num3++)
+						PuzzlePiece piece = fieldPresenter.GetPieceByPosition(2, 2);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 0, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(2, 3);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 1, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(1, 4);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 2, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(2, 5);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 3, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(2, 6);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 4, 0.7f);
+						PuzzlePiece[] pieces = fieldPresenter.pieces;
+						for (int i = 0; i < pieces.GetLength(0); i++)
 						{
-							pieces7[num3].GetComponent<BoxCollider2D>().enabled = (pieces7[num3].row == 2 && pieces7[num3].column == 4) || (pieces7[num3].row == 1 && pieces7[num3].column == 4);
+							pieces[i].GetComponent<BoxCollider2D>().enabled = (pieces[i].row == 2 && pieces[i].column == 4) || (pieces[i].row == 1 && pieces[i].column == 4);
 						}
 					}
 					else if (currentSequenceNum == 10)
 					{
-						PuzzlePiece pieceByPosition7 = fieldPresenter.GetPieceByPosition(2, 4);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition7.transform.localPosition + vector, 0, 0.7f);
-						pieceByPosition7 = fieldPresenter.GetPieceByPosition(3, 4);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition7.transform.localPosition + vector, 1, 0.7f);
-						PuzzlePiece[] pieces8 = fieldPresenter.pieces;
-						for (int num4 = 0; num4 < pieces8.GetLength(0); num4++)
+						PuzzlePiece piece = fieldPresenter.GetPieceByPosition(2, 4);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 0, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(3, 4);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 1, 0.7f);
+						PuzzlePiece[] pieces = fieldPresenter.pieces;
+						for (int i = 0; i < pieces.GetLength(0); i++)
 						{
-							pieces8[num4].GetComponent<BoxCollider2D>().enabled = (pieces8[num4].row == 2 && pieces8[num4].column == 4) || (pieces8[num4].row == 3 && pieces8[num4].column == 4);
+							pieces[i].GetComponent<BoxCollider2D>().enabled = (pieces[i].row == 2 && pieces[i].column == 4) || (pieces[i].row == 3 && pieces[i].column == 4);
 						}
 					}
 					else if (currentSequenceNum == 12)
 					{
-						PuzzlePiece pieceByPosition8 = fieldPresenter.GetPieceByPosition(2, 4);
-						pieceByPosition8.handler.SetSpecialType(PuzzlePieceSpecialType.EMISSION, -1, true, -1);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition8.transform.localPosition + vector, 0, 0.7f);
-						pieceByPosition8 = fieldPresenter.GetPieceByPosition(3, 4);
-						pieceByPosition8.handler.SetSpecialType(PuzzlePieceSpecialType.EMISSION, -1, true, -1);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition8.transform.localPosition + vector, 1, 0.7f);
-						PuzzlePiece[] pieces9 = fieldPresenter.pieces;
-						for (int num5 = 0; num5 < pieces9.GetLength(0); num5++)
+						PuzzlePiece piece = fieldPresenter.GetPieceByPosition(2, 4);
+						piece.handler.SetSpecialType(PuzzlePieceSpecialType.EMISSION, -1, true, -1);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 0, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(3, 4);
+						piece.handler.SetSpecialType(PuzzlePieceSpecialType.EMISSION, -1, true, -1);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 1, 0.7f);
+						PuzzlePiece[] pieces = fieldPresenter.pieces;
+						for (int i = 0; i < pieces.GetLength(0); i++)
 						{
-							pieces9[num5].GetComponent<BoxCollider2D>().enabled = (pieces9[num5].row == 2 && pieces9[num5].column == 4) || (pieces9[num5].row == 3 && pieces9[num5].column == 4);
+							pieces[i].GetComponent<BoxCollider2D>().enabled = (pieces[i].row == 2 && pieces[i].column == 4) || (pieces[i].row == 3 && pieces[i].column == 4);
 						}
 					}
 					else if (currentSequenceNum == 14)
 					{
-						PuzzlePiece pieceByPosition9 = fieldPresenter.GetPieceByPosition(3, 4);
-						pieceByPosition9.handler.SetSpecialType(PuzzlePieceSpecialType.ROULETTE, -1, true, -1);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition9.transform.localPosition + vector, 0, 0.7f);
-						PuzzlePiece[] pieces10 = fieldPresenter.pieces;
-						for (int num6 = 0; num6 < pieces10.GetLength(0); num6++)
+						PuzzlePiece piece = fieldPresenter.GetPieceByPosition(3, 4);
+						piece.handler.SetSpecialType(PuzzlePieceSpecialType.ROULETTE, -1, true, -1);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 0, 0.7f);
+						PuzzlePiece[] pieces = fieldPresenter.pieces;
+						for (int i = 0; i < pieces.GetLength(0); i++)
 						{
-							pieces10[num6].GetComponent<BoxCollider2D>().enabled = (pieces10[num6].row == 3 && pieces10[num6].column == 4);
+							pieces[i].GetComponent<BoxCollider2D>().enabled = (pieces[i].row == 3 && pieces[i].column == 4);
 						}
 					}
 					else if (currentSequenceNum == 15)
 					{
-						PuzzlePiece pieceByPosition10 = fieldPresenter.GetPieceByPosition(3, 4);
+						PuzzlePiece piece = fieldPresenter.GetPieceByPosition(3, 4);
 						TutorialManager.ShowHint(TutorialHintType.ELLIPSE, new Vector2(-90f, 254f), 0, 1f);
 					}
 					else if (currentSequenceNum == 16)
@@ -1070,25 +1070,25 @@ namespace App.Puzzle.Main
 					if (currentSequenceNum == 5)
 					{
 						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, new Vector2(-59f, 354f), 0, 1f);
-						PuzzlePiece[] pieces11 = fieldPresenter.pieces;
-						for (int num7 = 0; num7 < pieces11.GetLength(0); num7++)
+						PuzzlePiece[] pieces = fieldPresenter.pieces;
+						for (int i = 0; i < pieces.GetLength(0); i++)
 						{
-							pieces11[num7].GetComponent<BoxCollider2D>().enabled = false;
+							pieces[i].GetComponent<BoxCollider2D>().enabled = false;
 						}
 					}
 					else if (currentSequenceNum == 7)
 					{
 						TutorialManager.HideHintAll();
-						PuzzlePiece pieceByPosition11 = fieldPresenter.GetPieceByPosition(1, 4);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition11.transform.localPosition + vector, 0, 0.7f);
-						pieceByPosition11 = fieldPresenter.GetPieceByPosition(2, 3);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition11.transform.localPosition + vector, 1, 0.7f);
-						pieceByPosition11 = fieldPresenter.GetPieceByPosition(2, 5);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition11.transform.localPosition + vector, 2, 0.7f);
-						PuzzlePiece[] pieces12 = fieldPresenter.pieces;
-						for (int num8 = 0; num8 < pieces12.GetLength(0); num8++)
+						PuzzlePiece piece = fieldPresenter.GetPieceByPosition(1, 4);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 0, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(2, 3);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 1, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(2, 5);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 2, 0.7f);
+						PuzzlePiece[] pieces = fieldPresenter.pieces;
+						for (int i = 0; i < pieces.GetLength(0); i++)
 						{
-							pieces12[num8].GetComponent<BoxCollider2D>().enabled = (pieces12[num8].row == 1 && pieces12[num8].column == 4) || (pieces12[num8].row == 2 && pieces12[num8].column == 4);
+							pieces[i].GetComponent<BoxCollider2D>().enabled = (pieces[i].row == 1 && pieces[i].column == 4) || (pieces[i].row == 2 && pieces[i].column == 4);
 						}
 					}
 					else if (currentSequenceNum == 9)
@@ -1097,10 +1097,10 @@ namespace App.Puzzle.Main
 						// shown.
 						AddSkillValue(999, 0);
 						achivementPresenter.UpdateSkillDisplay();
-						PuzzlePiece[] pieces13 = fieldPresenter.pieces;
-						for (int num9 = 0; num9 < pieces13.GetLength(0); num9++)
+						PuzzlePiece[] pieces = fieldPresenter.pieces;
+						for (int i = 0; i < pieces.GetLength(0); i++)
 						{
-							pieces13[num9].GetComponent<BoxCollider2D>().enabled = false;
+							pieces[i].GetComponent<BoxCollider2D>().enabled = false;
 						}
 					}
 					else if (currentSequenceNum == 12)
@@ -1119,27 +1119,27 @@ namespace App.Puzzle.Main
 					uiBaria.SetBottom(true);
 					if (currentSequenceNum == 3)
 					{
-						PuzzleSquare squareByPosition = fieldPresenter.GetSquareByPosition(3, 4, false);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, new Vector2(squareByPosition.x + vector.x, squareByPosition.y + vector.y), 0, 0.7f);
-						PuzzlePiece[] pieces14 = fieldPresenter.pieces;
-						for (int num10 = 0; num10 < pieces14.GetLength(0); num10++)
+						PuzzleSquare square = fieldPresenter.GetSquareByPosition(3, 4, false);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, new Vector2(square.x + hintOffset.x, square.y + hintOffset.y), 0, 0.7f);
+						PuzzlePiece[] pieces = fieldPresenter.pieces;
+						for (int i = 0; i < pieces.GetLength(0); i++)
 						{
-							pieces14[num10].GetComponent<BoxCollider2D>().enabled = false;
+							pieces[i].GetComponent<BoxCollider2D>().enabled = false;
 						}
 					}
 					else if (currentSequenceNum == 4)
 					{
 						TutorialManager.HideHintAll();
-						PuzzlePiece pieceByPosition12 = fieldPresenter.GetPieceByPosition(1, 4);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition12.transform.localPosition + vector, 0, 0.7f);
-						pieceByPosition12 = fieldPresenter.GetPieceByPosition(2, 3);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition12.transform.localPosition + vector, 1, 0.7f);
-						pieceByPosition12 = fieldPresenter.GetPieceByPosition(2, 5);
-						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, pieceByPosition12.transform.localPosition + vector, 2, 0.7f);
-						PuzzlePiece[] pieces15 = fieldPresenter.pieces;
-						for (int num11 = 0; num11 < pieces15.GetLength(0); num11++)
+						PuzzlePiece piece = fieldPresenter.GetPieceByPosition(1, 4);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 0, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(2, 3);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 1, 0.7f);
+						piece = fieldPresenter.GetPieceByPosition(2, 5);
+						TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, piece.transform.localPosition + hintOffset, 2, 0.7f);
+						PuzzlePiece[] pieces = fieldPresenter.pieces;
+						for (int i = 0; i < pieces.GetLength(0); i++)
 						{
-							pieces15[num11].GetComponent<BoxCollider2D>().enabled = (pieces15[num11].row == 1 && pieces15[num11].column == 4) || (pieces15[num11].row == 2 && pieces15[num11].column == 4);
+							pieces[i].GetComponent<BoxCollider2D>().enabled = (pieces[i].row == 1 && pieces[i].column == 4) || (pieces[i].row == 2 && pieces[i].column == 4);
 						}
 					}
 					else if (currentSequenceNum == 6)
@@ -1150,7 +1150,7 @@ namespace App.Puzzle.Main
 				}
 				else if (TutorialManager.IsExecuting(TutorialManager.Sequence.PUZZLE_TARGET_ITEM3))
 				{
-					TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, _tutorialHintPosition + vector, 0, 1f);
+					TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, _tutorialHintPosition + hintOffset, 0, 1f);
 					if (currentSequenceNum == 6)
 					{
 						TutorialManager.HideHintAll();
@@ -1163,7 +1163,7 @@ namespace App.Puzzle.Main
 				}
 				else if ((TutorialManager.IsExecuting(TutorialManager.Sequence.PUZZLE_TRAP_WRAPPED) || TutorialManager.IsExecuting(TutorialManager.Sequence.PUZZLE_TRAP_EROSION) || TutorialManager.IsExecuting(TutorialManager.Sequence.PUZZLE_TRAP_MULTI_S) || TutorialManager.IsExecuting(TutorialManager.Sequence.PUZZLE_TRAP_COVER) || TutorialManager.IsExecuting(TutorialManager.Sequence.PUZZLE_EXTEND) || TutorialManager.IsExecuting(TutorialManager.Sequence.PUZZLE_TARGET_ITEM1) || TutorialManager.IsExecuting(TutorialManager.Sequence.PUZZLE_TARGET_ITEM2)) && TutorialManager.currentSequenceNum == 0)
 				{
-					TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, _tutorialHintPosition + vector, 0, 1f);
+					TutorialManager.ShowHint(TutorialHintType.CIRCLE_S, _tutorialHintPosition + hintOffset, 0, 1f);
 				}
 			}
 			else if (type.Equals("end"))
