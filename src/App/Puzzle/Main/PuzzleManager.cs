@@ -484,19 +484,19 @@ namespace App.Puzzle.Main
 
 		public T RegisterPresenter<T>(int priority = -1) where T : PuzzlePresenter, new()
 		{
-			T val = new T();
-			val.RegisterManagerAndRecieveEvents(this);
+			T presenter = new T();
+			presenter.RegisterManagerAndRecieveEvents(this);
 			// priority is an insert index. List order drives Setup and OnUpdate and decides which
 			// instance GetPresentor returns. An index larger than the list count throws.
 			if (priority != -1)
 			{
-				_presentors.Insert(priority, val);
+				_presentors.Insert(priority, presenter);
 			}
 			else
 			{
-				_presentors.Add(val);
+				_presentors.Add(presenter);
 			}
-			return val;
+			return presenter;
 		}
 
 		public T GetPresentor<T>() where T : PuzzlePresenter
@@ -716,9 +716,9 @@ namespace App.Puzzle.Main
 							// USE_START_REWARD_ITEM reads it.
 							_showItemLoop = 0;
 							List<RewardRecieveItem> rewardRecieveItems = AppData.otherData.GetRewardRecieveItems();
-							API.ResponseCallback callback = delegate(API.Result result2, QUALARO_NetConnection nc)
+							API.ResponseCallback callback = delegate(API.Result useResult, QUALARO_NetConnection nc)
 							{
-								if (result2.Equals(API.Result.SUCCESS))
+								if (useResult.Equals(API.Result.SUCCESS))
 								{
 									// Only the first received reward item is used and shown.
 									_puzzleData.useRewardItemIds = new int[1] { rewardRecieveItems[0].itemId };
@@ -1273,12 +1273,12 @@ namespace App.Puzzle.Main
 			{
 			case 105:
 			{
-				GameObject gameObject2 = GameObject.Find("SkillSupport");
-				if (gameObject2 == null)
+				GameObject skillSupportObject = GameObject.Find("SkillSupport");
+				if (skillSupportObject == null)
 				{
 					return;
 				}
-				PuzzleSkillSupport skillSupport = gameObject2.GetComponent<PuzzleSkillSupport>();
+				PuzzleSkillSupport skillSupport = skillSupportObject.GetComponent<PuzzleSkillSupport>();
 				if (skillSupport == null)
 				{
 					return;
@@ -1325,13 +1325,13 @@ namespace App.Puzzle.Main
 			{
 				return;
 			}
-			bool flag = false;
+			bool anyActing = false;
 			foreach (PuzzlePresenter presentor in _presentors)
 			{
 				presentor.OnUpdate(delta);
-				flag |= presentor.isActing;
+				anyActing |= presentor.isActing;
 			}
-			if (!flag && !pause && fieldPresenter.isVoicePlay)
+			if (!anyActing && !pause && fieldPresenter.isVoicePlay)
 			{
 				if (isModePlaying)
 				{
@@ -1400,10 +1400,10 @@ namespace App.Puzzle.Main
 
 		public bool ShowComboTelop()
 		{
-			int num = _scoreCalcrator.nowCombo;
+			int combo = _scoreCalcrator.nowCombo;
 			// Combos of 0 to 2 show nothing. From 3 upward the telop shows with the UI bars
 			// blocked.
-			if (num <= 2)
+			if (combo <= 2)
 			{
 				fieldPresenter.ClearHint();
 				return false;
@@ -1411,7 +1411,7 @@ namespace App.Puzzle.Main
 			// Balanced by the false in the completion callback.
 			pause = true;
 			uiBaria.SetAll(true);
-			effectPresenter.ShowComboTelop(num, delegate
+			effectPresenter.ShowComboTelop(combo, delegate
 			{
 				pause = false;
 				uiBaria.SetAll(false);
@@ -1605,8 +1605,8 @@ namespace App.Puzzle.Main
 						{
 							if (type2.Equals("closed"))
 							{
-								QUALARO_Dialog qualaRo_Dialog = window2 as QUALARO_Dialog;
-								if (qualaRo_Dialog.isLastTapOk)
+								QUALARO_Dialog dialog = window2 as QUALARO_Dialog;
+								if (dialog.isLastTapOk)
 								{
 									QualaroUnity.GetRunningScene<PuzzleScene>().ReturnMap();
 								}
@@ -1642,14 +1642,14 @@ namespace App.Puzzle.Main
 			{
 				if (type2.Equals("closed"))
 				{
-					QUALARO_Dialog qualaRo_Dialog = window2 as QUALARO_Dialog;
-					if (qualaRo_Dialog == null)
+					QUALARO_Dialog dialog = window2 as QUALARO_Dialog;
+					if (dialog == null)
 					{
 						return;
 					}
 					// When continue-item counts are held locally, they are sent to the server
 					// before the retry.
-					if (qualaRo_Dialog.isLastTapOk)
+					if (dialog.isLastTapOk)
 					{
 						ItemContinueInfo continueItemInfoData = AppData.itemData.continueItemInfoData;
 						if (continueItemInfoData != null)
@@ -1712,17 +1712,17 @@ namespace App.Puzzle.Main
 			// During the end sequence only zero or negative values are applied.
 			if (!isModeEnd || value <= 0)
 			{
-				bool flag = _skillManager.canExecuteMain;
-				bool flag2 = _skillManager.canExecuteSub;
+				bool couldExecuteMain = _skillManager.canExecuteMain;
+				bool couldExecuteSub = _skillManager.canExecuteSub;
 				_skillManager.AddSkillValue(value, target);
 				if (value > 0)
 				{
 					// The tap effect shows only when a skill becomes executable through this call.
-					if (!flag && _skillManager.canExecuteMain && _skillManager.CanExecute(0, false))
+					if (!couldExecuteMain && _skillManager.canExecuteMain && _skillManager.CanExecute(0, false))
 					{
 						effectPresenter.ShowSkillTap(0);
 					}
-					if (!flag2 && skillManager.canExecuteSub && _skillManager.CanExecute(1, false))
+					if (!couldExecuteSub && skillManager.canExecuteSub && _skillManager.CanExecute(1, false))
 					{
 						effectPresenter.ShowSkillTap(1);
 					}
@@ -1920,47 +1920,47 @@ namespace App.Puzzle.Main
 			{
 				return 0;
 			}
-			int num = 0;
+			int code = 0;
 			PuzzlePiece myPiece = square.myPiece;
 			if (myPiece != null && myPiece.isEnable)
 			{
 				// Precedence: the plain type is the default, 7001-7003 replace it, and the special
 				// flags 1001-1004 replace both.
-				num = myPiece.type;
+				code = myPiece.type;
 				if (myPiece.isPieceItem)
 				{
-					num = 7001;
+					code = 7001;
 				}
 				else if (myPiece.isPieceSkill)
 				{
-					num = 7002;
+					code = 7002;
 				}
 				else if (myPiece.isPieceAddTurn)
 				{
-					num = 7003;
+					code = 7003;
 				}
 				PuzzlePieceHandlerNormal puzzlePieceHandlerNormal = myPiece.handler as PuzzlePieceHandlerNormal;
 				if (puzzlePieceHandlerNormal != null)
 				{
 					if (puzzlePieceHandlerNormal.isSpecialFlash)
 					{
-						num = 1001;
+						code = 1001;
 					}
 					else if (puzzlePieceHandlerNormal.isSpecialSun)
 					{
-						num = 1002;
+						code = 1002;
 					}
 					else if (puzzlePieceHandlerNormal.isSpecialRoulette)
 					{
-						num = 1003;
+						code = 1003;
 					}
 					else if (puzzlePieceHandlerNormal.isSpecialRainbow)
 					{
-						num = 1004;
+						code = 1004;
 					}
 				}
 			}
-			return num;
+			return code;
 		}
 
 		public bool checkPieceByItem(int itemId, PuzzleSquare square)
@@ -2088,12 +2088,12 @@ namespace App.Puzzle.Main
 					if (_selectedItemId == 105 || _selectedItemId == 206 || _selectedItemId == 301)
 					{
 						ItemMaster masterById = AppData.itemData.GetMasterById(_selectedItemId);
-						GameObject gameObject = GameObject.Find("SkillSupport");
-						if (gameObject == null)
+						GameObject skillSupportObject = GameObject.Find("SkillSupport");
+						if (skillSupportObject == null)
 						{
 							return;
 						}
-						PuzzleSkillSupport skillSupport = gameObject.GetComponent<PuzzleSkillSupport>();
+						PuzzleSkillSupport skillSupport = skillSupportObject.GetComponent<PuzzleSkillSupport>();
 						if (skillSupport == null)
 						{
 							return;
@@ -2159,7 +2159,7 @@ namespace App.Puzzle.Main
 
 		private void _UseItemLocal(Action callBack = null)
 		{
-			float num = 1.7f;
+			float waitTime = 1.7f;
 			if (_selectedItemId == -1)
 			{
 				return;
@@ -2175,56 +2175,56 @@ namespace App.Puzzle.Main
 			// Consumption here is local only. The counts mirrored into continueItemInfoData are
 			// the ones later sent by API.UpdateItemsLocalData before a retry, a purchase or the
 			// failed-stage retry.
-			int num2 = infoById.num - 1;
-			AppData.itemData.UpdateInfoById(_selectedItemId, num2);
-			ItemContinueInfo item = AppData.itemData.continueItemInfoData ?? AppData.itemData.CurrentContinueInfo();
+			int itemCount = infoById.num - 1;
+			AppData.itemData.UpdateInfoById(_selectedItemId, itemCount);
+			ItemContinueInfo continueInfo = AppData.itemData.continueItemInfoData ?? AppData.itemData.CurrentContinueInfo();
 			if (_selectedItemId == 201)
 			{
-				item.item201Num = num2;
+				continueInfo.item201Num = itemCount;
 			}
 			if (_selectedItemId == 202)
 			{
-				item.item202Num = num2;
+				continueInfo.item202Num = itemCount;
 			}
 			if (_selectedItemId == 203)
 			{
-				item.item203Num = num2;
+				continueInfo.item203Num = itemCount;
 			}
 			if (_selectedItemId == 204)
 			{
-				item.item204Num = num2;
+				continueInfo.item204Num = itemCount;
 			}
 			if (_selectedItemId == 205)
 			{
-				item.item205Num = num2;
+				continueInfo.item205Num = itemCount;
 			}
 			if (_selectedItemId == 206)
 			{
-				item.item206Num = num2;
+				continueInfo.item206Num = itemCount;
 			}
-			AppData.itemData.continueItemInfoData = item;
+			AppData.itemData.continueItemInfoData = continueInfo;
 			if (_selectedItemId == 105 || _selectedItemId == 206 || _selectedItemId == 301)
 			{
 				ItemMaster masterById = AppData.itemData.GetMasterById(_selectedItemId);
-				GameObject gameObject = GameObject.Find("SkillSupport");
-				if (gameObject == null)
+				GameObject skillSupportObject = GameObject.Find("SkillSupport");
+				if (skillSupportObject == null)
 				{
 					return;
 				}
-				PuzzleSkillSupport skillSupport = gameObject.GetComponent<PuzzleSkillSupport>();
+				PuzzleSkillSupport skillSupport = skillSupportObject.GetComponent<PuzzleSkillSupport>();
 				if (skillSupport == null)
 				{
 					return;
 				}
 				if (masterById.itemId == 206)
 				{
-					num = 2f;
+					waitTime = 2f;
 				}
 				if (_puzzleData.isPuzzleTypeTurn)
 				{
 					skillSupport.ShowLimitPlus(masterById.effect, false, null, masterById.itemId);
 					QUALARO_TouchInterceptor.Lock();
-					QUALARO_Action.CallWaitForSeconds(num, delegate
+					QUALARO_Action.CallWaitForSeconds(waitTime, delegate
 					{
 						achivementPresenter.AddLimitValue(masterById.effect, false, false, false);
 						FinishUseItem();
@@ -2236,7 +2236,7 @@ namespace App.Puzzle.Main
 				{
 					skillSupport.ShowLimitPlus(masterById.effect2, false, null, masterById.itemId);
 					QUALARO_TouchInterceptor.Lock();
-					QUALARO_Action.CallWaitForSeconds(num, delegate
+					QUALARO_Action.CallWaitForSeconds(waitTime, delegate
 					{
 						achivementPresenter.AddLimitValue(masterById.effect2, false, false, false);
 						FinishUseItem();
@@ -2743,12 +2743,12 @@ namespace App.Puzzle.Main
 							API.UpdateItemsLocalData(delegate
 							{
 								PuzzleLocalData puzzleData = AppData.puzzleLocalData;
-								LoadingSpinner loadingSpinner2 = LoadingSpinner.Open();
+								LoadingSpinner loadingSpinner = LoadingSpinner.Open();
 								QualaroUnity.GetRunningScene<PuzzleScene>().noPause = true;
 								_mapSelectedStageDialog.gameObject.SetActive(true);
 								_mapSelectedStageDialog.CreatePuzzle(puzzleData.seasonId, puzzleData.episodeId, puzzleData.stageId, delegate(string type3, QUALARO_Window window3)
 								{
-									loadingSpinner2.CloseSpinner();
+									loadingSpinner.CloseSpinner();
 								}, false);
 								// ShowDefault runs 1 s after CreatePuzzle starts.
 								QUALARO_Action.CallWaitForSeconds(1f, delegate
