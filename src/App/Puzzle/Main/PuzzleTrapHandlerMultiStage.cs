@@ -182,7 +182,7 @@ namespace App.Puzzle.Main
 		{
         	_stepNext = true;
 			
-			var tmpTrapValue = _trapValue;
+			var oldValue = _trapValue;
 			
 	        _trapValue--;
 	        // A hit when the value is already 0 clamps it back to 0 and queues nothing.
@@ -191,7 +191,7 @@ namespace App.Puzzle.Main
 	            return;
 	        }
 
-			_nextAnimationKey = string.Format(LABEL_LEVEL_BREAK, tmpTrapValue);
+			_nextAnimationKey = string.Format(LABEL_LEVEL_BREAK, oldValue);
 	        
 	        if (_trapValue==0){
 	        	_SetWillBreak();

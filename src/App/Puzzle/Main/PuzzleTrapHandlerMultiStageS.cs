@@ -162,7 +162,7 @@ namespace App.Puzzle.Main
 		{
         	_stepNext = true;
 			
-			var tmpTrapValue = _trapValue;
+			var oldValue = _trapValue;
 			
 	        _trapValue--;
 	        if (_trapValue<0){
@@ -170,7 +170,7 @@ namespace App.Puzzle.Main
 	            return;
 	        }
 
-			_nextAnimationKey = string.Format(LABEL_LEVEL_BREAK, tmpTrapValue);
+			_nextAnimationKey = string.Format(LABEL_LEVEL_BREAK, oldValue);
 	        
 	        if (_trapValue==0){
 	        	_SetWillBreak();

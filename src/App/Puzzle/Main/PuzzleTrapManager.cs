@@ -126,20 +126,20 @@ namespace App.Puzzle.Main
 		{
 			bool did = false;
 			if (!_brokenErosion) {
-				var notSame = new List<PuzzleSquare> ();
+				var spreadableSquares = new List<PuzzleSquare> ();
 				var count = _erosionSquares.Count;
 				for (var i = 0; i < count; i++) {
 					var square = _erosionSquares [i];
-					var sqList = square.GetPerimeterSquares4 ();
-					var allocLen = sqList.Count;
+					var neighbours = square.GetPerimeterSquares4 ();
+					var neighbourCount = neighbours.Count;
 
-					for (var j = 0; j < allocLen; j++) {
-						if (sqList [j] == null) {
+					for (var j = 0; j < neighbourCount; j++) {
+						if (neighbours [j] == null) {
 							continue;
 						}
-						if (sqList [j].myPiece != null &&
-						    sqList [j].isTrapNone && sqList [j].isEnable) {
-							notSame.Add (_erosionSquares [i]);
+						if (neighbours [j].myPiece != null &&
+						    neighbours [j].isTrapNone && neighbours [j].isEnable) {
+							spreadableSquares.Add (_erosionSquares [i]);
 							//いずれかに生成可能なマスがあれば隣接侵食を生成する
 							break;
 						}
@@ -147,28 +147,28 @@ namespace App.Puzzle.Main
 				}
 
 				// An empty list means no erosion can grow this turn.
-				if (notSame.Count > 0) {
-					var random = UnityEngine.Random.Range (0, notSame.Count);
-					var target = notSame [random];
+				if (spreadableSquares.Count > 0) {
+					var random = UnityEngine.Random.Range (0, spreadableSquares.Count);
+					var target = spreadableSquares [random];
 
-					var nextSqList = target.GetPerimeterSquares4 ();
-					var nextAllocLen = nextSqList.Count;
+					var nextNeighbours = target.GetPerimeterSquares4 ();
+					var nextNeighbourCount = nextNeighbours.Count;
 
-					var erosionNot = new List<PuzzleSquare> ();
-					for (var j = 0; j < nextAllocLen; j++) {
-						if (nextSqList [j] == null) {
+					var freeSquares = new List<PuzzleSquare> ();
+					for (var j = 0; j < nextNeighbourCount; j++) {
+						if (nextNeighbours [j] == null) {
 							continue;
 						}
-						if (nextSqList [j].myPiece != null &&
-						    nextSqList [j].isTrapNone && nextSqList [j].isEnable) {
-							erosionNot.Add (nextSqList [j]);
+						if (nextNeighbours [j].myPiece != null &&
+						    nextNeighbours [j].isTrapNone && nextNeighbours [j].isEnable) {
+							freeSquares.Add (nextNeighbours [j]);
 						}
 					}
 
-					// erosionNot is never empty here, because target was picked for having at
+					// freeSquares is never empty here, because target was picked for having at
 					// least one usable neighbour.
-					random = UnityEngine.Random.Range (0, erosionNot.Count);
-					SetTrap (PuzzleTrapType.EROSION, erosionNot [random], 1);
+					random = UnityEngine.Random.Range (0, freeSquares.Count);
+					SetTrap (PuzzleTrapType.EROSION, freeSquares [random], 1);
 					did = true;
 					AppSound.PlaySE(AppSound.SEType.PzlUAddErosion);
 				}
