@@ -1138,14 +1138,14 @@ namespace App.Puzzle.Main
 			
 			_ClearBeginMovePerimeterPieceKeys();
 			
-			var tmp = GetPerimeterPieceByDirection(QUALARO_Direction.TOP);
-			_beginFallPerimeterPieceKeys[QUALARO_Direction.TOP] = (tmp != null) ? tmp.key : string.Empty;
-			tmp = GetPerimeterPieceByDirection(QUALARO_Direction.BOTTOM);
-			_beginFallPerimeterPieceKeys[QUALARO_Direction.BOTTOM] = (tmp != null) ? tmp.key : string.Empty;
-			tmp = GetPerimeterPieceByDirection(QUALARO_Direction.RIGHT);
-			_beginFallPerimeterPieceKeys[QUALARO_Direction.RIGHT] = (tmp != null) ? tmp.key : string.Empty;
-			tmp = GetPerimeterPieceByDirection(QUALARO_Direction.LEFT);
-			_beginFallPerimeterPieceKeys[QUALARO_Direction.LEFT] = (tmp != null) ? tmp.key : string.Empty;
+			var perimeterPiece = GetPerimeterPieceByDirection(QUALARO_Direction.TOP);
+			_beginFallPerimeterPieceKeys[QUALARO_Direction.TOP] = (perimeterPiece != null) ? perimeterPiece.key : string.Empty;
+			perimeterPiece = GetPerimeterPieceByDirection(QUALARO_Direction.BOTTOM);
+			_beginFallPerimeterPieceKeys[QUALARO_Direction.BOTTOM] = (perimeterPiece != null) ? perimeterPiece.key : string.Empty;
+			perimeterPiece = GetPerimeterPieceByDirection(QUALARO_Direction.RIGHT);
+			_beginFallPerimeterPieceKeys[QUALARO_Direction.RIGHT] = (perimeterPiece != null) ? perimeterPiece.key : string.Empty;
+			perimeterPiece = GetPerimeterPieceByDirection(QUALARO_Direction.LEFT);
+			_beginFallPerimeterPieceKeys[QUALARO_Direction.LEFT] = (perimeterPiece != null) ? perimeterPiece.key : string.Empty;
 		}
 		
 		private void _ClearBeginMovePerimeterPieceKeys()
@@ -1346,7 +1346,7 @@ namespace App.Puzzle.Main
 			}
 
 			// set break
-			var istatus = _status;
+			var prevStatus = _status;
 			_actionId = breakId;
 			_breakType = breakType;
 			_status = Status.BREAK;
@@ -1362,12 +1362,12 @@ namespace App.Puzzle.Main
 				_actionId = -1;
 				_breakType = PuzzleDefine.BreakType.CHAIN;
 				_breakDelay = 0f;
-				_status = istatus;
+				_status = prevStatus;
 				return false;
 			}
 			
 			//Stchange 先にspecial poketon 板とかあるとchangeがうまくいかん
-			_statusBeforeBreak = istatus;
+			_statusBeforeBreak = prevStatus;
 
 			return true;
 		}
