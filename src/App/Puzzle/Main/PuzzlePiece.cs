@@ -1044,9 +1044,6 @@ namespace App.Puzzle.Main
 					}
 				}
 				
-				var npx = nmi.position.x;
-				var npy = nmi.position.y;
-				
 				var dspeed = 1f;
 
 				// For example, diffX 100, 0.5 s elapsed and timer 1.2 give deltaX = 100 * 0.5 *
@@ -1213,7 +1210,6 @@ namespace App.Puzzle.Main
 			// Captured before the status is overwritten: a piece already falling keeps its
 			// accumulated speed instead of being reset.
 			var isFallCharge = isFalling || isFallEnd;
-			var istatus = _status;
 	
 			// startMove直前にresetするためにここでやると、startMove内で変になる 残念だめだこれ
 			_handler.ResetDrag();

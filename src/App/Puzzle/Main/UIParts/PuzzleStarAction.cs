@@ -35,7 +35,7 @@ namespace App.Puzzle.Main.UIParts
 		public void Setup(Vector2 pos, System.Action<GameObject> callback = null, int starNum = 1)
 		{
 			//クローンを作る
-			GameObject obj = GameObject.Instantiate(_movieCilp.gameObject) as GameObject;
+			GameObject obj = GameObject.Instantiate(_movieCilp.gameObject);
 			obj.transform.parent = _movieCilp.transform.parent;
 			obj.transform.localScale = new Vector3(1f, 1f, 1f);
 			// The clone starts at the parent's origin, matching the tween's fixed from point of
