@@ -31,17 +31,17 @@ namespace App.Puzzle.Main {
 		/// <param name="square">Square.</param>
 		/// <param name="presenter">Presenter.</param>
 		public static PuzzleTrap Create( PuzzleTrapType type, PuzzleSquare square, int value, PuzzleFieldPresenter presenter ) {
-			GameObject obj = new GameObject( "trap" );
+			GameObject trapObject = new GameObject( "trap" );
 			// Uses the square's current piece as a template for parent, layer and collider size,
 			// so that square must already hold a piece.
-			obj.transform.parent = square.myPiece.transform.parent;
-			obj.transform.localPosition = new Vector3( square.position.x, square.position.y, 0 );
-			obj.transform.localScale = Vector3.one;
-			obj.transform.localRotation = Quaternion.identity;
-			obj.layer = square.myPiece.gameObject.layer;
-			var collider = obj.AddComponent< BoxCollider2D >();
+			trapObject.transform.parent = square.myPiece.transform.parent;
+			trapObject.transform.localPosition = new Vector3( square.position.x, square.position.y, 0 );
+			trapObject.transform.localScale = Vector3.one;
+			trapObject.transform.localRotation = Quaternion.identity;
+			trapObject.layer = square.myPiece.gameObject.layer;
+			var collider = trapObject.AddComponent< BoxCollider2D >();
 			collider.size = square.myPiece.GetComponent< BoxCollider2D >().size;
-			PuzzleTrap trap = obj.AddComponent< PuzzleTrap >();
+			PuzzleTrap trap = trapObject.AddComponent< PuzzleTrap >();
 			trap.init( type, square, value, presenter );
 			return trap;
 		}

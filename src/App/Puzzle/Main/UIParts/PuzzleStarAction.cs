@@ -35,13 +35,13 @@ namespace App.Puzzle.Main.UIParts
 		public void Setup(Vector2 pos, System.Action<GameObject> callback = null, int starNum = 1)
 		{
 			//クローンを作る
-			GameObject obj = GameObject.Instantiate(_movieCilp.gameObject);
-			obj.transform.parent = _movieCilp.transform.parent;
-			obj.transform.localScale = new Vector3(1f, 1f, 1f);
+			GameObject clone = GameObject.Instantiate(_movieCilp.gameObject);
+			clone.transform.parent = _movieCilp.transform.parent;
+			clone.transform.localScale = new Vector3(1f, 1f, 1f);
 			// The clone starts at the parent's origin, matching the tween's fixed from point of
 			// (0, 0).
-			obj.transform.localPosition = new Vector2(0, 0);
-			QUALARO_MovieClipBehaviour clip = obj.GetComponent<QUALARO_MovieClipBehaviour>();
+			clone.transform.localPosition = new Vector2(0, 0);
+			QUALARO_MovieClipBehaviour clip = clone.GetComponent<QUALARO_MovieClipBehaviour>();
 
 			// Each call runs its own coroutine on its own clone, so several stars can fly at once.
 			StartCoroutine( _PlayAnim(clip, pos, callback, starNum) );
