@@ -52,8 +52,8 @@ namespace App.Puzzle.Main.UIParts
 			_itenInfo = AppData.itemData.GetInfoById(_itemMaster.itemId);
 			// The count is capped at 999, so the label has at most three digits. The background
 			// sprite is picked by digit count. Example: 42 gives "20_item_number_box_2".
-			var show = System.Math.Min(999, _itenInfo.num);
-			_lblItemVlaue.text = show.ToString();
+			var shownCount = System.Math.Min(999, _itenInfo.num);
+			_lblItemVlaue.text = shownCount.ToString();
 			_sprBg.spriteName = "20_item_number_box_" + _lblItemVlaue.text.Length;
 			_sprBg.MakePixelPerfect();
         }

@@ -71,27 +71,27 @@ namespace App.Puzzle.Main.UIParts
 			// lights once, because its flag stays set.
 			var len = _starRatios.Length;
 			for (var i = 0; i < len; i++) {
-				var flg = false;
+				var reached = false;
 				if(i == 0 && _starFlg[i] == false)
 				{
 					if (_score1 <= score) {
-						flg = true;
+						reached = true;
 					}
 				}
 				else if (i == 1 && _starFlg[i] == false)
 				{
 					if (_score2 <= score) {
-						flg = true;
+						reached = true;
 					}
 				}
 				else if (i == 2 && _starFlg[i] == false)
 				{
 					if (_maxScore <= score) {
-						flg = true;
+						reached = true;
 					}
 				}
 
-				if(flg == true)
+				if(reached == true)
 				{
 					_starFlg[i] = true;
 					var sp = _sprStars[i];

@@ -38,7 +38,7 @@ namespace App.Puzzle.Main.UIParts
         
         private bool _playingSe = false;
 
-		private bool _max = false;
+		private bool _isFull = false;
 
     	private bool _isActive = true;
 
@@ -91,14 +91,14 @@ namespace App.Puzzle.Main.UIParts
         	if (value <= 0){
         		value = 0;
         		
-				_max = true;
+				_isFull = true;
         	}
         	
 			//数値表示
 			_skillObjs[1].GetComponent<Qualaro.Unity.Display.QUALARO_TextureLabel>().text = value.ToString();
 			
     	    // Once full, the gauge stays full until OnTapEvent. The sound plays once per fill.
-    	    if (_max){
+    	    if (_isFull){
                 GetComponent<Collider2D>().enabled = true;
 				if (!_playingSe)
 				{
@@ -144,7 +144,7 @@ namespace App.Puzzle.Main.UIParts
         /// </summary>
         public void OnTapEvent()
         {
-            _max = false;
+            _isFull = false;
 			GetComponent<Collider2D>().enabled = false;
 			_playingSe = false;
 
