@@ -124,7 +124,7 @@ namespace App.Puzzle.Main
 		//侵食が広がる処理
 		public bool AddErosion ()
 		{
-			bool did = false;
+			bool spread = false;
 			if (!_brokenErosion) {
 				var spreadableSquares = new List<PuzzleSquare> ();
 				var count = _erosionSquares.Count;
@@ -169,13 +169,13 @@ namespace App.Puzzle.Main
 					// least one usable neighbour.
 					random = UnityEngine.Random.Range (0, freeSquares.Count);
 					SetTrap (PuzzleTrapType.EROSION, freeSquares [random], 1);
-					did = true;
+					spread = true;
 					AppSound.PlaySE(AppSound.SEType.PzlUAddErosion);
 				}
 			}
 			// The broken flag is cleared on every call, so a break blocks only one spread.
 			_brokenErosion = false;
-			return did;
+			return spread;
 		}
 	}
 }
