@@ -490,14 +490,14 @@ namespace App
                 /// <summary>
                 /// The first parameter is used as season_id in the query.
                 /// </summary>
-                public EpisodeStageRemuneration GetEpisodeStageRemutationFromIdAndNum(int epsodeId, int episodeId, int stageId, int num)
+                public EpisodeStageRemuneration GetEpisodeStageRemutationFromIdAndNum(int seasonId, int episodeId, int stageId, int num)
                 {
                     SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
                     query = "select * from episode_stage_remuneration_mst where season_id = " +
-                        epsodeId + " and episode_id = " + episodeId + " and stage_id = " + stageId
+                        seasonId + " and episode_id = " + episodeId + " and stage_id = " + stageId
                         + " and num = " + num;
                     DataTable dt = _DataBase.ExecuteQuery(query);
                     _DataBase = null;
@@ -816,8 +816,8 @@ namespace App
 
                     foreach (DataRow sqlData in dt.Rows)
                     {
-                        StageInfo stageInfo3 = new StageInfo();
-                        stageInfo3.SetData2(sqlData);
+                        StageInfo storedInfo = new StageInfo();
+                        storedInfo.SetData2(sqlData);
                     }
                 }
 
@@ -867,8 +867,8 @@ namespace App
 
                     foreach (DataRow sqlData in dt.Rows)
                     {
-                        StageInfo stageInfo2 = new StageInfo();
-                        stageInfo2.SetData2(sqlData);
+                        StageInfo storedInfo = new StageInfo();
+                        storedInfo.SetData2(sqlData);
                     }
                 }
                 public List<StageInfo> SetStageInfosFromSql(DataTable data)
@@ -891,11 +891,11 @@ namespace App
                     string query;
 
                     query = "SELECT * FROM stage_info";
-                    DataTable dt3 = _DataBase.ExecuteQuery(query);
+                    DataTable dt = _DataBase.ExecuteQuery(query);
 
                     _DataBase = null;
                     Object.Destroy(_DataBase);
-                    return SetStageInfosFromSql(dt3).Count != 0 ? SetStageInfosFromSql(dt3) : null;
+                    return SetStageInfosFromSql(dt).Count != 0 ? SetStageInfosFromSql(dt) : null;
                 }
 
                 public StageInfo GetStageInfoById(int seasonId, int episodeId, int stageId)
