@@ -349,7 +349,7 @@ namespace App
                     // Every query uses the shared SqliteDatabase singleton and points it at the
                     // master file first. Because the singleton is shared, the file chosen by the
                     // last SetSqliteDatabase call applies to whichever query runs next.
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -364,7 +364,7 @@ namespace App
 
                 public List<EpisodeMaster> GetEpisodeMasters()
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -377,7 +377,7 @@ namespace App
 
                 public List<EpisodeRemuneration> GetEpisodeRemunerationMasters()
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -390,7 +390,7 @@ namespace App
 
                 public List<EpisodeRemuneration> GetEpisodeRemunerationMasterFromId(int seasonId, int episodeId)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -406,7 +406,7 @@ namespace App
 
                 public List<StageMaster> GetEpisodeStageMasters()
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -419,7 +419,7 @@ namespace App
 
                 public StageMaster GetEpisodeStageMastersFromId(int seasonId, int episodeId, int stageId)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -435,7 +435,7 @@ namespace App
 
                 public StageRewardMaster GetEpisodeStageRewardMastersFromId(int seasonId, int episodeId, int stageId)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query = "select * from episode_stage_reward_mst where season_id = " +
@@ -448,7 +448,7 @@ namespace App
 
                 public List<EpisodeStageOpen> GetEpisodeStageOpenMasters()
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -462,7 +462,7 @@ namespace App
                 }
                 public EpisodeStageOpen GetEpisodeStageOpenMasterById(int seasonId, int episodeId, int stageId)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -476,7 +476,7 @@ namespace App
 
                 public List<EpisodeStageRemuneration> GetEpisodeStageRemutations()
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -492,7 +492,7 @@ namespace App
                 /// </summary>
                 public EpisodeStageRemuneration GetEpisodeStageRemutationFromIdAndNum(int seasonId, int episodeId, int stageId, int num)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -507,7 +507,7 @@ namespace App
 
                 public SeasonMaster GetSeasonMasterById(int id)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -520,7 +520,7 @@ namespace App
 
                 public List<EpisodeMaster> GetEpisodeMasterBySeason(int seasonId)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -533,7 +533,7 @@ namespace App
 
                 public EpisodeMaster GetEpisodeMasterById(int seasonId, int episodeId)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -546,7 +546,7 @@ namespace App
 
                 public List<SeasonMaster> GetSeasonMastersByType(int kind)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -559,7 +559,7 @@ namespace App
 
                 public StageMaster GetStageMasterById(int seasonId, int episodeId, int stageId)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -577,7 +577,7 @@ namespace App
                 /// </summary>
                 public StageMaster GetEpisodeStageMasterByEpisodeFlg(int seasonId, int episodeFlg)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -591,7 +591,7 @@ namespace App
 
                 public List<StageMaster> GetStageMastersFromEpisode(int seasonId, int episodeId)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_FILE_NAME);
 
                     string query;
@@ -691,7 +691,7 @@ namespace App
                     // Episode progress is fully replaced on each call. Every existing row in
                     // episode_info is deleted first, then one row is inserted per JSON entry. An
                     // empty array therefore leaves the table empty.
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_USER_FILE_NAME);
 
                     string query;
@@ -737,7 +737,7 @@ namespace App
 
                 public List<EpisodeInfo> GetEpisodeInfos()
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_USER_FILE_NAME);
 
                     string query;
@@ -751,7 +751,7 @@ namespace App
 
                 public List<EpisodeInfo> GetEpisodeInfoBySeason(int seasonId)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_USER_FILE_NAME);
 
                     string query;
@@ -764,7 +764,7 @@ namespace App
 
                 public EpisodeInfo GetEpisodeInfoById(int seasonId, int episodeId)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_USER_FILE_NAME);
 
                     string query;
@@ -779,7 +779,7 @@ namespace App
 
                 public void SetStageInfosFromJson(JsonData data)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_USER_FILE_NAME);
 
                     string query;
@@ -828,7 +828,7 @@ namespace App
                 /// </summary>
                 public void SetStageInfoChangesFromJson(JsonData data)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_USER_FILE_NAME);
 
                     int count = data.Count;
@@ -885,7 +885,7 @@ namespace App
 
                 public List<StageInfo> GetStageInfos()
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_USER_FILE_NAME);
 
                     string query;
@@ -900,7 +900,7 @@ namespace App
 
                 public StageInfo GetStageInfoById(int seasonId, int episodeId, int stageId)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_USER_FILE_NAME);
 
                     string query;
@@ -914,7 +914,7 @@ namespace App
 
                 public List<StageInfo> GetStageInfosFromEpisode(int seasonId, int episodeId)
                 {
-                    SqliteDatabase _DataBase = (SqliteDatabase)QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
+                    SqliteDatabase _DataBase = QUALARO_SingletonMonoBehaviour<SqliteDatabase>.instance;
                     _DataBase.SetSqliteDatabase(URL.SQLITE_USER_FILE_NAME);
 
                     string query;
