@@ -146,12 +146,12 @@ namespace App.PuzzleResult.Main
 			_mainChara.transform.Find ("Hand").GetComponent<UISprite> ().spriteName = "21_hand_"+range.ToString("00");
 			_mainChara.transform.Find ("Hand").GetComponent<UISprite> ().MakePixelPerfect ();
 
-			MovieClip test1 = _ballonMc.getChildByName ("OshimatsuMC") as MovieClip;
-			MovieClip test2 = _ballonMc.getChildByName ("BalloonMC") as MovieClip;
+			MovieClip oshimatsuClip = _ballonMc.getChildByName ("OshimatsuMC") as MovieClip;
+			MovieClip balloonClip = _ballonMc.getChildByName ("BalloonMC") as MovieClip;
 			// The balloon clips always use frame 3, whatever the player's character range.
 			string targetClip2 = string.Format(FL_OSHIMATSX, 3);
-			test1.gotoAndStop (targetClip2);
-			test2.gotoAndStop (targetClip2);
+			oshimatsuClip.gotoAndStop (targetClip2);
+			balloonClip.gotoAndStop (targetClip2);
 
 
 			range = AppUtil.GetCharacterRangeFromId (_userInfo.characterIdSub); 
@@ -173,12 +173,12 @@ namespace App.PuzzleResult.Main
 
 			// achievementAft marks each star with a decimal digit: 1 is one star, 11 two, 111
 			// three; any other value leaves _star at 0.
-			int stageRemu = AppData.puzzleLocalData.achievementAft;
-			if (stageRemu == 1) {
+			int achievement = AppData.puzzleLocalData.achievementAft;
+			if (achievement == 1) {
 				_star = 1;
-			} else if(stageRemu == 11) {
+			} else if(achievement == 11) {
 				_star = 2;
-			} else if(stageRemu == 111) {
+			} else if(achievement == 111) {
 				_star = 3;
 			}
 
@@ -227,7 +227,7 @@ namespace App.PuzzleResult.Main
 
             // Bonus window is made now with an empty callback; _AnimTelop later replaces the
             // delegate and opens it.
-            _bonus = PuzzleResultBonus.Show(new QUALARO_Window.WindowDelegate((type2, window2) => { return;} ));
+            _bonus = PuzzleResultBonus.Show(new QUALARO_Window.WindowDelegate((type, window) => { return;} ));
 		}
 
 		public override void OnUpdate(float delta)
@@ -342,12 +342,12 @@ namespace App.PuzzleResult.Main
                 yield return null;
             }
 
-            bool flg = true;
+            bool showReward = true;
 			// リワードが出るか判定されてなくて、ご褒美が出るか判定する
-			flg = AppReward.ShouldShowPuzzleResultReward(localData.seasonId, localData.episodeId, localData.stageId, _firstClearData.Count > 0);
+			showReward = AppReward.ShouldShowPuzzleResultReward(localData.seasonId, localData.episodeId, localData.stageId, _firstClearData.Count > 0);
 
 
-			if ( flg == true ) {
+			if ( showReward == true ) {
 				
 				// 報酬
 				StageRewardMaster master = AppData.mapData.GetEpisodeStageRewardMastersFromId (localData.seasonId, localData.episodeId, localData.stageId);
@@ -497,7 +497,7 @@ namespace App.PuzzleResult.Main
 					localData.seasonId,
 					localData.episodeId,
 					localData.stageId,
-					(type2, window2) => { return;},
+					(type, window) => { return;},
 					false);
 
 				// The stage dialog opens 1 s after the tap.
