@@ -106,15 +106,15 @@ namespace App.Gacha.Main
 					}
 					else
 					{
-						var cp = GameObject.Instantiate(page) as GameObject;
+						var clone = GameObject.Instantiate(page) as GameObject;
 						// Clones are put under the template's parent and given its scale, so they
 						// sit in the same grid as the first page.
-						cp.transform.parent = (page as GameObject).transform.parent;
-						cp.transform.localScale = page.transform.localScale;
-						cp.name = "page_" + _masters[i].gachaId;
-						cp.GetComponent<GachaCategoryPage>().SetUp(this, _masters[i]);
-						_scrollViewHelper.AddElement(cp.gameObject);
-						_pages.Add(cp.GetComponent<GachaCategoryPage>());
+						clone.transform.parent = (page as GameObject).transform.parent;
+						clone.transform.localScale = page.transform.localScale;
+						clone.name = "page_" + _masters[i].gachaId;
+						clone.GetComponent<GachaCategoryPage>().SetUp(this, _masters[i]);
+						_scrollViewHelper.AddElement(clone.gameObject);
+						_pages.Add(clone.GetComponent<GachaCategoryPage>());
 					}
 				}
 			}

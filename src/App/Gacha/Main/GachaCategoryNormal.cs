@@ -69,10 +69,10 @@ namespace App.Gacha.Main
 		/// </summary>
 		public override void ExecGacha(int gachaId, int gachaType)
 		{
-			var m = AppData.gachaData.GetGachaMasterById(gachaId);
-			var cost = m.GetConsumeVal(gachaType);
+			var master = AppData.gachaData.GetGachaMasterById(gachaId);
+			var cost = master.GetConsumeVal(gachaType);
 
-			if (m.canExec == 0)
+			if (master.canExec == 0)
 			{ // 全てのキャラを入手した
 
 				// A canExec of 0 stops the draw before any cost check, whatever the balance.

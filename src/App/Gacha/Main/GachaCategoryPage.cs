@@ -81,29 +81,29 @@ namespace App.Gacha.Main
 			// Icon and label are centered as one row. For example an icon 40 wide and a label 160
 			// wide give a row of 200, so the icon starts at -100 and the label at -50, 10 to the
 			// right of the icon.
-			var onePageWidth = consumeItemWidth + consumeLabelWidth;
+			var rowWidth = consumeItemWidth + consumeLabelWidth;
 
-			_consumeItemIcon.transform.localPosition = new Vector2(-onePageWidth * 0.5f, 0);
-			_lblCost.transform.localPosition = new Vector2(-onePageWidth * 0.5f + consumeItemWidth + 10,-3);
+			_consumeItemIcon.transform.localPosition = new Vector2(-rowWidth * 0.5f, 0);
+			_lblCost.transform.localPosition = new Vector2(-rowWidth * 0.5f + consumeItemWidth + 10,-3);
 
-			var cs = GetComponentsInChildren<UIEventTrigger>();
+			var triggers = GetComponentsInChildren<UIEventTrigger>();
 			QUALARO_MovieClipBehaviour mc = null;
-			for(int i=0; i < cs.Length; ++i)
+			for(int i=0; i < triggers.Length; ++i)
 			{
 				//GachaCategoryPage直下にいるEventTriggerがdailyの場合は次へ
-				if(cs[i].gameObject.name == "BtnPlay1dayGacha")
+				if(triggers[i].gameObject.name == "BtnPlay1dayGacha")
 				{
 					continue;
 				}
 
-				var b = new EventDelegate(this, "OnTap");
-				var p = b.parameters[0];
-				p.obj = cs[i].gameObject;
-				cs[i].onClick.Clear();
+				var tapDelegate = new EventDelegate(this, "OnTap");
+				var parameter = tapDelegate.parameters[0];
+				parameter.obj = triggers[i].gameObject;
+				triggers[i].onClick.Clear();
 				// Old handlers are cleared first so repeated SetUp calls do not stack taps.
-				cs[i].onClick.Add(b);
+				triggers[i].onClick.Add(tapDelegate);
 
-				mc = cs[i].GetComponent<QUALARO_MovieClipBehaviour>() as QUALARO_MovieClipBehaviour;
+				mc = triggers[i].GetComponent<QUALARO_MovieClipBehaviour>() as QUALARO_MovieClipBehaviour;
 				if(mc.gameObject.name == "BtnPlay1")
 				{
 					var _lblMC = SetMCBtn(mc.movieClip);

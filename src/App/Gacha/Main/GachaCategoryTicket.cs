@@ -53,13 +53,13 @@ namespace App.Gacha.Main
 		}
 		public override void ExecGacha(int gachaId, int gachaType)
 		{
-			GachaMaster gachaMasterById = AppData.gachaData.GetGachaMasterById(gachaId);
-			int consumeVal = gachaMasterById.GetConsumeVal(gachaType);
+			GachaMaster master = AppData.gachaData.GetGachaMasterById(gachaId);
+			int consumeVal = master.GetConsumeVal(gachaType);
 			// canExec of 0 blocks the draw before the cherry check, so a player with enough
 			// cherries still gets the all-owned notice instead of the confirm dialog.
-			if (gachaMasterById.canExec == 0)
+			if (master.canExec == 0)
 			{
-				QUALARO_Dialog.ShowWithDefault("DialogS_OK", "ごめんね！", "チェリーガチャでGETできる"+ '\n' +"キャラはすべて持ってるから" + '\n' + "今はひけないよ！", delegate (string _type2, QUALARO_Window _window2)
+				QUALARO_Dialog.ShowWithDefault("DialogS_OK", "ごめんね！", "チェリーガチャでGETできる"+ '\n' +"キャラはすべて持ってるから" + '\n' + "今はひけないよ！", delegate (string type, QUALARO_Window window)
 				{
 				}, null);
 				return;
@@ -67,14 +67,14 @@ namespace App.Gacha.Main
 			// Equal counts are enough; exactly consumeVal cherries allows the draw.
 			if (AppData.itemData.cherry >= consumeVal)
 			{
-				GachaExecDialog.Show("チェリーガチャ", consumeVal.ToString(), "を使って"+'\n'+"ガチャを"+gachaType+"回ひきますか？", 1004.ToString(), gachaType, delegate (string _type2, QUALARO_Window _window2)
+				GachaExecDialog.Show("チェリーガチャ", consumeVal.ToString(), "を使って"+'\n'+"ガチャを"+gachaType+"回ひきますか？", 1004.ToString(), gachaType, delegate (string type, QUALARO_Window window)
 				{
 					// The draw starts only once the dialog has closed and its last tap was OK; any
 					// other close leaves cherries untouched.
-					if (_type2.Equals("closed"))
+					if (type.Equals("closed"))
 					{
-						QUALARO_Dialog qualaRo_Dialog = _window2 as QUALARO_Dialog;
-						if (qualaRo_Dialog.isLastTapOk)
+						QUALARO_Dialog dialog = window as QUALARO_Dialog;
+						if (dialog.isLastTapOk)
 						{
 							_mainView.StartGacha(gachaId, gachaType, GachaMaster.Type.TICKET);
 						}
@@ -82,7 +82,7 @@ namespace App.Gacha.Main
 				}, null);
 				return;
 			}
-			QUALARO_Dialog.ShowWithDefault("DialogMS_OK", "チェリーが足りないよ！", "チェリーはガチャで"+'\n'+"キャラがカブったときに"+'\n'+"もらえるよ！", delegate (string _type2, QUALARO_Window _window2)
+			QUALARO_Dialog.ShowWithDefault("DialogMS_OK", "チェリーが足りないよ！", "チェリーはガチャで"+'\n'+"キャラがカブったときに"+'\n'+"もらえるよ！", delegate (string type, QUALARO_Window window)
 			{
 			}, null);
 		}
