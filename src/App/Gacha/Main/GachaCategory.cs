@@ -101,19 +101,19 @@ namespace App.Gacha.Main
 					{
 						page.name = "page_" + _masters[i].gachaId;
 						page.GetComponent<GachaCategoryPage>().SetUp(this, _masters[i]);
-						_scrollViewHelper.AddElement(page.gameObject);
+						_scrollViewHelper.AddElement(page);
 						_pages.Add(page.GetComponent<GachaCategoryPage>());
 					}
 					else
 					{
-						var clone = GameObject.Instantiate(page) as GameObject;
+						var clone = GameObject.Instantiate(page);
 						// Clones are put under the template's parent and given its scale, so they
 						// sit in the same grid as the first page.
-						clone.transform.parent = (page as GameObject).transform.parent;
+						clone.transform.parent = page.transform.parent;
 						clone.transform.localScale = page.transform.localScale;
 						clone.name = "page_" + _masters[i].gachaId;
 						clone.GetComponent<GachaCategoryPage>().SetUp(this, _masters[i]);
-						_scrollViewHelper.AddElement(clone.gameObject);
+						_scrollViewHelper.AddElement(clone);
 						_pages.Add(clone.GetComponent<GachaCategoryPage>());
 					}
 				}

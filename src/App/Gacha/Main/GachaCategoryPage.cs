@@ -103,7 +103,7 @@ namespace App.Gacha.Main
 				// Old handlers are cleared first so repeated SetUp calls do not stack taps.
 				triggers[i].onClick.Add(tapDelegate);
 
-				mc = triggers[i].GetComponent<QUALARO_MovieClipBehaviour>() as QUALARO_MovieClipBehaviour;
+				mc = triggers[i].GetComponent<QUALARO_MovieClipBehaviour>();
 				if(mc.gameObject.name == "BtnPlay1")
 				{
 					var _lblMC = SetMCBtn(mc.movieClip);
@@ -187,7 +187,7 @@ namespace App.Gacha.Main
 			{
 				// The sub banner uses its own copy of the loaded texture rather than the shared
 				// resource.
-				_textureBgSub.mainTexture = Instantiate(resource as Texture2D) as Texture2D;
+				_textureBgSub.mainTexture = Instantiate(resource as Texture2D);
 				_textureBgSub.MakePixelPerfect();
 				_imageSettedCount++;
 			});
