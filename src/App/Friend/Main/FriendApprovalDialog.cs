@@ -75,7 +75,7 @@ namespace App.Friend.Main
         public void Init(FriendMainView parent)
 		{
             _gridPos = new Vector3(0, -70, 0);
-			_dragObject.gameObject.SetActive(false);
+			_dragObject.SetActive(false);
             _parent = parent;
             _listStartNum = 0;
             _listCount = 0;
@@ -213,7 +213,7 @@ namespace App.Friend.Main
                 if (j >= _listItems.Count)
                 {
                     GameObject item = _friendItems.transform.Find(string.Format("FriendApprovalItem{0:D2}", j)).gameObject;
-                    QUALARO_GOUtil.AddChild(_friendGrid.gameObject.transform, item.transform);
+                    QUALARO_GOUtil.AddChild(_friendGrid.transform, item.transform);
                     listItem = item.GetComponent<FriendApprovalItem>();
                     _listItems.Add(listItem);
                 }
@@ -324,7 +324,7 @@ namespace App.Friend.Main
             FriendApprovalConfirmDialog confirm = friendApprovalConfirmDialog.GetComponent<FriendApprovalConfirmDialog>();
             confirm.Init(this, _selectedFriendUserId);
             confirm.ShowDefault();
-			_dragObject.gameObject.SetActive(false);
+			_dragObject.SetActive(false);
 		}
 
         /// <summary>

@@ -481,7 +481,7 @@ namespace App.PuzzleResult.Main
                 AppData.itemData.DeleteFirstClearItemData();
             }
 
-			_touchEventObj.gameObject.SetActive (false);
+			_touchEventObj.SetActive (false);
 			_mtScene.IsEnter = true;
 
 		}

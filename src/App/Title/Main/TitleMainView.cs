@@ -36,16 +36,16 @@ namespace App.Title.Main
 
             // The buttons are found by name under "Panel"; if a name changes, Find returns null
             // and this line fails.
-            _uniStartBtn = transform.Find("Panel").transform.Find("BtnStart").gameObject;
-            _uniHelpBtn = transform.Find("Panel").transform.Find("BtnHelp").gameObject;
-            _uniTakeoverBtn = transform.Find("Panel").transform.Find("BtnTakeOver").gameObject;
+            _uniStartBtn = transform.Find("Panel").Find("BtnStart").gameObject;
+            _uniHelpBtn = transform.Find("Panel").Find("BtnHelp").gameObject;
+            _uniTakeoverBtn = transform.Find("Panel").Find("BtnTakeOver").gameObject;
             InitTexture();
             // The scene is told the view is ready only after the buttons and texture are set.
             _scene.OnSetupedSceneView(this);
         }
         public void InitTexture()
         {
-            _bgTexture = gameObject.transform.Find("BG").GetComponent<UITexture>();
+            _bgTexture = transform.Find("BG").GetComponent<UITexture>();
             _bgTexture.mainTexture = Resources.Load("Textures/Title/01_bg") as Texture;
             _bgTexture.MakePixelPerfect();
         }

@@ -51,10 +51,10 @@ namespace App.Title.Main
         {
             // SplashDT and SplashMM are looked up by child name, separately from the serialized
             // _splashDT and _splashMM fields.
-            _spTexture1 = gameObject.transform.Find("SplashDT").GetComponent<UITexture>();
+            _spTexture1 = transform.Find("SplashDT").GetComponent<UITexture>();
             _spTexture1.mainTexture = Resources.Load("Textures/Title/Splash_dalrenix") as Texture;
             _spTexture1.MakePixelPerfect();
-            _spTexture2 = gameObject.transform.Find("SplashMM").GetComponent<UITexture>();
+            _spTexture2 = transform.Find("SplashMM").GetComponent<UITexture>();
             _spTexture2.mainTexture = Resources.Load("Textures/Title/Splash_talbelia") as Texture;
             _spTexture2.MakePixelPerfect();
         }
@@ -73,7 +73,7 @@ namespace App.Title.Main
             switch (gameObject.name)
             {
                 case "Skip":
-                    _skip.gameObject.SetActive(false);
+                    _skip.SetActive(false);
 					// The view only records the skip; whatever reads IsSkip acts on it.
 					_toSkip = true;
                     break;
