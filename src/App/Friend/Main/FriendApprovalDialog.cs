@@ -343,11 +343,11 @@ namespace App.Friend.Main
                         ShowWithDefault(PREFAB_S_OK,
                             "フレンド承認完了",
                             AppData.userData.GetFriendInfoFromId(_selectedFriendUserId).nickname + "さんと\nフレンドになりました。",
-                            (type2, window2) =>
+                            (type, window) =>
                             {
                                 // The refresh waits until the result dialog has fully closed, so
                                 // the list is rebuilt only once.
-                                if (!type2.Equals(QUALARO_Window.EVT_CLOSED))
+                                if (!type.Equals(QUALARO_Window.EVT_CLOSED))
                                 {
                                     return;
                                 }
@@ -389,9 +389,9 @@ namespace App.Friend.Main
                     ShowWithDefault(PREFAB_NOBUTTON,
                         "拒否完了",
                         "フレンド申請を拒否しました。",
-                        (type2, window2) =>
+                        (type, window) =>
                         {
-                            if (!type2.Equals(QUALARO_Window.EVT_CLOSED))
+                            if (!type.Equals(QUALARO_Window.EVT_CLOSED))
                             {
                                 return;
                             }
