@@ -409,9 +409,9 @@ namespace App.Title
 						string select_group_mst = @"select * from item_group_mst";
 
 						LoadingView.SetDebugLabelSeq(4);
-						DataTable GmDT = sqlite.ExecuteQuery(select_group_mst);
+						DataTable groupMasterTable = sqlite.ExecuteQuery(select_group_mst);
 						LoadingView.SetDebugLabelSeq(5);
-						AppData.itemData.SetGroupMastersFromSql(GmDT);
+						AppData.itemData.SetGroupMastersFromSql(groupMasterTable);
 						LoadingView.SetDebugLabelSeq(6);
 						DestroyImmediate(sqlite);
 						LoadingView.SetDebugLabelSeq(7);
@@ -506,8 +506,8 @@ namespace App.Title
 					if (type == "closed")
 					{
 						AndroidJavaClass jc = new AndroidJavaClass("com.dalrenix.puzzmatsu2.PuzzmatsuActivity");
-						AndroidJavaClass jc2 = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-						AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject>("currentActivity");
+						AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+						AndroidJavaObject jo = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 						jc.CallStatic("hideNavigation", jo);
 						this._OnSetuped((int)QUALARO_NetConnection.NetworkError.SUCCESS);
 					}
@@ -544,7 +544,7 @@ namespace App.Title
 				int item205Num = info.item205Num;
 				int item206Num = info.item206Num;
 
-				API.UpdateItemsLocalData((result, target2) =>
+				API.UpdateItemsLocalData((result, target) =>
 				{
 					if (result.Equals(API.Result.SUCCESS))
 					{
