@@ -412,11 +412,7 @@ namespace App.Work.APITest
 			API.HealLife(_HealLifeCallback, 1);
 		}
 
-		/// <summary>
-		/// Parameters are named differently from the other callbacks, but the signature is the
-		/// same.
-		/// </summary>
-		static API.ResponseCallback _SelectInitCharacterCallback = delegate(API.Result result2, QUALARO_NetConnection target2)
+		static API.ResponseCallback _SelectInitCharacterCallback = delegate(API.Result result, QUALARO_NetConnection target)
 		{
 		};
 
