@@ -44,8 +44,7 @@ namespace App.Gacha.Main
 		{
 			// The existing page under the grid is used as the template; the argument is ignored
 			// and no new object is made here.
-			var obj = transform.Find("Pages/Grid/GachaCategoryPage").gameObject;
-			return obj;
+			return transform.Find("Pages/Grid/GachaCategoryPage").gameObject;
 		}
 		//================================================================================
 		// 全PageのImageセットが完了しているか.
@@ -233,8 +232,7 @@ namespace App.Gacha.Main
 		#region utility
 		protected Texture _LoadTexture(string textureName)
 		{
-			var texture = Resources.Load("Textures/Gacha/" + textureName) as Texture;
-			return texture;
+			return Resources.Load("Textures/Gacha/" + textureName) as Texture;
 		}
 
 		protected void _SetTexture(string textureName)

@@ -260,8 +260,7 @@ namespace App.Gacha.Main
 		{
 			var btnMain = mc.getChildByName("BtnMain") as MovieClip;
 			var btnMC = btnMain.getChildByName ("BtnMC") as MovieClip;
-			var _lblMC = btnMC.getChildByName<pumpkin.text.TextField>("text");
-			return _lblMC;
+			return btnMC.getChildByName<pumpkin.text.TextField>("text");
 		}
 
 		public void UpdateDisplay()
