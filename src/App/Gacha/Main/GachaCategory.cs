@@ -44,8 +44,7 @@ namespace App.Gacha.Main
 		{
 			// The existing page under the grid is used as the template; the argument is ignored
 			// and no new object is made here.
-			var obj = transform.Find("Pages/Grid/GachaCategoryPage").gameObject;
-			return obj;
+			return transform.Find("Pages/Grid/GachaCategoryPage").gameObject;
 		}
 		//================================================================================
 		// 全PageのImageセットが完了しているか.
@@ -101,20 +100,20 @@ namespace App.Gacha.Main
 					{
 						page.name = "page_" + _masters[i].gachaId;
 						page.GetComponent<GachaCategoryPage>().SetUp(this, _masters[i]);
-						_scrollViewHelper.AddElement(page.gameObject);
+						_scrollViewHelper.AddElement(page);
 						_pages.Add(page.GetComponent<GachaCategoryPage>());
 					}
 					else
 					{
-						var cp = GameObject.Instantiate(page) as GameObject;
+						var clone = GameObject.Instantiate(page);
 						// Clones are put under the template's parent and given its scale, so they
 						// sit in the same grid as the first page.
-						cp.transform.parent = (page as GameObject).transform.parent;
-						cp.transform.localScale = page.transform.localScale;
-						cp.name = "page_" + _masters[i].gachaId;
-						cp.GetComponent<GachaCategoryPage>().SetUp(this, _masters[i]);
-						_scrollViewHelper.AddElement(cp.gameObject);
-						_pages.Add(cp.GetComponent<GachaCategoryPage>());
+						clone.transform.parent = page.transform.parent;
+						clone.transform.localScale = page.transform.localScale;
+						clone.name = "page_" + _masters[i].gachaId;
+						clone.GetComponent<GachaCategoryPage>().SetUp(this, _masters[i]);
+						_scrollViewHelper.AddElement(clone);
+						_pages.Add(clone.GetComponent<GachaCategoryPage>());
 					}
 				}
 			}
@@ -233,8 +232,7 @@ namespace App.Gacha.Main
 		#region utility
 		protected Texture _LoadTexture(string textureName)
 		{
-			var texture = Resources.Load("Textures/Gacha/" + textureName) as Texture;
-			return texture;
+			return Resources.Load("Textures/Gacha/" + textureName) as Texture;
 		}
 
 		protected void _SetTexture(string textureName)
