@@ -1638,11 +1638,11 @@ namespace App.Puzzle.Main
 
 		private void _CheckRetry()
 		{
-			QUALARO_Dialog.ShowWithDefault("DialogS_OKC", "やりなおす", "ライフを１つ消費して\nやりなおしますか？", delegate(string type2, QUALARO_Window window2)
+			QUALARO_Dialog.ShowWithDefault("DialogS_OKC", "やりなおす", "ライフを１つ消費して\nやりなおしますか？", delegate(string type, QUALARO_Window window)
 			{
-				if (type2.Equals("closed"))
+				if (type.Equals("closed"))
 				{
-					QUALARO_Dialog dialog = window2 as QUALARO_Dialog;
+					QUALARO_Dialog dialog = window as QUALARO_Dialog;
 					if (dialog == null)
 					{
 						return;
@@ -2723,11 +2723,11 @@ namespace App.Puzzle.Main
 		protected void _ShowFailedDialog()
 		{
 			pause = true;
-			PuzzleFailedDialog.Show(delegate(string type2, QUALARO_Window window2)
+			PuzzleFailedDialog.Show(delegate(string type, QUALARO_Window window)
 			{
-				if (type2.Equals("closed"))
+				if (type.Equals("closed"))
 				{
-					PuzzleFailedDialog puzzleFailedDialog = window2 as PuzzleFailedDialog;
+					PuzzleFailedDialog puzzleFailedDialog = window as PuzzleFailedDialog;
 					// OK retries the stage through the stage dialog. Cancel sends "ended_faild".
 					if (puzzleFailedDialog.isLastTapOk)
 					{
