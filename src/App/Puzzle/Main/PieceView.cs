@@ -37,7 +37,7 @@ namespace App.Puzzle.Main {
 		public int value { get { return _value; } }
 
 		/// <summary>The colour a character's skill gauge counts, for normal pieces.</summary>
-		public int ahf { get { return _pieceType == PuzzleBlockData.PieceType.NORMAL ? _type : -1; } }
+		public int colorType { get { return _pieceType == PuzzleBlockData.PieceType.NORMAL ? _type : -1; } }
 
 		public MovieClip pieceMc {
 			get {

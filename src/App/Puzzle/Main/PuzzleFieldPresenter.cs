@@ -285,7 +285,7 @@ namespace App.Puzzle.Main {
 			}
 			else if (colourless != null) {
 				// A rainbow or roulette takes the colour it was swapped with (none: any colour).
-				colourless.handler.statusSpecialValue = (colourless == a ? b : a).ahf;
+				colourless.handler.statusSpecialValue = (colourless == a ? b : a).colorType;
 				_BreakOne(colourless);
 			}
 			else {

@@ -1372,9 +1372,9 @@ namespace App.Puzzle.Main
 		{
 			// The main and sub checks are independent, so a value that matches both kinds sends a
 			// glitter to each gauge.
-			if ( ahf == _presenter.mainCharaKind && _mySquare != null ) {
+			if ( colorType == _presenter.mainCharaKind && _mySquare != null ) {
 				_presenter.manager.effectPresenter.SetSkillGlitter(
-					ahf,
+					colorType,
 					_mySquare.position,
 					0,
 					(() => { _presenter.manager.AddSkillValue( 1, 0 ); _presenter.manager.achivementPresenter.UpdateSkillDisplay(); } ),
@@ -1382,9 +1382,9 @@ namespace App.Puzzle.Main
 				);
 			}
 			
-			if ( ahf == _presenter.subCharaKind && _mySquare != null ) {
+			if ( colorType == _presenter.subCharaKind && _mySquare != null ) {
 				_presenter.manager.effectPresenter.SetSkillGlitter(
-					ahf,
+					colorType,
 					_mySquare.position,
 					1,
 					(() => { _presenter.manager.AddSkillValue( 1, 1 ); _presenter.manager.achivementPresenter.UpdateSkillDisplay(); } ),
@@ -1400,9 +1400,9 @@ namespace App.Puzzle.Main
 			if ((int)pieceType != 0 || type != -1) {
 				presenter.manager.puzzleData.UpdateProgressValue((int)pieceType, type);
 				
-				if ( ahf == _presenter.mainCharaKind ) {
+				if ( colorType == _presenter.mainCharaKind ) {
 					_presenter.manager.effectPresenter.SetSkillGlitter(
-						ahf,
+						colorType,
 						mySquare.position,
 						0,
 						(() => { _presenter.manager.AddSkillValue( 1, 0 ); _presenter.manager.achivementPresenter.UpdateSkillDisplay(); } ),
@@ -1410,9 +1410,9 @@ namespace App.Puzzle.Main
 					);
 				}
 				
-				if ( ahf == _presenter.subCharaKind ) {
+				if ( colorType == _presenter.subCharaKind ) {
 					_presenter.manager.effectPresenter.SetSkillGlitter(
-						ahf,
+						colorType,
 						mySquare.position,
 						1,
 						(() => { _presenter.manager.AddSkillValue( 1, 1 ); _presenter.manager.achivementPresenter.UpdateSkillDisplay(); } ),
