@@ -127,12 +127,12 @@ public class CharacterTests : GameTest {
 		Assert.False (ep.transform.Find ("Camera/LevelUpTelop").GetComponent<QUALARO_MovieClipBehaviour> ().movieClip.isPlaying); // Display1 played through
 
 		Do ("tap EvolutionProduction(Clone)/Camera/PanelParam/BtnOK"); // before the panel has slid in
-		Assert.False (ep.isPlaying);
+		Assert.False (ep.isFinished);
 		Assert.Contains ("Telop <Dialog_In>", Screen ());
 		Assert.InRange (Form (form).alpha, 0.9f, 1f); // faded in
 		Assert.Equal (Vector3.zero, ep.transform.Find ("Camera/PanelParam").localPosition + new Vector3 (0, 390, 0));
 		Do ("tap EvolutionProduction(Clone)/Camera/PanelParam/BtnOK");
-		Assert.True (ep.isPlaying);
+		Assert.True (ep.isFinished);
 		Assert.Empty (EngineLoop.Exceptions);
 	}
 

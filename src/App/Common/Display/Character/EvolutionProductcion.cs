@@ -135,7 +135,7 @@ namespace App.Common.Display.Character
 			// trigger the dialog, jingle and fade-in again and wait for the slide before OK.
 			_jingle = false;
 			_isDialogMoved = false;
-			_isPlaying = false;
+			_isFinished = false;
 			_isMoved = false;
 			_skipflg = false;
 
@@ -179,7 +179,7 @@ namespace App.Common.Display.Character
 		private int _evoluion;
 		private bool _isMoved;
 		private bool _isDialogMoved;
-		private bool _isPlaying;
+		private bool _isFinished;
 		private bool _jingle;
 		private bool _skipflg = false;
 
@@ -422,16 +422,16 @@ namespace App.Common.Display.Character
 			AppTouch.instance.DisabledTouch (0.5f);
 			base.OnTap(target);
 
-			// isPlaying becomes true only when OK is tapped after the dialog slide has finished.
+			// isFinished becomes true only when OK is tapped after the dialog slide has finished.
 			if (target.name == "BtnOK" && _skipflg)
 			{
-				_isPlaying = true;
+				_isFinished = true;
 			}
 		}
 
-		public bool isPlaying
+		public bool isFinished
 		{
-			get { return _isPlaying; }
+			get { return _isFinished; }
 		}
 	}
 }
