@@ -366,9 +366,7 @@ namespace Qualaro.Unity.Base
                 if (ab != null) AddAssetBundle(bundlePath, ab);
             }
 
-            MovieClip mc = new MovieClip(swfDirPath, symbolName);
-
-            return mc;
+            return new MovieClip(swfDirPath, symbolName);
         }
 
         /// <summary>

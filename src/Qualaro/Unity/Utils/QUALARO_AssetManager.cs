@@ -120,8 +120,7 @@ public class QUALARO_AssetManager : QUALARO_SingletonMonoBehaviour<QUALARO_Asset
 		assetsInfoUrl = QUALARO_AssetManager.GetRandomQueryAddedUrl(assetsInfoUrl, dateTime);
 
 		// AssetsInfoChecker
-		AssetsInfoChecker aic = new AssetsInfoChecker();
-		am._assetsInfoChecker = aic;
+		am._assetsInfoChecker = new AssetsInfoChecker();
 		_GetAssetsInfo(assetsInfoUrl);
 	}
 
@@ -404,8 +403,7 @@ public class QUALARO_AssetManager : QUALARO_SingletonMonoBehaviour<QUALARO_Asset
 		am._downloadCount = 0;
 		am._isNew = isNew;
 		if(isNew) {
-			AssetsInfoChecker aic = am._assetsInfoChecker;
-			aic.Prepare();
+			am._assetsInfoChecker.Prepare();
 			QUALARO_AssetManager.instance._assetsInfoChecker.targetAssets = urls;
 		}
 
