@@ -154,7 +154,7 @@ namespace Qualaro.Unity.Native.Object
 		public void AddData(string key, object value)
 		{
 			// Null is stored as the text "null", not as JSON null.
-			this[key] = new JsonData(value == null ? (object)"null" : value);
+			this[key] = new JsonData(value == null ? "null" : value);
 		}
 	}
 }
