@@ -130,7 +130,7 @@ namespace App.Gacha.Main
 				_lblMC.text = string.Format("{0}個", _master.use99);
 			}
 
-			if(_master.kind == 1 || _master.kind == 3)
+			if(_master.kind == (int)GachaMaster.Type.NORMAL || _master.kind == (int)GachaMaster.Type.TICKET)
 			{
 				_SetSubBannerTexture();
 				// Kinds 1 and 3 load a sub banner as well, so two loads must finish before the
@@ -176,7 +176,7 @@ namespace App.Gacha.Main
 
 		void _SetSubBannerTexture()
 		{
-			if(_master.kind == 2)
+			if(_master.kind == (int)GachaMaster.Type.PREMIUM)
 			{
 				return;
 			}
@@ -207,7 +207,7 @@ namespace App.Gacha.Main
 					// tutorial lottery in place of its own; other pages ignore the tap.
 					if(!TutorialManager.isEnded && TutorialManager.currentSequenceNum == 9)
 					{
-						if(_master.kind == 2)
+						if(_master.kind == (int)GachaMaster.Type.PREMIUM)
 						{
 							// Touch stays locked for the 0.2 second wait so nothing else is tapped
 							// while the tutorial step moves on.
