@@ -106,12 +106,12 @@ namespace App.Gacha.Main
 				mc = triggers[i].GetComponent<QUALARO_MovieClipBehaviour>();
 				if(mc.gameObject.name == "BtnPlay1")
 				{
-					var _lblMC = SetMCBtn(mc.movieClip);
+					var _lblMC = GetMCBtnLabel(mc.movieClip);
 					_lblMC.text = string.Format("{0}枚個", _master.use1);
 				}
 				else if(mc.gameObject.name == "BtnPlay10")
 				{
-					var _lblMC = SetMCBtn(mc.movieClip);
+					var _lblMC = GetMCBtnLabel(mc.movieClip);
 					_lblMC.text = string.Format("{0}枚個", _master.use10);
 				}
 			}
@@ -256,7 +256,7 @@ namespace App.Gacha.Main
 			}
 		}
 
-		TextField SetMCBtn(MovieClip mc)
+		TextField GetMCBtnLabel(MovieClip mc)
 		{
 			var btnMain = mc.getChildByName("BtnMain") as MovieClip;
 			var btnMC = btnMain.getChildByName ("BtnMC") as MovieClip;
