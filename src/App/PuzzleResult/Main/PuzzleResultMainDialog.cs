@@ -149,9 +149,9 @@ namespace App.PuzzleResult.Main
 			MovieClip oshimatsuClip = _ballonMc.getChildByName ("OshimatsuMC") as MovieClip;
 			MovieClip balloonClip = _ballonMc.getChildByName ("BalloonMC") as MovieClip;
 			// The balloon clips always use frame 3, whatever the player's character range.
-			string targetClip2 = string.Format(FL_OSHIMATSX, 3);
-			oshimatsuClip.gotoAndStop (targetClip2);
-			balloonClip.gotoAndStop (targetClip2);
+			string balloonFrame = string.Format(FL_OSHIMATSX, 3);
+			oshimatsuClip.gotoAndStop (balloonFrame);
+			balloonClip.gotoAndStop (balloonFrame);
 
 
 			range = AppUtil.GetCharacterRangeFromId (_userInfo.characterIdSub); 
@@ -433,7 +433,7 @@ namespace App.PuzzleResult.Main
 		//--------------------------------------------------------------------
 		public IEnumerator SpriteCount(int cnt, QUALARO_TextureLabel lable, int speed,int score, string text="")
 		{
-			float s = 0;
+			float counted = 0;
 			lable.text = string.Format("{0:#,0}" + text, score);
 			yield return new WaitForSeconds (0.2f);
 
@@ -451,12 +451,12 @@ namespace App.PuzzleResult.Main
 				}
 
 				_isSkip = false;
-				while (cnt > s) {
+				while (cnt > counted) {
 					// Example: cnt 300, speed 30 adds 10 per frame, about 30 frames.
-					s += (float)cnt / speed;
-					lable.text = string.Format("{0:#,0}" + text, (int)s + score);
+					counted += (float)cnt / speed;
+					lable.text = string.Format("{0:#,0}" + text, (int)counted + score);
 					if (_isSkip) {
-						s = cnt;
+						counted = cnt;
 					}
 					yield return 0;
 				}
