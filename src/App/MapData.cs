@@ -636,7 +636,7 @@ namespace App
                     List<SeasonInfo> list = new List<SeasonInfo>();
                     // This returns a new list, so callers can change the list without affecting
                     // _seasonInfos. The SeasonInfo objects themselves are shared.
-                    for (int i = _seasonInfos.Count, j = 0; j < i; j++)
+                    for (int count = _seasonInfos.Count, j = 0; j < count; j++)
                     {
                         list.Add(_seasonInfos[j]);
                     }
@@ -659,7 +659,7 @@ namespace App
 
                 public SeasonInfo GetSeasonInfoById(int seasonId)
                 {
-                    for (int i = _seasonInfos.Count, j = 0; j < i; j++)
+                    for (int count = _seasonInfos.Count, j = 0; j < count; j++)
                     {
                         if (_seasonInfos[j].seasonId == seasonId && _seasonInfos[j].seasonId == seasonId)
                         {
@@ -672,7 +672,7 @@ namespace App
                 public List<SeasonInfo> GetSeasonInfosByType(int kind)
                 {
                     List<SeasonInfo> list = new List<SeasonInfo>();
-                    for (int i = _seasonInfos.Count, j = 0; j < i; j++)
+                    for (int count = _seasonInfos.Count, j = 0; j < count; j++)
                     {
                         // This relies on each SeasonInfo having a non-null master; an entry
                         // without one would throw here.
