@@ -1397,7 +1397,7 @@ namespace App.Puzzle.Main
 		{
 			// A piece with real data counts its current type; a cleared piece (DEFAULT with type
 			// -1) counts typeBef instead.
-			if ((int)pieceType != 0 || type != -1) {
+			if (pieceType != PuzzleBlockData.PieceType.DEFAULT || type != -1) {
 				presenter.manager.puzzleData.UpdateProgressValue((int)pieceType, type);
 				
 				if ( colorType == _presenter.mainCharaKind ) {
