@@ -1563,7 +1563,7 @@ namespace App.Puzzle.Main
 
 			// After 0.5 s the piece is broken only if it is still waiting, so a piece that has
 			// already started breaking or moving in the meantime is skipped.
-			if ((int)status == (int)Status.WAIT)
+			if (status == Status.WAIT)
 			{
 				_presenter.BreakPieceByChangePiece(this);
 			}
