@@ -774,7 +774,7 @@ namespace App.Puzzle.Main
 				GetPresentor<PuzzleFieldPresenter>().lockFlag = false;
 				if (TutorialManager.isEnded && AppReward.ShouldShowPuzzleShuffleReward(_puzzleData.seasonId, _puzzleData.episodeId, _puzzleData.stageId))
 				{
-					AppReward.SetPlayReward(2);
+					AppReward.SetPlayReward((int)AdvertmentMaster.ADMASTERID.PUZZLE_SHUFFLE);
 					achivementPresenter.SetShuffleBtnEnabled(true, false);
 					AppSound.PlaySE(AppSound.SEType.PzlShuffle);
 				}
@@ -1701,7 +1701,7 @@ namespace App.Puzzle.Main
 						achivementPresenter.SetShuffleBtnEnabled(false, true);
 						fieldPresenter.StartShuffle(true, 0f);
 					}
-					AppReward.SetPlayReward(2);
+					AppReward.SetPlayReward((int)AdvertmentMaster.ADMASTERID.PUZZLE_SHUFFLE);
 					pause = false;
 				});
 			}
@@ -2759,7 +2759,7 @@ namespace App.Puzzle.Main
 								// none, the retry is flagged as an ad reward retry.
 								if (!CheckUseItem(1007, 1, 1, false))
 								{
-									AppReward.SetPlayReward(3);
+									AppReward.SetPlayReward((int)AdvertmentMaster.ADMASTERID.PUZZLE_RETRY);
 									_mapSelectedStageDialog.isRewardRetry = true;
 									pause = true;
 								}
@@ -2785,7 +2785,7 @@ namespace App.Puzzle.Main
 							});
 							if (!CheckUseItem(1007, 1, 1, false))
 							{
-								AppReward.SetPlayReward(3);
+								AppReward.SetPlayReward((int)AdvertmentMaster.ADMASTERID.PUZZLE_RETRY);
 								_mapSelectedStageDialog.isRewardRetry = true;
 								pause = true;
 							}
