@@ -1993,8 +1993,8 @@ namespace App.Puzzle.Main
 			PuzzlePiece myPiece = square.myPiece;
 			if (myPiece != null && myPiece.pieceMc != null)
 			{
-				int type = getPiecePieceCode(square);
-				if (0 <= Array.FindIndex(_itemSelectedPiece[itemId], (int a) => a == type))
+				int pieceCode = getPiecePieceCode(square);
+				if (0 <= Array.FindIndex(_itemSelectedPiece[itemId], (int a) => a == pieceCode))
 				{
 					return true;
 				}
@@ -2310,12 +2310,12 @@ namespace App.Puzzle.Main
 			else
 			{
 				// Hint glows are cleared so they do not show under the cut-in.
-				List<PuzzlePiece> list = fieldPresenter.hintPieces;
-				foreach (PuzzlePiece puzzlePiece in list)
+				List<PuzzlePiece> hintPieces = fieldPresenter.hintPieces;
+				foreach (PuzzlePiece puzzlePiece in hintPieces)
 				{
 					puzzlePiece.HintEnable(false, true);
 				}
-				list.Clear();
+				hintPieces.Clear();
 				PuzzleItemCutin.Show(_selectedItemId, base.transform, delegate
 				{
 					ended = true;
@@ -2347,12 +2347,12 @@ namespace App.Puzzle.Main
 			}
 			else
 			{
-				List<PuzzlePiece> list = fieldPresenter.hintPieces;
-				foreach (PuzzlePiece puzzlePiece in list)
+				List<PuzzlePiece> hintPieces = fieldPresenter.hintPieces;
+				foreach (PuzzlePiece puzzlePiece in hintPieces)
 				{
 					puzzlePiece.HintEnable(false, true);
 				}
-				list.Clear();
+				hintPieces.Clear();
 				PuzzleItemCutin.Show(_selectedItemId, base.transform, delegate
 				{
 					ended = true;
