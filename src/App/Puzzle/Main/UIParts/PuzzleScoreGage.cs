@@ -99,8 +99,7 @@ namespace App.Puzzle.Main.UIParts
 						sp.spriteName = "20_star_on";
 					}, i+1);
 
-					var gameObj = transform.Find("Star" + (i+1)).gameObject;
-					var sprite = gameObj.GetComponent<UISprite>();
+					var sprite = transform.Find("Star" + (i+1)).gameObject.GetComponent<UISprite>();
 					// The depth is i + 106, so Star1 gets 106. That puts a lit star above the
 					// others.
 					sprite.depth = i + 3 * 35 + 1;
