@@ -535,13 +535,13 @@ namespace App.Puzzle.Main
 			string methodName,
 			GameObject go)
 		{
-			var dg = new List<EventDelegate>();
-			var d = new EventDelegate();
-			d.target = target;
-			d.methodName = methodName;
-			dg.Add(d);
+			var eventDelegateList = new List<EventDelegate>();
+			var eventDelegate = new EventDelegate();
+			eventDelegate.target = target;
+			eventDelegate.methodName = methodName;
+			eventDelegateList.Add(eventDelegate);
 			
-			return dg;
+			return eventDelegateList;
 		}
 		
 		public void Init(PuzzleFieldPresenter presenter, int index, int row, int col)
