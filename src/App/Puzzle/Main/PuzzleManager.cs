@@ -774,7 +774,7 @@ namespace App.Puzzle.Main
 				GetPresentor<PuzzleFieldPresenter>().lockFlag = false;
 				if (TutorialManager.isEnded && AppReward.ShouldShowPuzzleShuffleReward(_puzzleData.seasonId, _puzzleData.episodeId, _puzzleData.stageId))
 				{
-					AppReward.SetPlayReward(2);
+					AppReward.SetPlayReward((int)AdvertmentMaster.ADMASTERID.PUZZLE_SHUFFLE);
 					achivementPresenter.SetShuffleBtnEnabled(true, false);
 					AppSound.PlaySE(AppSound.SEType.PzlShuffle);
 				}
@@ -1701,7 +1701,7 @@ namespace App.Puzzle.Main
 						achivementPresenter.SetShuffleBtnEnabled(false, true);
 						fieldPresenter.StartShuffle(true, 0f);
 					}
-					AppReward.SetPlayReward(2);
+					AppReward.SetPlayReward((int)AdvertmentMaster.ADMASTERID.PUZZLE_SHUFFLE);
 					pause = false;
 				});
 			}
@@ -1993,8 +1993,8 @@ namespace App.Puzzle.Main
 			PuzzlePiece myPiece = square.myPiece;
 			if (myPiece != null && myPiece.pieceMc != null)
 			{
-				int type = getPiecePieceCode(square);
-				if (0 <= Array.FindIndex(_itemSelectedPiece[itemId], (int a) => a == type))
+				int pieceCode = getPiecePieceCode(square);
+				if (0 <= Array.FindIndex(_itemSelectedPiece[itemId], (int a) => a == pieceCode))
 				{
 					return true;
 				}
@@ -2310,12 +2310,12 @@ namespace App.Puzzle.Main
 			else
 			{
 				// Hint glows are cleared so they do not show under the cut-in.
-				List<PuzzlePiece> list = fieldPresenter.hintPieces;
-				foreach (PuzzlePiece puzzlePiece in list)
+				List<PuzzlePiece> hintPieces = fieldPresenter.hintPieces;
+				foreach (PuzzlePiece puzzlePiece in hintPieces)
 				{
 					puzzlePiece.HintEnable(false, true);
 				}
-				list.Clear();
+				hintPieces.Clear();
 				PuzzleItemCutin.Show(_selectedItemId, base.transform, delegate
 				{
 					ended = true;
@@ -2347,12 +2347,12 @@ namespace App.Puzzle.Main
 			}
 			else
 			{
-				List<PuzzlePiece> list = fieldPresenter.hintPieces;
-				foreach (PuzzlePiece puzzlePiece in list)
+				List<PuzzlePiece> hintPieces = fieldPresenter.hintPieces;
+				foreach (PuzzlePiece puzzlePiece in hintPieces)
 				{
 					puzzlePiece.HintEnable(false, true);
 				}
-				list.Clear();
+				hintPieces.Clear();
 				PuzzleItemCutin.Show(_selectedItemId, base.transform, delegate
 				{
 					ended = true;
@@ -2759,7 +2759,7 @@ namespace App.Puzzle.Main
 								// none, the retry is flagged as an ad reward retry.
 								if (!CheckUseItem(1007, 1, 1, false))
 								{
-									AppReward.SetPlayReward(3);
+									AppReward.SetPlayReward((int)AdvertmentMaster.ADMASTERID.PUZZLE_RETRY);
 									_mapSelectedStageDialog.isRewardRetry = true;
 									pause = true;
 								}
@@ -2785,7 +2785,7 @@ namespace App.Puzzle.Main
 							});
 							if (!CheckUseItem(1007, 1, 1, false))
 							{
-								AppReward.SetPlayReward(3);
+								AppReward.SetPlayReward((int)AdvertmentMaster.ADMASTERID.PUZZLE_RETRY);
 								_mapSelectedStageDialog.isRewardRetry = true;
 								pause = true;
 							}

@@ -535,13 +535,13 @@ namespace App.Puzzle.Main
 			string methodName,
 			GameObject go)
 		{
-			var dg = new List<EventDelegate>();
-			var d = new EventDelegate();
-			d.target = target;
-			d.methodName = methodName;
-			dg.Add(d);
+			var eventDelegateList = new List<EventDelegate>();
+			var eventDelegate = new EventDelegate();
+			eventDelegate.target = target;
+			eventDelegate.methodName = methodName;
+			eventDelegateList.Add(eventDelegate);
 			
-			return dg;
+			return eventDelegateList;
 		}
 		
 		public void Init(PuzzleFieldPresenter presenter, int index, int row, int col)
@@ -1397,7 +1397,7 @@ namespace App.Puzzle.Main
 		{
 			// A piece with real data counts its current type; a cleared piece (DEFAULT with type
 			// -1) counts typeBef instead.
-			if ((int)pieceType != 0 || type != -1) {
+			if (pieceType != PuzzleBlockData.PieceType.DEFAULT || type != -1) {
 				presenter.manager.puzzleData.UpdateProgressValue((int)pieceType, type);
 				
 				if ( colorType == _presenter.mainCharaKind ) {
@@ -1563,7 +1563,7 @@ namespace App.Puzzle.Main
 
 			// After 0.5 s the piece is broken only if it is still waiting, so a piece that has
 			// already started breaking or moving in the meantime is skipped.
-			if ((int)status == (int)Status.WAIT)
+			if (status == Status.WAIT)
 			{
 				_presenter.BreakPieceByChangePiece(this);
 			}
