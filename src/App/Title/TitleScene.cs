@@ -263,7 +263,7 @@ namespace App.Title
 			// 報酬
 			LoadingView.SetDebugLabelSeq(1);
 			AppReward.Init();
-			AppReward.SetPlayReward(1);
+			AppReward.SetPlayReward((int)AdvertmentMaster.ADMASTERID.PUZZLE_START);
 
 			LoadingView.SetDebugLabelSeq(2);
 			QUALARO_SystemModule system = QUALARO_NativeLink.GetModule<QUALARO_SystemModule>("SYSTEM");
